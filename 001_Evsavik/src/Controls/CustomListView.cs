@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Evsavik.Controls
+{
+    /// <summary>
+    /// Adds no members, so it behaves the same as ListView.
+    /// </summary>
+    public class CustomListView : ListView
+    {
+        public CustomListView()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Evsavik.Themes;
+
+namespace Evsavik.Controls
+{
+    /// <summary>
+    /// Adds nothing to Frame. It exists as a separate type that styles can target by type.
+    /// </summary>
+    public class MaterialThemeFrameQuestions : Frame
+    {
+        public MaterialThemeFrameQuestions() : base()
+        {
+        }
+    }
+}

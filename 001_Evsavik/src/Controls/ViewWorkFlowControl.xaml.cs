@@ -1,0 +1,17 @@
+using Evsavik.ViewModel.Accident;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Evsavik.Controls
+{
+    public partial class ViewWorkFlowControl : ContentView
+    {
+        /// <summary>
+        /// Has no code-behind logic; layout and bindings come from the XAML.
+        /// </summary>
+        public ViewWorkFlowControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Evsavik.Dtos.Audits
+{
+    /// <summary>
+    /// An id and display-name pair for a resident type.
+    /// </summary>
+    public class ResidentTypeDto
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Evsavik.Helpers
+{
+    /// <summary>
+    /// Success is 0, the default value. Only the named outcomes are defined.
+    /// </summary>
+    public enum LoginResult
+    {
+        Success,
+        UserCancel,
+        NoRefreshToken,
+        NoConnectivity,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace Evsavik.Interfaces
+{
+    public interface IHTTPClientHandlerCreationService
+    {
+        HttpClientHandler GetInsecureHandler();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evsavik.Interfaces
+{
+    public interface IWIifiHelper
+    {
+        string HostName { get; }
+    }
+}

@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+
+namespace Evsavik.Models
+{
+   /// <summary>
+   /// Navigation page with a fixed yellow bar, black text and no back-button title.
+   /// </summary>
+   public class CustomNavigationModel:NavigationPage
+    {
+        public CustomNavigationModel(Page root,string icon):base(root)
+        {
+            SetValue(BarBackgroundColorProperty, Color.FromHex("#FFEB3B"));
+            SetValue(BarTextColorProperty, Color.Black);
+            SetValue(BackButtonTitleProperty, string.Empty);
+            var candyIcon = new FileImageSource{File=icon};
+            // The icon is a file name resolved by the platform's image lookup.
+            Icon = candyIcon;
+        }
+    }
+}

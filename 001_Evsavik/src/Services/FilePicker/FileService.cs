@@ -1,0 +1,10 @@
+namespace Evsavik.Services.FilePicker
+{
+    public class FileService
+    {
+        public FileService()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,479 @@
+using Evsavik.Common.ApiWrappers;
+using Evsavik.Dtos;
+using Evsavik.Dtos.Audits;
+using Evsavik.Dtos.HomeVisit;
+using Evsavik.Helpers;
+using Newtonsoft.Json;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Actions = Evsavik.Dtos.Actions;
+
+namespace Evsavik.Services
+{
+    /// <summary>
+    /// Calls for home-visit reports, actions, comments and check-in logs. Most methods return null
+    /// on failure, but GetActionsByHomeId and GetPdfReportsListByHomeId rethrow, so their callers
+    /// need their own try/catch.
+    /// </summary>
+    public class HomeVisitService
+    {
+
+
+        /// <summary>
+        /// A null info response gives an empty list, but an exception gives null, so callers can
+        /// tell "no homes" from "fetch failed".
+        /// </summary>
+        public async Task<List<HomeListItem>> GetUserHomes()
+        {
+            try
+            {
+                LoggingManager.Enter("GetUserHomes");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<HomeVisitInfoDto>("api/ManagerHomeReportDialogFields/Info");
+                if (abc != null)
+                {
+                    LoggingManager.Exit("GetUserHomes");
+                    // This can still be null if the info DTO arrives without a homes_list.
+                    return abc.homes_list;
+
+                }
+
+                LoggingManager.Exit("GetUserHomes");
+                return new List<HomeListItem>();
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<List<ManagerHomeVisitReportInfoDto>> GetReportsByHomeId(int homeId)
+        {
+            try
+            {
+                LoggingManager.Enter("GetReportsByHomeId");
+                // Fetched as IEnumerable and copied with ToList, so callers get a list they can
+                // change.
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<IEnumerable<ManagerHomeVisitReportInfoDto>>($"api/ManagerHomeVisitReport/GetManagerReportByHomeId?homeID={homeId}");
+                if (abc != null)
+                {
+                    LoggingManager.Exit("GetReportsByHomeId");
+                    return abc.ToList();
+                }
+                LoggingManager.Exit("GetReportsByHomeId");
+                return new List<ManagerHomeVisitReportInfoDto>();
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<int> GetActionsByHomeId(int homeId)
+        {
+            try
+            {
+                LoggingManager.Enter("GetActionsByHomeId");
+                // The homeId value is sent as the SMRId parameter. Since errors are rethrown, a
+                // failed call never reads as a zero count.
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<int>($"api/ManagerHomeVisitReport/GetInitActionCount?SMRId={homeId}");
+
+                LoggingManager.Exit("GetActionsByHomeId");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                throw;
+            }
+        }
+
+        public async Task<List<PdfReportListDto>> GetPdfReportsListByHomeId(int homeId)
+        {
+            try
+            {
+                LoggingManager.Enter("GetPdfReportsListByHomeId");
+                // The homeId value is sent as the SMRId parameter here too.
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<PdfReportListDto>>($"api/ManagerHomeVisitReport/GetSMRPDFReportList?SMRId={homeId}");
+                if (abc != null)
+                {
+                    LoggingManager.Exit("GetPdfReportsListByHomeId");
+                    return abc;
+                }
+                LoggingManager.Exit("GetPdfReportsListByHomeId");
+                return new List<PdfReportListDto>();
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// The uri argument is the endpoint that is used, so the caller chooses the update route.
+        /// </summary>
+        public async Task<string> UpdateForm(string uri, ManagerHomeVisitReport managerHomeVisitReport)
+        {
+            try
+            {
+                LoggingManager.Enter("UpdateForm");
+                var abc = await ApiWrapperForHomeVisit.PutentityToApi<ManagerHomeVisitReport>(uri, managerHomeVisitReport);
+                LoggingManager.Exit("UpdateForm");
+                return abc;
+
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<NewReportIdDto> CreateNewReport(ManagerHomeVisitReport managerHomeVisitReport)
+        {
+            try
+            {
+                LoggingManager.Enter("CreateNewReport");
+                // The response body is JSON carrying the new report id. If abc is null,
+                // DeserializeObject throws, and the catch turns that into a null result.
+                var abc = await ApiWrapperForHomeVisit.PostentityToApi<ManagerHomeVisitReport>("api/ManagerHomeVisitReport/New", managerHomeVisitReport);
+                LoggingManager.Exit("CreateNewReport");
+                return JsonConvert.DeserializeObject<NewReportIdDto>(abc);
+
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The uri argument is not used. Note the pairing: reportId is sent as homeID and srmId as
+        /// reportId, so any change here must keep the server's parameter meaning in step.
+        /// </summary>
+        public async Task<string> GeneratePdf(string uri, int srmId, int reportId)
+        {
+            try
+            {
+                LoggingManager.Enter("GeneratePdf");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorization<string>($"api/ManagerHomeVisitReport/SendEmail?homeID={reportId}&reportId={srmId}");
+                LoggingManager.Exit("GeneratePdf");
+                return abc;
+
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The uri argument is not used; the route is fixed and only id changes.
+        /// </summary>
+        public async Task<string> DeleteReport(string uri, int id)
+        {
+            try
+            {
+                LoggingManager.Enter("DeleteReport");
+                var abc = await ApiWrapperForHomeVisit.DeleteEntityFromApi<string>($"api/ManagerHomeVisitReport/Delete?id={id}");
+                LoggingManager.Exit("DeleteReport");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<string> CreateAdditionalReport(int id)
+        {
+            try
+            {
+                LoggingManager.Enter("CreateAdditionalReport");
+                // The request is sent with no body; the SMRId query value is the only input.
+                var abc = await ApiWrapperForHomeVisit.PostentityToApi<string>($"api/ManagerHomeVisitReport/CreateAdditionalReport?SMRId={id}", null);
+                LoggingManager.Exit("CreateAdditionalReport");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<List<SectionKloesDto>> GetSectionKloes()
+        {
+            try
+            {
+                LoggingManager.Enter("GetSectionKloes");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<SectionKloesDto>>("api/Action/GetSectionKloes");
+                LoggingManager.Exit("GetSectionKloes");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+        /// <summary>
+        /// homeId is not sent. The endpoint is called with no parameters, so the result does not
+        /// depend on it.
+        /// </summary>
+        public async Task<ActionPlanViewFiltersDto> GetAllActions(int homeId)
+        {
+
+
+            try
+            {
+                LoggingManager.Enter("GetAllActions");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<ActionPlanViewFiltersDto>("api/Action/GetAllFiltered");
+                LoggingManager.Exit("GetAllActions");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+
+
+        }
+        public async Task<string> CreateNewAction(Actions action)
+        {
+            try
+            {
+                // The server takes a list of actions, so the single action is wrapped in a
+                // one-item list.
+                var actionList = new List<Actions>();
+                LoggingManager.Enter("CreateNewAction");
+                // This changes the caller's object: any AuditInstanceId it held is cleared before
+                // sending, and stays cleared after the call.
+                action.AuditInstanceId = null;
+                actionList.Add(action);
+                var abc = await ApiWrapperForHomeVisit.PostentityToApi<List<Actions>>("api/Action/CreateNewAction", actionList);
+                LoggingManager.Exit("CreateNewAction");
+                // The response body is JSON-encoded, so it is deserialised to unwrap the string
+                // value, not returned as raw text.
+                return JsonConvert.DeserializeObject<string>(abc);
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<List<ActionOverviewDto>> GetFilteredActionOverviewPlan(ActionPlanFilterDto actionPlanFilterDto)
+        {
+            try
+            {
+                LoggingManager.Enter("GetFilteredActionOverviewPlan");
+                // This lookup is a POST because the filter travels as the body. The response text
+                // is then parsed into the overview list.
+                var abc = await ApiWrapperForHomeVisit.PostentityToApi<ActionPlanFilterDto>("api/ActionPlan/GetFilteredActionOverviewPlan", actionPlanFilterDto);
+                LoggingManager.Exit("GetFilteredActionOverviewPlan");
+                return JsonConvert.DeserializeObject<List<ActionOverviewDto>>(abc);
+
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<List<ActionCommentDto>> GetSelectedActionComments(int actionId)
+        {
+            try
+            {
+                LoggingManager.Enter("GetSelectedActionComments");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<ActionCommentDto>>($"api/ActionComment/GetActionComments?actionId={actionId}");
+                LoggingManager.Exit("GetSelectedActionComments");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<List<ActionTimeline>> GetActionTimeLineList(int actionId)
+        {
+            try
+            {
+                LoggingManager.Enter("GetActionTimeLineList");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<ActionTimeline>>($"api/ActionTimeline/GetActionTimeline?actionId={actionId}");
+                LoggingManager.Exit("GetActionTimeLineList");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<ActionCommentDto> AddActionComment(ActionCommentDto actionComment)
+        {
+            try
+            {
+                LoggingManager.Enter("AddActionComment");
+                // PostentityToServerApi returns the typed entity the server sends back, unlike
+                // PostentityToApi, which returns raw text.
+                var abc = await ApiWrapperForHomeVisit.PostentityToServerApi<ActionCommentDto>("api/ActionComment/NewActionComment", actionComment);
+                LoggingManager.Exit("AddActionComment");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+        public async Task<List<AccidentGeneralDetailsDto>> GetRelatedAccidentDetails(int selectedActionId)
+        {
+            try
+            {
+                LoggingManager.Enter("GetRelatedAccidentDetails");
+                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<AccidentGeneralDetailsDto>>($"api/AccidentActions/GetRelatedAccidents?actionId={selectedActionId}");
+                LoggingManager.Exit("GetRelatedAccidentDetails");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<string> UpdateAction(Actions actions)
+        {
+            try
+            {
+                LoggingManager.Enter("UpdateAction");
+                var abc = await ApiWrapperForHomeVisit.PutentityToApi<Actions>("api/Action/UpdateAction", actions);
+                LoggingManager.Exit("UpdateAction");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<string> ArchiveActions(List<int> actions)
+        {
+            try
+            {
+                LoggingManager.Enter("ArchiveActions");
+                // The route holds the literal "{0}" and "{1}" placeholders, since no formatting is
+                // applied. The ids go only in the PUT body.
+                var abc = await ApiWrapperForHomeVisit.PutentityToApi<List<int>>("api/Action/DiscardAction?actionId={0}&isActive={1}", actions);
+                LoggingManager.Exit("ArchiveActions");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<string> ArchiveFunction(ActionCommentDto actionCommentDto)
+        {
+            try
+            {
+                LoggingManager.Enter("ArchiveFunction");
+                // The string is marked as interpolated but contains no holes, so it is a fixed
+                // route.
+                var abc = await ApiWrapperForHomeVisit.PutentityToApi<ActionCommentDto>($"api/Action/ArchiveFunction", actionCommentDto);
+                LoggingManager.Exit("ArchiveFunction");
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Sends a report kept on the device and returns the server's copy, or null on failure.
+        /// Callers can use null to keep the local copy queued.
+        /// </summary>
+        public async Task<ManagerHomeVisitReport> SyncLocalReportToServer(ManagerHomeVisitReport managerHomeVisitReport)
+        {
+            try
+            {
+                var abc = await ApiWrapperForHomeVisit.PostentityToServerApi<ManagerHomeVisitReport>("api/ManagerHomeVisitReport/OfflineSyncHomeVisitReportFromMobile", managerHomeVisitReport);
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Same pattern for a single action: the server's saved copy comes back, or null on
+        /// failure.
+        /// </summary>
+        public async Task<Actions> SyncLocalActionsToServer(Actions actionOverViewEntity)
+        {
+            try
+            {
+                var abc = await ApiWrapperForHomeVisit.PostentityToServerApi<Actions>("api/ManagerHomeVisitReport/OfflineSyncHomeVisitActionFromMobile", actionOverViewEntity);
+                return abc;
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        public async Task<string> SaveUserVisitLogs(UserVisitTimeDetailsDto userVisitTimeDetailsDto)
+        {
+            try
+            {
+                return await ApiWrapperForHomeVisit.PostentityToApi<UserVisitTimeDetailsDto>("api/ManagerHomeVisitReport/AddOrUpdateCheckInCheckOutDetails", userVisitTimeDetailsDto);
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// id is not used, and the route has no api/ prefix, unlike every other endpoint in this
+        /// class.
+        /// </summary>
+        public async Task<UserVisitTimeDetailsDto> GetUserVisitLogs(int id)
+        {
+            try
+            {
+                return await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<UserVisitTimeDetailsDto>("getUserVisitDetailsApi");
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                return null;
+            }
+        }
+        public static readonly HomeVisitService Instance = new HomeVisitService();
+    }
+}

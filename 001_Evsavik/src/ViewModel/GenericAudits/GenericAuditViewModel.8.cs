@@ -1,0 +1,560 @@
+using Evsavik.Commands.Audits.Forms.AuditFormCommands;
+using Evsavik.Commands.Audits.General;
+using Evsavik.Commands.GenericAudits.Audit;
+using Evsavik.Controls;
+using Evsavik.ControlsCode;
+using Evsavik.Core.UserDrivenMessages;
+using Evsavik.Dal;
+using Evsavik.Dtos.Audits;
+using Evsavik.Helpers;
+using Evsavik.Models;
+using Evsavik.Models.Audit;
+using Evsavik.Services;
+using Evsavik.Services.Local.AuditLocalServices;
+using Evsavik.Services.User;
+using Evsavik.ViewModel.Base;
+using PropertyChanged;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Evsavik.ViewModel.GenericAudits
+{
+    public partial class GenericAuditViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// Builds ActionsList for the current audit from the local database. Pending questions and
+        /// sections come first, then answered questions and sections that carry actions. Missing
+        /// action details are fetched from the server when online and cached locally before they
+        /// are shown. Returns true when the list was built and false if any step threw; the
+        /// exception is logged.
+        /// </summary>
+        public async Task<bool> LoadAuditActionsData()
+        {
+            try
+            {
+                LoggingManager.Enter("ActionsCommandHandler", _currentPage);
+                // Marks the page busy for the whole load; it is set back to 0 only on the success
+                // path.
+                BusyCounter = 1;
+
+                var actions = new GenericAuditDetailsDto();
+                actions = await Services.Local.AuditLocalServices.GenericAuidtInstanceLocalService.Instance
+                    .GetPendingQuestionsListFromLocal(_auditInstance);
+
+                // With no local data the list is not rebuilt, and ActionsList keeps whatever it
+                // held before.
+                if (actions != null)
+                {
+                    ObservableCollection<GenericQuestionModel> pendingActionQuestionsModel =
+                           new ObservableCollection<GenericQuestionModel>();
+
+                    if (actions.PendingActionQuestions != null && actions.PendingActionQuestions.ToList().Count > 0)
+                    {
+                        foreach (var action in actions.PendingActionQuestions)
+                        {
+                            // Each pending question is converted one at a time and awaited, so the
+                            // list keeps the order the local service returned.
+                            var pendingQuestionDto = await ConvertPendingQuestionDtoToModelAsync(action);
+                            pendingActionQuestionsModel.Add(pendingQuestionDto);
+                        }
+                    }
+                    if (actions.PendingActionSections != null && actions.PendingActionSections.ToList().Count > 0)
+                    {
+                        foreach (var action in actions.PendingActionSections)
+                        {
+                            // Pending sections go through the same converter as pending questions
+                            // and are appended after them.
+                            var pendingQuestionDto = await ConvertPendingQuestionDtoToModelAsync(action);
+                            pendingActionQuestionsModel.Add(pendingQuestionDto);
+                        }
+                    }
+
+                    // A new collection replaces ActionsList rather than clearing the old one. The
+                    // answered actions built below are appended to this same instance afterwards.
+                    ActionsList = pendingActionQuestionsModel;
+
+                    ObservableCollection<GenericQuestionModel> actionQuestionsModel =
+                             new ObservableCollection<GenericQuestionModel>();
+
+                    if (actions.ActionQuestions != null && actions.ActionQuestions.ToList().Count > 0)
+                    {
+                        foreach (var actionQuestion in actions.ActionQuestions)
+                        {
+                            var actionDetails = new ActionOverviewDto();
+                            // Looks up the cached action by the question instance guid, which is
+                            // the key the cached row is stored under below.
+                            actionDetails = await Services.Local.AuditLocalServices.GenericAuidtInstanceLocalService.Instance.GetActionDetails(actionQuestion.QuestionInstanceGuid);
+
+                            // A cached row with a blank title counts as not cached, so a partly
+                            // filled row is fetched again when online.
+                            if (actionDetails == null || string.IsNullOrWhiteSpace(actionDetails.ActionTitle))
+                            {
+                                // The action id comes from the first selected answer. With no
+                                // selected answers, indexing throws and the whole load returns
+                                // false. A null id becomes 0.
+                                int actionId = actionQuestion.SelectedAnswers.ToList()[0].ActionId.GetValueOrDefault();
+
+                                //Action details not yet saved into local db; call actions API and save in local
+                                if (Controls.NetworkConnectionIdentifier.NetworkConnectionStatus())
+                                {
+                                    // Only reached when a connection is reported. When the server
+                                    // returns null, nothing is written, and the re-read below
+                                    // decides what is shown.
+                                    var actionDto0 = await GenericAuditService.Instance.GetActionDetails(actionId);
+
+                                    if (actionDto0 != null)
+                                    {
+                                        var auditActionDetails = new Dal.Entities.Audits.AuditActionsEntity
+                                        {
+                                            ActionGuid = Guid.NewGuid().ToString(),
+                                            ActionDescription = actionDto0.ActionDescription,
+                                            ActionId = actionDto0.ActionId,
+                                            ActionIdView = actionDto0.ActionIdView,
+                                            ActionOwnerFullName = actionDto0.ActionOwnerFullName,
+                                            ActionOwnerGradeId = actionDto0.ActionOwnerGradeId,
+                                            ActionOwnerGradeName = actionDto0.ActionOwnerGradeName,
+                                            ActionResponsibleEmpFullName = actionDto0.ActionResponsibleEmpFullName,
+                                            ActionResponsibleEmpGradeId = actionDto0.ActionResponsibleEmpGradeId,
+                                            ActionResponsibleEmpGradeName = actionDto0.ActionResponsibleEmpGradeName,
+                                            ActionTitle = actionDto0.ActionTitle,
+                                            ArchivedDate = actionDto0.ArchivedDate,
+                                            AreaManagerEmail = actionDto0.AreaManagerEmail,
+                                            AreaManagerFullName = actionDto0.AreaManagerFullName,
+                                            AuditInstanceId = actionDto0.AuditInstanceId,
+                                            CategoryDesc = actionDto0.CategoryDesc,
+                                            CategoryFk = actionDto0.CategoryFk,
+                                            CategoryIconPath = actionDto0.CategoryIconPath,
+                                            CategoryShort = actionDto0.CategoryShort,
+                                            CompletitionPercentage = actionDto0.CompletitionPercentage,
+                                            CreatedByFk = actionDto0.CreatedByFk,
+                                            CreatedByFullName = actionDto0.CreatedByFullName,
+                                            DateDue = actionDto0.DateDue?.Date.ToString(),
+                                            EmployeeFk = actionDto0.EmployeeFk,
+                                            EndDate = actionDto0.EndDate,
+                                            ExternalReportId = actionDto0.ExternalReportId,
+                                            FirstUpdateRequest = actionDto0.FirstUpdateRequest,
+                                            FlagClearedDate = actionDto0.FlagClearedDate,
+                                            Flagged = actionDto0.Flagged,
+                                            FlagSetDate = actionDto0.FlagSetDate,
+                                            HomeId = actionDto0.HomeId,
+                                            HomeManagerEmail = actionDto0.HomeManagerEmail,
+                                            HomeName = actionDto0.HomeName,
+                                            IsArchived = actionDto0.IsArchived,
+                                            KLOEDesc = actionDto0.KLOEDesc,
+                                            KLOEIconPath = actionDto0.KLOEIconPath,
+                                            KLOEId = actionDto0.KLOEId,
+                                            LastUpdateRequest = actionDto0.LastUpdateRequest,
+                                            LoggedUserEmail = actionDto0.LoggedUserEmail,
+                                            LoggedUserFullName = actionDto0.LoggedUserFullName,
+                                            ManagerRoleName = actionDto0.ManagerRoleName,
+                                            OwnerFk = actionDto0.OwnerFk,
+                                            OwnerString = actionDto0.OwnerString,
+                                            PriorityDesc = actionDto0.PriorityDesc,
+                                            PriorityFK = actionDto0.PriorityFK,
+                                            PriorityShort = actionDto0.PriorityShort,
+                                            QuestionInstanceId = actionDto0.QuestionInstanceId,
+                                            RegionName = actionDto0.RegionName,
+                                            RelatedKloes = actionDto0.RelatedKloes,
+                                            ResponsibleString = actionDto0.ResponsibleString,
+                                            SecondUpdateRequest = actionDto0.SecondUpdateRequest,
+                                            StartDate = actionDto0.StartDate,
+                                            StateDescription = actionDto0.StateDescription,
+                                            StateDescriptionShort = actionDto0.StateDescriptionShort,
+                                            StateFk = actionDto0.StateFk,
+                                            StatusDescription = actionDto0.StatusDescription,
+                                            StatusDescriptionShort = actionDto0.StatusDescriptionShort,
+                                            StatusFk = actionDto0.StatusFk,
+                                            ThirdUpdateRequest = actionDto0.ThirdUpdateRequest,
+                                            ActionTipComment = actionDto0.ActionTipComment,
+                                            TipAddedDate = actionDto0.TipAddedDate,
+                                            TipAddedByEmployeeId = actionDto0.TipAddedByEmployeeId,
+                                            TipAddedByEmployeeName = actionDto0.TipAddedByEmployeeName,
+                                            QuestionInstanceGuid = actionQuestion.QuestionInstanceGuid,
+                                            AuditTypeId = _auditInstance.GenericAuditTypeId,
+                                            LevelId = (int?)actionDetails?.LevelId ?? (int?)actionDto0.LevelId,
+                                            LessonsLearnt = actionDto0.LessonsLearnt,
+                                            IsCqcBreach = actionDto0.IsCqcBreach,
+                                            RiskLevelLikelihoodId = actionDetails != null ? actionDetails.RiskLevelLikelihoodId : default,
+                                            RiskLevelImpactDescriptorId = actionDetails != null ? actionDetails.RiskLevelImpactDescriptorId : default
+                                        };
+
+                                        // Reuses the guid of any row already stored for this
+                                        // action id. A refetch then reuses that row's guid instead
+                                        // of the fresh one generated above, so one guid stays tied
+                                        // to each action id.
+                                        var action = await LocalDatabaseService.Instance.GenericAuditActionTable.Where(x => x.ActionId == actionId).FirstOrDefaultAsync();
+                                        if (action!=null)
+                                            auditActionDetails.ActionGuid = action.ActionGuid;
+
+                                        // Writes the server copy into the local cache, linked to
+                                        // this question instance guid and audit type, so later
+                                        // loads and offline use can find it.
+                                        await LocalDatabaseService.Instance.InsertOrReplaceAsync(auditActionDetails);
+                                    }
+                                }
+                                // Re-reads through the same lookup as above so the display always
+                                // comes from the local cache. When offline or nothing was saved,
+                                // this can still be null or titleless.
+                                actionDetails = await Services.Local.AuditLocalServices.GenericAuidtInstanceLocalService.Instance.GetActionDetails(actionQuestion.QuestionInstanceGuid);
+                            }
+
+                            // The model is built from the question first; the cached details below
+                            // then override its action fields.
+                            var actionDTo = ConvertActionQuestionDtoToModel(actionQuestion);
+
+                            // When no details exist, the model keeps only what the question
+                            // conversion gave it, and owner and responsible fall through to "N/K".
+                            if (actionDetails != null)
+                            {
+                                actionDTo.ActionDescription = actionDetails.ActionDescription;
+                                actionDTo.ActionId = actionDetails.ActionId;
+                                actionDTo.ActionIdView = actionDetails.ActionIdView;
+                                actionDTo.ActionOwnerFullName = actionDetails.ActionOwnerFullName;
+                                actionDTo.ActionOwnerGradeId = actionDetails.ActionOwnerGradeId;
+                                actionDTo.ActionOwnerGradeName = actionDetails.ActionOwnerGradeName;
+                                actionDTo.ActionResponsibleEmpFullName = actionDetails.ActionResponsibleEmpFullName;
+                                actionDTo.ActionResponsibleEmpGradeId = actionDetails.ActionResponsibleEmpGradeId;
+                                actionDTo.ActionResponsibleEmpGradeName = actionDetails.ActionResponsibleEmpGradeName;
+                                actionDTo.ActionTipComment = actionDetails.ActionTipComment;
+                                actionDTo.ActionTitle = actionDetails.ActionTitle;
+                                actionDTo.Activities = actionDetails.Activities;
+                                actionDTo.AdditionalManagerEmails = actionDetails.AdditionalManagerEmails;
+                                actionDTo.ArchivedDate = actionDetails.ArchivedDate;
+                                actionDTo.AreaManagerEmail = actionDetails.AreaManagerEmail;
+                                actionDTo.AreaManagerFullName = actionDetails.AreaManagerFullName;
+                                actionDTo.CategoryDesc = actionDetails.CategoryDesc;
+                                actionDTo.CategoryFk = actionDetails.CategoryFk;
+                                actionDTo.CategoryIconPath = actionDetails.CategoryIconPath;
+                                actionDTo.CategoryShort = actionDetails.CategoryShort;
+                                actionDTo.CompletitionPercentage = actionDetails.CompletitionPercentage;
+                                actionDTo.ConnectedPrompts = actionDetails.ConnectedPrompts;
+                                actionDTo.CreatedByFk = actionDetails.CreatedByFk;
+                                actionDTo.CreatedByFullName = actionDetails.CreatedByFullName;
+                                actionDTo.DateDue = actionDetails.DateDue;
+                                actionDTo.EmployeeFk = actionDetails.EmployeeFk;
+                                actionDTo.EndDate = actionDetails.EndDate;
+                                actionDTo.ExternalReport = actionDetails.ExternalReport;
+                                actionDTo.ExternalReportId = actionDetails.ExternalReportId;
+                                actionDTo.FirstUpdateRequest = actionDetails.FirstUpdateRequest;
+                                actionDTo.FlagClearedDate = actionDetails.FlagClearedDate;
+                                actionDTo.Flagged = actionDetails.Flagged;
+                                // IsFlagged is true whenever Flagged holds any value, regardless
+                                // of what that value is.
+                                actionDTo.IsFlagged = actionDetails.Flagged.HasValue ;
+                                actionDTo.FlagSetDate = actionDetails.FlagSetDate;
+                                actionDTo.HomeId = actionDetails.HomeId;
+                                actionDTo.HomeManagerEmail = actionDetails.HomeManagerEmail;
+                                actionDTo.HomeName = actionDetails.HomeName;
+                                actionDTo.IsArchived = actionDetails.IsArchived;
+                                actionDTo.KLOEDesc = actionDetails.KLOEDesc;
+                                actionDTo.KLOEIconPath = actionDetails.KLOEIconPath;
+                                actionDTo.KLOEId = actionDetails.KLOEId;
+                                actionDTo.LastUpdateRequest = actionDetails.LastUpdateRequest;
+                                actionDTo.LoggedUserEmail = actionDetails.LoggedUserEmail;
+                                actionDTo.LoggedUserFullName = actionDetails.LoggedUserFullName;
+                                actionDTo.ManagerRoleName = actionDetails.ManagerRoleName;
+                                actionDTo.OwnerFk = actionDetails.OwnerFk;
+                                // Falls back to the owner's full name only when OwnerString is
+                                // null. An empty or blank OwnerString is kept here and becomes
+                                // "N/K" below.
+                                actionDTo.OwnerString = actionDetails.OwnerString != null ? actionDetails.OwnerString : actionDetails.ActionOwnerFullName;
+                                actionDTo.PriorityDesc = actionDetails.PriorityDesc;
+                                actionDTo.PriorityFK = actionDetails.PriorityFK;
+                                actionDTo.PriorityShort = actionDetails.PriorityShort;
+                                actionDTo.QuestionInstanceId = actionDetails.QuestionInstanceId;
+                                actionDTo.RegionName = actionDetails.RegionName;
+                                actionDTo.RelatedKloes = actionDetails.RelatedKloes;
+                                // Same rule as the owner: the responsible person's full name is
+                                // used only when ResponsibleString is null.
+                                actionDTo.ResponsibleString = actionDetails.ResponsibleString != null ? actionDetails.ResponsibleString : actionDetails.ActionResponsibleEmpFullName;
+                                actionDTo.SecondUpdateRequest = actionDetails.SecondUpdateRequest;
+                                actionDTo.StartDate = actionDetails.StartDate;
+                                actionDTo.StateDescription = actionDetails.StateDescription;
+                                actionDTo.StateDescriptionShort = actionDetails.StateDescriptionShort;
+                                actionDTo.StateFk = actionDetails.StateFk;
+                                actionDTo.StatusDescription = actionDetails.StatusDescription;
+                                actionDTo.StatusDescriptionShort = actionDetails.StatusDescriptionShort;
+                                actionDTo.StatusFk = actionDetails.StatusFk;
+                                actionDTo.ThirdUpdateRequest = actionDetails.ThirdUpdateRequest;
+                                actionDTo.TipAddedByEmployeeId = actionDetails.TipAddedByEmployeeId;
+                                actionDTo.TipAddedByEmployeeName = actionDetails.TipAddedByEmployeeName;
+                                actionDTo.TipAddedDate = actionDetails.TipAddedDate;
+                                // DateDue is stored as text, written with the device culture when
+                                // cached above, and parsed back with the current culture. For
+                                // example, day 5 of month 3 shows as "05/03/" followed by the
+                                // year. An unparseable string throws and the load returns false.
+                                actionDTo.DateSelected = actionDetails.DateDue != null ? Convert.ToDateTime(actionDetails.DateDue).ToString("dd/MM/yyyy") : string.Empty;
+                                actionDTo.CategoryFk = actionDetails.CategoryFk;
+                            }
+
+                            // Owners that are absent, empty or whitespace are shown as "N/K".
+                            if (string.IsNullOrWhiteSpace(actionDTo.OwnerString))
+                            {
+                                actionDTo.OwnerString = "N/K";
+                            }
+                            // Responsible persons that are absent, empty or whitespace are shown
+                            // as "N/K".
+                            if (string.IsNullOrWhiteSpace(actionDTo.ResponsibleString))
+                            {
+                                actionDTo.ResponsibleString = "N/K";
+                            }
+
+                            // Answered question actions are collected separately and appended to
+                            // ActionsList only after the sections, keeping pending items first.
+                            actionQuestionsModel.Add(actionDTo);
+                        }
+                    }
+                    //get sections with actions from list
+
+                    if (actions.ActionSections != null && actions.ActionSections.ToList().Count > 0)
+                    {
+                        // Sections carry their own action id and guid rather than selected
+                        // answers, so the lookup and fetch below key on those.
+                        foreach (var actionQuestion in actions.ActionSections)
+                        {
+                            var actionDetails = new ActionOverviewDto();
+                            // Sections are looked up by section id, action guid and action id,
+                            // with a null action id passed as 0.
+                            actionDetails = await Services.Local.AuditLocalServices.GenericAuidtInstanceLocalService.Instance
+                                .GetActionDetailsBySectionIdAndAuditInstanceId(
+                                    actionQuestion.Id, actionQuestion.ActionGuid, actionQuestion.ActionId.GetValueOrDefault());
+
+                            // As for questions, a missing row or a blank title triggers a server
+                            // fetch when online.
+                            if (actionDetails == null || string.IsNullOrWhiteSpace(actionDetails.ActionTitle))
+                            {
+                                // A null section action id becomes 0, and that value is what is
+                                // requested from the server.
+                                int actionId = actionQuestion.ActionId.GetValueOrDefault();
+
+                                //Action details not yet saved into local db; call actions API and save in local
+                                if (Controls.NetworkConnectionIdentifier.NetworkConnectionStatus())
+                                {
+                                    // Same fetch as for questions. The cached row stores the
+                                    // section id from the server and no question instance guid.
+                                    var actionDto0 = await GenericAuditService.Instance.GetActionDetails(actionId);
+
+                                    if (actionDto0 != null)
+                                    {
+                                        var auditActionDetails = new Dal.Entities.Audits.AuditActionsEntity
+                                        {
+                                            ActionGuid = Guid.NewGuid().ToString(),
+                                            ActionDescription = actionDto0.ActionDescription,
+                                            ActionId = actionDto0.ActionId,
+                                            ActionIdView = actionDto0.ActionIdView,
+                                            ActionOwnerFullName = actionDto0.ActionOwnerFullName,
+                                            ActionOwnerGradeId = actionDto0.ActionOwnerGradeId,
+                                            ActionOwnerGradeName = actionDto0.ActionOwnerGradeName,
+                                            ActionResponsibleEmpFullName = actionDto0.ActionResponsibleEmpFullName,
+                                            ActionResponsibleEmpGradeId = actionDto0.ActionResponsibleEmpGradeId,
+                                            ActionResponsibleEmpGradeName = actionDto0.ActionResponsibleEmpGradeName,
+                                            ActionTitle = actionDto0.ActionTitle,
+                                            ArchivedDate = actionDto0.ArchivedDate,
+                                            AreaManagerEmail = actionDto0.AreaManagerEmail,
+                                            AreaManagerFullName = actionDto0.AreaManagerFullName,
+                                            AuditInstanceId = actionDto0.AuditInstanceId,
+                                            CategoryDesc = actionDto0.CategoryDesc,
+                                            CategoryFk = actionDto0.CategoryFk,
+                                            CategoryIconPath = actionDto0.CategoryIconPath,
+                                            CategoryShort = actionDto0.CategoryShort,
+                                            CompletitionPercentage = actionDto0.CompletitionPercentage,
+                                            CreatedByFk = actionDto0.CreatedByFk,
+                                            CreatedByFullName = actionDto0.CreatedByFullName,
+                                            DateDue = actionDto0.DateDue?.Date.ToString(),
+                                            EmployeeFk = actionDto0.EmployeeFk,
+                                            EndDate = actionDto0.EndDate,
+                                            ExternalReportId = actionDto0.ExternalReportId,
+                                            FirstUpdateRequest = actionDto0.FirstUpdateRequest,
+                                            FlagClearedDate = actionDto0.FlagClearedDate,
+                                            Flagged = actionDto0.Flagged,
+                                            FlagSetDate = actionDto0.FlagSetDate,
+                                            HomeId = actionDto0.HomeId,
+                                            HomeManagerEmail = actionDto0.HomeManagerEmail,
+                                            HomeName = actionDto0.HomeName,
+                                            IsArchived = actionDto0.IsArchived,
+                                            KLOEDesc = actionDto0.KLOEDesc,
+                                            KLOEIconPath = actionDto0.KLOEIconPath,
+                                            KLOEId = actionDto0.KLOEId,
+                                            LastUpdateRequest = actionDto0.LastUpdateRequest,
+                                            LoggedUserEmail = actionDto0.LoggedUserEmail,
+                                            LoggedUserFullName = actionDto0.LoggedUserFullName,
+                                            ManagerRoleName = actionDto0.ManagerRoleName,
+                                            OwnerFk = actionDto0.OwnerFk,
+                                            OwnerString = actionDto0.OwnerString,
+                                            PriorityDesc = actionDto0.PriorityDesc,
+                                            PriorityFK = actionDto0.PriorityFK,
+                                            PriorityShort = actionDto0.PriorityShort,
+                                            QuestionInstanceId = actionDto0.QuestionInstanceId,
+                                            RegionName = actionDto0.RegionName,
+                                            RelatedKloes = actionDto0.RelatedKloes,
+                                            ResponsibleString = actionDto0.ResponsibleString,
+                                            SecondUpdateRequest = actionDto0.SecondUpdateRequest,
+                                            StartDate = actionDto0.StartDate,
+                                            StateDescription = actionDto0.StateDescription,
+                                            StateDescriptionShort = actionDto0.StateDescriptionShort,
+                                            StateFk = actionDto0.StateFk,
+                                            StatusDescription = actionDto0.StatusDescription,
+                                            StatusDescriptionShort = actionDto0.StatusDescriptionShort,
+                                            StatusFk = actionDto0.StatusFk,
+                                            ThirdUpdateRequest = actionDto0.ThirdUpdateRequest,
+                                            ActionTipComment = actionDto0.ActionTipComment,
+                                            TipAddedDate = actionDto0.TipAddedDate,
+                                            TipAddedByEmployeeId = actionDto0.TipAddedByEmployeeId,
+                                            TipAddedByEmployeeName = actionDto0.TipAddedByEmployeeName,
+                                            AuditTypeId = _auditInstance.GenericAuditTypeId,
+                                            LevelId = actionDetails?.LevelId,
+                                            LessonsLearnt = actionDto0.LessonsLearnt,
+                                            IsCqcBreach = actionDto0.IsCqcBreach,
+                                            SectionId = actionDto0.SectionId
+                                        };
+
+                                        // Keeps the guid of an existing row for this action id, as
+                                        // in the question branch.
+                                        var action = await LocalDatabaseService.Instance.GenericAuditActionTable.Where(x => x.ActionId == actionId).FirstOrDefaultAsync();
+                                        if (action != null)
+                                            auditActionDetails.ActionGuid = action.ActionGuid;
+
+                                        // Caches the section action so the lookup below, and later
+                                        // offline loads, can find it.
+                                        await LocalDatabaseService.Instance.InsertOrReplaceAsync(auditActionDetails);
+                                    }
+                                }
+                                // Re-reads with the same three keys, so what is shown always comes
+                                // from the local cache.
+                                actionDetails = await Services.Local.AuditLocalServices.GenericAuidtInstanceLocalService.Instance
+                                .GetActionDetailsBySectionIdAndAuditInstanceId(
+                                    actionQuestion.Id, actionQuestion.ActionGuid, actionQuestion.ActionId.GetValueOrDefault());
+                            }
+                            // The section goes through the same converter as questions, then its
+                            // cached action fields are laid over it.
+                            var actionDTo = ConvertActionQuestionDtoToModel(actionQuestion);
+
+                            if (actionDetails != null)
+                            {
+                                actionDTo.ActionDescription = actionDetails.ActionDescription;
+                                actionDTo.ActionId = actionDetails.ActionId;
+                                actionDTo.ActionIdView = actionDetails.ActionIdView;
+                                actionDTo.ActionOwnerFullName = actionDetails.ActionOwnerFullName;
+                                actionDTo.ActionOwnerGradeId = actionDetails.ActionOwnerGradeId;
+                                actionDTo.ActionOwnerGradeName = actionDetails.ActionOwnerGradeName;
+                                actionDTo.ActionResponsibleEmpFullName = actionDetails.ActionResponsibleEmpFullName;
+                                actionDTo.ActionResponsibleEmpGradeId = actionDetails.ActionResponsibleEmpGradeId;
+                                actionDTo.ActionResponsibleEmpGradeName = actionDetails.ActionResponsibleEmpGradeName;
+                                actionDTo.ActionTipComment = actionDetails.ActionTipComment;
+                                actionDTo.ActionTitle = actionDetails.ActionTitle;
+                                actionDTo.Activities = actionDetails.Activities;
+                                actionDTo.AdditionalManagerEmails = actionDetails.AdditionalManagerEmails;
+                                actionDTo.ArchivedDate = actionDetails.ArchivedDate;
+                                actionDTo.AreaManagerEmail = actionDetails.AreaManagerEmail;
+                                actionDTo.AreaManagerFullName = actionDetails.AreaManagerFullName;
+                                actionDTo.CategoryDesc = actionDetails.CategoryDesc;
+                                actionDTo.CategoryFk = actionDetails.CategoryFk;
+                                actionDTo.CategoryIconPath = actionDetails.CategoryIconPath;
+                                actionDTo.CategoryShort = actionDetails.CategoryShort;
+                                actionDTo.CompletitionPercentage = actionDetails.CompletitionPercentage;
+                                actionDTo.ConnectedPrompts = actionDetails.ConnectedPrompts;
+                                actionDTo.CreatedByFk = actionDetails.CreatedByFk;
+                                actionDTo.CreatedByFullName = actionDetails.CreatedByFullName;
+                                actionDTo.DateDue = actionDetails.DateDue;
+                                actionDTo.EmployeeFk = actionDetails.EmployeeFk;
+                                actionDTo.EndDate = actionDetails.EndDate;
+                                actionDTo.ExternalReport = actionDetails.ExternalReport;
+                                actionDTo.ExternalReportId = actionDetails.ExternalReportId;
+                                actionDTo.FirstUpdateRequest = actionDetails.FirstUpdateRequest;
+                                actionDTo.FlagClearedDate = actionDetails.FlagClearedDate;
+                                actionDTo.Flagged = actionDetails.Flagged;
+                                actionDTo.IsFlagged = actionDetails.Flagged.HasValue;
+                                actionDTo.FlagSetDate = actionDetails.FlagSetDate;
+                                actionDTo.HomeId = actionDetails.HomeId;
+                                actionDTo.HomeManagerEmail = actionDetails.HomeManagerEmail;
+                                actionDTo.HomeName = actionDetails.HomeName;
+                                actionDTo.IsArchived = actionDetails.IsArchived;
+                                actionDTo.KLOEDesc = actionDetails.KLOEDesc;
+                                actionDTo.KLOEIconPath = actionDetails.KLOEIconPath;
+                                actionDTo.KLOEId = actionDetails.KLOEId;
+                                actionDTo.LastUpdateRequest = actionDetails.LastUpdateRequest;
+                                actionDTo.LoggedUserEmail = actionDetails.LoggedUserEmail;
+                                actionDTo.LoggedUserFullName = actionDetails.LoggedUserFullName;
+                                actionDTo.ManagerRoleName = actionDetails.ManagerRoleName;
+                                actionDTo.OwnerFk = actionDetails.OwnerFk;
+                                // Null OwnerString falls back to the owner's full name; blank
+                                // values become "N/K" below.
+                                actionDTo.OwnerString = actionDetails.OwnerString != null ? actionDetails.OwnerString : actionDetails.ActionOwnerFullName;
+                                actionDTo.PriorityDesc = actionDetails.PriorityDesc;
+                                actionDTo.PriorityFK = actionDetails.PriorityFK;
+                                actionDTo.PriorityShort = actionDetails.PriorityShort;
+                                actionDTo.QuestionInstanceId = actionDetails.QuestionInstanceId;
+                                actionDTo.RegionName = actionDetails.RegionName;
+                                actionDTo.RelatedKloes = actionDetails.RelatedKloes;
+                                // Null ResponsibleString falls back to the responsible person's
+                                // full name.
+                                actionDTo.ResponsibleString = actionDetails.ResponsibleString != null ? actionDetails.ResponsibleString : actionDetails.ActionResponsibleEmpFullName;
+                                actionDTo.SecondUpdateRequest = actionDetails.SecondUpdateRequest;
+                                actionDTo.StartDate = actionDetails.StartDate;
+                                actionDTo.StateDescription = actionDetails.StateDescription;
+                                actionDTo.StateDescriptionShort = actionDetails.StateDescriptionShort;
+                                actionDTo.StateFk = actionDetails.StateFk;
+                                actionDTo.StatusDescription = actionDetails.StatusDescription;
+                                actionDTo.StatusDescriptionShort = actionDetails.StatusDescriptionShort;
+                                actionDTo.StatusFk = actionDetails.StatusFk;
+                                actionDTo.ThirdUpdateRequest = actionDetails.ThirdUpdateRequest;
+                                actionDTo.TipAddedByEmployeeId = actionDetails.TipAddedByEmployeeId;
+                                actionDTo.TipAddedByEmployeeName = actionDetails.TipAddedByEmployeeName;
+                                actionDTo.TipAddedDate = actionDetails.TipAddedDate;
+                                // Same culture-based parse and dd/MM/yyyy format as for questions.
+                                actionDTo.DateSelected = actionDetails.DateDue != null ? Convert.ToDateTime(actionDetails.DateDue).ToString("dd/MM/yyyy") : string.Empty;
+                                actionDTo.CategoryFk = actionDetails.CategoryFk ;
+                                // LevelId is copied onto section actions from the cached row.
+                                actionDTo.LevelId = actionDetails.LevelId;
+
+                            }
+
+                            // Section owners that are absent, empty or whitespace are shown as
+                            // "N/K".
+                            if (string.IsNullOrWhiteSpace(actionDTo.OwnerString))
+                            {
+                                actionDTo.OwnerString = "N/K";
+                            }
+                            // Section responsible persons that are absent, empty or whitespace are
+                            // shown as "N/K".
+                            if (string.IsNullOrWhiteSpace(actionDTo.ResponsibleString))
+                            {
+                                actionDTo.ResponsibleString = "N/K";
+                            }
+
+                            actionQuestionsModel.Add(actionDTo);
+                        }
+                    }
+
+                    // Appends the answered actions after the pending ones. Each Add raises a
+                    // separate collection change on the bound list.
+                    foreach (GenericQuestionModel dto in actionQuestionsModel)
+                    {
+                        ActionsList.Add(dto);
+                    }
+
+                }
+
+                // Shows the list only when it holds at least one pending or answered item.
+                ActionsListVisibility = ActionsList.Any();
+
+                BusyCounter = 0;
+
+                LoggingManager.Exit("ActionsCommandHandler", _currentPage);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                // Any failure, including a network or parse error mid-loop, ends the load here and
+                // discards the partly built answered list.
+                LoggingManager.Error(ex);
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evsavik.Droid.Interfaces
+{
+    public interface IAndroidBrowser
+    {
+        void FinaliseTaskCompletionSource();
+    }
+}
