@@ -14,7 +14,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Evsavik.Services;
 using Evsavik.Services.Local.AuditLocalServices;
-using Evsavik.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evsavik.Views.GenericAudits;

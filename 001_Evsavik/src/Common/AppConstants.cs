@@ -255,6 +255,21 @@ namespace Evsavik.Common
         }
 
         /// <summary>
+        /// The one setting that points the fixed hosts (corpsite, portal, identity) at another server,
+        /// such as the stand-in on 127.0.0.1 ("http://127.0.0.1:5080/", ending in "/"). Null keeps
+        /// today's addresses.
+        /// </summary>
+        public static string ServerOverride { get; set; }
+
+        /// <summary>
+        /// The given fixed host address, or ServerOverride when that is set.
+        /// </summary>
+        public static string ServerUrl(string url)
+        {
+            return string.IsNullOrWhiteSpace(ServerOverride) ? url : ServerOverride;
+        }
+
+        /// <summary>
         /// Every URL ends with "/". When a relative path is combined with a base System.Uri, a base
         /// without the trailing slash loses its last segment, so keep the slash when editing these.
         /// </summary>
@@ -273,7 +288,7 @@ namespace Evsavik.Common
         /// </summary>
         public static class DefaultIdentitySettings
         {
-            public static string Identity = "https://identity.compliance-cloud.example/";
+            public static string Identity => ServerUrl("https://identity.compliance-cloud.example/");
             public static string iOSClientId = "YOUR_IOS_CLIENT_ID";
             public static string iOSRedirectUri = "carecompliance://io.identitymodel.native";
             public static string iOSScope = "openid email profile";

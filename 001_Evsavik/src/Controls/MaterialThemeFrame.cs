@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Evsavik.Themes;
 
 namespace Evsavik.Controls
 {

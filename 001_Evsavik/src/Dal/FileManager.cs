@@ -72,7 +72,7 @@ namespace Evsavik.Dal
                     fullpath = await Xamarin.Forms.DependencyService.Get<IFilePicker>().WriteBytesToFile(byteArray, fullpath, null);
                 else
                 {
-                    await File.WriteAllBytesAsync(fullpath, Convert.FromBase64String(DataString));
+                    await Task.Run(() => File.WriteAllBytes(fullpath, Convert.FromBase64String(DataString)));
                 }          
                 return fullpath;
             }

@@ -1,5 +1,3 @@
-using Evsavik.Utilities;
-using Evsavik.Views;
 using Evsavik.Views.Base;
 using System;
 using System.Linq;

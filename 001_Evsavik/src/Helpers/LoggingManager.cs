@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities;
 using Microsoft.AppCenter.Analytics;
@@ -16,7 +17,7 @@ namespace Evsavik.Helpers
 #endif
         }
 
-        public static void Enter(string methodName, string fileName = null)
+        public static void Enter([CallerMemberName] string methodName = null, string fileName = null)
         {
 #if DEBUG
             Info("Enter method: " + methodName + (fileName != null ? " in file " + fileName : string.Empty));
@@ -47,7 +48,7 @@ namespace Evsavik.Helpers
 
         }
 
-        public static void Exit(string methodName, string fileName = null)
+        public static void Exit([CallerMemberName] string methodName = null, string fileName = null)
         {
 #if DEBUG
             Info("Exit method: " + methodName + (fileName != null ? " in file " + fileName : string.Empty));
@@ -79,6 +80,11 @@ namespace Evsavik.Helpers
 #if DEBUG
             Microsoft.AppCenter.Analytics.Analytics.TrackEvent(message);
 #endif
+        }
+
+        public static void Information(string message)
+        {
+            Info(message);
         }
 
         public static async void LogApiResponseTimeInLocal(string requestUrl, string requestTime, string responseTime, string totalCallTime)

@@ -1,4 +1,4 @@
-namespace Evsavik.Helpers
+namespace Evsavik.Helpers.Enums
 {
     /// <summary>
     /// Success is 0, the default value. Only the named outcomes are defined.

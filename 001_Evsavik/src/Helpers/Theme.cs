@@ -1,4 +1,4 @@
-namespace Evsavik.Helpers
+namespace Evsavik.Helpers.Enums
 {
     using Xamarin.Forms;
 

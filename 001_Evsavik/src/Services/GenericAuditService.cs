@@ -11,10 +11,8 @@ using Evsavik.Dtos.HomeVisit;
 using Evsavik.Dtos.IncidentManagement;
 using Evsavik.Helpers;
 using Evsavik.Models;
-using Evsavik.Models.DashboardModel;
 using Evsavik.Services.Local;
 using Evsavik.Services.Local.AuditLocalServices;
-using Evsavik.Services.Local.IncidentManagement;
 using Evsavik.Services.Local.KloeWizard;
 using Newtonsoft.Json;
 using System;
@@ -25,6 +23,7 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ServiceUser = Evsavik.Dtos.IncidentManagement.ServiceUser;
 
 namespace Evsavik.Services
 {

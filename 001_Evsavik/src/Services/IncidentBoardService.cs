@@ -5,6 +5,9 @@ namespace Evsavik.Services
     using Evsavik.Dtos.Audits;
     using Evsavik.Dtos.IncidentManagement;
     using Evsavik.Dtos.IncidentManagement.BaseData;
+    using IncidentManagementState = Evsavik.Dtos.IncidentManagement.IncidentManagementState;
+    using Reviewer = Evsavik.Dtos.IncidentManagement.Reviewer;
+    using ServiceUser = Evsavik.Dtos.IncidentManagement.ServiceUser;
     using Evsavik.Helpers;
     using Evsavik.Models.IncidentBoard;
     using System;

@@ -35,7 +35,7 @@ namespace Evsavik.Common.ApiWrappers
             if (_httpClient == null)
             {
                 _httpClient = new HttpClient();
-                _httpClient.BaseAddress = new Uri("https://portal.example/");
+                _httpClient.BaseAddress = new Uri(AppConstants.ServerUrl("https://portal.example/"));
             }
         }
 
@@ -478,7 +478,7 @@ namespace Evsavik.Common.ApiWrappers
                 _httpClient.Timeout = TimeSpan.FromMinutes(20);
                 _httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                 _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                System.Net.Http.HttpResponseMessage response = await _httpClient.GetAsync(new Uri("https://portal.example/" + serviceUrl));
+                System.Net.Http.HttpResponseMessage response = await _httpClient.GetAsync(new Uri(AppConstants.ServerUrl("https://portal.example/") + serviceUrl));
                 apiMethodTimeWatcher.Stop();
                 string apiEndTime = DateTime.Now.ToString();
                 LoggingManager.LogApiResponseTimeInLocal(serviceUrl, apiStartTime, apiEndTime, apiMethodTimeWatcher.ElapsedMilliseconds.ToString());
@@ -521,7 +521,7 @@ namespace Evsavik.Common.ApiWrappers
                 string apiStartTime = DateTime.Now.ToString();
                 _httpClient.Timeout = TimeSpan.FromMinutes(20);
                 _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                System.Net.Http.HttpResponseMessage response = await _httpClient.GetAsync(new Uri("https://portal.example/" + serviceUrl));
+                System.Net.Http.HttpResponseMessage response = await _httpClient.GetAsync(new Uri(AppConstants.ServerUrl("https://portal.example/") + serviceUrl));
                 apiMethodTimeWatcher.Stop();
                 string apiEndTime = DateTime.Now.ToString();
                 LoggingManager.LogApiResponseTimeInLocal(serviceUrl, apiStartTime, apiEndTime, apiMethodTimeWatcher.ElapsedMilliseconds.ToString());

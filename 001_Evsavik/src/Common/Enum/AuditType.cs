@@ -6,6 +6,13 @@ namespace Evsavik.Common.Enum
     public enum AuditType
     {
         Section = 0,
-        WithoutSection = 1
+        WithoutSection = 1,
+
+        // Names the view models use when they set the type from whether the audit is related to
+        // sections (KLOE): they stand for the two values above.
+        StandardAudit = Section,
+        GenericAudit = WithoutSection,
+        Kloe = Section,
+        Standard = WithoutSection
     }
 }

@@ -7,7 +7,6 @@ using Evsavik.Services.async.IncidentBoard;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evsavik.Views;
-using Evsavik.Models.EmployeeSurvey;
 using Xamarin.Essentials;
 using Xamarin.Forms.Internals;
 using Evsavik.Views.IncidentBoard;

@@ -1,4 +1,3 @@
-using Evsavik.Dtos.Accidents;
 using Evsavik.Dtos.HomeVisit;
 
 

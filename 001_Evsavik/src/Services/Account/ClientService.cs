@@ -1,7 +1,6 @@
 using Evsavik.Common.ApiWrappers;
 using Evsavik.Dal.Entities;
 using Evsavik.Helpers;
-using Evsavik.Services.LogService;
 using System;
 using System.Text;
 using System.Threading.Tasks;
@@ -142,7 +141,7 @@ namespace Evsavik.Services.Account
                 {
                     using (var httpClientWeb = new HttpClient())
                     {
-                        var uriWeb = new Uri("https://corpsite.example/api/TokenAuth/Authenticate");
+                        var uriWeb = new Uri(Common.AppConstants.ServerUrl("https://corpsite.example/") + "api/TokenAuth/Authenticate");
                         var jsonWeb = JsonConvert.SerializeObject(credential);
                         var contentWeb = new StringContent(jsonWeb, Encoding.UTF8, "application/json");
                         var responseWeb = await httpClientWeb.PostAsync(uriWeb, contentWeb);
@@ -151,7 +150,7 @@ namespace Evsavik.Services.Account
                     }
                 }
                 var httpClient = new HttpClient();
-                var uri = new Uri("https://corpsite.example/api/TokenAuth/Authenticate");
+                var uri = new Uri(Common.AppConstants.ServerUrl("https://corpsite.example/") + "api/TokenAuth/Authenticate");
                 var json = JsonConvert.SerializeObject(credential);
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
                 var response = await httpClient.PostAsync(uri, content);

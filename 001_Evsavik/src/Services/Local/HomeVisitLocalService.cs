@@ -11,6 +11,7 @@ using Evsavik.Dal.Entities.HomeVisit;
 using Evsavik.Dtos;
 using Evsavik.Dtos.Audits;
 using Evsavik.Dtos.HomeVisit;
+using AuditSectionEntity = Evsavik.Dal.Entities.HomeVisit.AuditSectionEntity;
 using Evsavik.Helpers;
 using Evsavik.Models.HomeVisit;
 using Newtonsoft.Json;

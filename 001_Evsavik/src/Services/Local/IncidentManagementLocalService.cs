@@ -1,4 +1,3 @@
-using Evsavik.Constants;
 using SQLite;
 using System;
 using System.Collections.Generic;
@@ -13,6 +12,9 @@ using Evsavik.Models.IncidentBoard;
 using Evsavik.Dtos.Audits;
 using Evsavik.Controls;
 using Evsavik.Dal.Entities.ValvodexIncidentBase;
+using IncidentManagementState = Evsavik.Dtos.IncidentManagement.IncidentManagementState;
+using Reviewer = Evsavik.Dtos.IncidentManagement.Reviewer;
+using ServiceUser = Evsavik.Dtos.IncidentManagement.ServiceUser;
 
 namespace Evsavik.Services.Local
 {

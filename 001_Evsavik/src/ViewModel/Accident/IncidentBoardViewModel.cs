@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using FFImageLoading;
 using Evsavik.Common.Enum;
 using Evsavik.Controls;
 using Evsavik.Dtos;

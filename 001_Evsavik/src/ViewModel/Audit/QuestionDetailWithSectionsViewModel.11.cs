@@ -8,7 +8,6 @@ using Evsavik.Services;
 using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.ViewModel.Audit;
 using Evsavik.ViewModel.Base;
-using Plugin.Geolocator;
 using SegmentedControl.FormsPlugin.Abstractions;
 using SimpleInjector;
 using SQLite;

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Evsavik.Views.Audit;
-using Toasts.Forms.Plugin.Abstractions;
 using Newtonsoft.Json;
 using Evsavik.Dtos;
 using Evsavik.Views.GenericAudits;

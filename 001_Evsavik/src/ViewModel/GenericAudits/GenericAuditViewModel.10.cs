@@ -11,7 +11,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Xamarin.Essentials;
 using SQLite;
-using Evsavik.Models.ClaimConcerns;
 using Evsavik.Helpers;
 using Evsavik.Dtos.ClaimConcerns;
 using Xamarin.Forms.DataGrid;

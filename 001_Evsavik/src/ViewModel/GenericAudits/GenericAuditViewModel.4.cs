@@ -11,8 +11,6 @@ using Evsavik.Messages.Events.Audits;
 using Evsavik.Messages.Events.Core.UIEvents;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
-using Evsavik.Models.Sql_Tables.Audits;
-using Evsavik.Models.Sql_Tables.MasterData;
 using Evsavik.Resources;
 using Evsavik.Services.GenericAudit;
 using Evsavik.ViewModel.Base;

@@ -6,7 +6,6 @@ using Evsavik.Dtos.Action;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
 using Evsavik.Models;
-using Evsavik.Models.Action.ActionDetail;
 using Evsavik.Models.Audit;
 using Evsavik.Services;
 using Evsavik.Services.GenericAudit;

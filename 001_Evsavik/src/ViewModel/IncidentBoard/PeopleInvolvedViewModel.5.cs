@@ -2,7 +2,6 @@ using Evsavik.Dtos;
 using Evsavik.Dtos.IncidentManagement;
 using Evsavik.Dtos.ServiceUser;
 using Evsavik.Helpers;
-using Evsavik.Models.AccidentIncident;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.Services;
 using Plugin.Media;

@@ -5,8 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evsavik.Services.Local;
 using Evsavik.Models;
-using Plugin.Geolocator.Abstractions;
-using Evsavik.Models.ViewModel;
 using Evsavik.Services;
 using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.Dal;

@@ -10,7 +10,6 @@ using Evsavik.Dal;
 using Evsavik.Services.Local.AuditLocalServices;
 using System.Threading.Tasks;
 using Evsavik.Controls;
-using Evsavik.Models.IncidentReports;
 using Evsavik.Dtos.IncidentReports;
 using Evsavik.Dtos.Audits;
 using Evsavik.Views.CreateIncidents;

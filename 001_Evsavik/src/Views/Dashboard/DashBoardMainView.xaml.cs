@@ -3,7 +3,7 @@ using Evsavik.Dal;
 using Evsavik.Dal.Entities;
 using Evsavik.Dal.Entities.Audits;
 using Evsavik.Helpers;
-using Evsavik.Helpers.SimpleInjector;
+using static Evsavik.Helpers.SimpleInjector;
 using Evsavik.Interfaces;
 using Evsavik.Models;
 using Evsavik.Services;

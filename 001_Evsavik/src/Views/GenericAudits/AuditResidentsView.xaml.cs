@@ -3,7 +3,6 @@ using Evsavik.Dtos;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
 using Evsavik.Models;
-using Evsavik.Models.GenericAudits;
 using Evsavik.ViewModel.GenericAudits;
 using System;
 using Xamarin.Forms;

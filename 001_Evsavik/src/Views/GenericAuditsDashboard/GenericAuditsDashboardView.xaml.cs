@@ -13,7 +13,6 @@ using Evsavik.Models.Audit;
 using Evsavik.Views.Audit;
 using Evsavik.Views.GenericAudits;
 using Evsavik.Dal;
-using Evsavik.Models.Bases;
 using System.Collections.Generic;
 using Evsavik.Dtos.Audits;
 using System.Linq;

@@ -66,6 +66,43 @@ namespace Evsavik.Services.Local.AuditLocalServices
         }
         #endregion
 
+        #region LoadAllHomeRelatedDetailsIntoLocal
+
+        /// <summary>
+        /// Same downloads as SyncInitialData (answer types, generic answers, mandatory fields,
+        /// permitted features, audit folders), but awaited, so the caller opens the home's tasks
+        /// only after the local copy is refreshed.
+        /// </summary>
+        public async Task LoadAllHomeRelatedDetailsIntoLocal()
+        {
+            try
+            {
+                LoggingManager.Enter("LoadAllHomeRelatedDetailsIntoLocal");
+                var homesDetailsFromServer = await GenericAuditService.Instance.GetHomeRelatedDetailsFromServer();
+                var manditoryFieldDetailsFromServer = await GenericAuditService.Instance.GetManditaryFielddetails();
+                var userPermittedFeatures = await GenericAuditService.Instance.GetUserPermittedFeatures();
+                var auditFoldersFromServer = await GenericAuditService.Instance.GetAuditFoldersFromServer();
+
+                if (homesDetailsFromServer != null)
+                {
+                    await GenericAuidtInstanceLocalService.Instance.LoadAnswersTypesInLocal(homesDetailsFromServer.AnswerTypes);
+                    await LoadGenericAnswersListInLocal(homesDetailsFromServer.GenericAnswers);
+                }
+                await GenericAuidtInstanceLocalService.Instance.LoadManditoryFieldDetailsInLocal(manditoryFieldDetailsFromServer);
+                await GenericAuidtInstanceLocalService.Instance.LoadUserPermittedFeaturesToLocal(userPermittedFeatures);
+
+                if (auditFoldersFromServer != null && auditFoldersFromServer.Count > 0)
+                    await LoadAuditFoldersInToLocal(auditFoldersFromServer);
+                LoggingManager.Exit("LoadAllHomeRelatedDetailsIntoLocal");
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+            }
+        }
+
+        #endregion
+
         #region Mock Inspection
 
         /// <summary>

@@ -1,13 +1,11 @@
 using Evsavik.Dal.Entities.Audits;
 using Evsavik.Dtos.Audits;
-using Evsavik.Shared.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Evsavik.Helpers;
-using Evsavik.Services.Interfaces.Audits.GenericAudit;
 using Evsavik.Dal;
 
 namespace Evsavik.Services.Local.AuditLocalServices

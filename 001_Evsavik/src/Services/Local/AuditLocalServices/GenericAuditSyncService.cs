@@ -1,9 +1,7 @@
-using Evsavik.Bl;
 using Evsavik.Controls;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities.Audits;
 using Evsavik.Dal.Entities.HomeVisit;
-using Evsavik.Dal.Entities.Question;
 using Evsavik.Dtos;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;

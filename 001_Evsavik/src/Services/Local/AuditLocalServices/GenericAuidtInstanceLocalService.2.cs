@@ -1,11 +1,9 @@
 using Evsavik.Dal;
 using Evsavik.Dal.Entities.Audits;
-using Evsavik.Dtos.Actions;
 using Evsavik.Dtos.Audits;
 using Evsavik.Dtos.HomeVisit;
 using Evsavik.Helpers;
 using Evsavik.Models.Audit;
-using Evsavik.Resources;
 using Evsavik.Services.GenericAudit;
 using Newtonsoft.Json;
 using System;
@@ -16,8 +14,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Internals;
 using Evsavik.Dal.Entities;
 using Xamarin.Forms;
-using CVEntities = Evsavik.Dal.Entities.ContinuousMonitoring;
-using Service = Evsavik.Services.API.ServiceConnector;
 
 
 namespace Evsavik.Services.Local.AuditLocalServices

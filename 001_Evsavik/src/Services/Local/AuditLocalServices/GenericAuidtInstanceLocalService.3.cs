@@ -26,7 +26,6 @@ using System.Security.Cryptography;
 using System.Threading.Tasks;
 using static Evsavik.Services.Common.Constants;
 using GenericAuditsModel = Evsavik.Models.GenericAuditsModel;
-using OrganisationModel = Evsavik.Models.OrganisationModel;
 namespace Evsavik.Services.Local.AuditLocalServices
 {
     public partial class GenericAuidtInstanceLocalService

@@ -1,17 +1,10 @@
-using Evsavik.Common.Services.Audits;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities;
-using Evsavik.Data;
 using Evsavik.Dal.Entities.Audits;
-using Evsavik.Dal.Entities.Homelist;
 using Evsavik.Dtos.Audits;
-using Evsavik.Dtos.Audits.Section.SubmitResidentSpeakToManagerSection;
 using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
-using Evsavik.Models.Audit.SubmitAudit;
-using Evsavik.Models.AuditModel;
-using Evsavik.Models.HomeListItemModel;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using System;

@@ -8,7 +8,6 @@ using Evsavik.Dtos;
 using Evsavik.Dtos.Audits;
 using Evsavik.Dtos.HomeVisit;
 using Evsavik.Helpers;
-using Evsavik.Helpers.ExtensionMethods;
 using Evsavik.Models;
 using Newtonsoft.Json;
 

@@ -8,8 +8,6 @@ using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Services.GenericAudit;
 using Newtonsoft.Json;
-using Evsavik.Constants;
-using Evsavik.Dtos.Customer;
 
 namespace Evsavik.Services.Local.AuditLocalServices
 {

@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace Evsavik.Dal.Entities.Audits
+{
+    public class AuditAnswersEntity
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+    }
+}

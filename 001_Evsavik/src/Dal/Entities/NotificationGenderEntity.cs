@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace Evsavik.Dal.Entities
+{
+    public class NotificationGenderEntity
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+    }
+}

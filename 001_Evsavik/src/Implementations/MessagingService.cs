@@ -1,0 +1,42 @@
+using System;
+using Evsavik.Interfaces;
+using Xamarin.Forms;
+
+namespace Evsavik.Implementations
+{
+    /// <summary>
+    /// IMessagingService over Xamarin.Forms MessagingCenter.
+    /// </summary>
+    public class MessagingService : IMessagingService
+    {
+        public void Send<TSender>(TSender sender, string message) where TSender : class
+        {
+            MessagingCenter.Send(sender, message);
+        }
+
+        public void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class
+        {
+            MessagingCenter.Send(sender, message, args);
+        }
+
+        public void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback) where TSender : class
+        {
+            MessagingCenter.Subscribe(subscriber, message, callback);
+        }
+
+        public void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback) where TSender : class
+        {
+            MessagingCenter.Subscribe(subscriber, message, callback);
+        }
+
+        public void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
+        {
+            MessagingCenter.Unsubscribe<TSender>(subscriber, message);
+        }
+
+        public void Unsubscribe<TSender, TArgs>(object subscriber, string message) where TSender : class
+        {
+            MessagingCenter.Unsubscribe<TSender, TArgs>(subscriber, message);
+        }
+    }
+}

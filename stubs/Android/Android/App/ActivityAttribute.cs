@@ -1,0 +1,20 @@
+// Stands in for Android.App.ActivityAttribute (Mono.Android): the manifest entry of an activity.
+using System;
+using Android.Content.PM;
+
+namespace Android.App
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
+        public bool MainLauncher { get; set; }
+        public bool Exported { get; set; }
+        public bool NoHistory { get; set; }
+        public bool ClearTaskOnLaunch { get; set; }
+        public LaunchMode LaunchMode { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the NuGet package Xam.Plugin.Media (not served here): only the members this app calls.
+namespace Plugin.Media.Abstractions
+{
+    public enum PhotoSize
+    {
+        Full,
+        Custom
+    }
+}
