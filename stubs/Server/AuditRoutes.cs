@@ -166,7 +166,7 @@ namespace Evsavik.StandInServer
             };
             r["api/GenericAudit/DiscardAuditInstance"] = call =>
             {
-                var instance = Instance(Json.Int(Json.Get(call.BodyObject, "AuditInstanceId")) ?? Json.Int(Json.Get(call.BodyObject, "Id")));
+                var instance = Instance(Json.Int(Json.Get(call.BodyObject, "InstanceId")) ?? Json.Int(Json.Get(call.BodyObject, "AuditInstanceId")));
                 if (instance != null)
                 {
                     Json.Set(instance, "IsActive", false);
@@ -321,12 +321,16 @@ namespace Evsavik.StandInServer
             r["api/GenericAudit/UpdateRoom"] = Save("rooms", "success");
             r["api/GenericAudit/AssignMattressTypeToRoom"] = call =>
             {
+                // The app reads the reply as the room's new set-up id.
                 var room = Store.Find("rooms", "Id", call.Q("roomId"));
-                if (room != null)
+                if (room == null)
                 {
-                    Json.Set(room, "MattressTypeId", call.QInt("mattressTypeId") ?? 0);
+                    return 0;
                 }
-                return "Success";
+                int setupId = Store.Items("rooms").Max(x => Json.Int(Json.Get(x, "RoomSetupId")) ?? 0) + 1;
+                Json.Set(room, "MattressTypeId", call.QInt("mattressTypeId") ?? 0);
+                Json.Set(room, "RoomSetupId", setupId);
+                return setupId;
             };
             r["api/GenericAudit/DeleteRoom"] = call =>
             {
@@ -387,10 +391,10 @@ namespace Evsavik.StandInServer
                 Json.Set(tag, "StatusDescription", Json.Get(status, "StatusDescription")?.DeepClone());
                 return tag.DeepClone();
             };
-            r["api/NewAudit/GetPromptsForSection"] = call => Json.Array(Store.Items("sectionKloes").Where(x => Json.Text(Json.Get(x, "SectionId")) == call.Q("SectionId")).Select(k => new JObject
+            r["api/NewAudit/GetPromptsForSection"] = call => Json.Array(Store.Items("kloes").Where(x => Json.Text(Json.Get(x, "SectionId")) == call.Q("SectionId")).Select(k => new JObject
             {
-                ["KLOEId"] = Json.Get(k, "KloeId")?.DeepClone(),
-                ["KLOEName"] = Json.Get(k, "kloeName")?.DeepClone(),
+                ["KLOEId"] = Json.Get(k, "Id")?.DeepClone(),
+                ["KLOEName"] = Json.Get(k, "KLOEname")?.DeepClone(),
                 ["SectionId"] = Json.Get(k, "SectionId")?.DeepClone(),
                 ["AuditId"] = call.QInt("AuditId") ?? 0
             }));
@@ -888,7 +892,7 @@ namespace Evsavik.StandInServer
         /// <summary>One tag per KLOE prompt of every section for a new mock inspection, not yet scored.</summary>
         private static void CreateTags(int auditId)
         {
-            foreach (var kloe in Store.Items("sectionKloes").ToList())
+            foreach (var kloe in Store.Items("kloes").ToList())
             {
                 var section = Store.Find("kloeSections", "Id", Json.Get(kloe, "SectionId"));
                 Store.Save("mockTags", new JObject
@@ -896,9 +900,9 @@ namespace Evsavik.StandInServer
                     ["AuditId"] = auditId,
                     ["SectionId"] = Json.Get(kloe, "SectionId").DeepClone(),
                     ["SectionName"] = Json.Get(section, "SectionName")?.DeepClone(),
-                    ["KLOEId"] = Json.Get(kloe, "KloeId").DeepClone(),
+                    ["KLOEId"] = Json.Get(kloe, "Id").DeepClone(),
                     ["QuestionId"] = Json.Get(kloe, "Id").DeepClone(),
-                    ["TagQuestion"] = Json.Get(kloe, "Question")?.DeepClone() ?? Json.Get(kloe, "kloeName")?.DeepClone(),
+                    ["TagQuestion"] = Json.Get(kloe, "Question")?.DeepClone() ?? Json.Get(kloe, "KLOEname")?.DeepClone(),
                     ["StatusId"] = 1,
                     ["StatusWeight"] = 0,
                     ["StatusDescription"] = "Not Selected",

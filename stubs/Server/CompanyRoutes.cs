@@ -63,12 +63,12 @@ namespace Evsavik.StandInServer
             r["api/GenericAudit/GetActionPrioritiesForMobile"] = List("actionPriorities");
             r["api/GenericAudit/GetAllActionStatusesForMobile"] = List("actionStatuses");
             r["api/GenericAudit/GetAllUserActionLevelsForMobile"] = List("actionLevels");
-            r["api/Action/GetSectionKloes"] = List("sectionKloes");
+            r["api/Action/GetSectionKloes"] = call => SectionKloes(k => true);
             r["api/Action/GetSectionKloesForExistingAction"] = call =>
             {
-                string related = Json.Text(Json.Get(Store.Find("actions", "ActionId", call.Q("id")), "RelatedKloes")) ?? string.Empty;
+                string related = Json.Text(Json.Get(ActionById(call.QInt("id")), "RelatedKloes")) ?? string.Empty;
                 var names = related.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
-                return Json.Array(Store.Items("sectionKloes").Where(x => names.Contains(Json.Text(Json.Get(x, "kloeName")))));
+                return SectionKloes(k => names.Contains(Json.Text(Json.Get(k, "KLOEname"))));
             };
             Func<Call, object> filters = call => ActionFilters(call);
             r["api/Action/GetAllRequiredActionFiltered"] = filters;
@@ -197,6 +197,17 @@ namespace Evsavik.StandInServer
         #endregion
 
         #region Actions
+
+        /// <summary>The KLOEs that pass the test, grouped by section (SectionKloesDto: SectionId, SectionName, Kloes).</summary>
+        private static JArray SectionKloes(Func<JObject, bool> wanted)
+        {
+            return new JArray(Store.Items("kloeSections").Select(section => new JObject
+            {
+                ["SectionId"] = Json.Get(section, "Id").DeepClone(),
+                ["SectionName"] = Json.Get(section, "SectionName")?.DeepClone(),
+                ["Kloes"] = Json.Array(Store.Items("kloes").Where(k => Json.Int(Json.Get(k, "SectionId")) == Json.Int(Json.Get(section, "Id")) && wanted(k)))
+            }).Where(x => ((JArray)x["Kloes"]).Count > 0));
+        }
 
         public static JObject ActionFilters(Call call)
         {

@@ -224,6 +224,14 @@ namespace Evsavik.StandInServer
                 }
             }
             Stamp(call, user);
+            // A resident added from an audit comes as a ResidentDto with one Name.
+            string name = Json.Text(Json.Get(user, "Name"));
+            if (string.IsNullOrWhiteSpace(Json.Text(Json.Get(user, "FirstName"))) && !string.IsNullOrWhiteSpace(name))
+            {
+                string[] parts = name.Trim().Split(' ', 2);
+                Json.Set(user, "FirstName", parts[0]);
+                Json.Set(user, "LastName", parts.Length > 1 ? parts[1] : string.Empty);
+            }
             if (string.IsNullOrEmpty(Json.Text(Json.Get(user, "ServiceUserGuid"))))
             {
                 Json.Set(user, "ServiceUserGuid", Guid.NewGuid().ToString());

@@ -1,6 +1,5 @@
 using Evsavik.Helpers;
 using Evsavik.Models;
-using Evsavik.Singletons;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Evsavik.Helpers;
 using Evsavik.Models;
-using Evsavik.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

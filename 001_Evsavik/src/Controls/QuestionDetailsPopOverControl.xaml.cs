@@ -1,9 +1,5 @@
 using System;
-using Evsavik.Controls.Plugins;
-using Evsavik.Controls.Plugins.CustomUI;
-using Evsavik.DataLayer;
 using Evsavik.Helpers;
-using Evsavik.Localization;
 using Evsavik.ViewModel.Audit;
 using Evsavik.Views.Audit;
 using Xamarin.Forms;

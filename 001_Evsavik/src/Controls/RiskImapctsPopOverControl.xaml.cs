@@ -1,7 +1,5 @@
 using Evsavik.Helpers;
 using Evsavik.Models;
-using Evsavik.Resources;
-using Evsavik.ViewModels;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System;

@@ -1,7 +1,4 @@
-using Evsavik.ApiProxy;
-using Evsavik.Dtos.Audits.ActionPlanDtos;
 using Evsavik.Helpers;
-using Evsavik.ViewModels.ActionPlan;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Evsavik.Dtos;
+using Evsavik.Dtos.HomeVisit;
 using Evsavik.Dtos.Audits;
 using Evsavik.Models;
 using Evsavik.Models.Audit;

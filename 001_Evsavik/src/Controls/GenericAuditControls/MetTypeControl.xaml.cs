@@ -1,5 +1,4 @@
 using Evsavik.Helpers;
-using Evsavik.ViewModel.AddGuidanceViewModel;
 using Evsavik.ViewModel.GenericAudits;
 using Evsavik.Dtos.Audits;
 using System;
@@ -8,7 +7,6 @@ using System.Linq;
 using Evsavik.Services;
 using Evsavik.Views.Audit;
 using Xamarin.Forms;
-using Evsavik.ViewModel.ReferenceViewModel;
 using Evsavik.Views;
 using Evsavik.Models;
 using System.Collections.Generic;

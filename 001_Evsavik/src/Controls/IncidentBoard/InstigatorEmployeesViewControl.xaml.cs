@@ -2,8 +2,6 @@ using System;
 using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Models.IncidentBoard;
-using Evsavik.ServiceInterface.IncidentBoard;
-using Evsavik.Services.async.IncidentBoard;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evsavik.Views;

@@ -9,7 +9,6 @@ namespace Evsavik.Controls.IncidentBoard
     /// Instigator family friends control view.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Controls/IncidentBoard/InstigatorFamilyFriendsControlView.xaml")]
     public partial class InstigatorFamilyFriendsControlView : ContentView
     {
         /// <summary>

@@ -17,9 +17,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Evsavik.Services.GenericAudit;
 using Evsavik.ViewModel.Base;
-using Evsavik.Constants;
 using Evsavik.Helpers;
-using Evsavik.Views.Incident;
 using IOPath = System.IO.Path;
 
 namespace Evsavik.ViewModel.Audit

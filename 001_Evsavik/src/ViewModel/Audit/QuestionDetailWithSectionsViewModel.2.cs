@@ -1,10 +1,9 @@
 using Evsavik.Controls;
 using Evsavik.Dal.Entities;
 using Evsavik.Dal.Entities.Audits;
+using Evsavik.Dal.Entities.HomeVisit;
 using Evsavik.Dtos.Audits;
-using Evsavik.Enums;
 using Evsavik.Helpers;
-using Evsavik.Model;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
 using Evsavik.Services;

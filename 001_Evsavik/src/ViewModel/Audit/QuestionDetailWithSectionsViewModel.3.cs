@@ -13,7 +13,6 @@ using System;
 using Evsavik.ViewModel.Base;
 using Evsavik.Helpers;
 using Evsavik.Models.Audit;
-using Evsavik.ViewModel.Commands;
 using Evsavik.Services;
 using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.Dal;

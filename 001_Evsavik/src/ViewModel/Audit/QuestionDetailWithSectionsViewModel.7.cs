@@ -1,14 +1,12 @@
 using Evsavik.Controls;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities.Audits;
-using Evsavik.Dtos.Attachment;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Services;
 using Evsavik.Services.GenericAudit;
 using Evsavik.Services.Local.AuditLocalServices;
-using Evsavik.Translations;
 using Evsavik.Views.Audit;
 using Plugin.Media;
 using System;

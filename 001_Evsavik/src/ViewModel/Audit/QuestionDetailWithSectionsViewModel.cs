@@ -1,6 +1,6 @@
 using Evsavik.Controls;
 using Evsavik.Dal.Entities.Audits;
-using Evsavik.Dal.Services;
+using Evsavik.Dal.Entities.HomeVisit;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
 using Evsavik.Models;

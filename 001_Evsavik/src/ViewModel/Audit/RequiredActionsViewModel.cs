@@ -11,8 +11,8 @@ using Evsavik.Models.Audit;
 using Evsavik.Models.HomeVisit;
 using Evsavik.Services;
 using Evsavik.Services.GenericAudit;
+using Evsavik.Services.Local;
 using Evsavik.Services.Local.AuditLocalServices;
-using Evsavik.Utilities;
 using Evsavik.ViewModel.Base;
 using Newtonsoft.Json;
 using System;
@@ -1641,11 +1641,11 @@ namespace Evsavik.ViewModel.Audit
                             // nesting is not included.
                             var questions = new List<QuestionInstanceDetailsDto>();
                             questions.AddRange(auditInstanceDetailsDto.Questions);
-                            foreach (var question in auditInstanceDetailsDto.Questions)
+                            foreach (var questionInstance in auditInstanceDetailsDto.Questions)
                             {
-                                if (question.SubQuestions != null && question.SubQuestions.ToList().Count > 0)
+                                if (questionInstance.SubQuestions != null && questionInstance.SubQuestions.ToList().Count > 0)
                                 {
-                                    questions.AddRange(question.SubQuestions);
+                                    questions.AddRange(questionInstance.SubQuestions);
                                 }
                             }
                             QuestionInstanceDetailsDto currentQuestion;

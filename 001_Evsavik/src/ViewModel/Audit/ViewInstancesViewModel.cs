@@ -6,8 +6,6 @@ using Evsavik.Common;
 using Evsavik.Common.Enum;
 using Evsavik.Controls;
 using Evsavik.Dtos.Audits;
-using Evsavik.Dtos.Generics;
-using Evsavik.Dtos.Vehicle;
 using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Services;

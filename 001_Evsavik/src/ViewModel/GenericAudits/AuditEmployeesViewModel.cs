@@ -6,7 +6,6 @@ using Evsavik.Dal.Entities.Audits;
 using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Services;
-using Evsavik.Services.Audit.Audit;
 using Evsavik.Services.GenericAudit;
 using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.ViewModel.Base;

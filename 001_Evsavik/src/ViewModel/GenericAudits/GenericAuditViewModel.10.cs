@@ -5,26 +5,21 @@ using System.Collections.Generic;
 using Evsavik.Models;
 using Evsavik.Dtos.Audits;
 using Evsavik.Dtos;
-using Evsavik.Enums;
 using Xamarin.Forms;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Xamarin.Essentials;
 using SQLite;
 using Evsavik.Helpers;
-using Evsavik.Dtos.ClaimConcerns;
 using Xamarin.Forms.DataGrid;
-using static Evsavik.Helpers.ApplicationEnums;
 using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.ViewModel.Base;
-using Evsavik.Services.GenericAudits;
 using Evsavik.Services.GenericAudit;
 using Evsavik;
 using Evsavik.Controls;
 using Evsavik.Services.Local;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Evsavik.Dtos.Tasks;
 
 namespace Evsavik.ViewModel.GenericAudits
 {

@@ -19,7 +19,7 @@ namespace Evsavik.ViewModel.GenericAudits
     /// them into display models with answer colours and input visibility, and decides whether the
     /// reopen option is shown.
     /// </summary>
-    public class GenericAuditViewModel : ViewModelBase
+    public partial class GenericAuditViewModel : ViewModelBase
     {
         private int _auditInstanceId;
         private AuditInstanceModel _auditInstance;

@@ -4,21 +4,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
-using Evsavik.Localization;
-using Evsavik.Localization.AppResource;
-using Evsavik.Messages;
-using Evsavik.Messages.Events.Audits;
-using Evsavik.Messages.Events.Core.UIEvents;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
-using Evsavik.Resources;
 using Evsavik.Services.GenericAudit;
 using Evsavik.ViewModel.Base;
 using Evsavik.Views.GenericAudits;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using KeyValuePair = Evsavik.Messages.KeyValuePair;
 
 using Microsoft.AppCenter.Crashes;
 

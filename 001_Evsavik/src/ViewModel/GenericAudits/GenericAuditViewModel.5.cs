@@ -3,7 +3,6 @@ using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
 using Evsavik.ViewModel.Base;
-using Evsavik.ViewModel.Error;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,12 +1,9 @@
-using Evsavik.ApiHelpers;
 using Evsavik.Controls;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities.Audits;
 using Evsavik.Dtos;
 using Evsavik.Dtos.Audits;
-using Evsavik.Enums;
 using Evsavik.Services;
-using Evsavik.Services.Audits;
 using Evsavik.Services.GenericAudit;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

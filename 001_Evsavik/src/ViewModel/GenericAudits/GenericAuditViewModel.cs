@@ -1,10 +1,7 @@
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
-using Evsavik.Interface;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
-using Evsavik.Resources;
-using Evsavik.View.GenericAudits;
 using Evsavik.ViewModel.Base;
 using System;
 using System.Collections.Generic;

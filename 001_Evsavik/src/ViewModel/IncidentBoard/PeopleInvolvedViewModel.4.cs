@@ -1,6 +1,5 @@
 using Evsavik.Helpers;
 using Evsavik.Models.IncidentBoard;
-using Evsavik.Resources;
 using Evsavik.Services.Local;
 using Evsavik.Services;
 using System;

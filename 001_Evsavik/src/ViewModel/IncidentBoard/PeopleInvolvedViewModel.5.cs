@@ -1,12 +1,10 @@
 using Evsavik.Dtos;
 using Evsavik.Dtos.IncidentManagement;
-using Evsavik.Dtos.ServiceUser;
 using Evsavik.Helpers;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.Services;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Valvodex.ModoDB.Entity.ValvodexIncidentAccidentForm;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -3,11 +3,6 @@ using Evsavik.Services;
 using System;
 using Xamarin.Forms;
 using Evsavik.Helpers;
-using Evsavik.Resources.Values;
-using Evsavik.ServiceAgents;
-using Evsavik.Utils;
-using Evsavik.View.IncidentBoard;
-using Evsavik.View.Main;
 
 namespace Evsavik.ViewModel.IncidentBoard
 {

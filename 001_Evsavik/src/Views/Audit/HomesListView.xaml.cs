@@ -2,6 +2,7 @@ using System;
 
 using Evsavik.Helpers;
 using Evsavik.ViewModel.GenericAudits;
+using Evsavik.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evsavik.Dtos;

@@ -3,9 +3,7 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Evsavik.Helpers;
-using Evsavik.Views.Audit.SubViews;
 using Evsavik.Services;
-using Evsavik.View.Audit;
 using Evsavik.ViewModel.Audit;
 using Evsavik.ViewModel;
 

@@ -1,9 +1,6 @@
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
-using Evsavik.LocalDB;
-using Evsavik.LocalDB.Managers;
 using Evsavik.Models;
-using Evsavik.ViewModel.Assets;
 using Evsavik.ViewModel.Audit;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Evsavik.Controls;
 using Evsavik.Controls.DatePickers;
-using Evsavik.ViewModels.Audit;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 namespace Evsavik.Views.GenericAudits
 {
     using System;
-    using Evsavik.Constants;
     using Evsavik.Helpers;
     using Evsavik.Models;
     using Evsavik.ViewModel.GenericAudits;

@@ -4,7 +4,6 @@ namespace Evsavik.Views.GenericAudits
     using System.Threading.Tasks;
 
     using Evsavik.Dal;
-    using Evsavik.Global.Resources;
     using Evsavik.Models;
     using Evsavik.ViewModel.GenericAudits;
 

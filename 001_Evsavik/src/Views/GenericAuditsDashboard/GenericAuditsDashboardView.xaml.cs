@@ -4,7 +4,6 @@ using Evsavik.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evsavik.Services;
-using Evsavik.Ext;
 using Evsavik.Controls;
 using Evsavik.Dtos;
 using Evsavik.ViewModel.GenericAudits;

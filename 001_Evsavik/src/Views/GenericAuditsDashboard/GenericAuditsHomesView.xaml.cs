@@ -1,10 +1,10 @@
 namespace Evsavik.Views.GenericAuditsDashboard
 {
     using System;
-    using Evsavik.Constants;
     using Evsavik.Dtos;
     using Evsavik.Helpers;
     using Evsavik.Models;
+    using Evsavik.ViewModel;
     using Evsavik.ViewModel.GenericAudits;
     using Evsavik.Views.GenericAudits;
     using Xamarin.Essentials;

@@ -1,7 +1,6 @@
 namespace Evsavik.Views.GenericAuditsDashboard
 {
     using System;
-    using Evsavik.Constants;
     using Evsavik.Helpers;
     using Evsavik.Dtos;
     using Xamarin.Forms;

@@ -89,14 +89,6 @@ namespace Evsavik.Views.HomeVisit
             }
         }
 
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private NullableDatePicker DateArrivedPicker;
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private DateDepartedControl DateDepartedPicker;
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Picker Rating;
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Picker Visits;
 
         private void DateArrivedSelected(object sender, DateChangedEventArgs e)
         {

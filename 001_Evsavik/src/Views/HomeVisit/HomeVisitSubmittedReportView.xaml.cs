@@ -105,7 +105,5 @@ namespace Evsavik.Views.HomeVisit
             }
         }
 
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private ListView PdfReports;
     }
 }

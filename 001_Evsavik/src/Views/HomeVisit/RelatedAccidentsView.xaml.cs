@@ -35,9 +35,5 @@ namespace Evsavik.Views.HomeVisit
             }
         }
 
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private DataGrid RelatedAccidentsGrid;
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Evsavik.Controls.ArchiveActionControl CommentPopup;
     }
 }

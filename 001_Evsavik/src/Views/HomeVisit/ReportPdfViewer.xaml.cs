@@ -1,6 +1,4 @@
-using Evsavik.Common.Models.Response;
 using Evsavik.Dal;
-using Evsavik.DependencyServices.Abstract;
 using Evsavik.Helpers;
 using System;
 using System.CodeDom.Compiler;
@@ -57,10 +55,6 @@ namespace Evsavik.Views.HomeVisit
             LoggingManager.Exit("CancelBtnClicked", "ReportPdfViewer");
         }
 
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Evsavik.Controls.PdfView webView;
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private ActivityIndicator activity;
 
         private void Handle_Navigating(object sender, WebNavigatingEventArgs e)
         {

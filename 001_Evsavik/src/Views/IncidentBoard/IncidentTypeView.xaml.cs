@@ -1,6 +1,5 @@
 using System;
 
-using Evsavik.Ioc;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.ViewModel.IncidentBoard;
 using Xamarin.Forms;

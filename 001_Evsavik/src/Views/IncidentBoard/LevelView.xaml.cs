@@ -1,5 +1,4 @@
 using System;
-using Evsavik.Ioc;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.ViewModel.IncidentBoard;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evsavik.Views.MockInspection
 {
-    [XamlFilePath("Views/MockInspection/MockInspectionHomesView.xaml")]
     public partial class MockInspectionHomesView : ContentPage
     {
         private HomesViewModel _homesViewModel;

@@ -13,10 +13,27 @@ namespace Android.App
     public class Activity : Context
     {
         readonly List<View> _views = new List<View>();
+        ScreenOrientation _requestedOrientation = ScreenOrientation.Unspecified;
 
         public Intent Intent { get; set; }
 
         public Window Window { get; } = new Window();
+
+        /// <summary>
+        /// Locking the activity to an orientation turns the device's configuration to it.
+        /// </summary>
+        public ScreenOrientation RequestedOrientation
+        {
+            get { return _requestedOrientation; }
+            set
+            {
+                _requestedOrientation = value;
+                if (value == ScreenOrientation.Landscape || value == ScreenOrientation.Portrait)
+                {
+                    Resources.Configuration.Orientation = value == ScreenOrientation.Landscape ? Android.Content.Res.Orientation.Landscape : Android.Content.Res.Orientation.Portrait;
+                }
+            }
+        }
 
         public bool IsFinishing { get; internal set; }
 

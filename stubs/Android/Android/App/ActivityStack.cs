@@ -125,6 +125,8 @@ namespace Android.App
                 requester.PerformActivityResult(external.RequestCode, resultCode, data);
             }
 
+            external.RaiseFinished(resultCode, data);
+
             ResumeTop();
         }
 

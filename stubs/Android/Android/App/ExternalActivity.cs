@@ -1,5 +1,7 @@
 // Stand-in for an activity of another app (a browser tab ...) that the app started: the host answers the
-// intent and calls Finish, which hands the result back to the requester as Android does.
+// intent and calls Finish, which hands the result back to the requester as Android does (and to whoever
+// waits on Finished, as a registered activity-result callback).
+using System;
 using Android.Content;
 
 namespace Android.App
@@ -13,6 +15,8 @@ namespace Android.App
             RequestCode = requestCode;
         }
 
+        public event Action<Result, Intent> Finished;
+
         public Intent Intent { get; }
 
         public Activity Requester { get; }
@@ -25,6 +29,11 @@ namespace Android.App
         public void Finish(Result resultCode = Result.Canceled, Intent data = null)
         {
             ActivityStack.FinishExternal(this, resultCode, data);
+        }
+
+        internal void RaiseFinished(Result resultCode, Intent data)
+        {
+            Finished?.Invoke(resultCode, data);
         }
     }
 }

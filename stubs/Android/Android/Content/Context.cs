@@ -1,6 +1,7 @@
 // Stands in for Android.Content.Context (Mono.Android): resources, files and starting activities.
 using System;
 using Android.App;
+using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
 
@@ -8,7 +9,9 @@ namespace Android.Content
 {
     public abstract class Context : Java.Lang.Object
     {
-        public virtual Resources Resources { get; } = new Resources();
+        public const string ConnectivityService = "connectivity";
+
+        public virtual Resources Resources => Resources.Device;
 
         public virtual Resources.Theme Theme { get; } = new Resources.Theme();
 
@@ -21,6 +24,15 @@ namespace Android.Content
             var path = System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Android", "data", "files", type ?? "");
             System.IO.Directory.CreateDirectory(path);
             return new Java.IO.File(path);
+        }
+
+        public virtual string PackageName => PackageManager.Package.PackageName;
+
+        public PackageManager PackageManager => PackageManager.Device;
+
+        public Java.Lang.Object GetSystemService(string name)
+        {
+            return name == ConnectivityService ? new Android.Net.ConnectivityManager() : null;
         }
 
         public Drawable GetDrawable(int id)

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+
+namespace Evsavik.Dtos.Audits
+{
+    /// <summary>
+    /// An audit instance with its state, prerequisites, sections, folders and questions.
+    /// </summary>
+    public class AuditInstanceDetailsDto
+    {
+        public int Id { get; set; }
+        public string AuditInstanceGuid { get; set; }
+        public int GenericAuditTypeId { get; set; }
+        public string GenericAuditTypeName { get; set; }
+        public string AuditFunctionalityTypeDescription { get; set; }
+        public string Frequency { get; set; }
+        public int HomeId { get; set; }
+        public string HomeName { get; set; }
+        public int? StateId { get; set; }
+        public string StateKey { get; set; }
+        public string StateName { get; set; }
+        public int AuditInstanceStatusId { get; set; }
+        public string AuditInstanceStatusName { get; set; }
+        public int? AuditOutcomeStatusId { get; set; }
+        public string AuditOutcomeStatusName { get; set; }
+        public string AuditInstanceRatingComment { get; set; }
+        public string AuditMonth { get; set; }
+        public DateTime? AuditDate { get; set; }
+        public DateTime? AuditFromDate { get; set; }
+        public DateTime? AuditToDate { get; set; }
+        public DateTime? SubmittedDate { get; set; }
+        public DateTime? UpdatedOn { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public string CreatedBy { get; set; }
+        public int CreatedByEmployeeId { get; set; }
+        public int? AuditedByEmployeeId { get; set; }
+        public int? EmployeeId { get; set; }
+        public string EmployeeFullName { get; set; }
+        public bool? IsNewEmployee { get; set; }
+        public int? ResidentId { get; set; }
+        public int? ServiceUserId { get; set; }
+        public int? RoomId { get; set; }
+        public string RoomNumber { get; set; }
+        public int? RoomSetUpId { get; set; }
+        public int? MattressTypeId { get; set; }
+        public string MattressTypeName { get; set; }
+        public int? OverdueType { get; set; }
+        public string PdfType { get; set; }
+        public int HideCQCRating { get; set; }
+        public bool HideRisksOrHazards { get; set; }
+        public bool IsAccessible { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsEditable { get; set; }
+        public bool RequiresDate { get; set; }
+        public bool RequiresEmployee { get; set; }
+        public bool RequiresResident { get; set; }
+        public bool RequiresRoom { get; set; }
+        public bool ShowKloes { get; set; }
+        public AuditHomeFrequency AuditHomeFrequency { get; set; }
+        public List<AuditSectionFolderDto> SectionFolders { get; set; }
+        public IEnumerable<SectionDto> Sections { get; set; }
+        public IEnumerable<QuestionInstanceDetailsDto> Questions { get; set; }
+        public List<QuestionInstanceDetailsDto> ActionQuestions { get; set; }
+        public List<QuestionInstanceDetailsDto> PendingActionQuestions { get; set; }
+    }
+}
