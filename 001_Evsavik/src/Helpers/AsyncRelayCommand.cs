@@ -36,5 +36,13 @@ namespace Evsavik.Helpers
         {
             await _execute();
         }
+
+        /// <summary>
+        /// Runs the handler for a caller that waits for it to finish.
+        /// </summary>
+        public Task ExecuteAsync()
+        {
+            return _execute();
+        }
     }
 }

@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using Evsavik.Droid.Dependencies;
 using Android.OS;
 using Evsavik.Helpers;
-using static Evsavik.Helpers.SimpleInjector.Container;
 
 [assembly: Dependency(typeof(AndroidDownloader))]
 namespace Evsavik.Droid.Dependencies

@@ -5,7 +5,7 @@ using AndroidX.Browser.CustomTabs;
 using IdentityModel.OidcClient.Browser;
 using Evsavik.Droid.Interfaces;
 using Evsavik.Helpers.Enums;
-using Evsavik.Helpers.SimpleInjector;
+using static Evsavik.Helpers.SimpleInjector;
 using Evsavik.Interfaces;
 using System.Threading;
 using System.Threading.Tasks;

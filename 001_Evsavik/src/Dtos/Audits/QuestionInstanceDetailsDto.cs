@@ -17,6 +17,8 @@ namespace Evsavik.Dtos.Audits
 
         public string AnswerType { get; set; }
 
+        public decimal? AnswerNumeric { get; set; }
+
         public int AuditInstanceId { get; set; }
 
         public int QuestionTypeId { get; set; }

@@ -453,6 +453,7 @@ namespace Evsavik.ViewModel.Audit
                 IsNotDueActionsVisible = openActions.Any(x => x.DateDue?.Date > DateTime.Now.Date),
                 IsAccessible = audit.IsAccessible,
                 RequiresRoom = audit.RequiresRoom,
+                IsViewOptionVisibility = !audit.RequiresRoom,
                 FolderId = audit.FolderId,
                 OpenDeadline = audit.OpenDeadline,
                 CloseDeadline = audit.CloseDeadline,

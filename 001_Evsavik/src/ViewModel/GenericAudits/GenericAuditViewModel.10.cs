@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Evsavik.Models;
 using Evsavik.Dtos.Audits;
 using Evsavik.Dtos;
+using Evsavik.Enums;
 using Xamarin.Forms;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;

@@ -384,7 +384,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 BusyCounter = 1;
                 // Details are reloaded before IsEditEnable is copied, so the risk and comment
                 // buttons follow the state that was just loaded.
-                await ReloadAuditInstanceDetails(isBackEndExcute: true);
+                await ReloadAuditInstanceDetails(true);
                 IsRiskEnable = IsEditEnable;
                 IsOverAllCommentBtnenable = IsEditEnable;
                 YesBtnColor = Color.FromHex("#D3D3D3");

@@ -1019,6 +1019,14 @@ namespace Evsavik.ViewModel.HomeVisit
         }
 
         /// <summary>
+        /// Colour of the priority label: "Low" is Green, "Medium" Orange, anything else Red.
+        /// </summary>
+        private string GetPriorityColor(string priority)
+        {
+            return Helper.GetPriorityLabelColor(priority);
+        }
+
+        /// <summary>
         /// The ConvertDtoToModel.
         /// </summary>
         /// <param name="actionOverviewDto">The actionOverviewDto<see cref="ActionOverviewDto"/>.</param>

@@ -25,7 +25,7 @@ namespace Evsavik.Views.Audit
         AuditInstanceModel _auditInstanceModel;
         GenericAuditsModel _genericAuditsModel;
         int _homeId;
-        public RequiresDateView(string title, AuditInstanceModel auditInstance, GenericAuditsModel genericAuditsModel, int homeId, bool residentButtonVisibility)
+        public RequiresDateView(string title, AuditInstanceModel auditInstance, GenericAuditsModel genericAuditsModel, int homeId, bool residentButtonVisibility = false)
         {
             try
             {

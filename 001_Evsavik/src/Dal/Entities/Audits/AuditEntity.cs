@@ -9,7 +9,7 @@ namespace Evsavik.Dal.Entities.Audits
         public string AuditTypeGuid { get; set; }
         public int GenericAuditTypeId { get; set; }
         public int Completed { get; set; }
-        public DateTime? DueDate { get; set; }
+        public string DueDate { get; set; }
         public int Frequency { get; set; }
         public string FrequencyPer { get; set; }
         public string ParamsFrom { get; set; }

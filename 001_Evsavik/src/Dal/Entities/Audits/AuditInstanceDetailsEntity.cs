@@ -23,7 +23,7 @@ namespace Evsavik.Dal.Entities.Audits
         public DateTime CreatedDate { get; set; }
         public int GenericAuditTypeId { get; set; }
         public string GenericAuditTypeName { get; set; }
-        public bool? IsActive { get; set; }
+        public bool IsActive { get; set; }
         public bool IsEditable { get; set; }
         public string AuditToDate { get; set; }
         public string AuditHomeFrequencyString { get; set; }

@@ -1290,7 +1290,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             Value = answer.Value,
                             AnswerSetId = answer.AnswerSetId,
                             ShowSubQuestion = answer.ShowSubQuestion,
-                            ProduceAction = answer.ProduceAction,
+                            ProduceAction = answer.ProduceAction ?? false,
                             HexColor = answer.HexColor,
                             ShowIncorporateIntoHomeActionPlan = answer.ShowIncorporateIntoHomeActionPlan,
                             AnswerId = answer.AnswerId,

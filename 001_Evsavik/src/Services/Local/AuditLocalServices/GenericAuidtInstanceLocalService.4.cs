@@ -24,7 +24,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
         /// and its section. Any exception is logged and null is returned. Rows already inserted
         /// before the failure are left in the database.
         /// </summary>
-        public async Task<string> CreateNewAuditInstanceInLocal(int auditTypeId, RoomDetailsModel roomDetails, GenericAuditsModel selectedAudit,AuditViewModel auditModel)
+        public async Task<string> CreateNewAuditInstanceInLocal(int auditTypeId, RoomDetailsModel roomDetails = null, GenericAuditsModel selectedAudit = null)
         {
            
             string auditInstanceGuid;

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Evsavik.Common;
-using Evsavik.Common.PickerItemSources;
 using Evsavik.Controls;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities.Audits;
-using Evsavik.Dal.Services;
 using Evsavik.Dtos;
 using Evsavik.Dtos.Audits;
 using Evsavik.Dtos.SelectedPickerItem;
@@ -15,176 +13,15 @@ using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Models.Audit;
 using Evsavik.Services.GenericAudit;
-using Evsavik.Services.HomeTours;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using static Evsavik.Common.Constants;
 
 namespace Evsavik.Services.Local.AuditLocalServices
 {
     public partial class GenericAuidtInstanceLocalService
     {
-        /// <summary>
-        /// Creates a new audit instance that lives only in local storage, under a fresh GUID. Any
-        /// pending local copy of the same audit is removed first. Returns the instance id taken
-        /// from the locally built response as a string.
-        /// </summary>
-        public async Task<string> CreateNewAuditInstanceInLocal(int auditTypeId, RoomDetailsModel roomDetails = null, GenericAuditsModel selectedAudit = null)
-        {
-            AuditInstaceOverViewEntity auditInstanceOverViewEntity = null;
-            var auditsInstanceOverViewEntityList = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable
-                .Where(x => x.AuditInstanceId == selectedAudit.AuditPendingFk && x.IsDeleted == false)
-                .ToListAsync();
-            // A pending id of 0 means there is no pending audit, so no earlier record is looked up
-            // for replacement.
-            if (selectedAudit.AuditPendingFk != 0)
-            {
-                auditInstanceOverViewEntity = auditsInstanceOverViewEntityList.FirstOrDefault();
-            }
-
-            GenericAuditInstanceStringEntity genericAuditInstanceStringEntity = null;
-            if (auditInstanceOverViewEntity != null)
-            {
-                var auditInstanceGuid = new Guid(auditInstanceOverViewEntity.AuditInstanceGuid);
-                var generaicAuditInstanceStringEntityList = await LocalDatabaseService.Instance.GenericAuditInstanceStringTable
-                    .Where(x => x.AuditInstanceGuid == auditInstanceGuid)
-                    .ToListAsync();
-
-                genericAuditInstanceStringEntity = generaicAuditInstanceStringEntityList.FirstOrDefault();
-            }
-
-            // The old record is deleted only when both the overview row and its JSON string row
-            // exist. A half-stored pending audit is left in place.
-            if(auditInstanceOverViewEntity != null && genericAuditInstanceStringEntity != null)
-            {
-                await LocalDatabaseService.Instance.DeleteAsync<AuditInstaceOverViewEntity>(auditInstanceOverViewEntity);
-                await LocalDatabaseService.Instance.DeleteAsync<GenericAuditInstanceStringEntity>(genericAuditInstanceStringEntity);
-                LoggingManager.Information("Pending audit (Id: " + auditInstanceOverViewEntity.AuditInstanceId + ") is removed from local because its notexist in server");
-            }
-            var pendingSelectedHomeId = 0;
-            var pendingSelectedHomeType = 0;
-            var pendingHomeTypeName = "";
-
-            if (selectedAudit != null)
-            {
-                // Assessment audits take their home and domain from the selected assessment. Other
-                // audits prefer the audit's own home and classification values and fall back to
-                // the selected home.
-                if (selectedAudit.IsAssessmentType)
-                {
-                    pendingSelectedHomeId = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome != null ? PropertyPickerItemSource.Instance.SelectedAssessmentOrHome.HomeId : 0;
-                    pendingSelectedHomeType = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome != null ? PropertyPickerItemSource.Instance.SelectedAssessmentOrHome.DomainId : 0;
-                    pendingHomeTypeName = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome != null ? PropertyPickerItemSource.Instance.SelectedAssessmentOrHome.DomainName : "";
-                }
-                else
-                {
-                    pendingSelectedHomeId = selectedAudit.HomeId > 0 ? selectedAudit.HomeId : (PropertyPickerItemSource.Instance.SelectedHome != null ? PropertyPickerItemSource.Instance.SelectedHome.HomeId : 0);
-                    pendingSelectedHomeType = selectedAudit.HomeClassificationFK > 0 ? selectedAudit.HomeClassificationFK : (PropertyPickerItemSource.Instance.SelectedHome != null ? PropertyPickerItemSource.Instance.SelectedHome.HomeClassificationFk : 0);
-                    pendingHomeTypeName = selectedAudit.HomeClassificationName + selectedAudit.HomeClassificationShort ?? (PropertyPickerItemSource.Instance.SelectedHome != null ? PropertyPickerItemSource.Instance.SelectedHome.HomeClassificationShort : "");
-                }
-            }
-            // The GUID is generated on the device, so the instance can be saved and found again
-            // without a server round-trip.
-            string AuditInstanceGuid = Guid.NewGuid().ToString();
-            string responseString = string.Empty;
-            var AuditTypeParameterList = new List<GenericAuditTypeParameterDto>();
-            if (selectedAudit != null && selectedAudit.AuditTypeParameterList != null)
-            {
-                AuditTypeParameterList = selectedAudit.AuditTypeParameterList;
-            }
-            // The instance starts on question page 1 with state, status and pending id set to 0.
-            GenericAuditInstanceDetailsDto instanceDetails = new GenericAuditInstanceDetailsDto
-            {
-                AuditInstanceGuid = AuditInstanceGuid,
-                AuditTypeId = auditTypeId,
-                Comment = "",
-                StateId = 0,
-                StatusId = 0,
-                ActionCategories = roomDetails?.ActionCategories ?? new List<ActionCategory>(),
-                AuditTypeParameterList = AuditTypeParameterList,
-                ActionPriorities = roomDetails?.ActionPriorities ?? new List<ActionPriority>(),
-                AuditPendingFk = 0,
-                AuditType = roomDetails?.AuditType ?? selectedAudit.AuditType,
-                AuditTypeShort = roomDetails?.AuditTypeShort,
-                Domain = PropertyPickerItemSource.Instance.SelectedDomain != null ? PropertyPickerItemSource.Instance.SelectedDomain.AttributeValueName : "",
-                DomainId = PropertyPickerItemSource.Instance.SelectedDomain != null ? PropertyPickerItemSource.Instance.SelectedDomain.AttributeValueId : 0,
-                HomeId = pendingSelectedHomeId,
-                HomeName = pendingSelectedHomeId > 0 ? PropertyPickerItemSource.Instance.SelectedHome.OptionDescription : "",
-                AssessmentIdView = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessmentIdView,
-                AssessmentId = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessmentId ?? 0,
-                AssessmentGuid = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessmentGuid,
-                DomainName = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.DomainName,
-                AssessorsName = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessorsName,
-                AssessorId = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessorId ?? 0,
-                HomeTypeData = new SelectedHomeTypeDto
-                {
-                    Id = pendingSelectedHomeType,
-                    Name = pendingHomeTypeName
-                },
-                IsValvodexAudit = selectedAudit.IsValvodexAudit,
-                IsValvodexManagementControlsEnabled = selectedAudit.IsValvodexManagementControlsEnabled,
-                IsAssessmentType = selectedAudit.IsAssessmentType,
-                ServerIp = selectedAudit.ServerIp,
-                QuestionPageToBeContinued = 1,
-                HomeClassificationFK = selectedAudit.HomeClassificationFK > 0 ? selectedAudit.HomeClassificationFK : 0,
-                HomeClassificationName = selectedAudit.HomeClassificationName,
-                HomeClassificationShort = selectedAudit.HomeClassificationShort,
-                EmployeeId = Settings.LoggedInEmployeeId,
-                RegionName = PropertyPickerItemSource.Instance.SelectedHome?.OptionDescription ?? "",
-                AuditClassificationType = selectedAudit.AuditClassificationType
-            };
-            // first create audit instance in local
-
-#pragma warning disable CS0618 // Type or member is obsolete
-            GenericAuditInstanceResponseDto startInstanceResponse = new GenericAuditInstanceResponseDto()
-            {
-                AuditTypeId = auditTypeId,
-                EmployeeId = Settings.LoggedInEmployeeId,
-                RegionName = PropertyPickerItemSource.Instance.SelectedHome?.OptionDescription ?? "",
-                HomeId = pendingSelectedHomeId
-            };
-#pragma warning restore CS0618 // Type or member is obsolete
-
-            // The response is built locally just above, so this block always runs. Its CreatedDate
-            // is unset, so the current device time in the shared format is used.
-            if (startInstanceResponse != null)
-            {
-                var assessmentId = selectedAudit.IsAssessmentType ? PropertyPickerItemSource.Instance.SelectedAssessmentOrHome.AssessmentId : (int?)null;
-                var assessmentGuid = PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessmentGuid;
-
-                instanceDetails.AuditInstanceId = startInstanceResponse.AuditInstanceId;
-                instanceDetails.IsValvodexAudit = selectedAudit.IsValvodexAudit;
-                instanceDetails.IsValvodexManagementControlsEnabled = selectedAudit.IsValvodexManagementControlsEnabled;
-                instanceDetails.IsAssessmentType = selectedAudit.IsAssessmentType;
-                instanceDetails.EmployeeId = Settings.LoggedInEmployeeId;
-                instanceDetails.RegionName = startInstanceResponse.RegionName;
-#pragma warning disable CS0618 // Type or member is obsolete
-                instanceDetails.CreatedDate = startInstanceResponse.CreatedDate ?? DateTime.Now.ToString(Constant.DateTimeFormat.yyyy_MM_ddTHH_mm_ss);
-#pragma warning restore CS0618 // Type or member is obsolete
-
-                instanceDetails.HomeId = pendingSelectedHomeId;
-                // A home type of 20 clears all assessment links, even for an assessment audit.
-                instanceDetails.AssessmentId = pendingSelectedHomeType == 20 ? 0 : assessmentId ?? 0;
-                instanceDetails.AssessmentGuid = pendingSelectedHomeType == 20 ? null : assessmentGuid;
-                instanceDetails.AssessmentIdView = pendingSelectedHomeType == 20 ? null : PropertyPickerItemSource.Instance.SelectedAssessmentOrHome?.AssessmentIdView ?? null;
-                // A classification of 0 in the response falls back to the audit's own value when
-                // that is positive, and to 0 otherwise.
-                instanceDetails.HomeClassificationFK = startInstanceResponse.HomeClassificationFk == 0 ? selectedAudit.HomeClassificationFK > 0 ? selectedAudit.HomeClassificationFK : 0 : startInstanceResponse.HomeClassificationFk;
-                instanceDetails.HomeClassificationName = instanceDetails.HomeClassificationName == null ? selectedAudit.HomeClassificationName : startInstanceResponse.HomeClassificationName;
-                instanceDetails.HomeClassificationShort = instanceDetails.HomeClassificationShort == null ? selectedAudit.HomeClassificationShort : startInstanceResponse.HomeClassificationShort;
-                instanceDetails.AuditClassificationType = startInstanceResponse.AuditClassificationType;
-                // Saving happens before the id is returned, so callers can load the instance right
-                // away.
-                await PendingFromLocal.Instance.SaveGenericInstanceInDB(instanceDetails);
-                responseString = startInstanceResponse.AuditInstanceId.ToString();
-                LoggingManager.Information("Audit (id: " + instanceDetails.AuditInstanceId + ") created in local");
-            }
-
-            return responseString;
-        }
-
         /// <summary>
         /// Fill actions for selected answer if the selected answer off action is yes
         /// </summary>
@@ -259,120 +96,6 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 }
             }
             return priorityDesc;
-        }
-
-        /// <summary>
-        /// Creates new Generic Audit Instance Action in Local
-        /// </summary>
-        /// <param name="actionId"></param>
-        /// <returns></returns>
-        public async Task<AuditActionsEntity> CreateNewActionInLocal(Actions action, int actionId = 0, bool isFromValvodex = false)
-        {
-
-            // Looks for an existing, not deleted action with the same ActionId.
-            var actionsList = await LocalDatabaseService.Instance.GenericAuditActionTable
-                .Where(x => x.ActionId == action.ActionId && x.IsDeleted == false)
-                .ToListAsync();
-
-            var currentAction = actionsList.FirstOrDefault();
-            // An existing action is only marked as updated, not overwritten, and only when the
-            // caller passes a nonzero actionId. Otherwise a new row is inserted, even if a match
-            // exists.
-            if (currentAction != null && actionId != 0)
-            {
-                currentAction.IsActionUpdated = true;
-                await LocalDatabaseService.Instance.UpdateAsync<AuditActionsEntity>(currentAction);
-                return currentAction;
-            }
-            // Completed actions are reassigned to the logged-in employee before they are stored.
-            if (action.StateFk == (int)Constant.EGenericActionState.Completed)
-            {
-                action.OwnerFk = Settings.LoggedInEmployeeId;
-            }
-
-            // Icon paths that are not blank get the download icon prefix. Blank or null paths are
-            // stored unchanged.
-            AuditActionsEntity actionsEntity = new AuditActionsEntity()
-            {
-                ActionDescription = action.ActionDescription,
-                ActionId = action.ActionId,
-                ActionOwnerFullName = action.ActionOwnerFullName,
-                ActionOwnerGradeId = action.ActionOwnerGradeId,
-                ActionOwnerGradeName = action.ActionOwnerGradeName,
-                ActionResponsibleEmpFullName = action.ActionResponsibleEmpFullName,
-                ActionResponsibleEmpGradeId = action.ActionResponsibleEmpGradeId,
-                ActionResponsibleEmpGradeName = action.ActionResponsibleEmpGradeName,
-                ActionTitle = action.ActionTitle,
-                ArchivedDate = action.ArchivedDate,
-                AreaManagerEmail = action.AreaManagerEmail,
-                AreaManagerFullName = action.AreaManagerFullName,
-                AuditInstanceId = action.AuditInstanceId,
-                AuditIconPath = string.IsNullOrWhiteSpace(action.AuditIconPath) ?
-                            action.AuditIconPath : (Constant.DownloadFile.IconPath + action.AuditIconPath),
-                CategoryDesc = action.CategoryDesc,
-                CategoryFk = action.CategoryFk,
-                CategoryIconPath = string.IsNullOrWhiteSpace(action.CategoryIconPath) ?
-                            action.CategoryIconPath : (Constant.DownloadFile.IconPath + action.CategoryIconPath),
-                CategoryShort = action.CategoryShort,
-                CompletitionPercentage = action.CompletitionPercentage,
-                CreatedByFk = action.CreatedByFk,
-                CreatedByFullName = action.CreatedByFullName,
-                DateDue = action.DateDue,
-                EmployeeFk = action.EmployeeFk,
-                EndDate = action.EndDate,
-                ExternalReportId = action.ExternalReportId,
-                FirstUpdateRequest = action.FirstUpdateRequest,
-                FlagClearedDate = action.FlagClearedDate,
-                Flagged = action.Flagged,
-                FlagSetDate = action.FlagSetDate,
-                HomeId = action.HomeId,
-                HomeManagerEmail = action.HomeManagerEmail,
-                IsArchived = action.IsArchived,
-                IsValvodexStatus = action.IsValvodexStatus,
-                KLOEDesc = action.KLOEDesc,
-                KLOEIconPath = string.IsNullOrWhiteSpace(action.KLOEIconPath) ?
-                            action.KLOEIconPath : (Constant.DownloadFile.IconPath + action.KLOEIconPath),
-                KLOEId = action.KLOEId,
-                LastUpdateRequest = action.LastUpdateRequest,
-                LoggedUserEmail = action.LoggedUserEmail,
-                LoggedUserFullName = action.LoggedUserFullName,
-                ManagerRoleName = action.ManagerRoleName,
-                OwnerFk = action.OwnerFk,
-                OwnerString = action.OwnerString,
-                PriorityDesc = action.PriorityDesc,
-                PriorityFK = action.PriorityFK,
-                PriorityShort = action.PriorityShort,
-                QuestionInstanceId = action.QuestionInstanceId,
-                RegionName = action.RegionName,
-                RelatedKloes = action.RelatedKloes,
-                ResponsibleString = action.ResponsibleString,
-                SecondUpdateRequest = action.SecondUpdateRequest,
-                StartDate = action.StartDate,
-                StateDescription = action.StateDescription,
-                StateDescriptionShort = action.StateDescriptionShort,
-                StateFk = action.StateFk,
-                StatusDescription = action.StatusDescription,
-                StatusDescriptionShort = action.StatusDescriptionShort,
-                StatusFk = action.StatusFk,
-                ThirdUpdateRequest = action.ThirdUpdateRequest,
-                ActionTipComment = action.ActionTipComment,
-                TipAddedDate = action.TipAddedDate,
-                TipAddedByEmployeeId = action.TipAddedByEmployeeId,
-                TipAddedByEmployeeName = action.TipAddedByEmployeeName,
-                ActionGuid = action.ActionGuid,
-                QuestionInstanceGuid = action.QuestionInstanceGuid,
-                HomeName = action.HomeName,
-                ExternalReportLink = action.ExternalReportLink,
-                LessonsLearnt = action.LessonsLearnt,
-                IsValvodexAudit = action.IsValvodexAudit,
-                IsCqcBreach = action.IsCqcBreach,
-                LevelId = action.LevelId,
-                IsActionUpdated = true
-            };
-
-            await LocalDatabaseService.Instance.InsertAsync<AuditActionsEntity>(actionsEntity);
-
-            return actionsEntity;
         }
 
         /// <summary>
@@ -535,7 +258,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                 selectedAnswer[0].SuggestedActionTitle = value.Title;
                                 selectedAnswer[0].SuggestedActionDescription = value.Description;
                                 selectedAnswer[0].PriorityFk = value.PriorityFk;
-                                selectedAnswer[0].PriorityDesc = LocalLookupGenericDtoService.Instance.GetActionPrioriesList().Where(x => x.Id == value.PriorityFk).Select(x => x.ActionPriorityDescription).FirstOrDefault();
+                                selectedAnswer[0].PriorityDesc = ApplicationContext.ActionFilters?.Priorities?.Where(x => x.Id == value.PriorityFk).Select(x => x.ActionPriorityDescription).FirstOrDefault();
                                 selectedAnswer[0].CategoryFk = value.CategoryFk;
                             }
                         }
@@ -554,7 +277,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                 selectedAnswer[0].SuggestedActionDescription = value.Description;
                                 selectedAnswer[0].PriorityFk = value.PriorityFk;
 
-                                selectedAnswer[0].PriorityDesc = LocalLookupGenericDtoService.Instance.GetActionPrioriesList().Where(x => x.Id == value.PriorityFk).Select(x => x.ActionPriorityDescription).FirstOrDefault();
+                                selectedAnswer[0].PriorityDesc = ApplicationContext.ActionFilters?.Priorities?.Where(x => x.Id == value.PriorityFk).Select(x => x.ActionPriorityDescription).FirstOrDefault();
                                 selectedAnswer[0].CategoryFk = value.CategoryFk;
                             }
                         }
@@ -620,112 +343,6 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 LookupKey = answersSetDto.LookupKey
             };
             return answerSetEntity;
-        }
-
-        /// <summary>
-        /// Gets Pending Audit Questions list from local database
-        /// </summary>
-        /// <param name="auditInstanceDetails"></param>
-        /// <returns></returns>
-        public async Task<GenericAuditDetailsDto> GetPendingQuestionsListFromLocal(AuditInstanceModel auditInstanceDetails)
-        {
-            var instanceDetails = await GenericAuditInstanceService.Instance.AuditInstanceDetailsFromLocal(auditInstanceDetails.AuditInstanceId,
-                                                                                                Guid.Parse(auditInstanceDetails.AuditInstanceGuid));
-            var overviewDetails = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable
-                .Where(x => x.AuditInstanceId == auditInstanceDetails.AuditInstanceId && x.IsDeleted == false)
-                .ToListAsync();
-
-            var auditOverView = overviewDetails.FirstOrDefault();
-            if (auditOverView != null)
-            {
-                // Touching DateLastModified each time the pending questions are opened records
-                // that the audit was last worked on now.
-                auditOverView.DateLastModified = DateTime.Now;
-                await LocalDatabaseService.Instance.UpdateAsync<AuditInstaceOverViewEntity>(auditOverView);
-            }
-
-            // Questions are copied into new DTOs so that scoring reads a flat list.
-            // SelectedAnswers and SubQuestions are shared references, not copies.
-            // IsTipOnCQCEnabled defaults to false when unset.
-            var auditInstanceQuestionList = instanceDetails.Questions.Select(a => new QuestionInstanceDetailsDto()
-            {
-                AnswerList = a.AnswerList,
-                AnswerNumeric = a.AnswerNumeric,
-                AnswerNumericUnit = a.AnswerNumericUnit,
-                AnswerRequiredFK = a.AnswerRequiredFK,
-                AnswerScores = a.AnswerScores,
-                AnswerTypeId = a.AnswerTypeId,
-                AnswerType = a.AnswerType,
-                AnswerTypeShort = a.AnswerTypeShort,
-                AuditTypeId = a.AuditTypeId,
-                CommentaryText = a.CommentaryText,
-                CreatedDate = a.CreatedDate,
-                Deadline = a.Deadline,
-                DeadlineValue = a.DeadlineValue,
-                DomainFk = a.DomainFk,
-                Image = a.Image,
-                IsImageMandatory = a.IsImageMandatory,
-                IsFollowedTip = a.IsFollowedTip,
-                IsMandatory = a.IsMandatory,
-                IsInformationTip = a.IsInformationTip,
-                IsPictureTip = a.IsPictureTip,
-                IsVideoTip = a.IsVideoTip,
-                IsTipOnCQCEnabled = a.IsTipOnCQCEnabled ?? false,
-                IsCommentForTipAlwaysEnabled = a.IsCommentForTipAlwaysEnabled,
-                OptionsDefinitionList = a.OptionsDefinitionList,
-                QuestionId = a.QuestionId,
-                QuestionInstanceId = a.QuestionInstanceId,
-                QuestionOrderNumber = a.QuestionOrderNumber,
-                Note = a.Note,
-                QuestionText = a.QuestionText,
-                QuestionTitle = a.QuestionTitle,
-                SelectedAnswers = a.SelectedAnswers,
-                SubQuestions = a.SubQuestions,
-                QuestionComment = a.QuestionComment,
-                QuestionInstanceGuid = a.QuestionInstanceGuid,
-                SectionComment = a.SectionComment,
-                SectionId = a.SectionId,
-                QuestionOptionalText = a.QuestionOptionalText
-            }).ToList();
-
-            // Scores every section. The rule check and the overall total apply only to
-            // assessment-type audits. The total adds up section scores, so for example sections of
-            // 4, 6 and 0 give an OverAllScore of 10 on top of any value it already holds.
-            for (var sectionIndex = 0; sectionIndex < instanceDetails.Sections.Count; sectionIndex++)
-            {
-                var section = instanceDetails.Sections[sectionIndex];
-                var sectionActionRule = section.SectionActionRule;
-                var sectionScore = GetAuditAnswersWithScores(auditInstanceQuestionList, section.SectionId);
-                instanceDetails.Sections[sectionIndex].Score = sectionScore;
-                // The rule check uses the caller's IsAssessmentType, while the total below uses
-                // the flag loaded from local storage.
-                if (sectionActionRule != null && auditInstanceDetails.IsAssessmentType)
-                {
-                    var actionPriorities = LocalLookupGenericDtoService.Instance.GetActionPrioriesList().ToList();
-                    var actionCategories = LocalLookupGenericDtoService.Instance.GetActionCategoryList().ToList();
-                    GetSectionActionRequiredOrNot(instanceDetails.Sections[sectionIndex],
-                                                   sectionActionRule,
-                                                   actionPriorities,
-                                                   actionCategories);
-                }
-
-                if (instanceDetails.Sections[sectionIndex].Score != null && instanceDetails.IsAssessmentType)
-                {
-                    instanceDetails.OverAllScore += Convert.ToInt32(instanceDetails.Sections[sectionIndex].Score);
-                }
-            }
-
-            // Home information is added only for an assessment that has a nonzero assessment id.
-            if (instanceDetails.IsAssessmentType && instanceDetails.AssessmentId != 0)
-            {
-                var homeInformation = await LocalLookupGenericDtoService.Instance.GetHomeInformationById(instanceDetails.HomeId);
-                if (homeInformation != null)
-                {
-                    instanceDetails.HomeInformations.Add(homeInformation);
-                }
-            }
-
-            return instanceDetails;
         }
 
         /// <summary>

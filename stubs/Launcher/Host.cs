@@ -1,0 +1,991 @@
+// The host: gives the app its main thread (the stand-in Android looper), its data folder and its server,
+// starts the activity the head marks MainLauncher as the home screen does, and between commands waits
+// until the app has settled. The console program and the tests drive the app through this class.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using Android.Widget;
+using Xamarin.Forms;
+using XApplication = Xamarin.Forms.Application;
+
+namespace Launcher
+{
+    public sealed class Host : IDisposable
+    {
+        /// <summary>The environment variable that names the server (as --server does).</summary>
+        public const string ServerVariable = "EVSAVIK_SERVER";
+
+        /// <summary>The environment variable that names the data folder (as --data does).</summary>
+        public const string DataVariable = "EVSAVIK_DATA";
+
+        static readonly TimeSpan InvokeTimeout = TimeSpan.FromSeconds(60);
+
+        readonly List<string> _messages = new List<string>();
+        readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
+        Thread _mainThread;
+        volatile bool _stopping;
+        bool _stopped;
+        BrowserStandIn _browser;
+        List<ScreenItem> _items = new List<ScreenItem>();
+        VisualElement _focused;
+        VisualElement _lastTyped;
+
+        Host()
+        {
+        }
+
+        /// <summary>Time without any change on the screen after which the app counts as settled.</summary>
+        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(300);
+
+        /// <summary>The longest wait for the app to settle after a command.</summary>
+        public TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(30);
+
+        /// <summary>The longest wait while a busy indicator runs and nothing else is pending.</summary>
+        public TimeSpan BusyWait { get; set; } = TimeSpan.FromSeconds(10);
+
+        public string DataDirectory { get; private set; }
+
+        public string Server { get; private set; }
+
+        /// <summary>No activity of the app is left (back from the first page, or quit).</summary>
+        public bool IsClosed => _stopped || Invoke(() => ActivityStack.Top == null && ActivityStack.ExternalActivities.Count == 0);
+
+        #region Start and stop
+
+        /// <summary>
+        /// Starts the app: dataDir becomes the app's private folder (HOME, Environment.SpecialFolder.Personal,
+        /// where the SQLite file and Application.Properties live), server (when given) the address of every
+        /// fixed host of the app. head is the assembly of the Android head (Evsavik.Droid by default).
+        /// </summary>
+        public static Host Start(string dataDir, string server, Assembly head = null)
+        {
+            dataDir = Path.GetFullPath(string.IsNullOrWhiteSpace(dataDir) ? "data" : dataDir);
+            Directory.CreateDirectory(dataDir);
+            Environment.SetEnvironmentVariable("HOME", dataDir);
+            Android.App.Application.DataDirectory = dataDir;
+
+            server = NormalizeServer(server);
+            Evsavik.Common.AppConstants.ServerOverride = server;
+
+            var host = new Host { DataDirectory = dataDir, Server = server };
+            host.Run(head ?? Assembly.Load("Evsavik.Droid"));
+            return host;
+        }
+
+        static string NormalizeServer(string server)
+        {
+            if (string.IsNullOrWhiteSpace(server))
+            {
+                return null;
+            }
+
+            server = server.Trim();
+            return server.EndsWith("/") ? server : server + "/";
+        }
+
+        void Run(Assembly head)
+        {
+            _ = HttpWatch.Instance;
+            _browser = new BrowserStandIn(AddMessage);
+            Toast.Shown += OnToast;
+            ActivityStack.ExternalActivityStarted += OnExternalActivityStarted;
+
+            _mainThread = new Thread(MainLoop) { Name = "main", IsBackground = true };
+            _mainThread.Start();
+            _ready.Wait();
+
+            Invoke(() => ActivityStack.LaunchMain(head));
+            Settle();
+        }
+
+        /// <summary>
+        /// The app's main thread: runs what is posted to the main looper. What the app throws there is
+        /// printed and the app goes on (on a device it would close).
+        /// </summary>
+        void MainLoop()
+        {
+            Looper.MainLooper.Prepare();
+            _ready.Set();
+            while (!_stopping)
+            {
+                try
+                {
+                    Looper.MainLooper.RunPending();
+                }
+                catch (Exception ex)
+                {
+                    AddMessage("!! the app threw on the main thread: " + ex.GetType().Name + ": " + ex.Message);
+                    Console.Error.WriteLine(ex);
+                }
+
+                Thread.Sleep(2);
+            }
+        }
+
+        /// <summary>
+        /// Closes the app as Android does when its task is removed: the activities finish (pause, so the
+        /// application sleeps and saves its Properties), then the main thread stops.
+        /// </summary>
+        public void Stop()
+        {
+            if (_stopped)
+            {
+                return;
+            }
+
+            try
+            {
+                Invoke(() =>
+                {
+                    Unfocus();
+                    foreach (var dialog in AlertDialog.Showing)
+                    {
+                        dialog.Dismiss();
+                    }
+
+                    foreach (var external in ActivityStack.ExternalActivities.Reverse())
+                    {
+                        _browser.Close(external);
+                    }
+
+                    foreach (var activity in ActivityStack.Activities.Reverse())
+                    {
+                        activity.Finish();
+                    }
+                });
+                Settle();
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+            }
+
+            _stopped = true;
+            _stopping = true;
+            _mainThread.Join(TimeSpan.FromSeconds(5));
+            Toast.Shown -= OnToast;
+            ActivityStack.ExternalActivityStarted -= OnExternalActivityStarted;
+        }
+
+        public void Dispose()
+        {
+            Stop();
+        }
+
+        #endregion
+
+        #region Main thread
+
+        /// <summary>
+        /// Runs func on the app's main thread and waits for it.
+        /// </summary>
+        public T Invoke<T>(Func<T> func)
+        {
+            if (Looper.MainLooper.IsCurrentThread || _stopped)
+            {
+                return func();
+            }
+
+            T result = default(T);
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            Looper.MainLooper.Post(() =>
+            {
+                try
+                {
+                    result = func();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            if (!done.Wait(InvokeTimeout))
+            {
+                throw new TimeoutException("The app's main thread does not answer (it is busy or blocked).");
+            }
+
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
+
+            return result;
+        }
+
+        public void Invoke(Action action)
+        {
+            Invoke<object>(() =>
+            {
+                action();
+                return null;
+            });
+        }
+
+        /// <summary>
+        /// Waits until the app has settled: the main-thread queue has run, no HTTP request is open, no work
+        /// waits in the thread pool, and the screen has not changed for QuietTime (bounded by MaxWait).
+        /// </summary>
+        public void Settle(TimeSpan? atLeast = null)
+        {
+            var watch = Stopwatch.StartNew();
+            string last = null;
+            var lastChange = TimeSpan.Zero;
+            while (watch.Elapsed < MaxWait)
+            {
+                List<string> lines;
+                try
+                {
+                    lines = Invoke(() => BuildLines());
+                }
+                catch (TimeoutException ex)
+                {
+                    AddMessage("!! " + ex.Message);
+                    return;
+                }
+
+                var text = string.Join("\n", lines);
+                if (text != last)
+                {
+                    last = text;
+                    lastChange = watch.Elapsed;
+                }
+
+                var quiet = watch.Elapsed - lastChange >= QuietTime
+                    && HttpWatch.Instance.InFlight == 0
+                    && ThreadPool.PendingWorkItemCount == 0
+                    && (atLeast == null || watch.Elapsed >= atLeast.Value);
+                var busy = lines.Any(l => l.Trim() == "(busy)") && watch.Elapsed < BusyWait;
+                if (quiet && !busy)
+                {
+                    return;
+                }
+
+                Thread.Sleep(50);
+            }
+        }
+
+        #endregion
+
+        #region Screen
+
+        /// <summary>
+        /// The screen as text: the page that shows (or the outside app that covers it), an open alert, and
+        /// the toasts and notes since the last command.
+        /// </summary>
+        public string Screen()
+        {
+            var lines = Invoke(() => BuildLines());
+            lock (_messages)
+            {
+                lines.AddRange(_messages);
+            }
+
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        /// <summary>
+        /// The items of the screen (for tests that look at a control).
+        /// </summary>
+        public IReadOnlyList<ScreenItem> Items()
+        {
+            return Invoke(() =>
+            {
+                BuildLines();
+                return _items.ToList();
+            });
+        }
+
+        List<string> BuildLines()
+        {
+            _items = new List<ScreenItem>();
+            var external = _browser.Current;
+            if (external != null)
+            {
+                return _browser.Screen(external);
+            }
+
+            if (ActivityStack.Top == null)
+            {
+                return new List<string> { "(the app is closed)" };
+            }
+
+            _items = ScreenReader.Read(RootPage());
+            var dialog = AlertDialog.Showing.LastOrDefault();
+            if (dialog != null)
+            {
+                _items.Add(new ScreenItem { Kind = ScreenItemKind.Text, Line = "*** Alert: " + dialog.Title });
+                if (!string.IsNullOrWhiteSpace(dialog.Message))
+                {
+                    foreach (var line in dialog.Message.Split('\n'))
+                    {
+                        _items.Add(new ScreenItem { Kind = ScreenItemKind.Text, Line = "    " + line.TrimEnd('\r') });
+                    }
+                }
+
+                for (var i = 0; i < dialog.Items.Count; i++)
+                {
+                    AddChoice(dialog.Items[i], i);
+                }
+
+                foreach (var which in new[] { Android.Content.DialogButtonType.Positive, Android.Content.DialogButtonType.Neutral, Android.Content.DialogButtonType.Negative })
+                {
+                    var text = dialog.GetButtonText(which);
+                    if (text != null)
+                    {
+                        AddChoice(text, (int)which);
+                    }
+                }
+            }
+
+            return _items.Select(ScreenReader.Render).ToList();
+        }
+
+        void AddChoice(string text, int which)
+        {
+            var item = new ScreenItem { Kind = ScreenItemKind.Choice, Indent = 2, Which = which };
+            item.Texts.Add(text);
+            _items.Add(item);
+        }
+
+        static Page RootPage()
+        {
+            var application = XApplication.Current;
+            if (application == null)
+            {
+                return null;
+            }
+
+            return application.NavigationProxy.ModalStack.LastOrDefault() ?? application.MainPage;
+        }
+
+        void AddMessage(string message)
+        {
+            lock (_messages)
+            {
+                _messages.Add(message);
+            }
+        }
+
+        void OnToast(Toast toast)
+        {
+            AddMessage("toast: " + toast.Text?.Replace("\n", " / "));
+        }
+
+        void OnExternalActivityStarted(ExternalActivity external)
+        {
+            _browser.OnStarted(external);
+        }
+
+        #endregion
+
+        #region Commands
+
+        public const string Help = @"Commands:
+  tap TEXT            tap a button, a tappable text or icon, a list row, a toolbar item or a tab
+  type FIELD TEXT     type into an entry/editor/search box (FIELD: placeholder, x:Name or the label
+                      before it; quote it when it has spaces: type ""User name"" anna)
+  clear FIELD         empty a field
+  done [FIELD]        press Enter/Done in a field (the last one typed into by default)
+  pick FIELD ITEM     choose in a picker (ITEM: its text), or set a date (yyyy-MM-dd) / time (HH:mm)
+  toggle FIELD        flip a switch or check box
+  menu                open or close the menu (the master page)
+  back                the back button (closes an alert, the browser, or goes back a page)
+  file PATH           choose a file in an open file chooser
+  wait [SECONDS]      let the app run, then show the screen
+  look                show the screen again
+  quit                close the app
+When an alert is open, type one of its choices (or yes / no).";
+
+        /// <summary>
+        /// Runs one typed command, waits for the app to settle and returns the screen (with a note
+        /// first when the command could not be done).
+        /// </summary>
+        public string Do(string command)
+        {
+            lock (_messages)
+            {
+                _messages.Clear();
+            }
+
+            command = (command ?? "").Trim();
+            var verb = command.Split(' ')[0].ToLowerInvariant();
+            var rest = command.Length > verb.Length ? command.Substring(verb.Length).Trim() : "";
+            string note = null;
+            TimeSpan? atLeast = null;
+            if (verb == "quit" || verb == "exit")
+            {
+                Stop();
+                return "(quit)";
+            }
+
+            if (verb == "help" || verb == "?")
+            {
+                return Help;
+            }
+
+            if (verb == "wait")
+            {
+                atLeast = TimeSpan.FromSeconds(double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? seconds : 1);
+            }
+            else
+            {
+                try
+                {
+                    note = Invoke(() => Execute(command, verb, rest));
+                }
+                catch (Exception ex)
+                {
+                    note = "!! " + ex.GetType().Name + ": " + ex.Message;
+                }
+            }
+
+            Settle(atLeast);
+            var screen = Screen();
+            return note == null ? screen : note + Environment.NewLine + screen;
+        }
+
+        string Execute(string command, string verb, string rest)
+        {
+            BuildLines();
+            var dialog = AlertDialog.Showing.LastOrDefault();
+            var external = _browser.Current;
+            if (verb == "look" || verb == "screen" || verb == "")
+            {
+                return null;
+            }
+
+            if (dialog != null && verb != "back")
+            {
+                return Answer(dialog, verb == "tap" ? rest : command);
+            }
+
+            if (external != null && verb != "back" && verb != "file")
+            {
+                return "An app outside this one is open; type back to return.";
+            }
+
+            switch (verb)
+            {
+                case "back":
+                    return Back(dialog, external);
+                case "menu":
+                    return Menu();
+                case "tap":
+                    return Tap(rest);
+                case "type":
+                    return Type(rest, false);
+                case "clear":
+                    return Type(rest, true);
+                case "done":
+                case "enter":
+                    return Done(rest);
+                case "pick":
+                    return Pick(rest);
+                case "toggle":
+                    return Toggle(rest);
+                case "file":
+                    return external == null ? "No file chooser is open." : _browser.ChooseFile(external, rest.Trim('"'));
+                default:
+                    return "Unknown command: " + command + " (type help)";
+            }
+        }
+
+        string Back(AlertDialog dialog, ExternalActivity external)
+        {
+            if (dialog != null)
+            {
+                dialog.Cancel();
+                return null;
+            }
+
+            if (external != null)
+            {
+                _browser.Close(external);
+                return null;
+            }
+
+            Unfocus();
+            var top = ActivityStack.Top;
+            if (top == null)
+            {
+                return "The app is closed.";
+            }
+
+            top.OnBackPressed();
+            return null;
+        }
+
+        string Menu()
+        {
+            for (var page = RootPage(); page != null;)
+            {
+                switch (page)
+                {
+                    case MasterDetailPage masterDetailPage:
+                        Unfocus();
+                        masterDetailPage.IsPresented = !masterDetailPage.IsPresented;
+                        return null;
+                    case FlyoutPage flyoutPage:
+                        Unfocus();
+                        flyoutPage.IsPresented = !flyoutPage.IsPresented;
+                        return null;
+                    case IPageContainer<Page> container:
+                        page = container.CurrentPage;
+                        break;
+                    default:
+                        page = null;
+                        break;
+                }
+            }
+
+            return "This page has no menu.";
+        }
+
+        string Answer(AlertDialog dialog, string answer)
+        {
+            var choices = _items.Where(i => i.Kind == ScreenItemKind.Choice).ToList();
+            var choice = Best(choices, answer, i => i.Texts);
+            if (choice == null)
+            {
+                var word = answer.Trim().ToLowerInvariant();
+                var which = word == "yes" || word == "y" || word == "ok" ? (int)Android.Content.DialogButtonType.Positive
+                    : word == "no" || word == "n" || word == "cancel" ? (int)Android.Content.DialogButtonType.Negative
+                    : 0;
+                choice = which == 0 ? null : choices.FirstOrDefault(c => c.Which == which);
+            }
+
+            if (choice == null)
+            {
+                return "Answer the alert with one of: " + string.Join(" | ", choices.Select(c => c.Texts[0]));
+            }
+
+            dialog.Click(choice.Which);
+            return null;
+        }
+
+        string Tap(string text)
+        {
+            var kinds = new[] { ScreenItemKind.Toolbar, ScreenItemKind.Tab, ScreenItemKind.Button, ScreenItemKind.Tappable, ScreenItemKind.Row };
+            var item = Best(_items.Where(i => kinds.Contains(i.Kind)), text, i => i.Texts.Concat(i.Names));
+            if (item == null)
+            {
+                var label = Best(_items.Where(i => i.Kind == ScreenItemKind.Label), text, i => i.Texts);
+                return label != null ? "\"" + label.Texts[0] + "\" is a text, nothing happens when it is tapped." : "Nothing to tap shows \"" + text + "\".";
+            }
+
+            if (!item.Enabled)
+            {
+                return "\"" + item.Texts[0] + "\" is disabled.";
+            }
+
+            Unfocus();
+            switch (item.Kind)
+            {
+                case ScreenItemKind.Toolbar:
+                    ((IMenuItemController)item.Element).Activate();
+                    break;
+                case ScreenItemKind.Tab:
+                    var tab = (Page)item.Element;
+                    ((MultiPage<Page>)tab.Parent).CurrentPage = tab;
+                    break;
+                case ScreenItemKind.Button:
+                    var button = (IButtonController)item.Element;
+                    button.SendPressed();
+                    button.SendReleased();
+                    button.SendClicked();
+                    break;
+                case ScreenItemKind.Tappable:
+                    var view = (View)item.Element;
+                    foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    {
+                        recognizer.SendTapped(view);
+                    }
+
+                    break;
+                case ScreenItemKind.Row:
+                    return TapRow(item);
+            }
+
+            return null;
+        }
+
+        static string TapRow(ScreenItem row)
+        {
+            switch (row.List)
+            {
+                case ListView listView:
+                    if (row.Group >= 0)
+                    {
+                        listView.NotifyRowTapped(row.Group, row.Index, row.Cell);
+                    }
+                    else
+                    {
+                        listView.NotifyRowTapped(row.Index, row.Cell);
+                    }
+
+                    return null;
+                case SelectableItemsView itemsView:
+                    switch (itemsView.SelectionMode)
+                    {
+                        case SelectionMode.Single:
+                            itemsView.SelectedItem = row.Item;
+                            return null;
+                        case SelectionMode.Multiple:
+                            if (itemsView.SelectedItems.Contains(row.Item))
+                            {
+                                itemsView.SelectedItems.Remove(row.Item);
+                            }
+                            else
+                            {
+                                itemsView.SelectedItems.Add(row.Item);
+                            }
+
+                            return null;
+                        default:
+                            return "The rows of this list cannot be selected.";
+                    }
+
+                case null when row.Cell != null:
+                    // A TableView row: the cell's own tap.
+                    typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(row.Cell, null);
+                    return null;
+                default:
+                    return "The rows of this list cannot be tapped.";
+            }
+        }
+
+        string Type(string rest, bool clear)
+        {
+            var (item, text) = Field(rest, new[] { ScreenItemKind.Entry, ScreenItemKind.Editor, ScreenItemKind.Search }, !clear);
+            if (item == null)
+            {
+                return text;
+            }
+
+            if (!item.Enabled)
+            {
+                return "That field is read-only.";
+            }
+
+            var input = (InputView)item.Element;
+            text = clear ? "" : text;
+            if (input.MaxLength >= 0 && text.Length > input.MaxLength)
+            {
+                text = text.Substring(0, input.MaxLength);
+            }
+
+            Focus(input);
+            input.SetValueFromRenderer(InputView.TextProperty, text);
+            _lastTyped = input;
+            return null;
+        }
+
+        string Done(string rest)
+        {
+            VisualElement target;
+            if (string.IsNullOrWhiteSpace(rest))
+            {
+                target = _focused ?? _lastTyped;
+                if (target == null)
+                {
+                    return "Type into a field first (or name it: done FIELD).";
+                }
+            }
+            else
+            {
+                var (item, error) = Field(rest, new[] { ScreenItemKind.Entry, ScreenItemKind.Editor, ScreenItemKind.Search }, false);
+                if (item == null)
+                {
+                    return error;
+                }
+
+                target = (VisualElement)item.Element;
+            }
+
+            switch (target)
+            {
+                case Entry entry:
+                    if (_focused == entry)
+                    {
+                        Unfocus();
+                    }
+
+                    ((IEntryController)entry).SendCompleted();
+                    break;
+                case Editor editor:
+                    if (_focused == editor)
+                    {
+                        Unfocus();
+                    }
+                    else
+                    {
+                        ((IEditorController)editor).SendCompleted();
+                    }
+
+                    break;
+                case SearchBar searchBar:
+                    ((ISearchBarController)searchBar).OnSearchButtonPressed();
+                    break;
+            }
+
+            return null;
+        }
+
+        string Pick(string rest)
+        {
+            var (item, value) = Field(rest, new[] { ScreenItemKind.Picker, ScreenItemKind.Date, ScreenItemKind.Time }, true);
+            if (item == null)
+            {
+                return value;
+            }
+
+            if (!item.Enabled)
+            {
+                return "That field is disabled.";
+            }
+
+            switch (item.Element)
+            {
+                case Picker picker:
+                    var index = BestIndex(picker.Items, value);
+                    if (index < 0)
+                    {
+                        return "\"" + value + "\" is not one of: " + string.Join(" | ", picker.Items);
+                    }
+
+                    Focus(picker);
+                    picker.SetValueFromRenderer(Picker.SelectedIndexProperty, index);
+                    Unfocus();
+                    return null;
+                case DatePicker datePicker:
+                    DateTime date;
+                    if (value.Equals("today", StringComparison.OrdinalIgnoreCase))
+                    {
+                        date = DateTime.Today;
+                    }
+                    else if (!DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && !DateTime.TryParse(value, out date))
+                    {
+                        return "Not a date: " + value + " (yyyy-MM-dd)";
+                    }
+
+                    Focus(datePicker);
+                    datePicker.SetValueFromRenderer(DatePicker.DateProperty, date.Date);
+                    Unfocus();
+                    return null;
+                case TimePicker timePicker:
+                    if (!TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out var time))
+                    {
+                        return "Not a time: " + value + " (HH:mm)";
+                    }
+
+                    Focus(timePicker);
+                    timePicker.SetValueFromRenderer(TimePicker.TimeProperty, time);
+                    Unfocus();
+                    return null;
+            }
+
+            return null;
+        }
+
+        string Toggle(string rest)
+        {
+            var kinds = new[] { ScreenItemKind.Switch, ScreenItemKind.CheckBox };
+            ScreenItem item;
+            if (string.IsNullOrWhiteSpace(rest) && _items.Count(i => kinds.Contains(i.Kind)) == 1)
+            {
+                item = _items.First(i => kinds.Contains(i.Kind));
+            }
+            else
+            {
+                string error;
+                (item, error) = Field(rest, kinds, false);
+                if (item == null)
+                {
+                    return error;
+                }
+            }
+
+            if (!item.Enabled)
+            {
+                return "That switch is disabled.";
+            }
+
+            Unfocus();
+            switch (item.Element)
+            {
+                case Switch toggle:
+                    toggle.SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled);
+                    break;
+                case CheckBox checkBox:
+                    checkBox.SetValueFromRenderer(CheckBox.IsCheckedProperty, !checkBox.IsChecked);
+                    break;
+            }
+
+            return null;
+        }
+
+        void Focus(VisualElement element)
+        {
+            if (_focused == element)
+            {
+                return;
+            }
+
+            Unfocus();
+            element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            _focused = element;
+        }
+
+        /// <summary>
+        /// The focused field loses focus when something else is touched, as on the device; an Editor then
+        /// completes, as Android's does.
+        /// </summary>
+        void Unfocus()
+        {
+            var focused = _focused;
+            if (focused == null)
+            {
+                return;
+            }
+
+            _focused = null;
+            focused.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            if (focused is Editor editor)
+            {
+                ((IEditorController)editor).SendCompleted();
+            }
+        }
+
+        #endregion
+
+        #region Matching
+
+        /// <summary>
+        /// Splits "FIELD VALUE" into the field (by its names; the longest run of leading words that names
+        /// one, or a quoted name) and the value.
+        /// </summary>
+        (ScreenItem, string) Field(string rest, ScreenItemKind[] kinds, bool withValue)
+        {
+            var fields = _items.Where(i => kinds.Contains(i.Kind)).ToList();
+            if (fields.Count == 0)
+            {
+                return (null, "No " + string.Join("/", kinds.Select(k => k.ToString().ToLowerInvariant())) + " on this screen.");
+            }
+
+            rest = rest.Trim();
+            if (rest.StartsWith("\""))
+            {
+                var end = rest.IndexOf('"', 1);
+                if (end > 0)
+                {
+                    var name = rest.Substring(1, end - 1);
+                    var field = Best(fields, name, i => i.Names);
+                    return field == null ? (null, "No field named \"" + name + "\".") : (field, rest.Substring(end + 1).Trim());
+                }
+            }
+
+            var words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            for (var n = words.Length; n >= 1; n--)
+            {
+                var name = string.Join(" ", words.Take(n));
+                var field = fields.FirstOrDefault(i => i.Names.Any(x => Score(x, name) == 3));
+                if (field != null)
+                {
+                    return (field, string.Join(" ", words.Skip(n)));
+                }
+            }
+
+            if (words.Length > 0)
+            {
+                var field = Best(fields, withValue ? words[0] : rest, i => i.Names);
+                if (field != null)
+                {
+                    return (field, withValue ? string.Join(" ", words.Skip(1)) : "");
+                }
+            }
+
+            return (null, "No field named \"" + (words.FirstOrDefault() ?? "") + "\". Fields: " + string.Join(", ", fields.Select(f => f.Names.FirstOrDefault() ?? "(unnamed)")));
+        }
+
+        /// <summary>
+        /// The item whose text matches best: whole text, then its start, then a part of it; among equals,
+        /// the innermost, then the first on the screen.
+        /// </summary>
+        static ScreenItem Best(IEnumerable<ScreenItem> items, string query, Func<ScreenItem, IEnumerable<string>> texts)
+        {
+            return items.Select((item, index) => new { item, index, score = texts(item).Select(t => Score(t, query)).DefaultIfEmpty(0).Max() })
+                .Where(x => x.score > 0)
+                .OrderByDescending(x => x.score)
+                .ThenByDescending(x => x.item.Depth)
+                .ThenBy(x => x.index)
+                .Select(x => x.item)
+                .FirstOrDefault();
+        }
+
+        static int BestIndex(IList<string> items, string query)
+        {
+            var best = -1;
+            var bestScore = 0;
+            for (var i = 0; i < items.Count; i++)
+            {
+                var score = Score(items[i], query);
+                if (score > bestScore)
+                {
+                    best = i;
+                    bestScore = score;
+                }
+            }
+
+            return best;
+        }
+
+        static int Score(string text, string query)
+        {
+            var a = Normalize(text);
+            var b = Normalize(query);
+            if (a.Length == 0 || b.Length == 0)
+            {
+                return 0;
+            }
+
+            if (a == b)
+            {
+                return 3;
+            }
+
+            if (a.StartsWith(b))
+            {
+                return 2;
+            }
+
+            return a.Contains(b) ? 1 : 0;
+        }
+
+        static string Normalize(string text)
+        {
+            var builder = new StringBuilder();
+            foreach (var part in (text ?? "").Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            {
+                builder.Append(builder.Length > 0 ? " " : "").Append(part);
+            }
+
+            return builder.ToString().Trim().TrimEnd(':', '*').Trim().ToLowerInvariant();
+        }
+
+        #endregion
+    }
+}
