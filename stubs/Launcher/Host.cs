@@ -13,6 +13,8 @@ using System.Text;
 using System.Threading;
 using Android.App;
 using Android.OS;
+using Environment = System.Environment;
+using Switch = Xamarin.Forms.Switch;
 using Android.Widget;
 using Xamarin.Forms;
 using XApplication = Xamarin.Forms.Application;

@@ -95,11 +95,6 @@ namespace Launcher
 
             foreach (var toolbarItem in items)
             {
-                if (toolbarItem is VisualElement hidden && !hidden.IsVisible)
-                {
-                    continue;
-                }
-
                 var text = !string.IsNullOrWhiteSpace(toolbarItem.Text) ? toolbarItem.Text : IconName(toolbarItem.IconImageSource);
                 var item = new ScreenItem { Kind = ScreenItemKind.Toolbar, Element = toolbarItem, Indent = 1, Enabled = toolbarItem.IsEnabled };
                 item.Texts.Add(text ?? "(toolbar item)");

@@ -14,6 +14,7 @@ using SQLite;
 using Evsavik.Helpers;
 using Xamarin.Forms.DataGrid;
 using Evsavik.Services.Local.AuditLocalServices;
+using AuditLocalServices = Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.ViewModel.Base;
 using Evsavik.Services.GenericAudit;
 using Evsavik;
@@ -259,7 +260,7 @@ namespace Evsavik.ViewModel.GenericAudits
         /// async void, so an exception escaping the try could not be observed by a caller; the
         /// catch logs it instead.
         /// </summary>
-        private async void SaveTextCommandHandler()
+        public async void SaveTextCommandHandler()
         {
             try
             {
@@ -272,7 +273,7 @@ namespace Evsavik.ViewModel.GenericAudits
             }
 
         }
-        private async Task ShowToaster()
+        public async Task ShowToaster()
         {
             try
             {

@@ -50,6 +50,8 @@ namespace Evsavik.Views.GenericAudits
                 var viewModel = ApplicationContext.GenericAuditViewModelViewModel;
                 if (viewModel != null)
                 {
+                    // The view model fills and opens the time period pop-up of this tab.
+                    viewModel.EditTimePeriodPopupControl = TimePeriodPopup;
                     SelectedFolder = viewModel.SelectedFolderName;
                     SelectedSectionName = viewModel.SelectedSection;
                     if (viewModel.QuestionsList != null && viewModel.QuestionsList.Count > 0)
