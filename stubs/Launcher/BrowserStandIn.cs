@@ -143,7 +143,8 @@ namespace Launcher
         void OpenInApp(ExternalActivity external, string address)
         {
             _pages[external] = "(handed " + address + " to the app)";
-            _message("browser: opened " + address);
+            var query = address.IndexOf('?');
+            _message("browser: back to the app at " + (query < 0 ? address : address.Substring(0, query)));
             ActivityStack.Start(new Intent(Intent.ActionView, Android.Net.Uri.Parse(address)), null, null);
         }
     }

@@ -15,6 +15,7 @@ using Android.App;
 using Android.OS;
 using Environment = System.Environment;
 using Switch = Xamarin.Forms.Switch;
+using Activity = Android.App.Activity;
 using Android.Widget;
 using Xamarin.Forms;
 using XApplication = Xamarin.Forms.Application;
@@ -31,10 +32,10 @@ namespace Launcher
 
         static readonly TimeSpan InvokeTimeout = TimeSpan.FromSeconds(60);
 
+        static readonly object _mainLock = new object();
+        static Thread _mainThread;
+        static volatile Host _current;
         readonly List<string> _messages = new List<string>();
-        readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
-        Thread _mainThread;
-        volatile bool _stopping;
         bool _stopped;
         BrowserStandIn _browser;
         List<ScreenItem> _items = new List<ScreenItem>();
@@ -54,6 +55,11 @@ namespace Launcher
         /// <summary>The longest wait while a busy indicator runs and nothing else is pending.</summary>
         public TimeSpan BusyWait { get; set; } = TimeSpan.FromSeconds(10);
 
+        /// <summary>
+        /// The longest wait for timers that the command started (a Task.Delay before the next page ...).
+        /// </summary>
+        public TimeSpan TimerWait { get; set; } = TimeSpan.FromSeconds(3);
+
         public string DataDirectory { get; private set; }
 
         public string Server { get; private set; }
@@ -64,22 +70,49 @@ namespace Launcher
         #region Start and stop
 
         /// <summary>
-        /// Starts the app: dataDir becomes the app's private folder (HOME, Environment.SpecialFolder.Personal,
-        /// where the SQLite file and Application.Properties live), server (when given) the address of every
-        /// fixed host of the app. head is the assembly of the Android head (Evsavik.Droid by default).
+        /// Starts the app: dataDir becomes the app's private folder (HOME, with Environment.SpecialFolder.Personal
+        /// in dataDir/Documents, where the SQLite file lives; Application.Properties are kept in dataDir), server
+        /// (when given) the address of every fixed host of the app. head is the assembly of the Android head
+        /// (Evsavik.Droid by default). One app runs at a time in a process; Stop it before starting another.
         /// </summary>
         public static Host Start(string dataDir, string server, Assembly head = null)
         {
+            if (_current != null)
+            {
+                throw new InvalidOperationException("An app is running in this process already; Stop it first.");
+            }
+
             dataDir = Path.GetFullPath(string.IsNullOrWhiteSpace(dataDir) ? "data" : dataDir);
             Directory.CreateDirectory(dataDir);
+
+            // The app's private folder is its home. .NET on Linux reads Environment.SpecialFolder.Personal
+            // (where SqLiteAndroid keeps the database) from the XDG user dirs: $HOME/Documents, and "" when
+            // that folder is missing; so it is made, and no XDG config from outside the folder is read.
+            Directory.CreateDirectory(Path.Combine(dataDir, "Documents"));
             Environment.SetEnvironmentVariable("HOME", dataDir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             Android.App.Application.DataDirectory = dataDir;
 
             server = NormalizeServer(server);
             Evsavik.Common.AppConstants.ServerOverride = server;
 
+            head = head ?? Assembly.Load("Evsavik.Droid");
+            if (!head.GetTypes().Any(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true))
+            {
+                throw new InvalidOperationException(head.GetName().Name + " has no activity marked [Activity(MainLauncher = true)].");
+            }
+
             var host = new Host { DataDirectory = dataDir, Server = server };
-            host.Run(head ?? Assembly.Load("Evsavik.Droid"));
+            try
+            {
+                host.Run(head);
+            }
+            catch
+            {
+                host.Stop();
+                throw;
+            }
+
             return host;
         }
 
@@ -101,35 +134,50 @@ namespace Launcher
             Toast.Shown += OnToast;
             ActivityStack.ExternalActivityStarted += OnExternalActivityStarted;
 
-            _mainThread = new Thread(MainLoop) { Name = "main", IsBackground = true };
-            _mainThread.Start();
-            _ready.Wait();
+            _current = this;
+            StartMainThread();
 
+            var timers = Timer.ActiveCount;
             Invoke(() => ActivityStack.LaunchMain(head));
-            Settle();
+            Settle(timers);
         }
 
         /// <summary>
-        /// The app's main thread: runs what is posted to the main looper. What the app throws there is
-        /// printed and the app goes on (on a device it would close).
+        /// The process's main thread, started once (as the app's process keeps its main thread when an
+        /// activity closes): runs what is posted to the main looper. What the app throws there is printed
+        /// and the app goes on (on a device it would close).
         /// </summary>
-        void MainLoop()
+        static void StartMainThread()
         {
-            Looper.MainLooper.Prepare();
-            _ready.Set();
-            while (!_stopping)
+            lock (_mainLock)
             {
-                try
+                if (_mainThread != null)
                 {
-                    Looper.MainLooper.RunPending();
-                }
-                catch (Exception ex)
-                {
-                    AddMessage("!! the app threw on the main thread: " + ex.GetType().Name + ": " + ex.Message);
-                    Console.Error.WriteLine(ex);
+                    return;
                 }
 
-                Thread.Sleep(2);
+                var ready = new ManualResetEventSlim();
+                _mainThread = new Thread(() =>
+                {
+                    Looper.MainLooper.Prepare();
+                    ready.Set();
+                    while (true)
+                    {
+                        try
+                        {
+                            Looper.MainLooper.RunPending();
+                        }
+                        catch (Exception ex)
+                        {
+                            _current?.AddMessage("!! the app threw on the main thread: " + ex.GetType().Name + ": " + ex.Message);
+                            Console.Error.WriteLine(ex);
+                        }
+
+                        Thread.Sleep(2);
+                    }
+                }) { Name = "main", IsBackground = true };
+                _mainThread.Start();
+                ready.Wait();
             }
         }
 
@@ -172,8 +220,11 @@ namespace Launcher
             }
 
             _stopped = true;
-            _stopping = true;
-            _mainThread.Join(TimeSpan.FromSeconds(5));
+            if (_current == this)
+            {
+                _current = null;
+            }
+
             Toast.Shown -= OnToast;
             ActivityStack.ExternalActivityStarted -= OnExternalActivityStarted;
         }
@@ -192,7 +243,7 @@ namespace Launcher
         /// </summary>
         public T Invoke<T>(Func<T> func)
         {
-            if (Looper.MainLooper.IsCurrentThread || _stopped)
+            if (Looper.MainLooper.IsCurrentThread)
             {
                 return func();
             }
@@ -239,9 +290,11 @@ namespace Launcher
 
         /// <summary>
         /// Waits until the app has settled: the main-thread queue has run, no HTTP request is open, no work
-        /// waits in the thread pool, and the screen has not changed for QuietTime (bounded by MaxWait).
+        /// waits in the thread pool, the timers started since timersBefore (System.Threading.Timer.ActiveCount
+        /// then) have run (for up to TimerWait), and the screen has not changed for QuietTime (all bounded by
+        /// MaxWait).
         /// </summary>
-        public void Settle(TimeSpan? atLeast = null)
+        public void Settle(long timersBefore = long.MaxValue, TimeSpan? atLeast = null)
         {
             var watch = Stopwatch.StartNew();
             string last = null;
@@ -269,6 +322,7 @@ namespace Launcher
                 var quiet = watch.Elapsed - lastChange >= QuietTime
                     && HttpWatch.Instance.InFlight == 0
                     && ThreadPool.PendingWorkItemCount == 0
+                    && (Timer.ActiveCount <= timersBefore || watch.Elapsed >= TimerWait)
                     && (atLeast == null || watch.Elapsed >= atLeast.Value);
                 var busy = lines.Any(l => l.Trim() == "(busy)") && watch.Elapsed < BusyWait;
                 if (quiet && !busy)
@@ -400,6 +454,7 @@ namespace Launcher
   tap TEXT            tap a button, a tappable text or icon, a list row, a toolbar item or a tab
   type FIELD TEXT     type into an entry/editor/search box (FIELD: placeholder, x:Name or the label
                       before it; quote it when it has spaces: type ""User name"" anna)
+                      TEXT#N / FIELD#N: the Nth of several that show the same text (rows)
   clear FIELD         empty a field
   done [FIELD]        press Enter/Done in a field (the last one typed into by default)
   pick FIELD ITEM     choose in a picker (ITEM: its text), or set a date (yyyy-MM-dd) / time (HH:mm)
@@ -439,6 +494,7 @@ When an alert is open, type one of its choices (or yes / no).";
                 return Help;
             }
 
+            var timers = Timer.ActiveCount;
             if (verb == "wait")
             {
                 atLeast = TimeSpan.FromSeconds(double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? seconds : 1);
@@ -455,7 +511,7 @@ When an alert is open, type one of its choices (or yes / no).";
                 }
             }
 
-            Settle(atLeast);
+            Settle(timers, atLeast);
             var screen = Screen();
             return note == null ? screen : note + Environment.NewLine + screen;
         }
@@ -567,7 +623,8 @@ When an alert is open, type one of its choices (or yes / no).";
                 var which = word == "yes" || word == "y" || word == "ok" ? (int)Android.Content.DialogButtonType.Positive
                     : word == "no" || word == "n" || word == "cancel" ? (int)Android.Content.DialogButtonType.Negative
                     : 0;
-                choice = which == 0 ? null : choices.FirstOrDefault(c => c.Which == which);
+                var buttons = choices.Where(c => c.Which < 0).ToList();
+                choice = which == 0 ? null : buttons.FirstOrDefault(c => c.Which == which) ?? (buttons.Count == 1 ? buttons[0] : null);
             }
 
             if (choice == null)
@@ -904,7 +961,8 @@ When an alert is open, type one of its choices (or yes / no).";
             for (var n = words.Length; n >= 1; n--)
             {
                 var name = string.Join(" ", words.Take(n));
-                var field = fields.FirstOrDefault(i => i.Names.Any(x => Score(x, name) == 3));
+                var nth = Nth(ref name);
+                var field = fields.Where(i => i.Names.Any(x => Score(x, name) == 3)).Skip(nth - 1).FirstOrDefault();
                 if (field != null)
                 {
                     return (field, string.Join(" ", words.Skip(n)));
@@ -929,13 +987,36 @@ When an alert is open, type one of its choices (or yes / no).";
         /// </summary>
         static ScreenItem Best(IEnumerable<ScreenItem> items, string query, Func<ScreenItem, IEnumerable<string>> texts)
         {
-            return items.Select((item, index) => new { item, index, score = texts(item).Select(t => Score(t, query)).DefaultIfEmpty(0).Max() })
+            var nth = Nth(ref query);
+            var ranked = items.Select((item, index) => new { item, index, score = texts(item).Select(t => Score(t, query)).DefaultIfEmpty(0).Max() })
                 .Where(x => x.score > 0)
                 .OrderByDescending(x => x.score)
                 .ThenByDescending(x => x.item.Depth)
                 .ThenBy(x => x.index)
-                .Select(x => x.item)
-                .FirstOrDefault();
+                .ToList();
+            if (ranked.Count == 0)
+            {
+                return null;
+            }
+
+            // TEXT#N: the Nth of the best matches, in screen order (rows that show the same text).
+            var best = ranked.Where(x => x.score == ranked[0].score && x.item.Depth == ranked[0].item.Depth).ToList();
+            return nth <= best.Count ? best[nth - 1].item : null;
+        }
+
+        /// <summary>
+        /// Takes a trailing "#N" off the query and returns N (1 without one).
+        /// </summary>
+        static int Nth(ref string query)
+        {
+            var hash = query.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(query.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out var n) && n >= 1)
+            {
+                query = query.Substring(0, hash);
+                return n;
+            }
+
+            return 1;
         }
 
         static int BestIndex(IList<string> items, string query)

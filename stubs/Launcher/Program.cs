@@ -44,7 +44,18 @@ namespace Launcher
             Console.WriteLine(string.IsNullOrWhiteSpace(server) ? "server: the app's own addresses (no --server given)" : "server: " + server);
             Console.WriteLine("type help for the commands");
 
-            var host = Host.Start(data, server);
+            Host host;
+            try
+            {
+                host = Host.Start(data, server);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("The app did not start: " + ex.Message);
+                Console.Error.WriteLine(ex);
+                return 1;
+            }
+
             Console.WriteLine(host.Screen());
             var echo = Console.IsInputRedirected;
             while (!host.IsClosed)

@@ -49,7 +49,7 @@ namespace Launcher
                 case MasterDetailPage masterDetailPage:
                     if (masterDetailPage.IsPresented && masterDetailPage.Master != null)
                     {
-                        AddText("== Menu ==  (type menu again to close it)");
+                        AddText("(the menu is open; type menu again to close it)");
                         ReadPage(masterDetailPage.Master, new List<ToolbarItem>(), null);
                         return;
                     }
@@ -59,7 +59,7 @@ namespace Launcher
                 case FlyoutPage flyoutPage:
                     if (flyoutPage.IsPresented && flyoutPage.Flyout != null)
                     {
-                        AddText("== Menu ==  (type menu again to close it)");
+                        AddText("(the menu is open; type menu again to close it)");
                         ReadPage(flyoutPage.Flyout, new List<ToolbarItem>(), null);
                         return;
                     }
@@ -339,7 +339,7 @@ namespace Launcher
                 _lastLabel = null;
             }
 
-            line.Append(": ").Append(value ?? "");
+            line.Append(": ").Append((value ?? "").Replace("\r\n", "\n").Replace("\n", " / "));
             if (!item.Enabled)
             {
                 line.Append("  (read-only)");
@@ -673,7 +673,7 @@ namespace Launcher
             }
 
             var pad = Pad(item.Indent);
-            var texts = string.Join(" | ", item.Texts.Where(t => !string.IsNullOrWhiteSpace(t)));
+            var texts = string.Join(" | ", item.Texts.Where(t => !string.IsNullOrWhiteSpace(t))).Replace("\r\n", "\n").Replace("\n", "\n" + pad + "  ");
             var disabled = item.Enabled ? "" : "  (disabled)";
             switch (item.Kind)
             {

@@ -525,7 +525,7 @@ namespace Evsavik.Helpers
         /// Splits on single spaces after upper-casing, and a null input throws. The loop restarts
         /// at index 0, so "the bbc news" gives "the BBC News".
         /// </summary>
-        public static string ConvertStringToSentanceCase(string s)
+        public static string ConvertStringToSentanceCase(this string s)
         {
             string[] source = s.ToUpper().Split(' ');
             string[] articles = { "ON", "IN", "AT", "OFF", "WITH", "TO", "AS", "BY", "THE", "A", "OTHER", "ANOTHER", "AND", "BUT", "ALSO", "ELSE", "FOR", "IF" };

@@ -17,10 +17,10 @@ namespace Evsavik.Helpers
 #endif
         }
 
-        public static void Enter([CallerMemberName] string methodName = null, string fileName = null)
+        public static void Enter([CallerMemberName] string methodName = null, string pageName = null)
         {
 #if DEBUG
-            Info("Enter method: " + methodName + (fileName != null ? " in file " + fileName : string.Empty));
+            Info("Enter method: " + methodName + (pageName != null ? " in file " + pageName : string.Empty));
 #endif
         }
 
@@ -48,10 +48,10 @@ namespace Evsavik.Helpers
 
         }
 
-        public static void Exit([CallerMemberName] string methodName = null, string fileName = null)
+        public static void Exit([CallerMemberName] string methodName = null, string pageName = null)
         {
 #if DEBUG
-            Info("Exit method: " + methodName + (fileName != null ? " in file " + fileName : string.Empty));
+            Info("Exit method: " + methodName + (pageName != null ? " in file " + pageName : string.Empty));
 #endif
         }
 

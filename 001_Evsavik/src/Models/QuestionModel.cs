@@ -25,6 +25,11 @@ namespace Evsavik.Models
         public string AuditInstanceGuid { get; set; }
         public int? ParentId { get; set; }
         public string ParentQuestionInstanceGuid { get; set; }
+        /// <summary>
+        /// When the question was created; sub-questions without a server id are shown in this
+        /// order.
+        /// </summary>
+        public DateTime Date { get; set; }
         public int SectionId { get; set; }
         public int QuestionTypeId { get; set; }
         public string AnswerType { get; set; }

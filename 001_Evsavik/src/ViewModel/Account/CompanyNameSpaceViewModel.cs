@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Evsavik.Controls;
 using Evsavik.Helpers;
 using Evsavik.Services.Account;
 using Evsavik.ViewModel.Base;

@@ -7,7 +7,7 @@ using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.Services;
 using Evsavik.Services.GenericAudit;
-using Evsavik.Services.Local;
+using AuditLocalServices = Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.Services.Local.AuditLocalServices;
 using Newtonsoft.Json;
 using System;

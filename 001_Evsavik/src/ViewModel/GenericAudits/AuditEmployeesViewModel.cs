@@ -82,7 +82,7 @@ namespace Evsavik.ViewModel.GenericAudits
 		{
 			try
 			{
-				LoggingManager.Enter("AuditEmployeesViewModel-Constructor", className: "AuditEmployeesViewModel");
+				LoggingManager.Enter("AuditEmployeesViewModel-Constructor", "AuditEmployeesViewModel");
 
 				_navigation = navigation;
 				_auditInstanceModel = auditInstance;
@@ -94,7 +94,7 @@ namespace Evsavik.ViewModel.GenericAudits
 
 				AddNewEmployeeCommand = new AsyncRelayCommand(AddNewEmployeeCommandHandler);
 
-				LoggingManager.Exit("AuditEmployeesViewModel-Constructor", className: "AuditEmployeesViewModel");
+				LoggingManager.Exit("AuditEmployeesViewModel-Constructor", "AuditEmployeesViewModel");
 			}
 			catch (Exception exception)
 			{
@@ -172,7 +172,7 @@ namespace Evsavik.ViewModel.GenericAudits
 		{
 			try
 			{
-				LoggingManager.Enter("AuditEmployeesViewModel-InitializeData", className: "AuditEmployeesViewModel");
+				LoggingManager.Enter("AuditEmployeesViewModel-InitializeData", "AuditEmployeesViewModel");
 
 				BusyCounter = 1;
 				Task<SoftLabelsDto> configuredSoftLabels = LoadConfiguredSoftLabels();
@@ -204,7 +204,7 @@ namespace Evsavik.ViewModel.GenericAudits
 
 				BusyCounter = 0;
 
-				LoggingManager.Exit("AuditEmployeesViewModel-InitializeData", className: "AuditEmployeesViewModel");
+				LoggingManager.Exit("AuditEmployeesViewModel-InitializeData", "AuditEmployeesViewModel");
 			}
 			catch (Exception exception)
 			{
@@ -223,7 +223,7 @@ namespace Evsavik.ViewModel.GenericAudits
 		{
 			try
 			{
-				LoggingManager.Enter("AssignEmployeeToAudit", className: "AuditEmployeesViewModel");
+				LoggingManager.Enter("AssignEmployeeToAudit", "AuditEmployeesViewModel");
 
 				if (SelectedEmployee != null)
 				{
@@ -312,7 +312,7 @@ namespace Evsavik.ViewModel.GenericAudits
 					await saveEmployeeToAuditTask;
 				}
 
-				LoggingManager.Exit("AssignEmployeeToAudit", className: "AuditEmployeesViewModel");
+				LoggingManager.Exit("AssignEmployeeToAudit", "AuditEmployeesViewModel");
 			}
 			catch (Exception exception)
 			{
@@ -410,11 +410,11 @@ namespace Evsavik.ViewModel.GenericAudits
 					await Helper.ShowToasterNotification("Information", "You don't have permissions");
 					return;
 				}
-				LoggingManager.Enter("AddNewEmployeeCommandHandler", className: "AuditEmployeesViewModel");
+				LoggingManager.Enter("AddNewEmployeeCommandHandler", "AuditEmployeesViewModel");
 				BusyCounter = 0;
 				await Helper.NavigateToAsync(new AddNewEmployeeView(_auditInstanceModel, _genericAuditsModel, ApplicationContext.CurrentHomeId), _navigation);
 
-				LoggingManager.Exit("AddNewEmployeeCommandHandler", className: "AuditEmployeesViewModel");
+				LoggingManager.Exit("AddNewEmployeeCommandHandler", "AuditEmployeesViewModel");
 			}
 			catch (Exception exception)
 			{

@@ -260,7 +260,7 @@ namespace Evsavik.ViewModel.GenericAudits
         /// async void, so an exception escaping the try could not be observed by a caller; the
         /// catch logs it instead.
         /// </summary>
-        public async void SaveTextCommandHandler()
+        private async void SaveTextCommandHandler()
         {
             try
             {

@@ -48,6 +48,27 @@ namespace Evsavik.ViewModel.GenericAudits
             }
         }
 
+        /// <summary>
+        /// Called by the answer controls after an answer text or a note is saved; a non-blank
+        /// text shows the saved notice.
+        /// </summary>
+        public async void SaveTextCommandHandler(string questionComment)
+        {
+            try
+            {
+                LoggingManager.Enter(nameof(SaveTextCommandHandler), _currentPage);
+                if (!string.IsNullOrWhiteSpace(questionComment))
+                {
+                    await ShowToaster();
+                }
+                LoggingManager.Exit(nameof(SaveTextCommandHandler), _currentPage);
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+            }
+        }
+
         #endregion
 
         #region Actions
@@ -95,6 +116,57 @@ namespace Evsavik.ViewModel.GenericAudits
                 CreateActionButtonEnable = true
             };
             return Task.FromResult(pendingQuestionModel);
+        }
+
+        /// <summary>
+        /// Maps a section whose score still awaits a decision on its action; the row shows the
+        /// section's name and any action the section suggests.
+        /// </summary>
+        private Task<GenericQuestionModel> ConvertPendingQuestionDtoToModelAsync(SectionDto pendingSectionDto)
+        {
+            var isActionSuggested = pendingSectionDto.SuggestedAction != null;
+            var pendingSectionModel = new GenericQuestionModel()
+            {
+                SectionId = pendingSectionDto.Id,
+                Question = pendingSectionDto.Name ?? pendingSectionDto.Description,
+                QuestionHeading = pendingSectionDto.Description,
+                AuditInstanceId = pendingSectionDto.AuditInstanceId.GetValueOrDefault(),
+                AuditInstanceGild = pendingSectionDto.AuditInstanceGuid,
+                ActionOptionsVisibility = !isActionSuggested,
+                ActionAnswersStackVisibility = false,
+                EditActionBtnVisibility = IsEditEnable,
+                IsActionRecommended = Convert.ToBoolean(pendingSectionDto.ActionRecommended),
+                IsActionSuggested = isActionSuggested,
+                SuggestedActionTitle = pendingSectionDto.SuggestedAction?.Title,
+                SuggestedActoionDescription = pendingSectionDto.SuggestedAction?.Description,
+                SuggestedActionTitleVisibility = !string.IsNullOrWhiteSpace(pendingSectionDto.SuggestedAction?.Title),
+                SuggestedActionDescriptionVisibility = !string.IsNullOrWhiteSpace(pendingSectionDto.SuggestedAction?.Description),
+                CreateActionButtonEnable = true
+            };
+            return Task.FromResult(pendingSectionModel);
+        }
+
+        /// <summary>
+        /// Maps a section that already has an action or a reason for needing none (its comment).
+        /// </summary>
+        private GenericQuestionModel ConvertActionQuestionDtoToModel(SectionDto actionSectionDto)
+        {
+            var actionSectionModel = new GenericQuestionModel()
+            {
+                SectionId = actionSectionDto.Id,
+                Question = actionSectionDto.Name ?? actionSectionDto.Description,
+                QuestionHeading = actionSectionDto.Description,
+                AuditInstanceId = actionSectionDto.AuditInstanceId.GetValueOrDefault(),
+                AuditInstanceGild = actionSectionDto.AuditInstanceGuid,
+                ActionId = actionSectionDto.ActionId.GetValueOrDefault(),
+                ActionOptionsVisibility = false,
+                ActionAnswersStackVisibility = true,
+                ActionRequiredDetailsVisibility = string.IsNullOrWhiteSpace(actionSectionDto.Comment),
+                ActionNotRequiredDetailsVisibility = !string.IsNullOrWhiteSpace(actionSectionDto.Comment),
+                Comment = actionSectionDto.Comment,
+                EditActionBtnVisibility = IsEditEnable
+            };
+            return actionSectionModel;
         }
 
         /// <summary>
@@ -448,7 +520,7 @@ namespace Evsavik.ViewModel.GenericAudits
         /// <summary>
         /// Closes the time period pop-up without saving.
         /// </summary>
-        private void CancelTimePeriodCommandHandler()
+        public void CancelTimePeriodCommandHandler()
         {
             try
             {

@@ -21,20 +21,6 @@ namespace Evsavik.ViewModel.GenericAudits
     /// </summary>
     public partial class GenericAuditViewModel : ViewModelBase
     {
-        private int _auditInstanceId;
-        private AuditInstanceModel _auditInstance;
-        private AuditInstanceDetailsModel _instanceDetails;
-        private string _currentPage;
-        public string AuditSubmittedDate { get; set; }
-        public string HomeName { get; set; }
-        public string CreatedDate { get; set; }
-        public string Title { get; set; }
-        public string SubmittedDate { get; set; }
-        public List<QuestionModel> QuestionsList { get; set; }
-        public ObservableCollection<QuestionModel> Questions { get; set; }
-        public bool IsEditEnable { get; set; }
-        public bool ReopenAuditVisibility { get; set; }
-        public List<QuestionModel> SubQuestions { get; set; }
 
         /// <summary>
         /// Builds QuestionsList from the locally stored audit. Any exception is logged and

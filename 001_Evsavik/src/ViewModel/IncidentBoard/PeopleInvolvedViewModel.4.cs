@@ -83,44 +83,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             }
         }
 
-        /// <summary>
-        /// Closing only hides the popup. Ticks made in it stay on the items, but the summary label
-        /// and the saved data are not updated.
-        /// </summary>
-        private async void CloseVictimVisitorsPopUpCommandHandler()
-        {
-            VictimVisitorsListVisibility = false;
-        }
-
-        /// <summary>
-        /// Ticks every victim employee. Nothing is saved until Done is pressed.
-        /// </summary>
-        private async void SelectAllVictimEmployeesCommandHandler()
-        {
-            if (VictimEmployees != null && VictimEmployees.Count > 0)
-            {
-                VictimEmployees.ForEach(item =>
-                {
-                    item.IsSelected = true;
-                });
-            }
-        }
-
-        /// <summary>
-        /// Clears every tick on the list. Pressing Done afterwards shows "Select" and sends
-        /// nothing.
-        /// </summary>
-        private async void ClearAllVictimEmployeesCommandHandler()
-        {
-            if (VictimEmployees != null && VictimEmployees.Count > 0)
-            {
-                VictimEmployees.ForEach(item =>
-                {
-                    item.IsSelected = false;
-                });
-            }
-        }
-
         private async void VictimEmployeesDoneCommandHandler()
         {
             try
@@ -168,37 +130,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
-            }
-        }
-
-        private async void CloseVictimEmployeesPopUpCommandHandler()
-        {
-            VictimEmployeesListVisibility = false;
-        }
-
-        private async void SelectAllWitnessServiceUsersCommandHandler()
-        {
-            if (WitnessServiceUsers != null && WitnessServiceUsers.Count > 0)
-            {
-                WitnessServiceUsers.ForEach(item =>
-                {
-                    item.IsSelected = true;
-                });
-            }
-        }
-
-        /// <summary>
-        /// Clears every service user tick, in the same way as the Clear All handlers for the other
-        /// lists.
-        /// </summary>
-        private async void CancelSelectionWitnessServiceUsersCommandHandler()
-        {
-            if (WitnessServiceUsers != null && WitnessServiceUsers.Count > 0)
-            {
-                WitnessServiceUsers.ForEach(item =>
-                {
-                    item.IsSelected = false;
-                });
             }
         }
 
@@ -255,33 +186,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             }
         }
 
-        private async void CloseWitnessServiceUsersPopUpCommandHandler()
-        {
-            WitnessServiceUsersListVisibiliy = false;
-        }
-
-        private async void SelectAllWitnessFamilyFriendsCommandHandler()
-        {
-            if (WitnessFamilyfriends != null && WitnessFamilyfriends.Count > 0)
-            {
-                WitnessFamilyfriends.ForEach(item =>
-                {
-                    item.IsSelected = true;
-                });
-            }
-        }
-
-        private async void ClearAllWitnessFamilyFriendsCommandHandler()
-        {
-            if (WitnessFamilyfriends != null && WitnessFamilyfriends.Count > 0)
-            {
-                WitnessFamilyfriends.ForEach(item =>
-                {
-                    item.IsSelected = false;
-                });
-            }
-        }
-
         private async void WitnessFamilyFriendsDoneCommandHandler()
         {
             try
@@ -330,33 +234,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
-            }
-        }
-
-        private async void CloseWitnessFamilyFriendsPopUpCommandHandler()
-        {
-            WitnessFamilyFriendsListVisibility = false;
-        }
-
-        private async void SelectAllWitnessOtherProfessionalsCommandHandler()
-        {
-            if (WitnessOtherProfessionals != null && WitnessOtherProfessionals.Count > 0)
-            {
-                WitnessOtherProfessionals.ForEach(item =>
-                {
-                    item.IsSelected = true;
-                });
-            }
-        }
-
-        private async void ClearAllWitnessOtherProfessionalsCommandHandler()
-        {
-            if (WitnessOtherProfessionals != null && WitnessOtherProfessionals.Count > 0)
-            {
-                WitnessOtherProfessionals.ForEach(item =>
-                {
-                    item.IsSelected = false;
-                });
             }
         }
 
@@ -418,28 +295,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             WitnessOtherProfessionalListVisibility = false;
         }
 
-        private async void SelectAllWitnessVisitorsCommandHandler()
-        {
-            if (WitnessVisitors != null && WitnessVisitors.Count > 0)
-            {
-                WitnessVisitors.ForEach(item =>
-                {
-                    item.IsSelected = true;
-                });
-            }
-        }
-
-        private async void ClearAllWitnessVisitorsCommandHandler()
-        {
-            if (WitnessVisitors != null && WitnessVisitors.Count > 0)
-            {
-                WitnessVisitors.ForEach(item =>
-                {
-                    item.IsSelected = false;
-                });
-            }
-        }
-
         private async void WitnessVisitorsDoneCommandHandler()
         {
             try
@@ -487,33 +342,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
-            }
-        }
-
-        private async void CloseWitnessVisitorsPopUpCommandHandler()
-        {
-            WitnessVisitorsListVisibility = false;
-        }
-
-        private async void SelectAllWitnessEmployeesCommandHandler()
-        {
-            if (WitnessEmployees != null && WitnessEmployees.Count > 0)
-            {
-                WitnessEmployees.ForEach(item =>
-                {
-                    item.IsSelected = true;
-                });
-            }
-        }
-
-        private async void ClearAllWitnessEmployeesCommandHandler()
-        {
-            if (WitnessEmployees != null && WitnessEmployees.Count > 0)
-            {
-                WitnessEmployees.ForEach(item =>
-                {
-                    item.IsSelected = false;
-                });
             }
         }
 
@@ -567,10 +395,6 @@ namespace Evsavik.ViewModel.IncidentBoard
             }
         }
 
-        private async void CloseWitnessEmployeesPopUpCommandHandler()
-        {
-            WitnessEmployeesListVisibility = false;
-        }
         /// <summary>
         /// Sends one group's selected people to the server, then stores them locally. typeOfPeople
         /// and peopleInvolvedType are passed through unchanged. The handlers in this file use

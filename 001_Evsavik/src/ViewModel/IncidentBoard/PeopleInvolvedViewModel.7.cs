@@ -9,21 +9,10 @@ using Evsavik.Services;
 using Evsavik.Helpers;
 using Evsavik.Models.IncidentBoard;
 using SimpleInjector;
-using Evsavik.Services.ClaimantSearch;
 using Plugin.Media;
 using System.Net.Http;
-using Evsavik.ViewModel.CommonFunctions;
 using MvvmHelpers;
-using Evsavik.View.IncidentBoard;
-using Evsavik.Services.CommonFunctions;
-using Evsavik.Resources;
-using Evsavik.Services.MasterSearch;
-using Evsavik.Services.IncidentBoard;
-using Evsavik.Services.masterfilter;
-using Evsavik.View.Incidentboard;
-using Evsavik.View.AccidentBook;
 using Xamarin.Forms.DataGrid;
-using Evsavik.ViewModel.VideoStatement;
 
 namespace Evsavik.ViewModel.IncidentBoard
 {
@@ -264,21 +253,5 @@ namespace Evsavik.ViewModel.IncidentBoard
             }
         }
         #endregion
-        private async void WitnessOtherProfessionalsDoneCommandHandler(object commandParameter)
-        {
-            try
-            {
-                LoggingManager.Enter("WitnessOtherProfessionalsDoneCommandHandler", "PeopleInvolvedViewModel");
-                // Acts as the close action for the other professionals pop-up: it only hides the
-                // list and leaves the selections in place, so the chosen witnesses carry forward.
-                WitnessOtherProfessionalListVisibility = false;
-                LoggingManager.Exit("WitnessOtherProfessionalsDoneCommandHandler", "PeopleInvolvedViewModel");
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-
-        }
     }
 }

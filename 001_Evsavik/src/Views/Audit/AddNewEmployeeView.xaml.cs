@@ -25,7 +25,7 @@ namespace Evsavik.Views.Audit
         /// Code-behind for the add-employee form; the two date pickers write their values into the
         /// view model as dd/MM/yyyy strings.
         /// </summary>
-        public AddNewEmployeeView(AuditInstanceModel auditInstance, GenericAuditsModel genericAuditsModel, int homeId, bool residentButtonVisibilty)
+        public AddNewEmployeeView(AuditInstanceModel auditInstance, GenericAuditsModel genericAuditsModel, int homeId, bool residentButtonVisibilty = false)
         {
             try
             {

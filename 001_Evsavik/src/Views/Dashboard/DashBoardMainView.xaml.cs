@@ -17,6 +17,7 @@ using Evsavik.Views.GenericAuditsDashboard;
 using Evsavik.Views.IncidentBoard;
 using System;
 using System.Linq;
+using Environment = System.Environment;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

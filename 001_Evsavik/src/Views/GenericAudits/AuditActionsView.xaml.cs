@@ -12,9 +12,11 @@ using Evsavik.Services;
 using Evsavik.Services.GenericAudit;
 using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.ViewModel.GenericAudits;
+using Evsavik.Views.Audit;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Evsavik.Views.GenericAudits

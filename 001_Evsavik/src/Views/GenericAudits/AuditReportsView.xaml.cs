@@ -2,6 +2,7 @@ using Evsavik.Dal;
 using Evsavik.Helpers;
 using Evsavik.Models;
 using Evsavik.ViewModel.GenericAudits;
+using Evsavik.Views.Audit;
 using System;
 using Xamarin.Forms;
 

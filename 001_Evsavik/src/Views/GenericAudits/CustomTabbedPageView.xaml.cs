@@ -25,7 +25,7 @@ namespace Evsavik.Views.GenericAudits
         public AuditSummaryView AuditSummaryView { get; set; }
         public AuditReportsView AuditReportsView { get; set; }
 
-        public CustomTabbedPageView(string title, AuditInstanceModel auditInstance, GenericAuditsModel genericAuditsModel, int homeId, bool residentButtonVisibility)
+        public CustomTabbedPageView(string title, AuditInstanceModel auditInstance, GenericAuditsModel genericAuditsModel, int homeId, bool residentButtonVisibility = false)
         {
             InitializeComponent();
 

@@ -7,6 +7,7 @@ namespace Evsavik.Dal.Entities.HomeVisit
     {
         [PrimaryKey]
         public string Guid { get; set; }
+        public string Action { get; set; }
         public string ActionDescription { get; set; }
         public string ActionIdView { get; set; }
         public string ActionTipComment { get; set; }
