@@ -25,7 +25,7 @@ for name in ['Drawable', 'Id', 'Layout', 'Style']:
         if i:
             out.append('')
         out.append('            // aapt resource value: 0x%X' % ((base << 16) + i))
-        out.append('            public const int %s = %d;' % (n, (base << 16) + i))
+        out.append('            public const int %s%s = %d;' % ('@' if n in ('checked', 'unchecked') else '', n, (base << 16) + i))
     out += ['        }']
 out += ['    }', '}', '', '#pragma warning restore 1591', '']
 open(os.path.join(res, 'Resource.designer.cs'), 'w').write('\n'.join(out))
