@@ -18,8 +18,9 @@ namespace Evsavik.Tests
             Assert.True(File.Exists(Path.Combine(Device.DataFolder, "Documents", "AccMobileApp00098")));
             Assert.NotNull(LocalDatabaseService.Instance.VillageTable);
 
-            await LocalDatabaseService.Instance.InsertAsync(new HomeListItemEntity { HomeGuid = "h-7", Id = 7, Name = "Oak House", UserId = 1 });
-            var homes = await LocalDatabaseService.Instance.VillageTable.Where(x => x.UserId == 1).ToListAsync();
+            string homeGuid = System.Guid.NewGuid().ToString();
+            await LocalDatabaseService.Instance.InsertAsync(new HomeListItemEntity { HomeGuid = homeGuid, Id = 7, Name = "Oak House", UserId = 1 });
+            var homes = await LocalDatabaseService.Instance.VillageTable.Where(x => x.HomeGuid == homeGuid).ToListAsync();
 
             Assert.Equal("Oak House", homes.Single().Name);
         }

@@ -21,12 +21,14 @@ namespace Evsavik.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
+            // A local, not Url: the server's thread must not wait for this static constructor.
+            string url = "http://127.0.0.1:" + port;
+            Url = url + "/";
 
-            new Thread(() => Evsavik.StandInServer.Program.Main(new[] { "--urls", Url.TrimEnd('/') })) { IsBackground = true }.Start();
+            new Thread(() => Evsavik.StandInServer.Program.Main(new[] { "--urls", url })) { IsBackground = true }.Start();
             using (var client = new HttpClient())
             {
-                for (int i = 0; i < 100; i++)
+                for (int i = 0; i < 600; i++)
                 {
                     try
                     {

@@ -1,0 +1,241 @@
+using System;
+using System.Linq;
+using Launcher;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Store = Evsavik.StandInServer.Program;
+
+namespace Evsavik.Tests
+{
+    /// <summary>
+    /// Job J3: a generic audit from the dashboard's AUDITS item to its submission, through the app's
+    /// pages against the stand-in server (audit type 1, "Infection Control Audit", has one question of
+    /// each answer type).
+    /// </summary>
+    public class AuditTests
+    {
+        #region Helpers
+
+        /// <summary>Signs in and begins a new Infection Control Audit at Oak House; returns the new instance's server record.</summary>
+        private static JObject BeginInfectionControlAudit(Host host)
+        {
+            host.Do("menu");
+            host.Do("tap AUDITS");
+            host.Do("tap Oak House");
+            host.Do("tap Infection Control Audit");
+            host.Do("tap Begin audit");
+            // The app remembers the last section opened; the questions start from the first one.
+            host.Do("tap Hand hygiene");
+            return Instances().Last();
+        }
+
+        private static JObject[] Instances()
+        {
+            lock (Store.Store.Sync)
+            {
+                return Store.Store.Items("auditInstances").Where(x => (int?)x["GenericAuditTypeId"] == 1 && (int?)x["HomeId"] == 1).ToArray();
+            }
+        }
+
+        /// <summary>The instance's question of the template question (e.g. 101), as the server holds it.</summary>
+        private static JObject Question(JObject instance, int templateId)
+        {
+            lock (Store.Store.Sync)
+            {
+                return Store.Store.Find("questionInstances", "QuestionInstanceCustomId", $"{instance["Id"]}-{templateId}");
+            }
+        }
+
+        private static string Answer(JObject instance, int templateId)
+        {
+            var answer = Question(instance, templateId)?["SelectedAnswers"]?.FirstOrDefault();
+            return answer == null ? null : (string)answer["TextValue"] ?? (string)answer["AnswerDescription"];
+        }
+
+        private static void AnswerEveryQuestion(Host host)
+        {
+            host.Do("tap COMPLIANT");
+            host.Do("tap FULLY MET");
+            host.Do("tap AMBER");
+            host.Do("tap COMPLIANT#2");
+            host.Do("tap Equipment and records");
+            host.Do("type NumericEntry 4");
+            host.Do("type TextEditor Bins are full");
+            host.Do("tap Save");
+            host.Do("pick Datepicker 2026-12-01");
+            host.Do("pick ClockPicker 09:30");
+            host.Do("pick Select Option Neglect");
+            host.Do("tap COMPLIANT");
+            host.Do("tap FULLY MET");
+        }
+
+        private static void RaiseActionForFirstQuestion(Host host)
+        {
+            host.Do("tap ACTIONS");
+            host.Do("tap Action required");
+            host.Do("pick Choose Level Home");
+            host.Do("type Action title Replace sink taps");
+            host.Do("type Short description Two taps leak");
+            host.Do("pick Choose Priority High");
+            host.Do("pick DueDate " + DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"));
+            host.Do("pick Choose Category Environment");
+            host.Do("pick Select Employee Mary Manager");
+            host.Do("pick Select Employee#2 Nina Nurse");
+            host.Do("tap Save");
+            host.Do("OK");
+        }
+
+        #endregion
+
+        [Fact]
+        public void BeginAudit_FromTheHomesTasks_CreatesAnInstanceOnTheServer_AndOpensItsQuestions()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                int before = Instances().Length;
+                host.Do("menu");
+                host.Do("tap AUDITS");
+                Assert.Contains("Willow Lodge", host.Screen());
+                host.Do("tap Oak House");
+                Assert.Contains("[GenericAuditsDashboardView]", host.Screen());
+                Assert.Contains("Infection Control Audit", host.Screen());
+                host.Do("tap Infection Control Audit");
+                Assert.Contains("[ViewInstancesView]", host.Screen());
+                host.Do("tap Begin audit");
+
+                Assert.Equal(before + 1, Instances().Length);
+                Assert.Contains("[CustomTabbedPageView]", host.Screen());
+                Assert.Contains("Staff wash their hands before and after care.", host.Screen());
+            }
+        }
+
+        [Fact]
+        public void Answers_OfEveryType_ReachTheServer_AndShowAgainWhenTheInstanceIsOpenedAnew()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("type NotesEditor Seen at lunch");
+                AnswerEveryQuestion(host);
+                // The sub-question (1-111) shows once its parent is answered compliant.
+                Assert.Contains("Are the records signed by the shift lead?", host.Screen());
+
+                Assert.Equal("Compliant", Answer(instance, 101));
+                Assert.Equal("Seen at lunch", (string)Question(instance, 101)["QuestionComment"]);
+                Assert.Equal("Fully met", Answer(instance, 102));
+                Assert.Equal("Amber", Answer(instance, 103));
+                Assert.Equal("Compliant", Answer(instance, 112));
+                Assert.Equal("4", Answer(instance, 105));
+                Assert.Equal("Bins are full", Answer(instance, 106));
+                Assert.Equal("01-12-2026", Answer(instance, 107));
+                Assert.Equal("09:30:00", Answer(instance, 108));
+                Assert.Equal("Neglect", Answer(instance, 109));
+                Assert.Equal("Compliant", Answer(instance, 110));
+                Assert.Equal("Fully met", Answer(instance, 111));
+
+                host.Do("back");
+                host.Do("tap Infection Control Audit");
+                string row = DateTime.Today.ToString("dd.MM.yyyy");
+                int rows = host.Screen().Split('\n').Count(x => x.Contains(row));
+                host.Do("tap " + row + (rows > 1 ? "#" + rows : string.Empty));
+                host.Do("tap Equipment and records");
+                Assert.Contains("entry (NumericEntry): 4", host.Screen());
+                Assert.Contains("editor (TextEditor): Bins are full", host.Screen());
+                Assert.Contains("time (ClockPicker): 09:30", host.Screen());
+                Assert.Contains("picker \"Select Option\": Neglect", host.Screen());
+            }
+        }
+
+        [Fact]
+        public void ActionRaisedFromAnAmberAnswer_ReachesTheServer_AndIsListedInTheActionsTab()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("tap AMBER");
+                RaiseActionForFirstQuestion(host);
+
+                Assert.Contains("[CustomTabbedPageView]", host.Screen());
+                Assert.Contains("ID: " + instance["Id"] + "-103 | Rate the condition of the hand-wash sinks. | Replace sink taps", host.Screen());
+                var actionId = (int?)Question(instance, 103)["SelectedAnswers"][0]["ActionId"];
+                Assert.NotNull(actionId);
+                lock (Store.Store.Sync)
+                {
+                    Assert.Equal("Replace sink taps", (string)Store.Store.Find("actions", "ActionId", actionId)?["ActionTitle"]);
+                }
+            }
+        }
+
+        [Fact]
+        public void Summary_OutcomeCommentAuditorAndRisk_ReachTheServer()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("tap SUMMARY");
+                host.Do("pick OutcomePicker Requires Improvement");
+                host.Do("pick AuditorPicker Nina Nurse - Qq123403c");
+                host.Do("type OverallCommentsEditor All fine overall");
+                host.Do("tap Save comment");
+                host.Do("tap YES");
+                host.Do("pick RiskCategoryPicker Infection risk");
+                host.Do("pick RiskLikelihoodPicker Possible");
+                host.Do("tap Impacts");
+                host.Do("tap Staff");
+                host.Do("tap Done");
+                host.Do("pick RiskHazardPicker Medium");
+                host.Do("type RiskTitleEntry Sink leak");
+                host.Do("type RiskCommentEditor Water on floor");
+                host.Do("tap Save risk");
+
+                lock (Store.Store.Sync)
+                {
+                    Assert.Equal("Some concerns", (string)instance["AuditOutcomeStatusName"]);
+                    Assert.Equal("Nina Nurse", (string)instance["AuditedByFullName"]);
+                    var timeline = Store.Store.Items("auditTimeline").Where(x => (int?)x["AuditInstanceId"] == (int)instance["Id"]).ToList();
+                    Assert.Contains(timeline, x => (string)x["TimeLineComment"] == "All fine overall");
+                    Assert.Contains(Store.Store.Items("risks"), x => (int?)x["AuditInstanceId"] == (int)instance["Id"] && (string)x["Title"] == "Sink leak");
+                }
+            }
+        }
+
+        [Fact]
+        public void Submit_RefusesAnIncompleteAudit_ThenSubmitsTheCompleteOne_SendsTheEmail_AndItCanBeReopened()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("tap SUMMARY");
+                host.Do("tap Submit Audit");
+                Assert.Contains("Please fill all the mandatory fields to submit the audit", host.Screen());
+                host.Do("OK");
+                Assert.Equal("InProgress", (string)instance["StateKey"]);
+
+                host.Do("tap QUESTIONS");
+                AnswerEveryQuestion(host);
+                RaiseActionForFirstQuestion(host);
+                // The number and the abuse type also ask for an action: none is needed, with a reason.
+                host.Do("tap Action not required#2");
+                host.Do("type Comment Count is fine");
+                host.Do("tap OK");
+                host.Do("tap Action not required#2");
+                host.Do("type Comment Reported already");
+                host.Do("tap OK");
+                host.Do("tap SUMMARY");
+                host.Do("pick OutcomePicker Good");
+                host.Do("tap Submit Audit");
+
+                Assert.Equal("Submitted", (string)instance["StateKey"]);
+                Assert.Contains("[ Reopen audit ]", host.Screen());
+                lock (Store.Store.Sync)
+                {
+                    Assert.Contains(Store.Store.Items("sentEmails"), x => (int?)x["InstanceId"] == (int)instance["Id"]);
+                }
+
+                host.Do("tap Reopen audit");
+                Assert.Equal("InProgress", (string)instance["StateKey"]);
+                Assert.Contains("[ Submit Audit ]", host.Screen());
+            }
+        }
+    }
+}

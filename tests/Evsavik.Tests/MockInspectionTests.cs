@@ -1,0 +1,77 @@
+using System.Linq;
+using Evsavik.StandInServer;
+using Xunit;
+
+namespace Evsavik.Tests
+{
+    public class MockInspectionTests
+    {
+        [Fact]
+        public void Create_FromTheHomesList_OpensTheNewInspectionInTheWizard()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                // A new inspection can only be created for a home without an active one.
+                lock (Program.Store.Sync)
+                {
+                    foreach (var audit in Program.Store.Items("mockAudits").Where(x => (int)x["HomeId"] == 2))
+                    {
+                        audit["IsActive"] = false;
+                    }
+                }
+                host.Do("menu");
+                Assert.Contains("[MockInspectionHomesView]", host.Do("tap Mock Inspection - KLOE Wizard"));
+                Assert.Contains("[MockInspectionsListView]", host.Do("tap Willow Lodge"));
+                Assert.Contains("Select mock inspection type", host.Do("tap newaddicon.png"));
+
+                string wizard = host.Do("Simple");
+                Assert.Contains("[KLOEWizardView]", wizard);
+                Assert.Contains("Are people treated with kindness and respect?", wizard);
+                Assert.Single(Program.Store.Items("mockAudits"), x => (int)x["HomeId"] == 2 && (bool)x["IsActive"] && (int?)x["AuditScoringType"] == 1);
+
+                Assert.Contains("Willow Lodge | Publication Date | Overall Rating | Status | In progress", host.Do("back"));
+            }
+        }
+
+        [Fact]
+        public void Tags_MarkedUpDownAndNeutral_ReachTheServer_AndShowAgainWhenReopened()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                host.Do("menu");
+                host.Do("tap Mock Inspection - KLOE Wizard");
+                host.Do("tap Oak House");
+                Assert.Contains("[KLOEWizardView]", host.Do("tap Oak House"));
+
+                // The first section (by name) is open: Caring.
+                host.Do("tap thumbsDown1.png");
+                host.Do("tap Caring");
+                host.Do("tap Effective");
+                host.Do("tap thumbsUp1.png");
+                host.Do("tap Effective");
+                host.Do("tap Safe");
+                host.Do("tap notApplicableUnAnswered.png");
+
+                Assert.Equal(4, TagStatus("Are people treated with kindness and respect?"));
+                Assert.Equal(3, TagStatus("Are needs assessed and care delivered in line with standards?"));
+                Assert.Equal(2, TagStatus("How are people protected from abuse?"));
+
+                host.Do("back");
+                string caring = host.Do("tap Oak House");
+                Assert.Contains("kindness and respect? | No evidence | (icon thumbsUp1.png) | (icon thumbsDown2.png)", caring);
+                host.Do("tap Caring");
+                Assert.Contains("standards? | Evidence seen | (icon thumbsUp2.png)", host.Do("tap Effective"));
+                host.Do("tap Effective");
+                Assert.Contains("from abuse? | Not Applicable | (icon thumbsUp1.png) | (icon thumbsDown1.png) | (icon notApplicableAnswered.png)", host.Do("tap Safe"));
+            }
+        }
+
+        private static int TagStatus(string question)
+        {
+            lock (Program.Store.Sync)
+            {
+                return (int)Program.Store.Items("mockTags").Single(x => (int)x["AuditId"] == 1 && (string)x["TagQuestion"] == question)["StatusId"];
+            }
+        }
+    }
+}
