@@ -463,6 +463,10 @@ namespace Launcher
   back                the back button (closes an alert, the browser, or goes back a page)
   file PATH           choose a file in an open file chooser
   wait [SECONDS]      let the app run, then show the screen
+  pause               the app goes to the background (home button): OnPause, OnStop
+  resume              the app comes back to the front (after pause; else it goes to the background
+                      and back): OnStart, OnResume
+  offline / online    switch the device's network off / on (ANDROID_OFFLINE for this process)
   look                show the screen again
   quit                close the app
 When an alert is open, type one of its choices (or yes / no).";
@@ -524,6 +528,22 @@ When an alert is open, type one of its choices (or yes / no).";
             if (verb == "look" || verb == "screen" || verb == "")
             {
                 return null;
+            }
+
+            // The device's own switches work whatever the app shows (an alert, the browser).
+            switch (verb)
+            {
+                case "pause":
+                    ActivityStack.MoveTaskToBack();
+                    return null;
+                case "resume":
+                    ActivityStack.MoveTaskToBack();
+                    ActivityStack.MoveTaskToFront();
+                    return null;
+                case "offline":
+                case "online":
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, verb == "offline" ? "1" : null);
+                    return "(the network is " + (verb == "offline" ? "off" : "on") + ")";
             }
 
             if (dialog != null && verb != "back")
@@ -826,6 +846,11 @@ When an alert is open, type one of its choices (or yes / no).";
                         return "\"" + value + "\" is not one of: " + string.Join(" | ", picker.Items);
                     }
 
+                    if (PickInRendererDialog(picker, index))
+                    {
+                        return null;
+                    }
+
                     Focus(picker);
                     picker.SetValueFromRenderer(Picker.SelectedIndexProperty, index);
                     Unfocus();
@@ -855,6 +880,55 @@ When an alert is open, type one of its choices (or yes / no).";
                     timePicker.SetValueFromRenderer(TimePicker.TimeProperty, time);
                     Unfocus();
                     return null;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// A picker whose renderer the head exports (ExportRenderer) opens that renderer's own dialog when
+        /// tapped, as on the device: the tap goes to the renderer's control, the dialog's wheel is turned to
+        /// the item and its positive button pressed. False when there is no such renderer or dialog.
+        /// </summary>
+        bool PickInRendererDialog(Picker picker, int index)
+        {
+            var renderer = (Xamarin.Forms.Platform.Android.Platform.GetRenderer(picker)
+                ?? Xamarin.Forms.Platform.Android.Platform.CreateRendererWithContext(picker, Xamarin.Forms.Platform.Android.Forms.Context))
+                as Xamarin.Forms.Platform.Android.PickerRenderer;
+            if (renderer?.Control == null)
+            {
+                return false;
+            }
+
+            Unfocus();
+            renderer.Control.PerformClick();
+            var dialog = AlertDialog.Showing.LastOrDefault();
+            var wheel = dialog == null ? null : FindWheel(dialog.View);
+            if (wheel == null)
+            {
+                return false;
+            }
+
+            wheel.Value = index;
+            dialog.Click((int)Android.Content.DialogButtonType.Positive);
+            return true;
+        }
+
+        static NumberPicker FindWheel(Android.Views.View view)
+        {
+            if (view is NumberPicker wheel)
+            {
+                return wheel;
+            }
+
+            var group = view as Android.Views.ViewGroup;
+            for (var i = 0; group != null && i < group.ChildCount; i++)
+            {
+                var found = FindWheel(group.GetChildAt(i));
+                if (found != null)
+                {
+                    return found;
+                }
             }
 
             return null;

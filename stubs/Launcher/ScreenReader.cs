@@ -192,7 +192,11 @@ namespace Launcher
                             AddLine(ScreenItemKind.Label, label, indent, depth, labelText);
                         }
 
-                        _lastLabel = labelText;
+                        // A mark such as the "*" of a mandatory field does not name the field after it.
+                        if (labelText.Any(char.IsLetterOrDigit))
+                        {
+                            _lastLabel = labelText;
+                        }
                     }
 
                     return;

@@ -105,7 +105,8 @@ namespace Evsavik.StandInServer
                 if (instance != null)
                 {
                     Json.Set(instance, "AuditOutcomeStatusId", Json.Get(outcome, "Id")?.DeepClone());
-                    Json.Set(instance, "AuditOutcomeStatusName", Json.Get(outcome, "Name")?.DeepClone());
+                    // The app matches the instance's outcome name with the outcome's Description.
+                    Json.Set(instance, "AuditOutcomeStatusName", Json.Get(outcome, "Description")?.DeepClone());
                     AddInstanceTimeline(instance, 3, "Outcome", Json.Text(Json.Get(outcome, "Name")), call);
                 }
                 return "Success";
@@ -173,7 +174,12 @@ namespace Evsavik.StandInServer
                 }
                 return "Success";
             };
-            r["api/GenericAudit/SendEmail"] = call => "Email sent";
+            r["api/GenericAudit/SendEmail"] = call =>
+            {
+                // Kept, so that the e-mail request of a submitted audit can be seen.
+                Store.Save("sentEmails", new JObject { ["InstanceId"] = call.QInt("instanceId"), ["SubmitOnlyRelatedActions"] = call.Q("submitOnlyRelatedActions"), ["SentAt"] = Now() });
+                return "Email sent";
+            };
             r["api/GenericAudit/GetPdf"] = call => Reply.File(Pdf("Audit report " + call.Q("instanceId")), "application/pdf");
 
             #endregion
@@ -482,14 +488,25 @@ namespace Evsavik.StandInServer
                 ["AuditInstanceGuid"] = guid,
                 ["UpdatedOn"] = Now()
             };
+            // The schedule occurrence the instance was begun for (CreateAuditInstanceRequestDto.AuditHomeFrequency), when given.
+            if (Json.Get(request, "AuditHomeFrequency") is JObject frequency)
+            {
+                instance["FrequencyId"] = Json.Get(frequency, "Id")?.DeepClone();
+                foreach (var field in new[] { "StartDate", "DueDate", "ActiveFromDate", "ActiveToDate" })
+                {
+                    instance[field] = Json.Get(frequency, field)?.DeepClone();
+                }
+            }
             Store.Coll("auditInstances").Add(instance);
 
             // Template ids map to the new question instance ids, so that sub-questions point at their new parent.
             var templates = Store.Items("auditQuestions").Where(q => Json.Int(Json.Get(q, "GenericAuditTypeId")) == Json.Int(Json.Get(type, "Id"))).ToList();
             var newIds = new Dictionary<int, int>();
+            var newGuids = new Dictionary<int, string>();
             foreach (var template in templates)
             {
                 newIds[Json.Int(Json.Get(template, "Id")).Value] = Store.NextId("questionInstances") + newIds.Count;
+                newGuids[Json.Int(Json.Get(template, "Id")).Value] = Guid.NewGuid().ToString();
             }
             foreach (var template in templates)
             {
@@ -503,18 +520,20 @@ namespace Evsavik.StandInServer
                 Json.Set(question, "ParentId", parent != null && newIds.ContainsKey(parent.Value) ? newIds[parent.Value] : (int?)null);
                 Json.Set(question, "QuestionInstanceStatusId", 1);
                 Json.Set(question, "QuestionInstanceStatusDescription", "Not answered");
-                Json.Set(question, "HasComment", false);
+                Json.Set(question, "HasComment", Json.Bool(Json.Get(template, "HasComment")));
                 Json.Set(question, "QuestionComment", null);
                 Json.Set(question, "IsAccessible", true);
                 Json.Set(question, "IsDisabled", false);
                 Json.Set(question, "RoomId", Json.Get(room, "Id")?.DeepClone());
                 Json.Set(question, "RoomNumber", Json.Text(Json.Get(room, "RoomNumber")));
                 Json.Set(question, "MattressTypeId", Json.Get(room, "MattressTypeId")?.DeepClone());
-                Json.Set(question, "QuestionInstanceGuid", Guid.NewGuid().ToString());
+                Json.Set(question, "QuestionInstanceGuid", newGuids[Json.Int(Json.Get(template, "Id")).Value]);
+                Json.Set(question, "ParentQuestionInstanceGuid", parent != null && newGuids.ContainsKey(parent.Value) ? newGuids[parent.Value] : null);
                 Json.Set(question, "AuditInstanceGuid", guid);
                 Json.Set(question, "FilesCount", 0);
                 Json.Set(question, "Answers", AnswersFor(question));
                 Json.Set(question, "SelectedAnswers", new JArray());
+                Json.Set(question, "AnswerScores", new JArray());
                 Store.Coll("questionInstances").Add(question);
             }
             AddInstanceTimeline(instance, 4, "Audit created", Json.Text(Json.Get(type, "Name")), call);
@@ -655,8 +674,20 @@ namespace Evsavik.StandInServer
                 ["HomeId"] = Json.Get(instance, "HomeId")?.DeepClone(),
                 ["RoomId"] = Json.Get(instance, "RoomId")?.DeepClone(),
                 ["AuditTypeName"] = Json.Get(instance, "GenericAuditTypeName")?.DeepClone(),
-                ["GenericAuditTypeId"] = Json.Get(instance, "GenericAuditTypeId")?.DeepClone()
+                ["GenericAuditTypeId"] = Json.Get(instance, "GenericAuditTypeId")?.DeepClone(),
+                ["FrequencyId"] = Json.Get(instance, "FrequencyId")?.DeepClone() ?? (Json.Int(Json.Get(instance, "HomeId")) ?? 0) * 100 + (Json.Int(Json.Get(instance, "GenericAuditTypeId")) ?? 0),
+                ["StartDate"] = Json.Get(instance, "StartDate")?.DeepClone() ?? Occurrence().Start,
+                ["DueDate"] = Json.Get(instance, "DueDate")?.DeepClone() ?? Occurrence().Due,
+                ["ActiveFromDate"] = Json.Get(instance, "ActiveFromDate")?.DeepClone() ?? Occurrence().Start,
+                ["ActiveToDate"] = Json.Get(instance, "ActiveToDate")?.DeepClone() ?? Occurrence().Due
             };
+        }
+
+        /// <summary>This month's occurrence of the monthly schedules: its first and last day, as the service writes dates.</summary>
+        private static (string Start, string Due) Occurrence()
+        {
+            var start = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            return (start.ToString("yyyy-MM-ddTHH:mm:ss"), start.AddMonths(1).AddDays(-1).ToString("yyyy-MM-ddTHH:mm:ss"));
         }
 
         /// <summary>POST UpdateAuditInstance: the auditor, dates and state; StateKey "Submitted" closes the instance, "InProgress" reopens it.</summary>
@@ -670,7 +701,8 @@ namespace Evsavik.StandInServer
             foreach (var property in body.Properties())
             {
                 if (property.Value.Type == JTokenType.Array || property.Value.Type == JTokenType.Object || property.Value.Type == JTokenType.Null
-                    || property.Name.Equals("Id", StringComparison.OrdinalIgnoreCase) || property.Name.Equals("AuditInstanceGuid", StringComparison.OrdinalIgnoreCase))
+                    || property.Name.Equals("Id", StringComparison.OrdinalIgnoreCase) || property.Name.Equals("AuditInstanceGuid", StringComparison.OrdinalIgnoreCase)
+                    || property.Name.Equals("IsActive", StringComparison.OrdinalIgnoreCase))
                 {
                     continue;
                 }
@@ -690,7 +722,8 @@ namespace Evsavik.StandInServer
                 Json.Set(instance, "AuditInstanceStatusId", 2);
                 Json.Set(instance, "AuditInstanceStatusName", "Submitted");
                 Json.Set(instance, "SubmittedDate", Now());
-                AddInstanceTimeline(instance, 4, "Audit submitted", null, call);
+                // The app words a state change as "<EntryDescription> to <StateName>".
+                AddInstanceTimeline(instance, 4, "Audit submitted", "State Changed", call)["StateName"] = "Submitted";
             }
             else if (state == "InProgress")
             {
@@ -737,10 +770,18 @@ namespace Evsavik.StandInServer
                     AddInstanceTimeline(instance, 5, "Action", Json.Text(Json.Get(stored, "ActionTitle")), call)["ActionId"] = Json.Get(stored, "ActionId").DeepClone();
                 }
                 Json.Set(copy, "QuestionInstanceId", Json.Get(question, "Id").DeepClone());
+                // The service keeps these flags as booleans: a null the app sent is stored as false.
+                foreach (var flag in new[] { "ProduceAction", "ActionRecommended" })
+                {
+                    if (Json.Get(copy, flag) is JToken value && value.Type == JTokenType.Null)
+                    {
+                        Json.Set(copy, flag, false);
+                    }
+                }
                 selected.Add(copy);
             }
             Json.Set(question, "SelectedAnswers", selected);
-            foreach (var field in new[] { "QuestionComment", "HasComment", "AuditedDate", "SelectedMattressTypeId" })
+            foreach (var field in new[] { "QuestionComment", "AuditedDate", "SelectedMattressTypeId" })
             {
                 var value = Json.Get(body, field);
                 if (value != null)
@@ -791,7 +832,26 @@ namespace Evsavik.StandInServer
         /// </summary>
         private static IEnumerable<JObject> Schedules(Call call)
         {
-            int homeId = call.QInt("homeId") ?? Json.Int(Json.Get(Store.Items("homes").FirstOrDefault(), "Id")) ?? 0;
+            return Schedules(call.QInt("homeId") ?? Json.Int(Json.Get(Store.Items("homes").FirstOrDefault(), "Id")) ?? 0);
+        }
+
+        /// <summary>GetUserHomesForMobile: each home with the counts of its audits by status (AuditHomesAndStatusDto).</summary>
+        public static IEnumerable<JObject> HomesWithCounts()
+        {
+            foreach (var home in Store.Items("homes").ToList())
+            {
+                var rows = Schedules(Json.Int(Json.Get(home, "Id")) ?? 0).ToList();
+                var copy = (JObject)home.DeepClone();
+                copy["NotStartedCount"] = rows.Count(x => Json.Text(Json.Get(x, "Status")) == "Not started");
+                copy["InProgressCount"] = rows.Count(x => Json.Text(Json.Get(x, "Status")) == "In progress");
+                copy["CompletedCount"] = rows.Count(x => Json.Text(Json.Get(x, "Status")) == "Completed");
+                copy["OverdueCount"] = 0;
+                yield return copy;
+            }
+        }
+
+        private static IEnumerable<JObject> Schedules(int homeId)
+        {
             var home = Store.Find("homes", "Id", homeId);
             var today = DateTime.Today;
             var start = new DateTime(today.Year, today.Month, 1);
@@ -811,7 +871,7 @@ namespace Evsavik.StandInServer
                     ["GenericAuditTypeId"] = typeId,
                     ["Title"] = Json.Get(type, "Name").DeepClone(),
                     ["Frequency"] = 1,
-                    ["FrequencyPer"] = "Monthly",
+                    ["FrequencyPer"] = "m",
                     ["StartDate"] = start.ToString("yyyy-MM-ddTHH:mm:ss"),
                     ["DueDate"] = due.ToString("yyyy-MM-ddTHH:mm:ss"),
                     ["ActiveFromDate"] = start.ToString("yyyy-MM-ddTHH:mm:ss"),
@@ -822,6 +882,18 @@ namespace Evsavik.StandInServer
                     ["IsAccessible"] = true,
                     ["FolderId"] = Json.Get(type, "FolderId")?.DeepClone()
                 };
+                // Every instance of the type counts toward this month's occurrence: its overview carries the occurrence's id and dates.
+                frequency["AuditInstances"] = new JArray(instances.Select(i =>
+                {
+                    var overview = Overview(i);
+                    foreach (var field in new[] { "StartDate", "DueDate", "ActiveFromDate", "ActiveToDate" })
+                    {
+                        overview[field] = frequency[field].DeepClone();
+                    }
+                    overview["FrequencyId"] = frequency["Id"].DeepClone();
+                    return overview;
+                }));
+                frequency["AuditScheduleExtensions"] = new JArray();
                 var row = (JObject)frequency.DeepClone();
                 row["RowId"] = typeId;
                 row["AuditTypeName"] = Json.Get(type, "Name").DeepClone();

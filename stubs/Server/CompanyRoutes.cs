@@ -28,7 +28,7 @@ namespace Evsavik.StandInServer
 
             r["api/GenericAudit/GetUserHomes"] = List("homes");
             r["api/Homes/GetUserHomes"] = List("homes");
-            r["api/GenericAudit/GetUserHomesForMobile"] = List("homes");
+            r["api/GenericAudit/GetUserHomesForMobile"] = call => Json.Array(AuditRoutes.HomesWithCounts());
             r["api/GenericAudit/GetHomeRelatedDetailsFromServer"] = call => new JObject
             {
                 ["HomesList"] = Json.Array(Store.Items("homes")),
@@ -129,16 +129,25 @@ namespace Evsavik.StandInServer
                 var comment = call.BodyObject ?? new JObject();
                 var employee = Store.Find("employees", "Id", Json.Get(comment, "EmployeeFK")) ?? Store.Find("employees", "Id", Json.Get(call.User, "UserId"));
                 Json.Set(comment, "Employee", new JObject { ["Id"] = Json.Get(employee, "Id")?.DeepClone(), ["FullName"] = FullName(employee) });
-                if (Json.Get(comment, "DateTimeCreated") == null || Json.Text(Json.Get(comment, "DateTimeCreated")).StartsWith("0001"))
+                if (Json.Text(Json.Get(comment, "DateTimeCreated")) == null || Json.Text(Json.Get(comment, "DateTimeCreated")).StartsWith("0001"))
                 {
                     Json.Set(comment, "DateTimeCreated", Now());
                 }
+                // No timeline entry here: the app posts the comment's entry to NewActionTimeline itself.
                 var stored = Store.Save("actionComments", comment);
-                AddTimeline(Json.Int(Json.Get(stored, "ActionFK")), "Comment", null, Json.Text(Json.Get(stored, "Content")), call);
                 return stored.DeepClone();
             };
             r["api/ActionTimeline/GetActionTimeline"] = List("actionTimeline", "actionId=ActionFk");
-            r["api/ActionTimeline/NewActionTimeline"] = Save("actionTimeline", "success");
+            r["api/ActionTimeline/NewActionTimeline"] = call =>
+            {
+                // The app posts entries without a date or an employee; the service stamps them.
+                var records = call.Body is JArray list ? list.OfType<JObject>() : new[] { call.BodyObject }.Where(x => x != null);
+                foreach (var record in records)
+                {
+                    AddTimeline(Json.Int(Json.Get(record, "ActionFk")), Json.Text(Json.Get(record, "Field")), Json.Text(Json.Get(record, "OldValue")), Json.Text(Json.Get(record, "NewValue")), call);
+                }
+                return "Success";
+            };
             r["api/AccidentActions/GetRelatedAccidents"] = call => Json.Array(Store.Items("accidents").Where(a =>
                 (Json.Get(a, "ActionIds") as JArray)?.Any(id => Json.Text(id) == call.Q("actionId")) == true));
 
@@ -257,7 +266,7 @@ namespace Evsavik.StandInServer
                     ["StatusFk"] = 1,
                     ["StartDate"] = Now(),
                     ["CreatedByFk"] = Json.Int(Json.Get(call.User, "UserId")) ?? 1,
-                    ["CreatedByFullName"] = $"{Json.Text(Json.Get(call.User, "FirstName"))} {Json.Text(Json.Get(call.User, "LastName"))}".Trim()
+                    ["CreatedByFullName"] = FullName(Store.Find("employees", "Id", Json.Get(call.User, "UserId")))
                 };
                 Store.Coll("actions").Add(action);
             }

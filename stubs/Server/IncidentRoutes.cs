@@ -60,6 +60,14 @@ namespace Evsavik.StandInServer
                 var form = call.BodyObject ?? new JObject();
                 Stamp(call, form);
                 bool isNew = (Json.Int(Json.Get(form, "Id")) ?? 0) == 0;
+                // The workflow state is the service's own: a form posted without it keeps the stored one.
+                foreach (var owned in new[] { "WorkflowId", "IsActive" })
+                {
+                    if (!isNew && Json.Get(form, owned)?.Type == JTokenType.Null)
+                    {
+                        form.Remove(owned);
+                    }
+                }
                 var stored = Store.Save("incidents", form);
                 if (isNew)
                 {
@@ -80,12 +88,19 @@ namespace Evsavik.StandInServer
                     return AppConstantsFail;
                 }
                 Json.Set(form, "IsSubmitted", true);
-                Json.Set(form, "WorkflowId", 2);
+                // A submitted form waits for its review (state s7, "Pending review").
+                Json.Set(form, "WorkflowId", 7);
                 return "Success";
             };
             r["api/IncidentManagement/AddOrUpdateIncidentForm"] = Save("accidentForms", "id");
             r["api/IncidentManagement/GetPeopleInvolvedDetails"] = PeopleInvolvedDetails;
-            r["api/IncidentManagement/GetAllPeopleInvolvedDetails"] = call => Json.Array(People(call.QInt("id")).Select(PersonModel));
+            r["api/IncidentManagement/GetAllPeopleInvolvedDetails"] = call => Json.Array(People(call.QInt("id")).Select(p =>
+            {
+                // IsSelected: the person is among the injured (SaveValvodexPeopleInvolvedInInjuryIncident).
+                var model = PersonModel(p);
+                model["IsSelected"] = Json.Bool(Json.Get(p, "IsInjuriesSustained"));
+                return model;
+            }));
             r["api/IncidentManagement/SaveValvodexIncidentInvolvedPeople"] = call =>
             {
                 var body = call.BodyObject ?? new JObject();
@@ -124,10 +139,26 @@ namespace Evsavik.StandInServer
                 Store.Save("otherPeople", person);
                 return true;
             };
-            r["api/IncidentManagement/SaveValvodexPeopleInvolvedInInjuryIncident"] = call => UpdatePerson(call, "IsInjuriesSustained", "BodyMapPoint", "BodyMapPoints", "LevelOfMedicalAttentionGiven", "BodyMapDescription", "MultipleMedicalAttentions");
+            r["api/IncidentManagement/SaveValvodexPeopleInvolvedInInjuryIncident"] = call =>
+            {
+                // Ids: the injured people of the form (their own ids, comma-separated); the others are not injured.
+                var body = call.BodyObject ?? new JObject();
+                var injured = (Json.Text(Json.Get(body, "Ids")) ?? string.Empty).Split(',').Select(x => x.Trim()).ToList();
+                foreach (var person in People(Json.Int(Json.Get(body, "ValvodexIncidentFormId"))))
+                {
+                    Json.Set(person, "IsInjuriesSustained", injured.Contains(Json.Text(Json.Get(person, "PeopleDetails"))));
+                }
+                return "Success";
+            };
             r["api/IncidentManagement/SaveBodyMapPoints"] = call => UpdatePerson(call, "BodyMapPoint", "BodyMapPoints");
             r["api/IncidentManagement/SaveBodyMapDescriptionDetails"] = call => UpdatePerson(call, "BodyMapDescription");
-            r["api/IncidentManagement/SaveLevelOfMedialAttention"] = call => UpdatePerson(call, "LevelOfMedicalAttentionGiven", "MultipleMedicalAttentions");
+            r["api/IncidentManagement/SaveLevelOfMedialAttention"] = call =>
+            {
+                // The chosen levels of medical attention come as Ids ("2,3").
+                var body = call.BodyObject ?? new JObject();
+                Json.Set(body, "LevelOfMedicalAttentionGiven", Json.Text(Json.Get(body, "Ids")) ?? string.Empty);
+                return UpdatePerson(call, "LevelOfMedicalAttentionGiven", "MultipleMedicalAttentions");
+            };
             r["api/IncidentManagement/GetBodyMapPoints"] = call =>
             {
                 var person = Person(call.QInt("formId"), call.QInt("id"));
@@ -137,8 +168,16 @@ namespace Evsavik.StandInServer
             r["api/IncidentManagement/GetBodyMapDescriptionDetails"] = call => Json.Text(Json.Get(Person(call.QInt("incidentAccidentId"), call.QInt("peopleId")), "BodyMapDescription")) ?? string.Empty;
             r["api/IncidentManagement/GetMedicalAttentionDetails"] = call =>
             {
+                // The levels of medical attention, those given to the person marked IsSelected.
                 var person = Person(call.QInt("incidentAccidentId"), call.QInt("peopleId"));
-                return person == null ? new JArray() : new JArray(PersonModel(person));
+                var given = (Json.Text(Json.Get(person, "LevelOfMedicalAttentionGiven")) ?? string.Empty).Split(',').Select(x => x.Trim()).ToList();
+                var levels = Json.Get(Store.Section("incidentBaseData"), "levelOfMedicalAttention") as JArray ?? new JArray();
+                return new JArray(levels.OfType<JObject>().Select(l => new JObject
+                {
+                    ["Id"] = Json.Int(Json.Get(l, "Id")) ?? 0,
+                    ["MedicalAttentionLevel"] = Json.Get(l, "MedicalAttentionLevel")?.DeepClone(),
+                    ["IsSelected"] = given.Contains(Json.Text(Json.Get(l, "Id")))
+                }));
             };
             r["api/IncidentManagement/SaveValvodexSupportPlan"] = call =>
             {
@@ -416,7 +455,12 @@ namespace Evsavik.StandInServer
         {
             var body = call.BodyObject ?? new JObject();
             int? formId = Json.Int(Json.Get(body, "ValvodexIncidentFormId"));
+            // The app names the person in Id (PeopleDetails stays 0).
             int? personId = Json.Int(Json.Get(body, "PeopleDetails"));
+            if (personId == null || personId == 0)
+            {
+                personId = Json.Int(Json.Get(body, "Id"));
+            }
             var person = Person(formId, personId);
             if (person == null)
             {

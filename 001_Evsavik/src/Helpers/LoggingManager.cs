@@ -37,6 +37,7 @@ namespace Evsavik.Helpers
         {
             if (exception != null)
             {
+                LogErrorToLocalDatabase(exception);
                 var properties = new System.Collections.Generic.Dictionary<string, string>
                 {
                     { "Screen Name", Application.Current.MainPage.Title },

@@ -1825,7 +1825,7 @@ namespace Evsavik.Services
                     {
                         // Local service users are replaced only when the server returns at least
                         // one. An empty or failed fetch keeps the previous rows.
-                        await LocalDatabaseService.Instance.ClearAllContent<ServiceUserEntity>();
+                        await LocalDatabaseService.Instance.ClearAllContent<ServiceUsersEntity>();
                         serviceUsersListFromServer = serviceUsersFromServer;
                         List<ServiceUsersEntity> serviceUserEntities = new List<ServiceUsersEntity>();
                         if (serviceUsersListFromServer != null && serviceUsersListFromServer.Count > 0)

@@ -254,7 +254,17 @@ namespace Evsavik.Services
                     .Where(x => ((formId != 0 && x.ValvodexIncidentFormId == formId) || (formGuid != null && x.IncidnetFormId == formGuid))
                                 && x.TypeOfPeople == typeOfPeople && x.PeopleInvolvedType == peopleInvolvedType)
                     .ToListAsync();
-                return peopleInvolved.Select(ConvertPeopleInvolvedEntityToModel).ToList();
+                var people = peopleInvolved.Select(ConvertPeopleInvolvedEntityToModel).ToList();
+
+                // The rows hold no names: each comes from the stored people of the form's home.
+                var homeId = valvodexIncidentAccidentModel.HomeId;
+                var homePeople = typeOfPeople == (int)PeopleInvolvedInType.ServiceUser
+                    ? (await LocalDatabaseService.Instance.HomeServiceUserTable.Where(x => x.HomeId == homeId).ToListAsync()).Select(x => (x.Id, x.FirstName))
+                    : typeOfPeople == (int)PeopleInvolvedInType.Employee
+                        ? (await LocalDatabaseService.Instance.HomeEmployeeTable.Where(x => x.HomeId == homeId).ToListAsync()).Select(x => (x.Id, x.FirstName))
+                        : (await LocalDatabaseService.Instance.HomeOtherPeopleTable.Where(x => x.HomeId == homeId && x.PeopleType == typeOfPeople).ToListAsync()).Select(x => (x.Id, x.FirstName));
+                people.ForEach(x => x.FirstName = homePeople.FirstOrDefault(p => p.Id == x.Id).FirstName ?? string.Empty);
+                return people;
             }
             catch (Exception ex)
             {

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using Evsavik.Controls;
 using Evsavik.Helpers;
 using Evsavik.Models;
+using Evsavik.Services.Local.AuditLocalServices;
 using Evsavik.ViewModel.Base;
 using Evsavik.Views.Dashboard;
 
@@ -63,6 +65,12 @@ namespace Evsavik.ViewModel.Account
             {
                 LoggingManager.Enter("DashboardMainViewModel-InitializeData");
                 await LoadConfiguredSoftLabels();
+                // The reference data (mandatory fields, permitted features ...) is fetched in the
+                // background; the menu's pages read it from the local copy.
+                if (NetworkConnectionIdentifier.NetworkConnectionStatus())
+                {
+                    await GenericAuditLocalServices.Instance.SyncInitialData();
+                }
                 CurrentUserName = ApplicationContext.CurrentLoggedUserName;
 
                 var menuItems = new ObservableCollection<DashboardModel>

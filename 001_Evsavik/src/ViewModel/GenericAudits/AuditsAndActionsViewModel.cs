@@ -1048,6 +1048,8 @@ namespace Evsavik.ViewModel.GenericAudits
                     {
                         await GenericAuditLocalServices.Instance.LoadUserRolesToLocal(allManagerRoles);
                     }
+
+                    await GenericAuditService.Instance.LoadRiskDetailsFromServer();
                 }
             }
             catch (Exception e)

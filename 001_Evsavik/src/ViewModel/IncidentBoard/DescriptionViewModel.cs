@@ -1642,6 +1642,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                         SelectedInjuredEmployeesList.Add(personList);
                     }
+                    // A new list, so that the injury picker bound to it shows the people added above.
+                    SelectedInjuredEmployeesList = new List<PeopleInvolvedInModel>(SelectedInjuredEmployeesList);
                     // Removes the last ", ". This runs only when at least one person was ticked.
                     SelectedInjuredEmployeesString = SelectedInjuredEmployeesString.Remove(SelectedInjuredEmployeesString.Length - 2);
                     SelectInjuredEmployeeVisibility = true;

@@ -334,30 +334,27 @@ namespace Evsavik.ViewModel.IncidentBoard
                            .Where(x => x.OnOrOffSite == 2)
                            .Select(ConvertLocationDtoToModel).ToList();
                     }
-
-                    // Reselects the saved location type after the list is rebuilt. If the saved id
-                    // belongs to the other site group, FirstOrDefault gives null and the type must
-                    // be chosen again.
-                    if (ValvodexIncidentAccidentModel != null)
-                    {
-                        if (ValvodexIncidentAccidentModel.IncidentLocationId != null)
-                        {
-                            SelectedLocationType = LocationTypesList.FirstOrDefault(x => x.Id == ValvodexIncidentAccidentModel.IncidentLocationId);
-                        }
-                    }
                 }
 
                 if (LocationTypesList != null && LocationTypesList.Count > 0)
                 {
-                    // Sorting happens after the saved type was selected; SelectedLocationType is
-                    // compared by reference with items from the sorted copy, which holds the same
-                    // objects, so the selection stays valid.
                     LocationTypesList = LocationTypesList.OrderBy(x => x.Name).ToList();
                     LocationTypeVisibility = true;
                 }
                 else
                 {
                     LocationTypeVisibility = false;
+                }
+
+                // Reselects the saved location type after the list is rebuilt and sorted (a new
+                // list clears the picker's selection). If the saved id belongs to the other site
+                // group, FirstOrDefault gives null and the type must be chosen again.
+                if (ValvodexIncidentAccidentModel != null)
+                {
+                    if (ValvodexIncidentAccidentModel.IncidentLocationId != null)
+                    {
+                        SelectedLocationType = LocationTypesList.FirstOrDefault(x => x.Id == ValvodexIncidentAccidentModel.IncidentLocationId);
+                    }
                 }
                 LoggingManager.Exit("LoadLocationTypes", "IncidentDetailsViewModel");
             }

@@ -132,7 +132,10 @@ namespace Evsavik.Views.GenericAudits
                             {
                                 continue;
                             }
-                            if (showAllSubQuestions && question.ParentId.HasValue)
+                            // The sub-questions of a multi-answer question are its answers, so
+                            // they always show; others show once the parent's stored answer asks
+                            // for them.
+                            if (question.ParentId.HasValue && (showAllSubQuestions || questions.Any(x => x.QuestionInstanceId == question.ParentId.Value && (x.MultiAnswerTypeQuestionVisibility || x.ShouldSubQuestionShow))))
                             {
                                 question.IsMainQuestionquestion = true;
                             }

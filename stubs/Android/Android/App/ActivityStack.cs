@@ -100,6 +100,32 @@ namespace Android.App
             return activity;
         }
 
+        /// <summary>
+        /// The user leaves the app (the home button, another app): the activity on top pauses and stops.
+        /// </summary>
+        public static void MoveTaskToBack()
+        {
+            var top = Top;
+            if (top != null && top.IsResumed)
+            {
+                Pause(top);
+                top.PerformStop();
+            }
+        }
+
+        /// <summary>
+        /// The user comes back to the app: the activity on top starts and resumes.
+        /// </summary>
+        public static void MoveTaskToFront()
+        {
+            var top = Top;
+            if (top != null && !top.IsResumed)
+            {
+                top.PerformStart();
+                ResumeTop();
+            }
+        }
+
         internal static void Finish(Activity activity)
         {
             activity.IsFinishing = true;

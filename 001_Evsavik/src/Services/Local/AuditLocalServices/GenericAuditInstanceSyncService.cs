@@ -1125,7 +1125,10 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                 ParentId = auditQuestion.ParentId,
                                 QuestionInstanceGuid = auditQuestion.QuestionInstanceGuid,
                                 AuditInstanceGuid = auditQuestion.AuditInstanceGuid,
-                                ParentQuestionInstanceGuid = auditQuestion.ParentQuestionInstanceGuid
+                                ParentQuestionInstanceGuid = auditQuestion.ParentQuestionInstanceGuid,
+                                // SaveAnswer stores the question locally with the sub-questions it
+                                // is given: without them the local copy would lose its sub-questions.
+                                SubQuestions = auditQuestion.SubQuestions
 
                             };
 

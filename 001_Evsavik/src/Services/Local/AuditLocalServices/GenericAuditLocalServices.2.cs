@@ -521,6 +521,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
         {
             try
             {
+                // An instance keeps the guid it has on the device: its locally saved answers carry it.
+                var oldInstances = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.HomeId == ApplicationContext.CurrentHomeId).ToListAsync();
                 await LocalDatabaseService.Instance.ExecuteAsync($"DELETE FROM AuditInstaceOverViewEntity where HomeId={ApplicationContext.CurrentHomeId}");
 
                 var auditInstancesToInsert = new List<AuditInstaceOverViewEntity>();
@@ -533,7 +535,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     {
                         var auditinstanceentity = new AuditInstaceOverViewEntity()
                         {
-                            AuditInstanceGuid = System.Guid.NewGuid().ToString(),
+                            AuditInstanceGuid = oldInstances.FirstOrDefault(x => x.AuditInstanceId == auditInstance.AuditInstanceId)?.AuditInstanceGuid ?? System.Guid.NewGuid().ToString(),
                             AuditTypeId = auditInstance.GenericAuditTypeId.Value,
                             HomeId = auditInstance.HomeId.Value,
                             AuditedByFullName = auditInstance.AuditedByFullName,
@@ -588,6 +590,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 var homeId = ApplicationContext.CurrentHomeId;
                 // Both values are integers placed into the SQL text. Only rows matching both home
                 // and type are removed.
+                // An instance keeps the guid it has on the device: its locally saved answers carry it.
+                var oldInstances = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.HomeId == homeId && x.AuditTypeId == auditTypeId).ToListAsync();
                 await LocalDatabaseService.Instance.ExecuteAsync($"DELETE FROM AuditInstaceOverViewEntity where HomeId={homeId} and AuditTypeId={auditTypeId}");
 
                 var auditInstancesToInsert = new List<AuditInstaceOverViewEntity>();
@@ -598,7 +602,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     {
                         var auditinstanceentity = new AuditInstaceOverViewEntity()
                         {
-                            AuditInstanceGuid = System.Guid.NewGuid().ToString(),
+                            AuditInstanceGuid = oldInstances.FirstOrDefault(x => x.AuditInstanceId == auditInstance.AuditInstanceId)?.AuditInstanceGuid ?? System.Guid.NewGuid().ToString(),
                             AuditTypeId = auditTypeId,
                             HomeId = homeId,
                             AuditedByFullName = auditInstance.AuditedByFullName,
