@@ -31,7 +31,7 @@ namespace Evsavik.Controls
         /// <summary>
         /// The view model keeps the chosen mattress type by name.
         /// </summary>
-        private void OnMattressTypeSelected(object sender, EventArgs e)
+        protected void OnMattressTypeSelected(object sender, EventArgs e)
         {
             try
             {

@@ -1,170 +1,41 @@
 using Evsavik.Common;
 using Evsavik.Helpers;
 using System;
-using Xamarin.Forms;
 
 namespace Evsavik.Controls.DatePickers
 {
     /// <summary>
     /// Date picker for the visit's departure date: like NullableDatePicker, and its earliest date is the arrival date (AppConstants.DateDepartedMinimumDate).
     /// </summary>
-    public class DateDepartedControl : DatePicker
+    public class DateDepartedControl : NullableDatePickerBase
     {
-        public string _originalFormat;
-
-        public static readonly BindableProperty NullableDateProperty =
-        BindableProperty.Create(propertyName: "NullableDate", returnType: typeof(DateTime?), declaringType: typeof(DateDepartedControl),
-            defaultValue: default(DateTime?), defaultBindingMode: BindingMode.OneWay);
-
-        public static readonly BindableProperty PlaceHolderProperty =
-        BindableProperty.Create(propertyName: "PlaceHolder", returnType: typeof(string), declaringType: typeof(DateDepartedControl),
-            defaultValue: "Selec't' 'd'a't'e", defaultBindingMode: BindingMode.TwoWay);
-
         public DateDepartedControl()
+            : base("dd-MM-yyyy")
         {
-            try
-            {
-                Format = "dd-MM-yyyy";
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
         }
 
         public Views.HomeVisit.HomeVisitReportView HomeVisitReportView { get; set; }
 
-        public DateTime? NullableDate
+        protected override void OnDateChosen()
         {
-            get { return (DateTime?)GetValue(NullableDateProperty); }
-            set { SetValue(NullableDateProperty, value); UpdateDate(); }
+            HomeVisitReportView?.UpdateDateDeparted();
         }
 
-        public string PlaceHolder
+        protected override void OnDateCleared()
         {
-            get { return (string)GetValue(PlaceHolderProperty); }
-            set { SetValue(PlaceHolderProperty, value); }
-        }
-
-        public void AssignValue()
-        {
-            try
-            {
-                NullableDate = Date;
-                UpdateDate();
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        public void CleanDate()
-        {
-            try
-            {
-                NullableDate = default(DateTime?);
-                UpdateDate();
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        public void DateUpdatedHandler()
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                try
-                {
-                    HomeVisitReportView?.UpdateDateDeparted();
-                }
-                catch (Exception ex)
-                {
-                    LoggingManager.Error(ex);
-                }
-            });
-        }
-
-        public void ClearDate()
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                try
-                {
-                    HomeVisitReportView?.ClearDateForDateDeparted();
-                }
-                catch (Exception ex)
-                {
-                    LoggingManager.Error(ex);
-                }
-            });
-        }
-
-        protected override void OnBindingContextChanged()
-        {
-            try
-            {
-                base.OnBindingContextChanged();
-                if (BindingContext is not null)
-                {
-                    _originalFormat = this.Format;
-                    UpdateDate();
-                }
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
+            HomeVisitReportView?.ClearDateForDateDeparted();
         }
 
         protected override void OnPropertyChanged(string propertyName = null)
         {
+            base.OnPropertyChanged(propertyName);
+
             try
             {
-                base.OnPropertyChanged(propertyName);
-
                 // The departure date cannot be before the arrival date that the report page keeps.
                 if (propertyName == IsFocusedProperty.PropertyName && IsFocused)
                 {
                     MinimumDate = AppConstants.DateDepartedMinimumDate;
-                }
-
-                if (propertyName == DateProperty.PropertyName || (propertyName == IsFocusedProperty.PropertyName && !IsFocused && Date.ToString("d") == DateTime.Now.ToString("d")))
-                {
-                    AssignValue();
-                }
-
-                if (propertyName == NullableDateProperty.PropertyName)
-                {
-                    if (NullableDate.HasValue)
-                    {
-                        Date = NullableDate.Value;
-                    }
-                    UpdateDate();
-                }
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        private void UpdateDate()
-        {
-            try
-            {
-                if (NullableDate.HasValue)
-                {
-                    if (_originalFormat is not null)
-                    {
-                        this.Format = _originalFormat;
-                    }
-                }
-                else if (_originalFormat is not null)
-                {
-                    this.Format = PlaceHolder;
                 }
             }
             catch (Exception ex)

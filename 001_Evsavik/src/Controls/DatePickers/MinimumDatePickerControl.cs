@@ -1,170 +1,26 @@
-using Evsavik.Helpers;
-using System;
-using Xamarin.Forms;
-
 namespace Evsavik.Controls.DatePickers
 {
     /// <summary>
     /// Date picker that shows PlaceHolder while no date is chosen (NullableDate is null) and
     /// tells the required action page when a date is chosen or cleared.
     /// </summary>
-    public class MinimumDatePickerControl : DatePicker
+    public class MinimumDatePickerControl : NullableDatePickerBase
     {
-        public string _originalFormat;
-
-        public static readonly BindableProperty NullableDateProperty =
-        BindableProperty.Create(propertyName: "NullableDate", returnType: typeof(DateTime?), declaringType: typeof(MinimumDatePickerControl),
-            defaultValue: default(DateTime?), defaultBindingMode: BindingMode.OneWay);
-
-        public static readonly BindableProperty PlaceHolderProperty =
-        BindableProperty.Create(propertyName: "PlaceHolder", returnType: typeof(string), declaringType: typeof(MinimumDatePickerControl),
-            defaultValue: "Selec't' 'd'a't'e", defaultBindingMode: BindingMode.TwoWay);
-
         public MinimumDatePickerControl()
+            : base("d")
         {
-            try
-            {
-                Format = "d";
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
         }
 
         public Views.Audit.RequiredActionView RequiredActionView { get; set; }
 
-        public DateTime? NullableDate
+        protected override void OnDateChosen()
         {
-            get { return (DateTime?)GetValue(NullableDateProperty); }
-            set { SetValue(NullableDateProperty, value); UpdateDate(); }
+            RequiredActionView?.UpdateDueDate();
         }
 
-        public string PlaceHolder
+        protected override void OnDateCleared()
         {
-            get { return (string)GetValue(PlaceHolderProperty); }
-            set { SetValue(PlaceHolderProperty, value); }
-        }
-
-        public void AssignValue()
-        {
-            try
-            {
-                NullableDate = Date;
-                UpdateDate();
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        public void CleanDate()
-        {
-            try
-            {
-                NullableDate = default(DateTime?);
-                UpdateDate();
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        public void DateUpdatedHandler()
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                try
-                {
-                    RequiredActionView?.UpdateDueDate();
-                }
-                catch (Exception ex)
-                {
-                    LoggingManager.Error(ex);
-                }
-            });
-        }
-
-        public void ClearDate()
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                try
-                {
-                    RequiredActionView?.ClearDate();
-                }
-                catch (Exception ex)
-                {
-                    LoggingManager.Error(ex);
-                }
-            });
-        }
-
-        protected override void OnBindingContextChanged()
-        {
-            try
-            {
-                base.OnBindingContextChanged();
-                if (BindingContext is not null)
-                {
-                    _originalFormat = this.Format;
-                    UpdateDate();
-                }
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        protected override void OnPropertyChanged(string propertyName = null)
-        {
-            try
-            {
-                base.OnPropertyChanged(propertyName);
-
-                if (propertyName == DateProperty.PropertyName || (propertyName == IsFocusedProperty.PropertyName && !IsFocused && Date.ToString("d") == DateTime.Now.ToString("d")))
-                {
-                    AssignValue();
-                }
-
-                if (propertyName == NullableDateProperty.PropertyName)
-                {
-                    if (NullableDate.HasValue)
-                    {
-                        Date = NullableDate.Value;
-                    }
-                    UpdateDate();
-                }
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
-        }
-
-        private void UpdateDate()
-        {
-            try
-            {
-                if (NullableDate.HasValue)
-                {
-                    if (_originalFormat is not null)
-                    {
-                        this.Format = _originalFormat;
-                    }
-                }
-                else if (_originalFormat is not null)
-                {
-                    this.Format = PlaceHolder;
-                }
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-            }
+            RequiredActionView?.ClearDate();
         }
     }
 }

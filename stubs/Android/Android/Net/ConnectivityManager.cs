@@ -1,8 +1,11 @@
 // Stands in for Android.Net.ConnectivityManager (Mono.Android): the network state is the machine's (an
 // interface that is up, loopback included, since the app's servers may be on this machine), unless the
 // environment variable ANDROID_OFFLINE is 1 or true, read at each check, which puts the device offline.
+// While offline the process's HTTP requests fail as on a device without network (ApplyToHttp).
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Net.NetworkInformation;
 
 namespace Android.Net
@@ -11,12 +14,36 @@ namespace Android.Net
     {
         public const string OfflineVariable = "ANDROID_OFFLINE";
 
-        public NetworkInfo ActiveNetworkInfo
+        static bool _appliedToHttp;
+
+        /// <summary>The device's network is switched off (ANDROID_OFFLINE is 1 or true).</summary>
+        public static bool IsOffline
         {
             get
             {
                 var offline = Environment.GetEnvironmentVariable(OfflineVariable);
-                if (offline == "1" || string.Equals(offline, "true", StringComparison.OrdinalIgnoreCase))
+                return offline == "1" || string.Equals(offline, "true", StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        /// <summary>
+        /// Makes the HTTP requests of this process (HttpClients made after this call) fail while the device is
+        /// offline, as they do on a device without network; online they go as before.
+        /// </summary>
+        public static void ApplyToHttp()
+        {
+            if (!_appliedToHttp)
+            {
+                _appliedToHttp = true;
+                HttpClient.DefaultProxy = new OfflineProxy(HttpClient.DefaultProxy);
+            }
+        }
+
+        public NetworkInfo ActiveNetworkInfo
+        {
+            get
+            {
+                if (IsOffline)
                 {
                     return null;
                 }
@@ -35,5 +62,36 @@ namespace Android.Net
         }
 
         public bool IsConnected { get; }
+    }
+
+    /// <summary>
+    /// Sends every request to a closed local port while the device is offline (the request fails with
+    /// "connection refused"), and as the system proxy says otherwise.
+    /// </summary>
+    sealed class OfflineProxy : IWebProxy
+    {
+        static readonly System.Uri Nowhere = new System.Uri("http://127.0.0.1:9/");
+        readonly IWebProxy _system;
+
+        public OfflineProxy(IWebProxy system)
+        {
+            _system = system;
+        }
+
+        public ICredentials Credentials
+        {
+            get { return _system?.Credentials; }
+            set { if (_system != null) _system.Credentials = value; }
+        }
+
+        public System.Uri GetProxy(System.Uri destination)
+        {
+            return ConnectivityManager.IsOffline ? Nowhere : _system?.GetProxy(destination);
+        }
+
+        public bool IsBypassed(System.Uri host)
+        {
+            return !ConnectivityManager.IsOffline && (_system == null || _system.IsBypassed(host));
+        }
     }
 }

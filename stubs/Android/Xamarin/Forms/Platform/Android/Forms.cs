@@ -27,6 +27,7 @@ namespace Xamarin.Forms.Platform.Android
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             DependencyService.Register<IDeserializer, Deserializer>();
+            global::Android.Net.ConnectivityManager.ApplyToHttp();
             IsInitialized = true;
         }
     }

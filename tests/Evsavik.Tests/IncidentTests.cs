@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.Linq;
+using Evsavik.StandInServer;
+using Host = Launcher.Host;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Evsavik.Tests
+{
+    /// <summary>
+    /// The incident board: a new incident form through its wizard (details, type, people involved,
+    /// description, level, submit), and a saved draft opened again from the board.
+    /// </summary>
+    public class IncidentTests
+    {
+        [Fact]
+        public void Create_SavesAFormForTheServiceUser_AndTheDetailsLeadToTheTypePage()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                Assert.Contains("[IncidentDetailsView]", host.Screen());
+                Assert.Equal(1, (int)form["HomeId"]);
+                Assert.Equal(1, (int)form["ServiceUserId"]);
+
+                host.Do("pick \"Select a location\" On site");
+                host.Do("pick \"Select a type of location\" Lounge");
+                Assert.Contains("Time of incident cannot be empty", host.Do("tap Next"));
+                host.Do("OK");
+                host.Do("pick \"Time of incident\" 09:30");
+                string type = host.Do("tap Next");
+
+                Assert.Contains("[IncidentTypeView]", type);
+                Assert.Equal(2, (int)form["IncidentLocationId"]);
+                Assert.Equal(9, (int)form["HourWhenTimeOfIncident"]);
+                Assert.Equal(30, (int)form["MinuteWhenTimeOfIncident"]);
+                // A fall asks for its kind of fall.
+                Assert.Contains("Select type of fall", host.Do("pick \"Select type of incident\" Fall"));
+            }
+        }
+
+        [Fact]
+        public void PeopleInvolved_ChosenVictimsReachTheForm_AndANewServiceUserCanBeChosen()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Victim");
+                host.Do("tap Select");
+                host.Do("tap Alice Brown");
+                string people = host.Do("tap Done");
+                Assert.Contains("Alice Brown", people);
+                host.Do("tap Select");
+                host.Do("tap Nina Nurse");
+                host.Do("tap Done");
+
+                Assert.Contains(People(form), p => (int)p["PeopleDetails"] == 1 && (int)p["TypeOfPeople"] == 1 && (int)p["PeopleInvolvedType"] == 2);
+                Assert.Contains(People(form), p => (int)p["PeopleDetails"] == 3 && (int)p["TypeOfPeople"] == 2 && (int)p["PeopleInvolvedType"] == 2);
+
+                // A new service user made from this page is offered at once.
+                host.Do("tap Add People");
+                Assert.Contains("[CreateServiceUserView]", host.Do("Add Resident"));
+                host.Do("type \"First name\" Pia");
+                host.Do("type \"Last name\" Parks");
+                host.Do("type \"Unique identifier\" SU-PIA");
+                host.Do("type \"Room number\" 12");
+                host.Do("pick DateOfBeginForAndroid 2024-05-01");
+                host.Do("pick \"Select gender\" Female");
+                host.Do("tap Save");
+                Assert.Contains("[PeopleInvolvedView]", host.Do("OK"));
+                host.Do("tap Witness");
+                Assert.Contains("Pia Parks", host.Do("tap Select"));
+            }
+        }
+
+        [Fact]
+        public void Submit_TheFilledFormIsSubmitted_AndShowsOnTheBoardPendingReview()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Next");
+                host.Do("type Description Alice slipped on the wet lounge floor near the window and fell on her side.");
+                host.Do("tap No");
+                host.Do("tap No#2");
+                host.Do("tap No#3");
+                host.Do("tap No#4");
+                host.Do("tap No#5");
+                host.Do("tap No#6");
+                Assert.Contains("[LevelView]", host.Do("tap Next"));
+                host.Do("tap High");
+                Assert.Contains("[SubmitIncidentFormView]", host.Do("tap Next"));
+                Assert.Equal("3", (string)form["LevelOfIncident"]);
+
+                host.Do("tap N/A");
+                Assert.Contains("Are you sure to submit?", host.Do("tap Submit"));
+                host.Do("Yes");
+                host.Do("toggle \"Before submitting\"");
+                host.Do("toggle \"Please ring\"");
+                string board = host.Do("tap Confirm");
+
+                Assert.Contains("[IncidentBoardView]", board);
+                Assert.True((bool)form["IsSubmitted"]);
+                Assert.Contains("Fall | " + System.DateTime.Today.ToString("dd.MM.yyyy") + " | Home | Oak House | Service Users | Alice Brown | Pending review | High", board);
+            }
+        }
+
+        [Fact]
+        public void Description_ChoosingAnInjuredPersonOpensTheBodyMap_AndSavesAreasAndMedicalAttention()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Victim");
+                host.Do("tap Select");
+                host.Do("tap Alice Brown");
+                host.Do("tap Done");
+                host.Do("tap Next");
+                host.Do("tap Yes#3");
+                host.Do("tap Select");
+                host.Do("tap Alice Brown");
+                host.Do("tap Done");
+
+                // The injury picker opens its own dialog (the head's renderer), whose choice opens the body map.
+                Assert.Contains("Left Legs/feet", host.Do("pick \"Select injured person\" Alice Brown"));
+                host.Do("tap Left Legs/feet");
+                host.Do("tap Done");
+                host.Do("tap None Selected");
+                host.Do("tap First aid");
+                Assert.Contains("First Aid", host.Do("tap Done"));
+
+                var alice = People(form).Single(p => (int)p["PeopleDetails"] == 1);
+                Assert.True((bool)alice["IsInjuriesSustained"]);
+                Assert.Equal(new[] { 9 }, alice["BodyMapPoints"].Select(x => (int)x));
+                Assert.Equal("2", (string)alice["LevelOfMedicalAttentionGiven"]);
+            }
+        }
+
+        [Fact]
+        public void OpenDraft_TheWizardShowsWhatWasSaved()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Victim");
+                host.Do("tap Select");
+                host.Do("tap Alice Brown");
+                host.Do("tap Done");
+
+                host.Do("menu");
+                host.Do("tap Incident Board");
+                // The newest form is the first row.
+                string details = host.Do("tap In progress");
+                Assert.Contains("[IncidentDetailsView]", details);
+                Assert.Contains("picker \"Select a type of location\": Lounge", details);
+                Assert.Contains("09:30", details);
+                Assert.Contains("picker \"Select type of fall\": Witnessed", host.Do("tap Next"));
+                host.Do("tap Next");
+                Assert.Contains("> Alice Brown", host.Do("tap Victim"));
+            }
+        }
+
+        #region Steps
+
+        /// <summary>From the dashboard: a new form for Alice Brown of Oak House; its details page shows.</summary>
+        static JObject CreateForm(Host host)
+        {
+            host.Do("menu");
+            host.Do("tap Incident Board");
+            host.Do("tap Add");
+            host.Do("pick \"Select a home\" Oak House");
+            host.Do("pick \"Select a service user\" Alice Brown");
+            host.Do("tap Create Incident Form");
+            return Program.Store.Items("incidents").OrderByDescending(x => (int)x["Id"]).First();
+        }
+
+        /// <summary>Details (on site, lounge, 09:30) and type (a witnessed fall): the people involved page shows.</summary>
+        static void FillDetailsAndType(Host host)
+        {
+            host.Do("pick \"Select a location\" On site");
+            host.Do("pick \"Select a type of location\" Lounge");
+            host.Do("pick \"Time of incident\" 09:30");
+            host.Do("tap Next");
+            host.Do("pick \"Select type of incident\" Fall");
+            host.Do("pick \"Select type of fall\" Witnessed");
+            host.Do("tap Next");
+        }
+
+        static List<JObject> People(JObject form)
+        {
+            return Program.Store.Items("peopleInvolved").Where(p => (int?)p["ValvodexIncidentFormId"] == (int)form["Id"]).ToList();
+        }
+        #endregion
+    }
+}

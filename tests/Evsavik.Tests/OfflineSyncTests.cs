@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Android.Net;
+using Evsavik.StandInServer;
+using ScreenItemKind = Launcher.ScreenItemKind;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Evsavik.Tests
+{
+    /// <summary>
+    /// Job 12 (issue J8): work done with the network off is kept on the device and sent to the
+    /// server when the app comes back to the front online (MainActivity.OnResume).
+    /// </summary>
+    public class OfflineSyncTests
+    {
+        [Fact]
+        public void AnAnswerGivenOffline_ReachesTheServer_WhenTheAppResumesOnline()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    // An Infection Control audit begun online; its home's list of runs is loaded
+                    // again online before the network goes off.
+                    host.Do("menu");
+                    host.Do("tap AUDITS");
+                    host.Do("tap Oak House");
+                    host.Do("tap Infection Control Audit");
+                    host.Do("tap Begin audit");
+                    host.Do("back");
+                    host.Do("tap Infection Control Audit");
+                    host.Do("back");
+                    int instanceId = NewestInstanceOfOakHouse();
+
+                    host.Do("offline");
+                    host.Do("tap Infection Control Audit");
+                    var rows = host.Items().Where(x => x.Kind == ScreenItemKind.Row).ToList();
+                    string newest = rows.Last().Texts[0];
+                    Assert.Contains("[CustomTabbedPageView]", host.Do("tap " + newest + "#" + rows.Count(x => x.Texts[0] == newest)));
+                    host.Do("tap COMPLIANT");
+                    Assert.Empty(SelectedAnswers(instanceId, "Hand washing"));
+
+                    host.Do("online");
+                    host.Do("resume");
+                    for (int i = 0; i < 50 && SelectedAnswers(instanceId, "Hand washing").Count == 0; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+
+                    Assert.Equal("Compliant", SelectedAnswers(instanceId, "Hand washing").Single().Value<string>("AnswerDescription"));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
+
+        private static int NewestInstanceOfOakHouse()
+        {
+            lock (Program.Store.Sync)
+            {
+                return Program.Store.Items("auditInstances")
+                    .Where(x => (int?)x["HomeId"] == 1 && (int?)x["GenericAuditTypeId"] == 1)
+                    .Max(x => (int)x["Id"]);
+            }
+        }
+
+        private static JArray SelectedAnswers(int instanceId, string heading)
+        {
+            lock (Program.Store.Sync)
+            {
+                var question = Program.Store.Items("questionInstances")
+                    .Single(x => (int?)x["AuditInstanceId"] == instanceId && (string)x["QuestionHeading"] == heading);
+                return (JArray)question["SelectedAnswers"].DeepClone();
+            }
+        }
+    }
+}
