@@ -96,6 +96,8 @@ namespace Evsavik.Tests
 
                 host.Do("tap N/A");
                 Assert.Contains("Are you sure to submit?", host.Do("tap Submit"));
+                // The page stays busy while the call pop-up waits for its confirmation.
+                host.BusyWait = System.TimeSpan.FromSeconds(1);
                 host.Do("Yes");
                 host.Do("toggle \"Before submitting\"");
                 host.Do("toggle \"Please ring\"");
