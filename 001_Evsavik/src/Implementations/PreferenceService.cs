@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Evsavik.Helpers;
 using Evsavik.Interfaces;
 using Xamarin.Forms;
@@ -11,9 +10,12 @@ namespace Evsavik.Implementations
     /// under keys that start with "Preference.", so Clear touches only them. A Get whose stored
     /// value is missing or of another type answers the default.
     /// </summary>
-    public class PreferenceService : IPreferenceService
+    public class PreferenceService : ApplicationPropertiesStore, IPreferenceService
     {
-        private const string KeyPrefix = "Preference.";
+        public PreferenceService()
+            : base("Preference.")
+        {
+        }
 
         public bool ContainsKey(string key)
         {
@@ -22,36 +24,7 @@ namespace Evsavik.Implementations
 
         public bool Clear()
         {
-            try
-            {
-                var keys = Application.Current.Properties.Keys.Where(x => x.StartsWith(KeyPrefix)).ToList();
-                foreach (var key in keys)
-                {
-                    Application.Current.Properties.Remove(key);
-                }
-                Application.Current.SavePropertiesAsync();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-                return false;
-            }
-        }
-
-        public bool Remove(string key)
-        {
-            try
-            {
-                bool removed = Application.Current.Properties.Remove(KeyPrefix + key);
-                Application.Current.SavePropertiesAsync();
-                return removed;
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-                return false;
-            }
+            return RemoveAllKeys();
         }
 
         #region Get

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using Evsavik.Helpers;
 using Evsavik.Interfaces;
@@ -12,9 +11,12 @@ namespace Evsavik.Implementations
     /// its session, under keys that start with "SecureStorage.", so RemoveAll touches only them.
     /// A missing key reads as null.
     /// </summary>
-    public class SecureStorageService : ISecureStorageService
+    public class SecureStorageService : ApplicationPropertiesStore, ISecureStorageService
     {
-        private const string KeyPrefix = "SecureStorage.";
+        public SecureStorageService()
+            : base("SecureStorage.")
+        {
+        }
 
         public Task<string> GetAsync(string key)
         {
@@ -47,38 +49,9 @@ namespace Evsavik.Implementations
             }
         }
 
-        public bool Remove(string key)
-        {
-            try
-            {
-                bool removed = Application.Current.Properties.Remove(KeyPrefix + key);
-                Application.Current.SavePropertiesAsync();
-                return removed;
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-                return false;
-            }
-        }
-
         public bool RemoveAll()
         {
-            try
-            {
-                var keys = Application.Current.Properties.Keys.Where(x => x.StartsWith(KeyPrefix)).ToList();
-                foreach (var key in keys)
-                {
-                    Application.Current.Properties.Remove(key);
-                }
-                Application.Current.SavePropertiesAsync();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-                return false;
-            }
+            return RemoveAllKeys();
         }
     }
 }

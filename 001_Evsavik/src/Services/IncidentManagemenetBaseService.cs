@@ -196,47 +196,27 @@ namespace Evsavik.Services
 
         public async Task<List<PeopleInvolvedInModel>> GetAllServiceUsersFromHome(int homeId)
         {
-            try
-            {
-                await LoadPeopleOfHomeToLocal(homeId);
-                var serviceUsers = await LocalDatabaseService.Instance.HomeServiceUserTable.Where(x => x.HomeId == homeId).ToListAsync();
-                return serviceUsers.Select(x => ConvertPersonToModel(x.Id, x.FirstName, x.ServiceUserIdentifier, x.BodyMapDescription, x.MedicalAttentionLevel, x.BodyMapValues, x.BodyMapNames, (int)PeopleInvolvedInType.ServiceUser)).ToList();
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-                return new List<PeopleInvolvedInModel>();
-            }
+            return await GetPeopleOfHome(homeId, (int)PeopleInvolvedInType.ServiceUser);
         }
 
         public async Task<List<PeopleInvolvedInModel>> GetAllEmployeesForHome(int homeId)
         {
-            try
-            {
-                await LoadPeopleOfHomeToLocal(homeId);
-                var employees = await LocalDatabaseService.Instance.HomeEmployeeTable.Where(x => x.HomeId == homeId).ToListAsync();
-                return employees.Select(x => ConvertPersonToModel(x.Id, x.FirstName, x.ServiceUserIdentifier, x.BodyMapDescription, x.MedicalAttentionLevel, x.BodyMapValues, x.BodyMapNames, (int)PeopleInvolvedInType.Employee)).ToList();
-            }
-            catch (Exception ex)
-            {
-                LoggingManager.Error(ex);
-                return new List<PeopleInvolvedInModel>();
-            }
+            return await GetPeopleOfHome(homeId, (int)PeopleInvolvedInType.Employee);
         }
 
         public async Task<List<PeopleInvolvedInModel>> GetAllOtherPeopleListForHome(int homeId)
         {
-            return await GetOtherPeopleForHome(homeId, (int)PeopleInvolvedInType.OtherProfessional);
+            return await GetPeopleOfHome(homeId, (int)PeopleInvolvedInType.OtherProfessional);
         }
 
         public async Task<List<PeopleInvolvedInModel>> GetFamilyOrFriendListForHome(int homeId)
         {
-            return await GetOtherPeopleForHome(homeId, (int)PeopleInvolvedInType.FamilyOrFriend);
+            return await GetPeopleOfHome(homeId, (int)PeopleInvolvedInType.FamilyOrFriend);
         }
 
         public async Task<List<PeopleInvolvedInModel>> GetVisitorsListForHome(int homeId)
         {
-            return await GetOtherPeopleForHome(homeId, (int)PeopleInvolvedInType.Visitors);
+            return await GetPeopleOfHome(homeId, (int)PeopleInvolvedInType.Visitors);
         }
 
         /// <summary>
@@ -258,12 +238,8 @@ namespace Evsavik.Services
 
                 // The rows hold no names: each comes from the stored people of the form's home.
                 var homeId = valvodexIncidentAccidentModel.HomeId;
-                var homePeople = typeOfPeople == (int)PeopleInvolvedInType.ServiceUser
-                    ? (await LocalDatabaseService.Instance.HomeServiceUserTable.Where(x => x.HomeId == homeId).ToListAsync()).Select(x => (x.Id, x.FirstName))
-                    : typeOfPeople == (int)PeopleInvolvedInType.Employee
-                        ? (await LocalDatabaseService.Instance.HomeEmployeeTable.Where(x => x.HomeId == homeId).ToListAsync()).Select(x => (x.Id, x.FirstName))
-                        : (await LocalDatabaseService.Instance.HomeOtherPeopleTable.Where(x => x.HomeId == homeId && x.PeopleType == typeOfPeople).ToListAsync()).Select(x => (x.Id, x.FirstName));
-                people.ForEach(x => x.FirstName = homePeople.FirstOrDefault(p => p.Id == x.Id).FirstName ?? string.Empty);
+                var homePeople = await GetStoredPeopleOfHome(homeId, typeOfPeople);
+                people.ForEach(x => x.FirstName = homePeople.FirstOrDefault(p => p.Id == x.Id)?.FirstName ?? string.Empty);
                 return people;
             }
             catch (Exception ex)
@@ -308,19 +284,44 @@ namespace Evsavik.Services
             };
         }
 
-        private async Task<List<PeopleInvolvedInModel>> GetOtherPeopleForHome(int homeId, int peopleType)
+        /// <summary>
+        /// The people of one kind (typeOfPeople) of the home: refreshed from the server when
+        /// online, then read from the local database.
+        /// </summary>
+        private async Task<List<PeopleInvolvedInModel>> GetPeopleOfHome(int homeId, int typeOfPeople)
         {
             try
             {
                 await LoadPeopleOfHomeToLocal(homeId);
-                var otherPeople = await LocalDatabaseService.Instance.HomeOtherPeopleTable.Where(x => x.HomeId == homeId && x.PeopleType == peopleType).ToListAsync();
-                return otherPeople.Select(x => ConvertPersonToModel(x.Id, x.FirstName, x.ServiceUserIdentifier, x.BodyMapDescription, x.MedicalAttentionLevel, x.BodyMapValues, x.BodyMapNames, peopleType)).ToList();
+                return await GetStoredPeopleOfHome(homeId, typeOfPeople);
             }
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
                 return new List<PeopleInvolvedInModel>();
             }
+        }
+
+        /// <summary>
+        /// The stored people of one kind (typeOfPeople) of the home: service users and staff have
+        /// tables of their own, the other kinds share HomeOtherPeopleEntity by PeopleType.
+        /// </summary>
+        private async Task<List<PeopleInvolvedInModel>> GetStoredPeopleOfHome(int homeId, int typeOfPeople)
+        {
+            if (typeOfPeople == (int)PeopleInvolvedInType.ServiceUser)
+            {
+                var serviceUsers = await LocalDatabaseService.Instance.HomeServiceUserTable.Where(x => x.HomeId == homeId).ToListAsync();
+                return serviceUsers.Select(x => ConvertPersonToModel(x.Id, x.FirstName, x.ServiceUserIdentifier, x.BodyMapDescription, x.MedicalAttentionLevel, x.BodyMapValues, x.BodyMapNames, typeOfPeople)).ToList();
+            }
+
+            if (typeOfPeople == (int)PeopleInvolvedInType.Employee)
+            {
+                var employees = await LocalDatabaseService.Instance.HomeEmployeeTable.Where(x => x.HomeId == homeId).ToListAsync();
+                return employees.Select(x => ConvertPersonToModel(x.Id, x.FirstName, x.ServiceUserIdentifier, x.BodyMapDescription, x.MedicalAttentionLevel, x.BodyMapValues, x.BodyMapNames, typeOfPeople)).ToList();
+            }
+
+            var otherPeople = await LocalDatabaseService.Instance.HomeOtherPeopleTable.Where(x => x.HomeId == homeId && x.PeopleType == typeOfPeople).ToListAsync();
+            return otherPeople.Select(x => ConvertPersonToModel(x.Id, x.FirstName, x.ServiceUserIdentifier, x.BodyMapDescription, x.MedicalAttentionLevel, x.BodyMapValues, x.BodyMapNames, typeOfPeople)).ToList();
         }
 
         /// <summary>
