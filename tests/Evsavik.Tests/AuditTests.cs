@@ -12,8 +12,17 @@ namespace Evsavik.Tests
     /// pages against the stand-in server (audit type 1, "Infection Control Audit", has one question of
     /// each answer type).
     /// </summary>
-    public class AuditTests
+    public class AuditTests : IDisposable
     {
+        /// <summary>
+        /// The app remembers the section last opened in a static; the next test's app in this
+        /// process starts without it, as a newly started app does.
+        /// </summary>
+        public void Dispose()
+        {
+            Evsavik.Helpers.ApplicationContext.selectedSection = null;
+        }
+
         #region Helpers
 
         /// <summary>Signs in and begins a new Infection Control Audit at Oak House; returns the new instance's server record.</summary>
@@ -106,6 +115,8 @@ namespace Evsavik.Tests
                 Assert.Equal(before + 1, Instances().Length);
                 Assert.Contains("[CustomTabbedPageView]", host.Screen());
                 Assert.Contains("Staff wash their hands before and after care.", host.Screen());
+                // The tasks page's reference data loads in the background; it ends before the app closes.
+                host.Do("wait 3");
             }
         }
 
@@ -143,6 +154,7 @@ namespace Evsavik.Tests
                 Assert.Contains("editor (TextEditor): Bins are full", host.Screen());
                 Assert.Contains("time (ClockPicker): 09:30", host.Screen());
                 Assert.Contains("picker \"Select Option\": Neglect", host.Screen());
+                host.Do("wait 3");
             }
         }
 
@@ -163,6 +175,7 @@ namespace Evsavik.Tests
                 {
                     Assert.Equal("Replace sink taps", (string)Store.Store.Find("actions", "ActionId", actionId)?["ActionTitle"]);
                 }
+                host.Do("wait 3");
             }
         }
 
@@ -196,6 +209,7 @@ namespace Evsavik.Tests
                     Assert.Contains(timeline, x => (string)x["TimeLineComment"] == "All fine overall");
                     Assert.Contains(Store.Store.Items("risks"), x => (int?)x["AuditInstanceId"] == (int)instance["Id"] && (string)x["Title"] == "Sink leak");
                 }
+                host.Do("wait 3");
             }
         }
 
@@ -235,6 +249,7 @@ namespace Evsavik.Tests
                 host.Do("tap Reopen audit");
                 Assert.Equal("InProgress", (string)instance["StateKey"]);
                 Assert.Contains("[ Submit Audit ]", host.Screen());
+                host.Do("wait 3");
             }
         }
     }
