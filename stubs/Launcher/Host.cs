@@ -37,6 +37,7 @@ namespace Launcher
         static volatile Host _current;
         readonly List<string> _messages = new List<string>();
         bool _stopped;
+        int _idleWorkers = int.MaxValue;
         BrowserStandIn _browser;
         List<ScreenItem> _items = new List<ScreenItem>();
         VisualElement _focused;
@@ -135,6 +136,12 @@ namespace Launcher
             ActivityStack.ExternalActivityStarted += OnExternalActivityStarted;
 
             _current = this;
+            for (int i = 0; i < 10; i++)
+            {
+                _idleWorkers = Math.Min(_idleWorkers, BusyWorkers());
+                Thread.Sleep(10);
+            }
+
             StartMainThread();
 
             var timers = Timer.ActiveCount;
@@ -290,7 +297,7 @@ namespace Launcher
 
         /// <summary>
         /// Waits until the app has settled: the main-thread queue has run, no HTTP request is open, no work
-        /// waits in the thread pool, the timers started since timersBefore (System.Threading.Timer.ActiveCount
+        /// waits in the thread pool nor keeps a pool thread busy, the timers started since timersBefore (System.Threading.Timer.ActiveCount
         /// then) have run (for up to TimerWait), and the screen has not changed for QuietTime (all bounded by
         /// MaxWait).
         /// </summary>
@@ -299,6 +306,7 @@ namespace Launcher
             var watch = Stopwatch.StartNew();
             string last = null;
             var lastChange = TimeSpan.Zero;
+            var lastFree = TimeSpan.Zero;
             while (watch.Elapsed < MaxWait)
             {
                 List<string> lines;
@@ -319,7 +327,15 @@ namespace Launcher
                     lastChange = watch.Elapsed;
                 }
 
+                var workers = BusyWorkers();
+                if (workers <= _idleWorkers)
+                {
+                    _idleWorkers = workers;
+                    lastFree = watch.Elapsed;
+                }
+
                 var quiet = watch.Elapsed - lastChange >= QuietTime
+                    && (watch.Elapsed - lastFree < QuietTime || watch.Elapsed >= BusyWait)
                     && HttpWatch.Instance.InFlight == 0
                     && ThreadPool.PendingWorkItemCount == 0
                     && (Timer.ActiveCount <= timersBefore || watch.Elapsed >= TimerWait)
@@ -332,6 +348,18 @@ namespace Launcher
 
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>
+        /// Thread-pool threads running work now (this one aside). The host's own busy threads (a test
+        /// runner's) are counted before the app starts and before each command (_idleWorkers); one more
+        /// for all of QuietTime means the app is still working (a database call, a continuation).
+        /// </summary>
+        static int BusyWorkers()
+        {
+            ThreadPool.GetMaxThreads(out var max, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
         }
 
         #endregion
@@ -459,6 +487,7 @@ namespace Launcher
   done [FIELD]        press Enter/Done in a field (the last one typed into by default)
   pick FIELD ITEM     choose in a picker (ITEM: its text), or set a date (yyyy-MM-dd) / time (HH:mm)
   toggle FIELD        flip a switch or check box
+  hold ROW ACTION     long-press a list row and choose one of its actions (shown as ""(actions: ...)"")
   menu                open or close the menu (the master page)
   back                the back button (closes an alert, the browser, or goes back a page)
   file PATH           choose a file in an open file chooser
@@ -499,6 +528,7 @@ When an alert is open, type one of its choices (or yes / no).";
             }
 
             var timers = Timer.ActiveCount;
+            _idleWorkers = BusyWorkers();
             if (verb == "wait")
             {
                 atLeast = TimeSpan.FromSeconds(double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? seconds : 1);
@@ -575,6 +605,8 @@ When an alert is open, type one of its choices (or yes / no).";
                     return Pick(rest);
                 case "toggle":
                     return Toggle(rest);
+                case "hold":
+                    return Hold(rest);
                 case "file":
                     return external == null ? "No file chooser is open." : _browser.ChooseFile(external, rest.Trim('"'));
                 default:
@@ -968,6 +1000,24 @@ When an alert is open, type one of its choices (or yes / no).";
                     break;
             }
 
+            return null;
+        }
+
+        /// <summary>A long press on a list row, then the choice of one of its context actions (the last word).</summary>
+        string Hold(string rest)
+        {
+            var words = rest.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var text = string.Join(" ", words.Take(words.Length - 1)).Trim('"');
+            var nth = Nth(ref text);
+            var row = _items.Where(i => i.Kind == ScreenItemKind.Row && i.Cell != null && i.Texts.Any(t => Score(t, text) == 3)).Skip(nth - 1).FirstOrDefault();
+            var action = row?.Cell.ContextActions.FirstOrDefault(a => words.Length > 0 && Score(a.Text, words.Last()) == 3);
+            if (action == null)
+            {
+                return "No row \"" + text + "\" with that action.";
+            }
+
+            Unfocus();
+            ((IMenuItemController)action).Activate();
             return null;
         }
 

@@ -266,7 +266,7 @@ namespace Evsavik.StandInServer
                     ["Name"] = Json.Get(body, "FileName")?.DeepClone() ?? Json.Get(body, "Name")?.DeepClone(),
                     ["Comment"] = Json.Get(body, "Comment")?.DeepClone(),
                     ["ContentType"] = Json.Get(body, "ContentType")?.DeepClone() ?? "application/octet-stream",
-                    ["Content"] = Json.Get(body, "FileContent")?.DeepClone() ?? Json.Get(body, "Content")?.DeepClone() ?? Json.Get(body, "Base64String")?.DeepClone(),
+                    ["Content"] = Json.Get(body, "FileStream")?.DeepClone() ?? Json.Get(body, "FileContent")?.DeepClone() ?? Json.Get(body, "Content")?.DeepClone() ?? Json.Get(body, "Base64String")?.DeepClone(),
                     ["UploadedEmployeeId"] = Json.Int(Json.Get(call.User, "UserId")) ?? 1,
                     ["UploadedDateTime"] = Now(),
                     ["IsActive"] = true
@@ -324,7 +324,8 @@ namespace Evsavik.StandInServer
                 Json.Set(room, "IsActive", true);
                 return Json.Get(Store.Save("rooms", room), "Id").DeepClone();
             };
-            r["api/GenericAudit/UpdateRoom"] = Save("rooms", "success");
+            // The app reads the reply as the room's id, to assign the mattress type to.
+            r["api/GenericAudit/UpdateRoom"] = Save("rooms", "id");
             r["api/GenericAudit/AssignMattressTypeToRoom"] = call =>
             {
                 // The app reads the reply as the room's new set-up id.
@@ -576,6 +577,8 @@ namespace Evsavik.StandInServer
             {
                 var copy = (JObject)question.DeepClone();
                 copy["SubQuestions"] = new JArray(all.Where(s => Json.Int(Json.Get(s, "ParentId")) == Json.Int(Json.Get(question, "Id"))).Select(Nest));
+                copy["Files"] = Json.Array(Store.Items("questionFiles").Where(f => Json.Int(Json.Get(f, "QuestionInstanceId")) == Json.Int(Json.Get(question, "Id")) && Json.Bool(Json.Get(f, "IsActive")))
+                    .Select(f => Json.Pick(f, "Id", "QuestionInstanceId", "Name", "Uri", "Comment", "UploadedEmployeeId", "UploadedDateTime", "Length", "ContentType", "IsActive")));
                 return copy;
             }
             return new JArray(all.Where(q => Json.Int(Json.Get(q, "ParentId")) == null).Select(Nest));
@@ -690,6 +693,16 @@ namespace Evsavik.StandInServer
             return (start.ToString("yyyy-MM-ddTHH:mm:ss"), start.AddMonths(1).AddDays(-1).ToString("yyyy-MM-ddTHH:mm:ss"));
         }
 
+        /// <summary>
+        /// A member left at its type's default (0, false, the least date): the reopen sends only Id and StateKey
+        /// in a whole AuditInstanceDetailsDto, so such members keep the stored value.
+        /// </summary>
+        private static bool IsUnset(JToken value)
+        {
+            return (value.Type == JTokenType.Integer && (long)value == 0) || (value.Type == JTokenType.Boolean && !(bool)value)
+                || (value.Type == JTokenType.String && ((string)value).StartsWith("0001-01-01"));
+        }
+
         /// <summary>POST UpdateAuditInstance: the auditor, dates and state; StateKey "Submitted" closes the instance, "InProgress" reopens it.</summary>
         private static object UpdateInstance(Call call, JObject body, int? id)
         {
@@ -702,7 +715,7 @@ namespace Evsavik.StandInServer
             {
                 if (property.Value.Type == JTokenType.Array || property.Value.Type == JTokenType.Object || property.Value.Type == JTokenType.Null
                     || property.Name.Equals("Id", StringComparison.OrdinalIgnoreCase) || property.Name.Equals("AuditInstanceGuid", StringComparison.OrdinalIgnoreCase)
-                    || property.Name.Equals("IsActive", StringComparison.OrdinalIgnoreCase))
+                    || property.Name.Equals("IsActive", StringComparison.OrdinalIgnoreCase) || IsUnset(property.Value))
                 {
                     continue;
                 }

@@ -20,7 +20,7 @@ namespace Evsavik.StandInServer
             r["api/ConfigureKeys/GetConfigKey"] = call => Json.Text(Json.Get(Store.Find("configKeys", "Key", call.Q("key")), "Value")) ?? string.Empty;
             r["api/GenericAudit/GetAuditFilterConfiguration"] = List("auditFilterConfigurations");
             r["api/Employee/GetUserRoles"] = call => Json.Array(Store.Items("userRoles").Select(x => WithHome(x, call.QInt("homeId"))));
-            r["api/Lookup/GetPeriods"] = List("periods");
+            r["api/Lookup/GetPeriods"] = call => Json.Array(Store.Items("periods").Select(Period));
 
             #endregion
 
@@ -153,6 +153,43 @@ namespace Evsavik.StandInServer
 
             #endregion
         }
+
+        #region Periods
+
+        /// <summary>
+        /// A period with its window as of today (the service works it out on each call). The board
+        /// leaves out a date on either bound, so the lower bound is the second before the window.
+        /// </summary>
+        private static JObject Period(JObject period)
+        {
+            var today = new DateTimeOffset(DateTime.Today);
+            var start = today;
+            var end = today.AddDays(1);
+            switch (Json.Int(Json.Get(period, "PeriodId")))
+            {
+                case 2:
+                    start = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+                    end = start.AddDays(7);
+                    break;
+                case 3:
+                    start = today.AddDays(1 - today.Day);
+                    end = start.AddMonths(1);
+                    break;
+                case 4:
+                    start = today.AddMonths(-3);
+                    break;
+                case 5:
+                    start = today.AddDays(1 - today.DayOfYear);
+                    end = start.AddYears(1);
+                    break;
+            }
+            var item = (JObject)period.DeepClone();
+            Json.Set(item, "LowerLimit", start.AddSeconds(-1).ToString("o"));
+            Json.Set(item, "UpperLimit", end.ToString("o"));
+            return item;
+        }
+
+        #endregion
 
         #region Employees
 

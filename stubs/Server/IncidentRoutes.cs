@@ -346,6 +346,8 @@ namespace Evsavik.StandInServer
                 ["WorkflowStateId"] = Json.Int(Json.Get(form, "WorkflowId")) ?? 1,
                 ["WorkflowName"] = Json.Get(state, "Name")?.DeepClone(),
                 ["WorkflowColor"] = Json.Get(state, "Color")?.DeepClone(),
+                // The form is with its author until someone else takes it.
+                ["WorkflowPersonId"] = Json.Int(Json.Get(form, "WorkflowPersonId")) ?? Json.Int(Json.Get(form, "CreatedById")),
                 ["WorkflowPersonName"] = Json.Get(form, "WorkflowPersonName")?.DeepClone(),
                 ["PreviousWorkflowId"] = 0,
                 ["LevelOfIncident"] = Json.Get(level, "LevelOfIncident")?.DeepClone(),

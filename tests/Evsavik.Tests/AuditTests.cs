@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
 using Launcher;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -38,6 +42,24 @@ namespace Evsavik.Tests
             return Instances().Last();
         }
 
+        private static JObject LastInstance(int auditTypeId)
+        {
+            lock (Store.Store.Sync)
+            {
+                return Store.Store.Items("auditInstances").Last(x => (int?)x["GenericAuditTypeId"] == auditTypeId && (int?)x["HomeId"] == 1);
+            }
+        }
+
+        /// <summary>From the audit's tabs back to its history, opening the newest of today's rows.</summary>
+        private static void OpenNewestAgain(Host host)
+        {
+            host.Do("back");
+            host.Do("tap Infection Control Audit");
+            string row = DateTime.Today.ToString("dd.MM.yyyy");
+            int rows = host.Screen().Split('\n').Count(x => x.Contains(row));
+            host.Do("tap " + row + (rows > 1 ? "#" + rows : string.Empty));
+        }
+
         private static JObject[] Instances()
         {
             lock (Store.Store.Sync)
@@ -70,6 +92,8 @@ namespace Evsavik.Tests
             host.Do("tap Equipment and records");
             host.Do("type NumericEntry 4");
             host.Do("type TextEditor Bins are full");
+            // Leaving an editor saves the question as it stands (OnDoneClicked); that save ends before the text's.
+            host.Do("done TextEditor");
             host.Do("tap Save");
             host.Do("pick Datepicker 2026-12-01");
             host.Do("pick ClockPicker 09:30");
@@ -127,6 +151,7 @@ namespace Evsavik.Tests
             {
                 var instance = BeginInfectionControlAudit(host);
                 host.Do("type NotesEditor Seen at lunch");
+                host.Do("done NotesEditor");
                 AnswerEveryQuestion(host);
                 // The sub-question (1-111) shows once its parent is answered compliant.
                 Assert.Contains("Are the records signed by the shift lead?", host.Screen());
@@ -144,11 +169,7 @@ namespace Evsavik.Tests
                 Assert.Equal("Compliant", Answer(instance, 110));
                 Assert.Equal("Fully met", Answer(instance, 111));
 
-                host.Do("back");
-                host.Do("tap Infection Control Audit");
-                string row = DateTime.Today.ToString("dd.MM.yyyy");
-                int rows = host.Screen().Split('\n').Count(x => x.Contains(row));
-                host.Do("tap " + row + (rows > 1 ? "#" + rows : string.Empty));
+                OpenNewestAgain(host);
                 host.Do("tap Equipment and records");
                 Assert.Contains("entry (NumericEntry): 4", host.Screen());
                 Assert.Contains("editor (TextEditor): Bins are full", host.Screen());
@@ -249,6 +270,187 @@ namespace Evsavik.Tests
                 host.Do("tap Reopen audit");
                 Assert.Equal("InProgress", (string)instance["StateKey"]);
                 Assert.Contains("[ Submit Audit ]", host.Screen());
+                // The reopened instance keeps its audit type and home, so it stays in the audit's history.
+                Assert.Equal(1, (int)instance["GenericAuditTypeId"]);
+                Assert.Equal(1, (int)instance["HomeId"]);
+                host.Do("wait 3");
+            }
+        }
+
+        /// <remarks>
+        /// The stand-in device has neither a camera nor Xamarin.Essentials' document picker (README), so
+        /// the file is uploaded to the question through the service's own upload call, as from another device.
+        /// </remarks>
+        [Fact]
+        public async Task Attachment_OfTheQuestion_IsCounted_Downloads_AndIsRemoved()
+        {
+            string name = "hand-wash-log.txt";
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                int questionId = (int)Question(instance, 101)["Id"];
+                using (var client = new HttpClient())
+                {
+                    var file = new JObject { ["QuestionInstanceId"] = questionId, ["FileName"] = name, ["FileStream"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("Checked at 09:00")) };
+                    var body = new StringContent(file.ToString(), Encoding.UTF8, "application/json");
+                    (await client.PostAsync(StandInServer.Url + "backend/api/GenericAudit/UploadQuestionInstanceFileForMobile", body)).EnsureSuccessStatusCode();
+                }
+
+                OpenNewestAgain(host);
+                host.Do("tap Hand hygiene");
+                Assert.Contains(name, host.Do("tap Attachments (1)"));
+                // The page keeps its busy indicator while it shows the download's and the delete's message.
+                host.BusyWait = TimeSpan.FromSeconds(1);
+                Assert.Contains("File downloaded successfully", host.Do("tap " + name));
+                host.Do("OK");
+                var downloaded = Directory.GetFiles(host.DataDirectory, name, SearchOption.AllDirectories).Single();
+                Assert.Equal("Checked at 09:00", File.ReadAllText(downloaded));
+
+                Assert.Contains("Do you want to delete the selected file?", host.Do("hold " + name + " Delete"));
+                Assert.Contains("No attachments", host.Do("yes"));
+                lock (Store.Store.Sync)
+                {
+                    Assert.DoesNotContain(Store.Store.Items("questionFiles"), x => (int?)x["QuestionInstanceId"] == questionId && (bool)x["IsActive"]);
+                }
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
+        public void ReferToQuestion_SavesTheReferenceAsTheQuestionsComment_AndKeepsItWhenReopened()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("tap Refer to Question");
+                Assert.Contains("[AddReferenceView]", host.Screen());
+                host.Do("tap Rate the condition of the hand-wash sinks.");
+                string reference = $"Refer to question: {instance["Id"]}-103";
+                Assert.Contains("(NotesEditor): " + reference, host.Do("tap Done"));
+                Assert.Equal(reference, (string)Question(instance, 101)["QuestionComment"]);
+
+                OpenNewestAgain(host);
+                host.Do("tap Hand hygiene");
+                Assert.Contains("(NotesEditor): " + reference, host.Screen());
+                Assert.Contains("(icon checkradio.png) | Rate the condition of the hand-wash sinks.", host.Do("tap Refer to Question"));
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
+        public void SectionIsMarkedCompleted_WhenAnUnansweredMultiAnswerQuestionComesBeforeTheAnsweredOnes()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                // The optional multi-answer question (104) first in its section, before 101-103.
+                lock (Store.Store.Sync)
+                {
+                    Store.Store.Find("questionInstances", "QuestionInstanceCustomId", instance["Id"] + "-104")["OrderIndex"] = 0;
+                }
+                OpenNewestAgain(host);
+                host.Do("tap Hand hygiene");
+                Assert.Contains("- Hand hygiene\n", host.Screen().Replace("\r", string.Empty));
+                // COMPLIANT#1 is the multi-answer question's sub-question, now shown first.
+                host.Do("tap COMPLIANT#2");
+                host.Do("tap FULLY MET");
+                host.Do("tap GREEN");
+
+                Assert.Contains("- Hand hygiene | Completed", host.Screen());
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
+        public void Summary_ShowsTheInstancesHomeAndCreationDate()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("tap SUMMARY");
+
+                Assert.Contains("Audit summary\n  Oak House\n", host.Screen().Replace("\r", string.Empty));
+                Assert.Contains("Created: " + ((DateTime)instance["CreatedDate"]).ToString(), host.Screen());
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
+        public void StaffSupervision_NewEmployeeReachesTheServer_ShowsOnTheEmployeesPage_AndAssigningItOpensTheQuestions()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                host.Do("menu");
+                host.Do("tap AUDITS");
+                host.Do("tap Oak House");
+                host.Do("tap Staff Supervision Audit");
+                host.Do("tap Begin audit");
+                Assert.Contains("[AuditEmployeesView]", host.Screen());
+                host.Do("tap newaddicon.png");
+                host.Do("type Forename Paul");
+                host.Do("type Surname Porter");
+                host.Do("type \"Employee identifier\" PP-77");
+                host.Do("pick JoiningDate 2025-01-06");
+                host.Do("tap No grade selected");
+                // The grades list shows its rows as they are: the first (sorted) is Care Assistant.
+                host.Do("tap Evsavik.Models.EmployeeGradeModel");
+                host.Do("tap Done");
+                Assert.Contains("[ 1 selected out of 3 ]", host.Screen());
+                host.Do("tap Save");
+
+                JObject employee;
+                lock (Store.Store.Sync)
+                {
+                    employee = Store.Store.Find("employees", "EmployeeIdentifier", "PP-77");
+                }
+                Assert.NotNull(employee);
+                Assert.Equal(1, (int)employee["HomeId"]);
+                Assert.Contains("[AuditEmployeesView]", host.Screen());
+                Assert.Contains("- Paul Porter", host.Screen());
+
+                host.Do("tap Paul Porter");
+                Assert.Contains("[CustomTabbedPageView]", host.Screen());
+                Assert.Contains("Has a supervision meeting been held this quarter?", host.Screen());
+                Assert.Equal((int)employee["Id"], (int?)LastInstance(3)["EmployeeId"]);
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
+        public void MattressAudit_AddRoom_AssignMattressType_BeginItsAudit_ReachTheServer_AndShowOnReopening()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                host.Do("menu");
+                host.Do("tap AUDITS");
+                host.Do("tap Oak House");
+                host.Do("tap Mattress Audit");
+                Assert.Contains("[MattressAuditView]", host.Screen());
+                host.Do("tap newaddicon.png");
+                host.Do("type RoomNumberEntry 12");
+                host.Do("pick MattressTypePicker Foam");
+                host.Do("tap Save");
+                Assert.Contains("| 12 | Mattress Type | : | Foam |", host.Screen());
+
+                JObject room;
+                lock (Store.Store.Sync)
+                {
+                    room = Store.Store.Items("rooms").Single(x => (int?)x["HomeId"] == 1 && (int?)x["RoomNumber"] == 12);
+                }
+                // The new room is the third of Oak House's rooms.
+                host.Do("tap Edit#3");
+                host.Do("pick MattressTypePicker Air flow");
+                host.Do("tap Save");
+                Assert.Equal(2, (int?)room["MattressTypeId"]);
+
+                host.Do("tap Start#3");
+                Assert.Contains("[CustomTabbedPageView]", host.Screen());
+                Assert.Contains("Is the mattress free from stains and damage?", host.Screen());
+                Assert.Equal((int)room["Id"], (int?)LastInstance(5)["RoomId"]);
+
+                host.Do("back");
+                host.Do("tap Mattress Audit");
+                Assert.Contains("| 12 | Mattress Type | : | Air flow | Audit status | : | In progress |", host.Screen());
                 host.Do("wait 3");
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evsavik.StandInServer;
@@ -163,6 +164,43 @@ namespace Evsavik.Tests
                 Assert.Contains("picker \"Select type of fall\": Witnessed", host.Do("tap Next"));
                 host.Do("tap Next");
                 Assert.Contains("> Alice Brown", host.Do("tap Victim"));
+            }
+        }
+
+        [Fact]
+        public void DescriptionAction_IsSavedOnTheServer_AndTheFormKeepsIt()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Next");
+
+                // RPI used: the restraint and its action.
+                host.Do("tap Yes");
+                host.Do("pick \"Select restraint\" Capture wrap");
+                Assert.Contains("[RequiredActionView]", host.Do("tap Add action"));
+                host.Do("type \"Action title\" Review the capture wrap");
+                host.Do("type \"Short description\" Check why RPI was needed in the lounge.");
+                host.Do("pick \"Choose Priority\" High");
+                host.Do("pick \"Choose Category\" Clinical");
+                Assert.DoesNotContain("[ Save ]  (disabled)", host.Do("pick DueDate " + DateTime.Today.AddDays(7).ToString("yyyy-MM-dd")));
+                Assert.Contains("Action Created", host.Do("tap Save"));
+                string description = host.Do("OK");
+
+                Assert.Contains("[DescriptionView]", description);
+                Assert.Contains("[ Edit action ]", description);
+                var action = Program.Store.Items("actions").Single(x => (string)x["ActionTitle"] == "Review the capture wrap" && (int?)x["HomeId"] == 1);
+
+                // Next saves the form with its action, which a reopened draft edits.
+                host.Do("type Description Alice struck out at a carer in the lounge and was held in a capture wrap.");
+                host.Do("tap No#2");
+                host.Do("tap No#3");
+                host.Do("tap No#4");
+                host.Do("tap No#5");
+                host.Do("tap No#6");
+                Assert.Contains("[LevelView]", host.Do("tap Next"));
+                Assert.Equal((int)action["ActionId"], (int)form["ActionId"]);
             }
         }
 

@@ -303,7 +303,7 @@ namespace Evsavik.Services.Local
                 DateStoppedUsingService = serviceUsersEntity.DateStoppedUsingService,
                 EthnicityId = serviceUsersEntity.EthnicityId,
                 FirstName = serviceUsersEntity.FirstName,
-                FullName = serviceUsersEntity.FirstName,
+                FullName = serviceUsersEntity.FirstName + " " + serviceUsersEntity.LastName,
                 FundingId = serviceUsersEntity.FundingId,
                 GenderId = serviceUsersEntity.GenderId,
                 GenderName = serviceUsersEntity.GenderName,

@@ -310,6 +310,7 @@ namespace Evsavik.ViewModel.Audit
                 // and controls can reach it. The last instance constructed replaces any earlier
                 // one.
                 ApplicationContext.QuestionDetailWithSectionsViewModel = this;
+                ApplicationContext.IsGenericAuditViewModel = false;
                 ApplicationContext.IsFromQuestionsPage = true;
                 // All four tab buttons start disabled, and these lines never re-enable them. Until
                 // some other code sets them back to true, the user cannot switch between

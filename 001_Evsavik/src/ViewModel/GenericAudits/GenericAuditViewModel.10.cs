@@ -63,6 +63,8 @@ namespace Evsavik.ViewModel.GenericAudits
                 if (auditInstanceDetails != null)
                 {
                     AuditSubmittedDate = auditInstanceDetails.SubmittedDate?.ToString();
+                    CreatedDate = auditInstanceDetails.CreatedDate.ToString();
+                    HomeName = auditInstanceDetails.HomeName;
                     _auditInstanceId = auditInstanceDetails.Id;
                     _instanceDetails = ConvertAuditInstanceDtoToModel(auditInstanceDetails);
 

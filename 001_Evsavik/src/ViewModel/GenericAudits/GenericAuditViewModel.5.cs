@@ -35,10 +35,9 @@ namespace Evsavik.ViewModel.GenericAudits
                 {
                     foreach (var item in detailsDto.Questions.ToList().Where(x => x.SectionId == sectionId).ToList())
                     {
-                        // A non-MultiAnswer question that is optional and unanswered skips the
-                        // first-answer checks and does not fail the section. A MultiAnswer
-                        // question with no answers never sets the flag, so the indexer at line 54
-                        // still reads SelectedAnswers for it.
+                        // A non-MultiAnswer question that is optional and unanswered, and a
+                        // MultiAnswer question with no answers, skip the first-answer checks and
+                        // do not fail the section.
                         var skipFirstAnswerCheck = false;
                         if (item.SelectedAnswers == null || !item.SelectedAnswers.Any())
                         {
@@ -52,8 +51,8 @@ namespace Evsavik.ViewModel.GenericAudits
                                     SectionsList.Where(x => x.Id == sectionId).FirstOrDefault().IsSectionCompleted = false;
                                     return;
                                 }
-                                skipFirstAnswerCheck = true;
                             }
+                            skipFirstAnswerCheck = true;
                         }
                         // Sub-questions matter only when the first selected answer produces no
                         // action and asks for sub-questions. An answer that produces an action

@@ -211,6 +211,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 // handlers reach through ApplicationContext.GenericAuditViewModelViewModel then
                 // sees this instance and not an earlier screen's view model.
                 ApplicationContext.GenericAuditViewModelViewModel = this;
+                ApplicationContext.IsGenericAuditViewModel = true;
                 LoggingManager.Enter(nameof(GenericAuditViewModel) + "-Contructor", nameof(GenericAuditViewModel));
                 _navigation = navigation;
                 _genericAuditsModel = genericAuditsModel;

@@ -729,7 +729,7 @@ namespace Evsavik.ViewModel.IncidentBoard
 
                 // A filter is skipped when its selection is null or is the "All ..." entry,
                 // recognised by its text.
-                if (SelectedHome != null && SelectedHome.Name != $"All {HomeLabelString.ToLower()}")
+                if (SelectedHome != null && SelectedHome.Name.ToLower() != $"All {HomeLabelString}".ToLower())
                 {
                     // Homes are matched by name, case-insensitively. Incidents with no home name
                     // never match.
@@ -747,7 +747,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     incidents = incidents.Where(x => x.WorkflowStateId == SelectedState.Id).ToList();
                 }
 
-                if (SelectedServiceUser != null && SelectedServiceUser.ServiceUserName != $"All {ResidentLabelString.ToLower()}")
+                if (SelectedServiceUser != null && SelectedServiceUser.ServiceUserName.ToLower() != $"All {ResidentLabelString}".ToLower())
                 {
                     incidents = incidents.Where(x => x.ServiceUserId == SelectedServiceUser.Id).ToList();
                 }
