@@ -42,14 +42,6 @@ namespace Evsavik.Tests
             return Instances().Last();
         }
 
-        private static JObject LastInstance(int auditTypeId)
-        {
-            lock (Store.Store.Sync)
-            {
-                return Store.Store.Items("auditInstances").Last(x => (int?)x["GenericAuditTypeId"] == auditTypeId && (int?)x["HomeId"] == 1);
-            }
-        }
-
         /// <summary>From the audit's tabs back to its history, opening the newest of today's rows.</summary>
         private static void OpenNewestAgain(Host host)
         {
@@ -60,11 +52,12 @@ namespace Evsavik.Tests
             host.Do("tap " + row + (rows > 1 ? "#" + rows : string.Empty));
         }
 
-        private static JObject[] Instances()
+        /// <summary>Oak House's instances of the audit type (1, Infection Control, by default) on the server.</summary>
+        private static JObject[] Instances(int auditTypeId = 1)
         {
             lock (Store.Store.Sync)
             {
-                return Store.Store.Items("auditInstances").Where(x => (int?)x["GenericAuditTypeId"] == 1 && (int?)x["HomeId"] == 1).ToArray();
+                return Store.Store.Items("auditInstances").Where(x => (int?)x["GenericAuditTypeId"] == auditTypeId && (int?)x["HomeId"] == 1).ToArray();
             }
         }
 
@@ -411,7 +404,7 @@ namespace Evsavik.Tests
                 host.Do("tap Paul Porter");
                 Assert.Contains("[CustomTabbedPageView]", host.Screen());
                 Assert.Contains("Has a supervision meeting been held this quarter?", host.Screen());
-                Assert.Equal((int)employee["Id"], (int?)LastInstance(3)["EmployeeId"]);
+                Assert.Equal((int)employee["Id"], (int?)Instances(3).Last()["EmployeeId"]);
                 host.Do("wait 3");
             }
         }
@@ -446,7 +439,7 @@ namespace Evsavik.Tests
                 host.Do("tap Start#3");
                 Assert.Contains("[CustomTabbedPageView]", host.Screen());
                 Assert.Contains("Is the mattress free from stains and damage?", host.Screen());
-                Assert.Equal((int)room["Id"], (int?)LastInstance(5)["RoomId"]);
+                Assert.Equal((int)room["Id"], (int?)Instances(5).Last()["RoomId"]);
 
                 host.Do("back");
                 host.Do("tap Mattress Audit");

@@ -85,11 +85,7 @@ namespace Evsavik.Tests
                 host.Do("tap Next");
                 host.Do("type Description Alice slipped on the wet lounge floor near the window and fell on her side.");
                 host.Do("tap No");
-                host.Do("tap No#2");
-                host.Do("tap No#3");
-                host.Do("tap No#4");
-                host.Do("tap No#5");
-                host.Do("tap No#6");
+                AnswerTheOtherDescriptionQuestionsNo(host);
                 Assert.Contains("[LevelView]", host.Do("tap Next"));
                 host.Do("tap High");
                 Assert.Contains("[SubmitIncidentFormView]", host.Do("tap Next"));
@@ -194,11 +190,7 @@ namespace Evsavik.Tests
 
                 // Next saves the form with its action, which a reopened draft edits.
                 host.Do("type Description Alice struck out at a carer in the lounge and was held in a capture wrap.");
-                host.Do("tap No#2");
-                host.Do("tap No#3");
-                host.Do("tap No#4");
-                host.Do("tap No#5");
-                host.Do("tap No#6");
+                AnswerTheOtherDescriptionQuestionsNo(host);
                 Assert.Contains("[LevelView]", host.Do("tap Next"));
                 Assert.Equal((int)action["ActionId"], (int)form["ActionId"]);
             }
@@ -228,6 +220,15 @@ namespace Evsavik.Tests
             host.Do("pick \"Select type of incident\" Fall");
             host.Do("pick \"Select type of fall\" Witnessed");
             host.Do("tap Next");
+        }
+
+        /// <summary>The description page's questions after the first (RPI): each answered No.</summary>
+        static void AnswerTheOtherDescriptionQuestionsNo(Host host)
+        {
+            for (int n = 2; n <= 6; n++)
+            {
+                host.Do("tap No#" + n);
+            }
         }
 
         static List<JObject> People(JObject form)
