@@ -55,7 +55,9 @@ namespace Evsavik.ViewModel.IncidentBoard
                 // lists are loaded, so it starts as the grade stored on the form (0 for none).
                 SelectedPressureSourceType = new PressureSourceModel() { Id = valvodexIncidentAccidentModel?.Grade ?? 0 };
                 GoToPeopleInvolvedCommand = new RelayCommand(GoToPeopleInvolvedCommandHandler);
-                Task.Run(InitializeData);
+                // Started on the page's (main) thread, so the lists and the selections that the
+                // pickers bind two ways are set there, not while the page applies its bindings.
+                _ = InitializeData();
                 LoggingManager.Exit("IncidentTypeViewModel-Constructor", _currentPage);
             }
             catch (Exception ex)
