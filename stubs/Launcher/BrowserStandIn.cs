@@ -1,8 +1,8 @@
 // Stands in for the apps outside this one that the app starts (Android's answer to an intent that no
 // activity of the app takes): a browser for http(s) addresses, which follows redirects and hands an
 // address of another scheme (the app's sign-in redirect URI) back to Android as a VIEW intent, so the
-// activity that filters it (OidcCallbackActivity) receives it; a file chooser for GET_CONTENT; and a
-// viewer for anything else. A page that stays open shows as the screen until `back`.
+// activity that filters it (OidcCallbackActivity) receives it; a file chooser for GET_CONTENT; a camera
+// for IMAGE_CAPTURE, whose picture is a file the user names; and a viewer for anything else. A page that stays open shows as the screen until `back`.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +19,7 @@ namespace Launcher
     {
         const int MaxRedirects = 20;
         const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
 
         static readonly HttpClient _client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = true, CookieContainer = new CookieContainer() });
         readonly Dictionary<ExternalActivity, string> _pages = new Dictionary<ExternalActivity, string>();
@@ -49,6 +50,10 @@ namespace Launcher
             {
                 _pages[external] = "A file chooser is open. Type `file PATH` to choose a file, or `back`.";
             }
+            else if (external.Intent.Action == ActionImageCapture)
+            {
+                _pages[external] = "The camera is open. Type `file PATH` to take that picture, or `back`.";
+            }
             else
             {
                 _pages[external] = "Opened outside the app: " + external.Intent.Action + " " + data + "\nType `back` to return to the app.";
@@ -59,7 +64,7 @@ namespace Launcher
         {
             var lines = new List<string>();
             var data = external.Intent.Data?.ToString();
-            var title = external.Intent.Action == ActionGetContent ? "File chooser" : data != null && data.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? "Browser: " + data : "Outside the app";
+            var title = external.Intent.Action == ActionGetContent ? "File chooser" : external.Intent.Action == ActionImageCapture ? "Camera" : data != null && data.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? "Browser: " + data : "Outside the app";
             lines.Add("== " + title + " ==");
             _pages.TryGetValue(external, out var page);
             lines.AddRange((page ?? "").Split('\n').Select(l => "  " + l));
@@ -78,9 +83,9 @@ namespace Launcher
 
         public string ChooseFile(ExternalActivity external, string path)
         {
-            if (external.Intent.Action != ActionGetContent)
+            if (external.Intent.Action != ActionGetContent && external.Intent.Action != ActionImageCapture)
             {
-                return "No file chooser is open.";
+                return "No file chooser or camera is open.";
             }
 
             var full = System.IO.Path.GetFullPath(path);

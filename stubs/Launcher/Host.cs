@@ -490,7 +490,7 @@ namespace Launcher
   hold ROW ACTION     long-press a list row and choose one of its actions (shown as ""(actions: ...)"")
   menu                open or close the menu (the master page)
   back                the back button (closes an alert, the browser, or goes back a page)
-  file PATH           choose a file in an open file chooser
+  file PATH           choose a file in an open file chooser, or take it as the camera's picture
   wait [SECONDS]      let the app run, then show the screen
   pause               the app goes to the background (home button): OnPause, OnStop
   resume              the app comes back to the front (after pause; else it goes to the background
@@ -608,7 +608,7 @@ When an alert is open, type one of its choices (or yes / no).";
                 case "hold":
                     return Hold(rest);
                 case "file":
-                    return external == null ? "No file chooser is open." : _browser.ChooseFile(external, rest.Trim('"'));
+                    return external == null ? "No file chooser or camera is open." : _browser.ChooseFile(external, rest.Trim('"'));
                 default:
                     return "Unknown command: " + command + " (type help)";
             }

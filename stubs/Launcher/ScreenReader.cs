@@ -253,6 +253,9 @@ namespace Launcher
                     }
 
                     return;
+                case Evsavik.Controls.PdfView pdfView:
+                    AddText("pdf: " + (string.IsNullOrEmpty(pdfView.Uri) ? "(empty)" : pdfView.Uri), indent);
+                    return;
                 case WebView webView:
                     AddText("web: " + WebText(webView.Source), indent);
                     return;

@@ -5,7 +5,8 @@ namespace Plugin.Media
     using Plugin.Media.Abstractions;
 
     /// <summary>
-    /// The machine this runs on has no camera: none is available, and no photo is taken.
+    /// The shared code's build has no camera: none is available, and no photo is taken (the Android part,
+    /// Android/MediaImplementation.cs, has the device's).
     /// </summary>
     public class MediaImplementation : IMedia
     {

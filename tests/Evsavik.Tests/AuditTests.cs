@@ -260,6 +260,11 @@ namespace Evsavik.Tests
                     Assert.Contains(Store.Store.Items("sentEmails"), x => (int?)x["InstanceId"] == (int)instance["Id"]);
                 }
 
+                // The report tab shows the server's report of this instance, saved on the device.
+                string pdf = host.Do("tap REPORT").Split('\n').Select(x => x.Trim()).Single(x => x.StartsWith("pdf: ")).Substring(5);
+                Assert.Contains("Audit report " + instance["Id"], File.ReadAllText(pdf));
+                host.Do("tap SUMMARY");
+
                 host.Do("tap Reopen audit");
                 Assert.Equal("InProgress", (string)instance["StateKey"]);
                 Assert.Contains("[ Submit Audit ]", host.Screen());
@@ -270,37 +275,40 @@ namespace Evsavik.Tests
             }
         }
 
-        /// <remarks>
-        /// The stand-in device has neither a camera nor Xamarin.Essentials' document picker (README), so
-        /// the file is uploaded to the question through the service's own upload call, as from another device.
-        /// </remarks>
         [Fact]
-        public async Task Attachment_OfTheQuestion_IsCounted_Downloads_AndIsRemoved()
+        public void Photo_TakenOnAQuestion_ReachesTheServer_IsCounted_Downloads_AndIsRemoved()
         {
-            string name = "hand-wash-log.txt";
+            string picture = Path.Combine(Device.DataFolder, "hand-wash-sink.jpg");
+            File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 0x42, 0xFF, 0xD9 });
             using (var host = AppRun.SignIn())
             {
                 var instance = BeginInfectionControlAudit(host);
-                int questionId = (int)Question(instance, 101)["Id"];
-                using (var client = new HttpClient())
-                {
-                    var file = new JObject { ["QuestionInstanceId"] = questionId, ["FileName"] = name, ["FileStream"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("Checked at 09:00")) };
-                    var body = new StringContent(file.ToString(), Encoding.UTF8, "application/json");
-                    (await client.PostAsync(StandInServer.Url + "backend/api/GenericAudit/UploadQuestionInstanceFileForMobile", body)).EnsureSuccessStatusCode();
-                }
-
-                OpenNewestAgain(host);
-                host.Do("tap Hand hygiene");
-                Assert.Contains(name, host.Do("tap Attachments (1)"));
-                // The page keeps its busy indicator while it shows the download's and the delete's message.
+                host.Do("tap Attachments (0)");
+                host.Do("tap Add");
+                Assert.Contains("== Camera ==", host.Do("Add Photo"));
+                // The page keeps its busy indicator while it shows the upload's, the download's and the delete's message.
                 host.BusyWait = TimeSpan.FromSeconds(1);
+                Assert.Contains("Image Uploaded Successfully", host.Do("file " + picture));
+                int questionId = (int)Question(instance, 101)["Id"];
+                string name;
+                lock (Store.Store.Sync)
+                {
+                    var stored = Store.Store.Items("questionFiles").Single(x => (int?)x["QuestionInstanceId"] == questionId);
+                    Assert.Equal(File.ReadAllBytes(picture), Convert.FromBase64String((string)stored["Content"]));
+                    name = (string)stored["Name"];
+                }
+                Assert.Contains("- " + name, host.Do("OK"));
+
+                host.Do("back");
+                Assert.Contains("Attachments (1)", host.Screen());
+                host.Do("tap Attachments (1)");
                 Assert.Contains("File downloaded successfully", host.Do("tap " + name));
                 host.Do("OK");
-                var downloaded = Directory.GetFiles(host.DataDirectory, name, SearchOption.AllDirectories).Single();
-                Assert.Equal("Checked at 09:00", File.ReadAllText(downloaded));
+                var downloaded = Path.Combine(Xamarin.Forms.DependencyService.Get<Evsavik.Interfaces.ISqLite>().GetLocalPath(), name);
+                Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(downloaded));
 
                 Assert.Contains("Do you want to delete the selected file?", host.Do("hold " + name + " Delete"));
-                Assert.Contains("No attachments", host.Do("yes"));
+                Assert.Contains("No images", host.Do("yes"));
                 lock (Store.Store.Sync)
                 {
                     Assert.DoesNotContain(Store.Store.Items("questionFiles"), x => (int?)x["QuestionInstanceId"] == questionId && (bool)x["IsActive"]);
