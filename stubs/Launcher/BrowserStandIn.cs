@@ -2,7 +2,8 @@
 // activity of the app takes): a browser for http(s) addresses, which follows redirects and hands an
 // address of another scheme (the app's sign-in redirect URI) back to Android as a VIEW intent, so the
 // activity that filters it (OidcCallbackActivity) receives it; a file chooser for GET_CONTENT; a camera
-// for IMAGE_CAPTURE, whose picture is a file the user names; and a viewer for anything else. A page that stays open shows as the screen until `back`.
+// for IMAGE_CAPTURE, whose picture is a file the user names; and a viewer for anything else. A page that
+// stays open shows as the screen until `back`.
 using System;
 using System.Collections.Generic;
 using System.Linq;

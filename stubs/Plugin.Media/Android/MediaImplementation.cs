@@ -15,7 +15,7 @@ namespace Plugin.Media
 
     public class MediaImplementation : IMedia
     {
-        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
         const int TakePhotoRequestCode = 4571;
 
         public Task<bool> Initialize()
