@@ -190,6 +190,10 @@ namespace Evsavik.Droid
                 }
 
             }
+            else if (requestCode == Dependencies.FilePicker.PickFileRequestCode)
+            {
+                Dependencies.FilePicker.OnPickFileResult(resultCode, data);
+            }
         }
 
         private void InitIoCContainer()

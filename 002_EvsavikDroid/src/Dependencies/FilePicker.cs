@@ -20,7 +20,9 @@ namespace Evsavik.Droid.Dependencies
     public class FilePicker : IFilePicker
     {
         private const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        private const int PickFileRequestCode = 1001;
+        public const int PickFileRequestCode = 1001;
+
+        private static TaskCompletionSource<FileData> _pickFileTask;
 
         public void OpenFile(string fileToOpen)
         {
@@ -48,47 +50,39 @@ namespace Evsavik.Droid.Dependencies
 
         public Task<FileData> PickFile()
         {
-            var taskCompletionSource = new TaskCompletionSource<FileData>();
+            _pickFileTask = new TaskCompletionSource<FileData>();
             var intent = new Intent(ActionGetContent);
             intent.AddCategory("android.intent.category.OPENABLE");
+            CrossCurrentActivity.Current.Activity.StartActivityForResult(intent, PickFileRequestCode);
+            return _pickFileTask.Task;
+        }
 
-            Action<ExternalActivity> started = null;
-            started = picker =>
+        /// <summary>
+        /// The document picker's result, handed on by MainActivity.OnActivityResult.
+        /// </summary>
+        public static void OnPickFileResult(Result resultCode, Intent data)
+        {
+            try
             {
-                if (picker.Intent != intent)
+                if (resultCode != Result.Ok || data?.Data == null)
                 {
+                    _pickFileTask?.TrySetResult(null);
                     return;
                 }
 
-                ActivityStack.ExternalActivityStarted -= started;
-                picker.Finished += (resultCode, data) =>
+                var path = new Uri(data.DataString).LocalPath;
+                _pickFileTask?.TrySetResult(new FileData
                 {
-                    try
-                    {
-                        if (resultCode != Result.Ok || data?.Data == null)
-                        {
-                            taskCompletionSource.TrySetResult(null);
-                            return;
-                        }
-
-                        var path = new Uri(data.DataString).LocalPath;
-                        taskCompletionSource.TrySetResult(new FileData
-                        {
-                            FileName = Path.GetFileName(path),
-                            FilePath = path,
-                            DataArray = File.ReadAllBytes(path)
-                        });
-                    }
-                    catch (Exception ex)
-                    {
-                        LoggingManager.Error(ex);
-                        taskCompletionSource.TrySetResult(null);
-                    }
-                };
-            };
-            ActivityStack.ExternalActivityStarted += started;
-            CrossCurrentActivity.Current.Activity.StartActivityForResult(intent, PickFileRequestCode);
-            return taskCompletionSource.Task;
+                    FileName = Path.GetFileName(path),
+                    FilePath = path,
+                    DataArray = File.ReadAllBytes(path)
+                });
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
+                _pickFileTask?.TrySetResult(null);
+            }
         }
 
         public Task<bool> SaveFile(FileData fileToSave)
