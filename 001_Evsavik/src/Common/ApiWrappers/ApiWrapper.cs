@@ -438,13 +438,22 @@ namespace Evsavik.Common.ApiWrappers
                     return null;
                 }
                 GetConnection();
-                Stopwatch apiTimeWatcher = Stopwatch.StartNew();
-                string apiStartTime = DateTime.Now.ToString();
-                System.Net.Http.HttpResponseMessage response = await _httpClient.GetAsync(new System.Uri(fileName));
-                apiTimeWatcher.Stop();
-                string apiEndTime = DateTime.Now.ToString();
-                LoggingManager.LogApiResponseTimeInLocal(fileName, apiStartTime, apiEndTime, apiTimeWatcher.ElapsedMilliseconds.ToString());
-                return await response.Content.ReadAsByteArrayAsync();
+                using (HttpClient downloadClient = new HttpClient())
+                {
+                    downloadClient.Timeout = TimeSpan.FromMinutes(20);
+                    Stopwatch apiTimeWatcher = Stopwatch.StartNew();
+                    string apiStartTime = DateTime.Now.ToString();
+                    System.Net.Http.HttpResponseMessage response = await downloadClient.GetAsync(new System.Uri(fileName));
+                    apiTimeWatcher.Stop();
+                    string apiEndTime = DateTime.Now.ToString();
+                    LoggingManager.LogApiResponseTimeInLocal(fileName, apiStartTime, apiEndTime, apiTimeWatcher.ElapsedMilliseconds.ToString());
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        LoggingManager.Error("R:" + response.StatusCode);
+                        return null;
+                    }
+                    return await response.Content.ReadAsByteArrayAsync();
+                }
             }
             catch (Exception ex)
             {
