@@ -354,7 +354,7 @@ namespace Evsavik.Common
             new DataReportModel { Id = 1, Name = "Pending" },
             new DataReportModel { Id = 2, Name = "In Progress" },
             new DataReportModel { Id = 3, Name = "On Hold" },
-            new DataReportModel { Id = 3, Name = "Completed" }
+            new DataReportModel { Id = 4, Name = "Completed" }
         };
 
         public static readonly List<DataReportModel> Priorities = new List<DataReportModel>
