@@ -14,6 +14,8 @@ namespace Evsavik.Controls
 {
     public partial class AuditQuestionsControlView : ContentView
     {
+        private EventHandler _optionsSelectedHandler;
+
         #region Private Methods
 
         /// <summary>
@@ -272,15 +274,18 @@ namespace Evsavik.Controls
                             // SaveAnswerForQuestion, which looks the answer up again by
                             // description, so descriptions must be unique within a question for
                             // the right answer to be saved.
-                            OptionsStack.SelectedIndexChanged += async (s, er) =>
+                            if (_optionsSelectedHandler != null)
+                                OptionsStack.SelectedIndexChanged -= _optionsSelectedHandler;
+                            _optionsSelectedHandler = async (s, er) =>
                             {
-                                if (!string.IsNullOrWhiteSpace(OptionsStack.SelectedItem.ToString()))
+                                if (!string.IsNullOrWhiteSpace(OptionsStack.SelectedItem?.ToString()))
                                 {
                                     string answerSelected = OptionsStack.SelectedItem.ToString();
 
                                     SaveAnswerForQuestion(answerSelected, questionModel);
                                 }
                             };
+                            OptionsStack.SelectedIndexChanged += _optionsSelectedHandler;
                             OptionsStack.IsVisible = false;
                             OptionsStack.SelectedItem = null;
                         }
