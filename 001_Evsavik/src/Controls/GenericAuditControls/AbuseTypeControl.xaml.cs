@@ -45,7 +45,7 @@ namespace Evsavik.Controls.GenericAuditControls
                 ApplicationContext.CurrentSelectedQuestionInstanceId = questionEntity.QuestionInstanceId;
                 // Sub-questions are looked up in the shared QuestionsList rather than on the bound
                 // model, so navigation sees the list's current copy.
-                if (String.IsNullOrWhiteSpace(questionEntity.QuestionInstanceGuid) && ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.FirstOrDefault(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid) != null)
+                if (!String.IsNullOrWhiteSpace(questionEntity.QuestionInstanceGuid) && ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.FirstOrDefault(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid) != null)
                 {
                     var subQuestions = ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.FirstOrDefault(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid)?.SubQuestions;
                     // Navigation happens only when at least one sub-question exists. Otherwise the
@@ -371,7 +371,8 @@ namespace Evsavik.Controls.GenericAuditControls
                             // model, because the completion checks below read from that list.
                             var question = ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid).FirstOrDefault();
 
-                            question.SelectedAnswers = answers;
+                            if (question != null && questionEntity.QuestionInstanceGuid != null)
+                                question.SelectedAnswers = answers;
                             QuestionInstanceDetailsDto input = new QuestionInstanceDetailsDto()
                             {
                                 Answers = questionEntity.Answers,
@@ -402,7 +403,8 @@ namespace Evsavik.Controls.GenericAuditControls
                             if (questionEntity.QuestionInstanceGuid != null)
                             {
                                 var questionsss = ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid).FirstOrDefault();
-                                questionsss.SelectedAnswers = answers;
+                                if (questionsss != null)
+                                    questionsss.SelectedAnswers = answers;
                             }
                             else if (questionEntity.QuestionInstanceId != 0)
                             {
