@@ -76,7 +76,7 @@ namespace Evsavik.Controls.GenericAuditControls
         /// <summary>
         /// Rates the question Green. The selection is written into the shared QuestionsList, the
         /// full question is saved, sub-questions are loaded and section completion is rechecked.
-        /// Unlike Amber, Red and N/A, this handler does not recompute IsSubmitEnabled.
+        /// As in Amber, Red and N/A, submit availability is recomputed afterwards as well.
         /// </summary>
         async void GreenBtnClicked(object sender, EventArgs e)
         {
@@ -142,6 +142,11 @@ namespace Evsavik.Controls.GenericAuditControls
                         if (questionEntity.SectionId != 0)
                         {
                             await ApplicationContext.GenericAuditViewModelViewModel.CheckSectionCompletion(questionEntity.SectionId);
+                        }
+                        if (NetworkConnectionIdentifier.NetworkConnectionStatus() && questionEntity.AuditInstanceId != 0)
+                        {
+                            var isComplete = await ApplicationContext.GenericAuditViewModelViewModel.CheckComplete().ConfigureAwait(true);
+                            ApplicationContext.GenericAuditViewModelViewModel.IsSubmitEnabled = isComplete;
                         }
 
                         await ApplicationContext.GenericAuditViewModelViewModel.ShowToaster();
