@@ -122,10 +122,9 @@ namespace Evsavik.Controls.GenericAuditControls
 
                             if (questionEntity?.ParentId == null)
                             {
-                                // For an int the first test is implied by the second, so this
-                                // branch always runs when ParentId is null. Child matching on that
-                                // path is always by guid.
-                                if (questionEntity?.QuestionInstanceId == 0 || questionEntity?.QuestionInstanceId != null)
+                                // A question with no server id, or one that has a guid, matches
+                                // its children by guid. Otherwise children are matched by ParentId.
+                                if (questionEntity?.QuestionInstanceId == 0 || questionEntity?.QuestionInstanceGuid != null)
                                 {
                                     ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.ParentQuestionInstanceGuid == questionEntity.QuestionInstanceGuid).ToList().ForEach(x => x.IsMainQuestionquestion = true);
                                 }
@@ -671,7 +670,7 @@ namespace Evsavik.Controls.GenericAuditControls
 
                         if (questionEntity?.ParentId == null)
                         {
-                            if (questionEntity?.QuestionInstanceId == 0 || questionEntity?.QuestionInstanceId != null)
+                            if (questionEntity?.QuestionInstanceId == 0 || questionEntity?.QuestionInstanceGuid != null)
                             {
                                 ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.ParentQuestionInstanceGuid == questionEntity.QuestionInstanceGuid).ToList().ForEach(x => x.IsMainQuestionquestion = false);
                             }
@@ -695,11 +694,11 @@ namespace Evsavik.Controls.GenericAuditControls
                         var answers = questionEntity.Answers.FirstOrDefault(x => x.AnswerDescription == "Not Compliant");
                         answersList = new List<AnswerListDto> { answers };
 
-                        // As in NotBtnClicked, only the first sub-question's selection is cleared,
-                        // and a null SubQuestions throws.
+                        // As in NotBtnClicked, only the first sub-question's selection is cleared.
+                        // A null SubQuestions is skipped.
                         if (questionEntity.ParentId == 0 || string.IsNullOrEmpty(questionEntity.ParentQuestionInstanceGuid))
                         {
-                            if (questionEntity.SubQuestions.Count() > 0)
+                            if (questionEntity.SubQuestions?.Count() > 0)
                             {
                                 questionEntity.SubQuestions.FirstOrDefault().SelectedAnswers = new List<AnswerListDto>();
                             }
