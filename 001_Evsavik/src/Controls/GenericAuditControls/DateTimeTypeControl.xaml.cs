@@ -315,11 +315,13 @@ namespace Evsavik.Controls.GenericAuditControls
                             // save is sent.
                             if (questionEntity.QuestionInstanceGuid != null)
                             {
-                                ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid).FirstOrDefault().SelectedAnswers = selectedAnswerslist;
+                                var listQuestion = ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid).FirstOrDefault();
+                                if (listQuestion != null) listQuestion.SelectedAnswers = selectedAnswerslist;
                             }
                             else if (questionEntity.QuestionInstanceId != 0)
                             {
-                                ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.QuestionInstanceId == questionEntity.QuestionInstanceId).FirstOrDefault().SelectedAnswers = selectedAnswerslist;
+                                var listQuestion = ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(x => x.QuestionInstanceId == questionEntity.QuestionInstanceId).FirstOrDefault();
+                                if (listQuestion != null) listQuestion.SelectedAnswers = selectedAnswerslist;
                             }
 
 
