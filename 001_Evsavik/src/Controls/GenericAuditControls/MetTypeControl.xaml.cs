@@ -45,7 +45,7 @@ namespace Evsavik.Controls.GenericAuditControls
                 // is pushed.
                 ApplicationContext.CurrentSelectedQuestionInstanceId = questionEntity.QuestionInstanceId;
 
-                if (string.IsNullOrWhiteSpace(questionEntity.QuestionInstanceGuid) &&
+                if (!string.IsNullOrWhiteSpace(questionEntity.QuestionInstanceGuid) &&
                     ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.FirstOrDefault(
                         x => x.QuestionInstanceGuid == questionEntity.QuestionInstanceGuid) != null)
                 {
