@@ -45,6 +45,10 @@ namespace Evsavik.Controls.IncidentBoard
                 if (selectedRole != null)
                 {
                     selectedRole.IsSelected = !selectedRole.IsSelected;
+                    if (sender is ListView listView)
+                    {
+                        listView.SelectedItem = null;
+                    }
                 }
             }
             catch (Exception ex)
