@@ -263,8 +263,8 @@ namespace Evsavik.Controls
                     }
                     else if (AddNewIncidentViewModel != null)
                     {
-                        var result = AddNewIncidentViewModel.IncidentResultOf.FirstOrDefault(x =>
-                            x.Name == selectedItem.ToString());
+                        var result = AddNewIncidentViewModel.AccidentLocations.FirstOrDefault(x =>
+                            x.LocationName == selectedItem.ToString());
                         AddNewIncidentViewModel.LocationId = result?.Id;
                         AddNewIncidentViewModel.SaveCommandHandler(new IncidentAccidentDto
                         {
