@@ -270,10 +270,9 @@ namespace Evsavik.Controls
                     }
                 }
                 // This block runs after the required or edit branch in the same call, but it only
-                // acts for the create or tabbed view models. _isSectionSelected is one flag for
-                // the whole control, not one per section, so every section tap switches between
-                // select and clear, whichever section is tapped.
-                if (!_isSectionSelected)
+                // acts for the create or tabbed view models. As in those branches, only a fully
+                // ticked section is cleared; any other tap selects all of the tapped section.
+                if (!(stackLayout.BindingContext is Models.HomeVisit.SectionKloesModel tappedSection && tappedSection.All(x => x.TickMarkVisibility)))
                 {
                     // Create takes priority over tabbed, matching the single item handler.
                     if (CreateNewActionViewModel != null)
@@ -284,12 +283,13 @@ namespace Evsavik.Controls
                                 {
                                     kloes.TickMarkVisibility = true;
                                     kloes.IsKloeSelected = kloes.TickMarkVisibility;
-                                    // Items are added without a name or presence check, so an item
-                                    // that was already ticked on its own is added again.
-                                    CreateNewActionViewModel.SelectedKloes.Add(kloes);
+                                    // An item that is already in the list is not added again.
+                                    if (!CreateNewActionViewModel.SelectedKloes.Contains(kloes))
+                                    {
+                                        CreateNewActionViewModel.SelectedKloes.Add(kloes);
+                                    }
                                 }
-                                // The flag only flips when the binding context is a section, so
-                                // other taps leave the next section tap's direction unchanged.
+                                // The flag only flips when the binding context is a section.
                                 _isSectionSelected = true;
                         }
                     }
@@ -301,7 +301,10 @@ namespace Evsavik.Controls
                                 {
                                     kloes.TickMarkVisibility = true;
                                     kloes.IsKloeSelected = kloes.TickMarkVisibility;
-                                    ActionTabbedViewModel.SelectedKloes.Add(kloes);
+                                    if (!ActionTabbedViewModel.SelectedKloes.Contains(kloes))
+                                    {
+                                        ActionTabbedViewModel.SelectedKloes.Add(kloes);
+                                    }
                                 }
                                 _isSectionSelected = true;
                         }
@@ -317,8 +320,6 @@ namespace Evsavik.Controls
                                 {
                                     kloes.TickMarkVisibility = false;
                                     kloes.IsKloeSelected = kloes.TickMarkVisibility;
-                                    // Remove drops only one matching entry per item. An item that
-                                    // was added twice stays in the list once.
                                     CreateNewActionViewModel.SelectedKloes.Remove(kloes);
                                 }
                                 _isSectionSelected = false;
