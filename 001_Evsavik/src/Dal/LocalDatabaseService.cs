@@ -32,7 +32,7 @@ namespace Evsavik.Dal
         public static readonly LocalDatabaseService Instance = new LocalDatabaseService();
         /// <summary>
         /// Static, so it covers both connections and every caller of Instance. The retry paths take
-        /// it again by calling their own method. By then they have left the using block, so the
+        /// it again, most by calling their own method. By then they have left the using block, so the
         /// lock is released before the retry, and another waiting writer can run between the
         /// failure and the retry.
         /// </summary>
@@ -296,10 +296,16 @@ namespace Evsavik.Dal
                 // and every non-SQLite exception, reaches the caller unchanged.
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // A retry sends the same entity again with no count or delay. An input that
-                    // fails with Error or Constraint every time keeps calling this method until it
-                    // succeeds or fails with some other result.
-                    return await InsertAsync(entity);
+                    // A retry sends the same entity again once, with no delay. If that fails too,
+                    // its exception reaches the caller.
+                    using (await AsyncLock.LockAsync())
+                    {
+                        if (_sqlLiteAsyncConnection != null)
+                        {
+                            await _sqlLiteAsyncConnection.InsertAsync(entity);
+                        }
+                        return 1;
+                    }
                 }
                 throw;
             }
@@ -328,7 +334,7 @@ namespace Evsavik.Dal
             {
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // Retries with the same entity and no limit, as in InsertAsync. The lock is
+                    // Retries with the same entity and no limit. The lock is
                     // released before the call.
                     return await InsertOrReplaceAsync(entity);
                 }
@@ -359,8 +365,15 @@ namespace Evsavik.Dal
             {
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // Retries with the same entity and no limit, as in InsertAsync.
-                    return await UpdateAsync(entity);
+                    // Retries once with the same entity, as in InsertAsync.
+                    using (await AsyncLock.LockAsync())
+                    {
+                        if (_sqlLiteAsyncConnection != null)
+                        {
+                            await _sqlLiteAsyncConnection.UpdateAsync(entity);
+                        }
+                        return 1;
+                    }
                 }
                 throw;
             }
@@ -389,7 +402,7 @@ namespace Evsavik.Dal
             {
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // Retries with the same entity and no limit, as in InsertAsync.
+                    // Retries with the same entity and no limit.
                     return await DeleteAsync(entity);
                 }
                 throw;
@@ -423,8 +436,15 @@ namespace Evsavik.Dal
             {
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // Retries the full list with no limit, as in InsertAsync.
-                    return await InsertAllAsync(entityList);
+                    // Retries the full list once, as in InsertAsync.
+                    using (await AsyncLock.LockAsync())
+                    {
+                        if (_sqlLiteAsyncConnection != null)
+                        {
+                            await _sqlLiteAsyncConnection.InsertAllAsync(entityList);
+                        }
+                        return 1;
+                    }
                 }
                 throw;
             }
@@ -456,7 +476,7 @@ namespace Evsavik.Dal
             {
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // Retries the full list with no limit, as in InsertAsync.
+                    // Retries the full list with no limit.
                     return await UpdateAllAsync(entityList);
                 }
                 throw;
@@ -559,7 +579,7 @@ namespace Evsavik.Dal
             {
                 if (ex.Result == SQLite3.Result.Error || ex.Result == SQLite3.Result.Constraint)
                 {
-                    // Retries the full list with no limit, as in InsertAsync.
+                    // Retries the full list with no limit.
                     return await InsertAllInSecondConnectionAsync(entityList);
                 }
                 throw;
@@ -750,6 +770,8 @@ namespace Evsavik.Dal
                 else
                 {
                     LoggingManager.Debug("Table already exist. So, not creating one. " + typeof(T).Name);
+                    // On an existing table this adds any columns the entity has gained.
+                    await _sqlLiteAsyncConnection.CreateTableAsync<T>();
                 }
                 // A table query in SQLite-net is only a query builder; it reads no rows until it
                 // is enumerated.
