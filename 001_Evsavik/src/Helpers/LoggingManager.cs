@@ -40,7 +40,7 @@ namespace Evsavik.Helpers
                 LogErrorToLocalDatabase(exception);
                 var properties = new System.Collections.Generic.Dictionary<string, string>
                 {
-                    { "Screen Name", Application.Current.MainPage.Title },
+                    { "Screen Name", Application.Current?.MainPage?.Title },
                     { "Stack trace", exception.StackTrace},
                 };
                 Crashes.TrackError(exception, properties);
