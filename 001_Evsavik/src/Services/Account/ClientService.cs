@@ -58,8 +58,8 @@ namespace Evsavik.Services.Account
         {
             try
             {
-                // The email is put into the query string as given, with no URL encoding.
-                var response = await ApiWrapper.GetResultFromApiWithoutAuthorization<UserIdentityData>("api/Account/CheckIfUserIsMigrated?fieldToEvaluate=" + userEmailAddress);
+                // The email is URL-encoded before it is put into the query string.
+                var response = await ApiWrapper.GetResultFromApiWithoutAuthorization<UserIdentityData>("api/Account/CheckIfUserIsMigrated?fieldToEvaluate=" + Uri.EscapeDataString(userEmailAddress ?? string.Empty));
 
                 if (response != null)
                 {
@@ -112,7 +112,7 @@ namespace Evsavik.Services.Account
         {
             try
             {
-                var result = await ApiWrapper.GetResultFromApi<AccessRoleResultDto>($"identity/CheckMobileAccessRole?clientId={clientId}&fieldToEvaluate={username}");
+                var result = await ApiWrapper.GetResultFromApi<AccessRoleResultDto>($"identity/CheckMobileAccessRole?clientId={clientId}&fieldToEvaluate={Uri.EscapeDataString(username ?? string.Empty)}");
                 // If the response deserialises to null this throws, and the catch turns it into a
                 // null result.
                 if (result.success)
