@@ -311,10 +311,9 @@ namespace Evsavik.Services.GenericAudit
                     if (selectedAudit != null)
                         auditInstanceDetailsEntity.AuditHomeFrequencyString = JsonConvert.SerializeObject(selectedAudit.AuditHomeFrequency);
 
-                    // These three checks overwrite one another in order, so the final state is
-                    // decided by RequiresRoom. Since every path through that last check sets In
-                    // Progress (1), the Requires Resident (4), Requires Employee (6) and Requires
-                    // Date (12) states never survive.
+                    // These checks run in order; a later requirement overrides an earlier one, so
+                    // a required resident (4), employee (6) or date (12) is kept. In Progress (1)
+                    // is written only when none of them is required.
                     if (auditTypeDetails.RequiresResident)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = 4;
@@ -340,7 +339,7 @@ namespace Evsavik.Services.GenericAudit
                         auditInstanceDetailsEntity.StateName = "Requires Employee";
                         auditInstanceDetailsEntity.StateKey = "RequiresEmployee";
                     }
-                    else
+                    else if (!auditTypeDetails.RequiresResident)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
@@ -357,7 +356,7 @@ namespace Evsavik.Services.GenericAudit
                         auditInstanceDetailsEntity.StateName = "Requires Date";
                         auditInstanceDetailsEntity.StateKey = "RequiresDate";
                     }
-                    else
+                    else if (!auditTypeDetails.RequiresResident && !auditTypeDetails.RequiresEmployee)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
@@ -375,13 +374,16 @@ namespace Evsavik.Services.GenericAudit
                         auditInstanceDetailsEntity.MattressTypeId = roomDetails?.MattressTypeId;
                         auditInstanceDetailsEntity.MattressTypeName = roomDetails?.MattressName;
                         auditInstanceDetailsEntity.RoomSetUpId = roomDetails?.RoomSetUpId;
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
-                        auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                        auditInstanceDetailsEntity.StateId = 1;
-                        auditInstanceDetailsEntity.StateName = "In Progress";
-                        auditInstanceDetailsEntity.StateKey = "InProgress";
+                        if (!auditTypeDetails.RequiresResident && !auditTypeDetails.RequiresEmployee && !auditTypeDetails.RequiresDate)
+                        {
+                            auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
+                            auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
+                            auditInstanceDetailsEntity.StateId = 1;
+                            auditInstanceDetailsEntity.StateName = "In Progress";
+                            auditInstanceDetailsEntity.StateKey = "InProgress";
+                        }
                     }
-                    else
+                    else if (!auditTypeDetails.RequiresResident && !auditTypeDetails.RequiresEmployee && !auditTypeDetails.RequiresDate)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
@@ -460,9 +462,8 @@ namespace Evsavik.Services.GenericAudit
                             auditInstanceDetails.AuditFromDate = null;
                             auditInstanceDetails.AuditToDate = null;
 
-                            // The same override chain as on the entity, so the DTO's final state
-                            // also comes from RequiresRoom. As a result it matches the entity's
-                            // state.
+                            // The same order of checks as on the entity, so the DTO's final state
+                            // matches the entity's state.
                             if (auditInstanceDetails.RequiresResident)
                             {
                                 auditInstanceDetails.AuditInstanceStatusId = 4;
@@ -488,7 +489,7 @@ namespace Evsavik.Services.GenericAudit
                                 auditInstanceDetails.StateName = "Requires Employee";
                                 auditInstanceDetails.StateKey = "RequiresEmployee";
                             }
-                            else
+                            else if (!auditInstanceDetails.RequiresResident)
                             {
                                 auditInstanceDetails.AuditInstanceStatusId = 1;
                                 auditInstanceDetails.AuditInstanceStatusName = "In Progress";
@@ -505,7 +506,7 @@ namespace Evsavik.Services.GenericAudit
                                 auditInstanceDetails.StateName = "Requires Date";
                                 auditInstanceDetails.StateKey = "RequiresDate";
                             }
-                            else
+                            else if (!auditInstanceDetails.RequiresResident && !auditInstanceDetails.RequiresEmployee)
                             {
                                 auditInstanceDetails.AuditInstanceStatusId = 1;
                                 auditInstanceDetails.AuditInstanceStatusName = "In Progress";
@@ -522,13 +523,16 @@ namespace Evsavik.Services.GenericAudit
                                 auditInstanceDetails.MattressTypeId = roomDetails?.MattressTypeId;
                                 auditInstanceDetails.MattressTypeName = roomDetails?.MattressName;
                                 auditInstanceDetails.RoomSetUpId = roomDetails?.RoomSetUpId;
-                                auditInstanceDetails.AuditInstanceStatusId = 1;
-                                auditInstanceDetails.AuditInstanceStatusName = "In Progress";
-                                auditInstanceDetails.StateId = 1;
-                                auditInstanceDetails.StateName = "In Progress";
-                                auditInstanceDetails.StateKey = "InProgress";
+                                if (!auditInstanceDetails.RequiresResident && !auditInstanceDetails.RequiresEmployee && !auditInstanceDetails.RequiresDate)
+                                {
+                                    auditInstanceDetails.AuditInstanceStatusId = 1;
+                                    auditInstanceDetails.AuditInstanceStatusName = "In Progress";
+                                    auditInstanceDetails.StateId = 1;
+                                    auditInstanceDetails.StateName = "In Progress";
+                                    auditInstanceDetails.StateKey = "InProgress";
+                                }
                             }
-                            else
+                            else if (!auditInstanceDetails.RequiresResident && !auditInstanceDetails.RequiresEmployee && !auditInstanceDetails.RequiresDate)
                             {
                                 auditInstanceDetails.AuditInstanceStatusId = 1;
                                 auditInstanceDetails.AuditInstanceStatusName = "In Progress";
