@@ -50,6 +50,21 @@ namespace Evsavik.Tests
                     }
 
                     Assert.Equal("Compliant", SelectedAnswers(instanceId, "Hand washing").Single().Value<string>("AnswerDescription"));
+
+                    // "Not Compliant" offers the home action plan; changed to it offline without
+                    // that choice, the answer reaches the server without it.
+                    host.Do("offline");
+                    host.Do("tap NOT COMPLIANT");
+                    host.Do("online");
+                    host.Do("resume");
+                    for (int i = 0; i < 50 && SelectedAnswers(instanceId, "Hand washing").Single().Value<string>("AnswerDescription") != "Not Compliant"; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+
+                    var answer = SelectedAnswers(instanceId, "Hand washing").Single();
+                    Assert.Equal("Not Compliant", answer.Value<string>("AnswerDescription"));
+                    Assert.NotEqual(true, answer.Value<bool?>("IncorporateIntoHomeActionPlan"));
                 }
                 finally
                 {

@@ -1355,7 +1355,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             TextValue = answer.TextValue,
                             ActionCreated = answer.ActionCreated,
                             ActionId = answer.ActionId,
-                            IncorporateIntoHomeActionPlan = answer.ShowIncorporateIntoHomeActionPlan,
+                            IncorporateIntoHomeActionPlan = answer.IncorporateIntoHomeActionPlan,
                             ShowScore = answer.ShowScore,
                             PredefineActionCreation = answer.PredefineActionCreation,
                             QuestionScoreId = answer.QuestionScoreId,
@@ -1432,7 +1432,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
 
                         #region Resident
 
-                        var newResidentInlocal = await LocalDatabaseService.Instance.ServiceUsersTable.Where(x => x.AuditInstanceGuid == auditInstace.AuditInstanceGuid).FirstOrDefaultAsync();
+                        var newResidentInlocal = await LocalDatabaseService.Instance.ServiceUsersTable.Where(x => x.AuditInstanceGuid == auditInstace.AuditInstanceGuid && x.Id == 0).FirstOrDefaultAsync();
                         if (newResidentInlocal != null)
                         {
                             var serviceUserDto = ConvertServiceUserEntityToDto(newResidentInlocal);
