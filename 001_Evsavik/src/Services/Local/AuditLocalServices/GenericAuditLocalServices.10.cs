@@ -128,19 +128,19 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     }
                     else
                     {
-                        // The update rebuilds the row from the stored values, not from the
-                        // incoming KLOE, so existing local data is kept unchanged.
+                        // The update keeps the stored keys and takes the other values from the
+                        // incoming KLOE.
                         var auditRelatedKloeEntity = new AuditKloeEntity
                         {
                             SectionId = localKloe.SectionId,
                             ActionGuid = localKloe.ActionGuid,
                             Guid = localKloe.Guid,
                             Id = localKloe.Id,
-                            IsActive = localKloe.IsActive,
-                            IsMandatoryKLOE = localKloe.IsMandatoryKLOE,
-                            KLOEname = localKloe.KLOEname,
-                            OrderNumber = localKloe.OrderNumber,
-                            Question = localKloe.Question,
+                            IsActive = kloes.IsActive,
+                            IsMandatoryKLOE = kloes.IsMandatoryKLOE,
+                            KLOEname = kloes.KLOEname,
+                            OrderNumber = kloes.OrderNumber,
+                            Question = kloes.Question,
                         };
                         await LocalDatabaseService.Instance.UpdateAsync(auditRelatedKloeEntity);
                     }
@@ -192,8 +192,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
                         AuditInstanceId = localAction.AuditInstanceId,
                         CategoryFk = action.CategoryFk,
                         CompletitionPercentage = action.CompletedPercent,
-                        CreatedByFk = ApplicationContext.CurrentLoggedInUsedId,
-                        CreatedByFullName = ApplicationContext.CurrentLoggedUserName,
+                        CreatedByFk = localAction.CreatedByFk,
+                        CreatedByFullName = localAction.CreatedByFullName,
                         DateDue = action.DateDue?.Date.ToString() ?? null,
                         EmployeeFk = action.EmployeeFk,
                         EndDate = action.EndDate,
@@ -327,7 +327,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             ActionFK = comment.ActionFK,
                             EmployeeFK = comment.EmployeeFK,
                             Content = comment.Content,
-                            DateTimeCreated = Convert.ToDateTime(comment.CommenttedDateTimeString),
+                            DateTimeCreated = Convert.ToDateTime((object)comment.CommenttedDateTimeString ?? comment.DateTimeCreated),
                             NewDateTime = comment.NewDateTime,
                             Employee = employee,
                             ActionGuid = comment.ActionGuid
@@ -394,7 +394,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     if (localComment == null)
                     {
                         // Comments loaded from the server get no CommenttedDateTimeString, so
-                        // reading them back parses a missing value.
+                        // reading them back uses the stored DateTimeCreated.
                         var actionCommentEntity = new ActionCommentEntity
                         {
                             ActionGuid = actionGuid,
