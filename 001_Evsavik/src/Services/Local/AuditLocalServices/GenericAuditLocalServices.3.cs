@@ -276,10 +276,10 @@ namespace Evsavik.Services.Local.AuditLocalServices
             var localroomMattressList = await GetMattressTypesFromLocal();
             foreach (var notInList in localroomMattressList)
             {
-                var result = mattresstypList.Where(x => x.Id == notInList.Id);
+                var result = mattresstypList.Where(x => x.Id == notInList.Id).FirstOrDefault();
                 if (result == null)
                 {
-                    await LocalDatabaseService.Instance.DeleteAsync(notInList);
+                    await LocalDatabaseService.Instance.RoomMattressTypesTable.DeleteAsync(x => x.Id == notInList.Id && x.HomeId == ApplicationContext.CurrentHomeId);
                 }
             }
         }
