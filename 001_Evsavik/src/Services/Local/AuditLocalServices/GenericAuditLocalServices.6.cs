@@ -164,9 +164,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 auditInstanceDetailsDtoFromLocal.AuditDate = auditInstanceDetailsEntity.AuditDate;
                 auditInstanceDetailsDtoFromLocal.AuditedByEmployeeId = auditInstanceDetailsEntity.AuditedByEmployeeId;
                 auditInstanceDetailsDtoFromLocal.AuditInstanceStatusId = auditInstanceDetailsEntity.AuditInstanceStatusId;
-                // The status name is filled from AuditOutcomeStatusName, the same source as the
-                // outcome name two lines below.
-                auditInstanceDetailsDtoFromLocal.AuditInstanceStatusName = auditInstanceDetailsEntity.AuditOutcomeStatusName;
+                // The status name is filled from the stored AuditInstanceStatusName.
+                auditInstanceDetailsDtoFromLocal.AuditInstanceStatusName = auditInstanceDetailsEntity.AuditInstanceStatusName;
                 auditInstanceDetailsDtoFromLocal.AuditOutcomeStatusId = auditInstanceDetailsEntity.AuditOutcomeStatusId;
                 auditInstanceDetailsDtoFromLocal.AuditOutcomeStatusName = auditInstanceDetailsEntity.AuditOutcomeStatusName;
                 auditInstanceDetailsDtoFromLocal.AuditInstanceRatingComment = auditInstanceDetailsEntity.AuditInstanceRatingComment;
