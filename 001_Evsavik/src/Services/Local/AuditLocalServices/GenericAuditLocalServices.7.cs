@@ -58,7 +58,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 auditInstanceDetailsDtoFromLocal.AuditDate = auditInstanceDetailsEntity.AuditDate;
                 auditInstanceDetailsDtoFromLocal.AuditedByEmployeeId = auditInstanceDetailsEntity.AuditedByEmployeeId;
                 auditInstanceDetailsDtoFromLocal.AuditInstanceStatusId = auditInstanceDetailsEntity.AuditInstanceStatusId;
-                auditInstanceDetailsDtoFromLocal.AuditInstanceStatusName = auditInstanceDetailsEntity.AuditOutcomeStatusName;
+                auditInstanceDetailsDtoFromLocal.AuditInstanceStatusName = auditInstanceDetailsEntity.AuditInstanceStatusName;
                 auditInstanceDetailsDtoFromLocal.AuditOutcomeStatusId = auditInstanceDetailsEntity.AuditOutcomeStatusId;
                 auditInstanceDetailsDtoFromLocal.AuditOutcomeStatusName = auditInstanceDetailsEntity.AuditOutcomeStatusName;
                 auditInstanceDetailsDtoFromLocal.AuditInstanceRatingComment = auditInstanceDetailsEntity.AuditInstanceRatingComment;
@@ -265,7 +265,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 auditInstanceDetailsDtoFromLocal.AuditDate = auditInstanceDetailsEntity.AuditDate;
                 auditInstanceDetailsDtoFromLocal.AuditedByEmployeeId = auditInstanceDetailsEntity.AuditedByEmployeeId;
                 auditInstanceDetailsDtoFromLocal.AuditInstanceStatusId = auditInstanceDetailsEntity.AuditInstanceStatusId;
-                auditInstanceDetailsDtoFromLocal.AuditInstanceStatusName = auditInstanceDetailsEntity.AuditOutcomeStatusName;
+                auditInstanceDetailsDtoFromLocal.AuditInstanceStatusName = auditInstanceDetailsEntity.AuditInstanceStatusName;
                 auditInstanceDetailsDtoFromLocal.AuditOutcomeStatusId = auditInstanceDetailsEntity.AuditOutcomeStatusId;
                 auditInstanceDetailsDtoFromLocal.AuditOutcomeStatusName = auditInstanceDetailsEntity.AuditOutcomeStatusName;
                 auditInstanceDetailsDtoFromLocal.AuditInstanceRatingComment = auditInstanceDetailsEntity.AuditInstanceRatingComment;
