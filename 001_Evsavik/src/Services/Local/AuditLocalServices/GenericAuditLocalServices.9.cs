@@ -208,7 +208,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 {
                     Id = timeLine.Id,
                     Color = timeLine.Color,
-                    Description = timeLine.Color,
+                    Description = timeLine.Description,
                     Name = timeLine.Name,
                 };
                 // Duplicate Ids keep only the first row read. For example, rows with Ids 1, 2, 1
