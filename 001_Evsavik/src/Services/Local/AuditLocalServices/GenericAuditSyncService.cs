@@ -335,6 +335,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             LevelId = localaction.LevelId,
                             LessonsLearnt = localaction.LessonsLearnt,
                             IsCqcBreach = localaction.IsCqcBreach,
+                            Id = localaction.ActionId,
                             ValidatedComment = localaction.ValidatedComment,
                             Outcomes = localaction.Outcomes,
                             RiskLevelLikelihoodId = localaction.RiskLevelLikelihoodId,
@@ -389,7 +390,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
 
         /// <summary>
         /// This does the same kind of pass as the IsUpdated pass above, but it sends the edit
-        /// through HomeVisitService and sets Id from ActionId. Here comments are sent before the
+        /// through HomeVisitService. Here comments are sent before the
         /// action update, not after.
         /// </summary>
         public async Task SyncUpdatedActions()
