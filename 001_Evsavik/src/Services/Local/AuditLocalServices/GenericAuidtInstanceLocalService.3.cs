@@ -49,7 +49,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
 
                 // The audit row inserted below and the note updates further down belong to one
                 // transaction, which is committed only at the end. Any early return after this
-                // point, such as the missing-managers case, leaves the transaction uncommitted.
+                // point, such as the missing-managers case, rolls the transaction back.
                 conn.BeginTransaction();
                 var auditType = await conn.Table<AuditTypesEntity>().Where(x => x.HomeId == selectedAudit.HomeId
                                                                         && x.AuditTypeId == auditTypeId).FirstOrDefaultAsync();
@@ -145,6 +145,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 // returns this resource string, not SUCCESS, so the caller can show it.
                 if (Managers != null && !Managers.Any())
                 {
+                    conn.Rollback();
                     return Resx.AppResources.NoManagersAssignedtothisHomeIdentifier;
                 }
 
@@ -178,6 +179,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
             {
                 Debug.WriteLine(e);
                 InsightsAnalyticsHelper.TrackEventWithErrorMessage("Local", "GetAllGenericAuditTypes", e);
+                if (conn != null) conn.Rollback();
                 return e.Message;
             }
         }
@@ -294,8 +296,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
         }
 
         /// <summary>
-        /// Always returns SUCCESS, even when the connection is null, which gives the empty string,
-        /// or when saving fails, which is only logged.
+        /// Returns SUCCESS when saved, the empty string when the connection is null, or the
+        /// exception message when saving fails, which is also logged.
         /// </summary>
         public async Task<string> SaveAuditOverviewDetails(int auditTypeId, RoomDetailsModel roomDetails,
                                                             GenericAuditsModel selectedaudit,
@@ -358,6 +360,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
             {
                 Debug.WriteLine(e);
                 InsightsAnalyticsHelper.TrackEventWithErrorMessage("Local", "SaveAuditOverviewDetails", e);
+                return e.Message;
             }
             return Constants.SUCCESS;
         }
