@@ -97,9 +97,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             = JsonConvert.SerializeObject(selectedAudit.AuditHomeFrequency);
 
                     }
-                    // The status blocks run in sequence and each one overwrites the status fields.
-                    // Only the values written by the last block are stored. The room block writes
-                    // In Progress in both branches.
+                    // The status blocks run in sequence; a later requirement overrides an earlier
+                    // one, and In Progress is written only when no requirement is set.
                     if (auditTypeInLocal.RequiresResident)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresResident;
@@ -124,7 +123,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                         auditInstanceDetailsEntity.StateName = "Requires Employee";
                         auditInstanceDetailsEntity.StateKey = "RequiresEmployee";
                     }
-                    else
+                    else if (!auditTypeInLocal.RequiresResident)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
@@ -140,7 +139,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                         auditInstanceDetailsEntity.StateName = "Requires Date";
                         auditInstanceDetailsEntity.StateKey = "RequiresDate";
                     }
-                    else
+                    else if (!auditTypeInLocal.RequiresResident && !auditTypeInLocal.RequiresEmployee)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
@@ -160,13 +159,16 @@ namespace Evsavik.Services.Local.AuditLocalServices
                         auditInstanceDetailsEntity.MattressTypeName = roomDetails?.MattressName;
                         auditInstanceDetailsEntity.RoomSetUpId = roomDetails?.RoomSetUpId;
 
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
-                        auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.InProgress;
-                        auditInstanceDetailsEntity.StateName = "In Progress";
-                        auditInstanceDetailsEntity.StateKey = "InProgress";
+                        if (!auditTypeInLocal.RequiresResident && !auditTypeInLocal.RequiresEmployee && !auditTypeInLocal.RequiresDate)
+                        {
+                            auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
+                            auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
+                            auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.InProgress;
+                            auditInstanceDetailsEntity.StateName = "In Progress";
+                            auditInstanceDetailsEntity.StateKey = "InProgress";
+                        }
                     }
-                    else
+                    else if (!auditTypeInLocal.RequiresResident && !auditTypeInLocal.RequiresEmployee && !auditTypeInLocal.RequiresDate)
                     {
                         auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
@@ -284,18 +286,19 @@ namespace Evsavik.Services.Local.AuditLocalServices
                            
 
                             // The user's manager roles for this home are appended to a field that
-                            // lives on the class as comma-separated ids, for example "3,7,". That
-                            // text is then looked up inside the question's RoleIds.
+                            // lives on the class as comma-separated ids, for example "3,7,". Each
+                            // role id is then looked up among the question's comma-separated RoleIds.
                             var roleIdsOfUser = await LocalDatabaseService.Instance.ManagerRoleTable.Where(x =>
                             x.HomeId == ApplicationContext.CurrentHomeId && x.UserId == ApplicationContext.CurrentLoggedInUsedId).ToListAsync();
 
+                            this.userRoles = string.Empty;
                             foreach (var dto in roleIdsOfUser)
                             {
                                 this.userRoles += dto.Id.ToString() + ",";
                             }
 
                             // Questions with no role restriction are always accessible.
-                            questionInstanceDetails.IsAccessible = questionInLocal.RoleIds == null || questionInLocal.RoleIds.Contains(this.userRoles.ToString());
+                            questionInstanceDetails.IsAccessible = questionInLocal.RoleIds == null || roleIdsOfUser.Any(r => questionInLocal.RoleIds.Split(',').Contains(r.Id.ToString()));
                                                         
 
                             // The question row is saved before its answers, because each answer
@@ -520,12 +523,13 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                 var rolesOfUser = await LocalDatabaseService.Instance.ManagerRoleTable.Where(x =>
                                 x.HomeId == ApplicationContext.CurrentHomeId && x.UserId == ApplicationContext.CurrentLoggedInUsedId).ToListAsync();
 
+                                this.userRoles = string.Empty;
                                 foreach (var role in rolesOfUser)
                                 {
                                     this.userRoles += role.Id.ToString() + ",";
                                 }
 
-                                questionInstanceDetails.IsAccessible = questionInLocal.RoleIds == null || questionInLocal.RoleIds.Contains(this.userRoles.ToString());
+                                questionInstanceDetails.IsAccessible = questionInLocal.RoleIds == null || rolesOfUser.Any(r => questionInLocal.RoleIds.Split(',').Contains(r.Id.ToString()));
 
                            await LocalDatabaseService.Instance.InsertOrReplaceAsync(questionInstanceDetails);
 
