@@ -142,11 +142,13 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     if (!string.IsNullOrEmpty(answerScore?.ActionRequired?.TextValue))
                     {
                         var rule = answerScore?.ActionRequired?.Rule;
-                        // Both the configured and the entered text are parsed as Int32 here with
-                        // no catch, so both must be whole numbers within Int32 range.
-                        var requiredValue = Convert.ToInt32(answerScore?.ActionRequired?.TextValue);
-                        var enteredValue = Convert.ToInt32(answerListDto.TextValue);
-                        if (rule != null)
+                        // Both the configured and the entered text are parsed as decimal numbers;
+                        // when either cannot be parsed, canProduceAction stays false.
+                        decimal requiredValue = 0;
+                        decimal enteredValue = 0;
+                        if (rule != null
+                            && decimal.TryParse(answerScore?.ActionRequired?.TextValue, out requiredValue)
+                            && decimal.TryParse(answerListDto.TextValue, out enteredValue))
                         {
                             // Rules 1 to 6 map to ==, !=, >, <, >= and <=, with the entered value
                             // on the left. Any other rule value leaves canProduceAction false.
