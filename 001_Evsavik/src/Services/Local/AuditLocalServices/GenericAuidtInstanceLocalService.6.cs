@@ -317,10 +317,10 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                     else if (!auditInstance.Questions.Where(x => x.SectionId == parent.Id &&
                                                                                 (!(x.IsAnswerRequired == false ||
                                                                                   x.SelectedAnswers.Any()) ||
-                                                                                 (x.SelectedAnswers.Any() &&
+                                                                                 (x.SelectedAnswers.Any() && x.SubQuestions != null &&
                                                                                   x.SubQuestions.Where(y => y.IsAnswerRequired && !y.SelectedAnswers.Any())
                                                                                         .Any()) ||
-                                                                                 x.AnswerType == "MultiAnswer" &&
+                                                                                 x.AnswerType == "MultiAnswer" && x.SubQuestions != null &&
                                                                                  x.SubQuestions.Where(z => z.IsAnswerRequired && !z.SelectedAnswers.Any()).Any()
                                                                                 )).Any())
                                     {
