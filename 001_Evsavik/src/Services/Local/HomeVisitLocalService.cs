@@ -1159,6 +1159,7 @@ namespace Evsavik.Services.Local
                     PriorityFK = actions.PriorityFK,
                     HomeId = actions.HomeId,
                     IsArchived = actions.IsArchived,
+                    OwnerFk = actions.OwnerFK,
                     Guid = _actionId
                 };
                 ActionPlanViewFiltersDto actionPlanViewFilters = ApplicationContext.ActionFilters;
@@ -1345,20 +1346,18 @@ namespace Evsavik.Services.Local
                     .FirstOrDefaultAsync();
                 if (manageHomeVisitReportEntity != null)
                 {
-                    // This is an else-if chain, so each call copies at most one field: the first
-                    // one, in this order, that differs from the stored value and is not null.
-                    // Callers that change several fields at once need one call per field.
+                    // Each field that differs from the stored value and is not null is copied.
                     if (managerHomeVisitReport.DateArrived?.Date != manageHomeVisitReportEntity.DateArrived &&
                         managerHomeVisitReport.DateArrived != null)
                     {
                         manageHomeVisitReportEntity.DateArrived = managerHomeVisitReport.DateArrived;
                     }
-                    else if (managerHomeVisitReport.DateDeparted?.Date != manageHomeVisitReportEntity.DateDeparted &&
+                    if (managerHomeVisitReport.DateDeparted?.Date != manageHomeVisitReportEntity.DateDeparted &&
                              managerHomeVisitReport.DateDeparted != null)
                     {
                         manageHomeVisitReportEntity.DateDeparted = managerHomeVisitReport.DateDeparted;
                     }
-                    else if (managerHomeVisitReport.VisitRating != manageHomeVisitReportEntity.VisitRatingId &&
+                    if (managerHomeVisitReport.VisitRating != manageHomeVisitReportEntity.VisitRatingId &&
                              managerHomeVisitReport.VisitRating != null)
                     {
                         manageHomeVisitReportEntity.VisitRatingId = managerHomeVisitReport.VisitRating;
@@ -1367,17 +1366,17 @@ namespace Evsavik.Services.Local
                         manageHomeVisitReportEntity.VisitRating = AppConstants.Ratings
                             .FirstOrDefault(x => x.Id == managerHomeVisitReport.VisitRating)?.Name;
                     }
-                    else if (managerHomeVisitReport.SupportFreq != manageHomeVisitReportEntity.SupportFreq &&
+                    if (managerHomeVisitReport.SupportFreq != manageHomeVisitReportEntity.SupportFreq &&
                              managerHomeVisitReport.SupportFreq != null)
                     {
                         manageHomeVisitReportEntity.SupportFreq = managerHomeVisitReport.SupportFreq;
                     }
-                    else if (managerHomeVisitReport.Observations != manageHomeVisitReportEntity.Observations &&
+                    if (managerHomeVisitReport.Observations != manageHomeVisitReportEntity.Observations &&
                              managerHomeVisitReport.Observations != null)
                     {
                         manageHomeVisitReportEntity.Observations = managerHomeVisitReport.Observations;
                     }
-                    else if (managerHomeVisitReport.ItemsDiscussed != manageHomeVisitReportEntity.ItemsDiscussed &&
+                    if (managerHomeVisitReport.ItemsDiscussed != manageHomeVisitReportEntity.ItemsDiscussed &&
                              managerHomeVisitReport.ItemsDiscussed != null)
                     {
                         manageHomeVisitReportEntity.ItemsDiscussed = managerHomeVisitReport.ItemsDiscussed;
@@ -1688,6 +1687,7 @@ namespace Evsavik.Services.Local
                         TipAddedByEmployeeId = actionOverViewEntity.TipAddedByEmployeeId,
                         TipAddedByEmployeeName = actionOverViewEntity.TipAddedByEmployeeName,
                         NewReportGuid = actionOverViewEntity.Guid,
+                        ManagerHomeVisitReport_Id = actionOverViewEntity.ManagerHomeVisitReport_Id,
                         ConnectedAudits = new System.Collections.ObjectModel.Collection<AuditAction>()
                     };
                     string actionId = await HomeVisitService.Instance.CreateNewAction(actions);
