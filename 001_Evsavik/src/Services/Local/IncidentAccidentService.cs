@@ -62,10 +62,10 @@ namespace Evsavik.Services.Local
                                 // this form as new again.
                                 item.IsNewform = false;
                                 await LocalDatabaseService.Instance.SqlLiteAsyncConnection.UpdateAsync(item);
-                                // The workflow is looked up by its WorkflowGuid equal to the
-                                // form's IdGuid. Only a workflow whose guid matches the form's
-                                // guid is moved to the server id here.
-                                var workFlow = await LocalDatabaseService.Instance.WorkflowTable.Where(x => x.WorkflowGuid == item.IdGuid).FirstOrDefaultAsync();
+                                // The workflow is looked up by its FormIdGuid equal to the
+                                // form's IdGuid. Only a workflow that points back to this form
+                                // is moved to the server id here.
+                                var workFlow = await LocalDatabaseService.Instance.WorkflowTable.Where(x => x.FormIdGuid == item.IdGuid).FirstOrDefaultAsync();
                                 if (workFlow != null)
                                 {
                                     // A null WorkflowId from the server is stored as -1.
