@@ -74,7 +74,7 @@ namespace Evsavik.Services.Local
                     }
                     // Save support plan for incidenr form
                     var supportPlanDetails = await GetSupportPlanDetailsForValvodexIncidentForm(localForm.ValvodexIncidentAccidentGuid);
-                    if (supportPlanDetails != null)
+                    if (supportPlanDetails != null && incidentId > 0)
                     {
                         // The plan is re-pointed at the server id just returned, replacing
                         // whatever form id it held locally.
@@ -199,7 +199,7 @@ namespace Evsavik.Services.Local
                     // form has never received a server id, this evaluates to 0.
                     var incidentFormId = Convert.ToInt32(localForm.Id);
 
-                    if (peopleInvolvedEntities != null && peopleInvolvedEntities.Count > 0)
+                    if (incidentFormId > 0 && peopleInvolvedEntities != null && peopleInvolvedEntities.Count > 0)
                     {
                         // People are sent in batches, one for each pair of involvement group and
                         // injury type. The groups are staff, service users affected and service
@@ -522,7 +522,7 @@ namespace Evsavik.Services.Local
                     AnyNewRiskDescription = valvodexIncidentAccidentEntity.AnyNewRiskDescription,
                     AreMediaAware = valvodexIncidentAccidentEntity.AreMediaAware,
                     AreMediaOrPoliceAwareDescription = valvodexIncidentAccidentEntity.AreMediaOrPoliceAwareDescription,
-                    ArePoliceAware = valvodexIncidentAccidentEntity.AreMediaAware,
+                    ArePoliceAware = valvodexIncidentAccidentEntity.ArePoliceAware,
                     AreWitnessStatementsRequired = valvodexIncidentAccidentEntity.AreWitnessStatementsRequired,
                     BedRailsDetails = valvodexIncidentAccidentEntity.BedRailsDetails,
                     BehaviourDetails = valvodexIncidentAccidentEntity.BehaviourDetails,
@@ -566,7 +566,7 @@ namespace Evsavik.Services.Local
                     HourWhenTimeOfIncident = valvodexIncidentAccidentEntity.HourWhenTimeOfIncident,
                     IncidentLocationId = valvodexIncidentAccidentEntity.IncidentLocationId,
                     InjuryTypeIds = valvodexIncidentAccidentEntity.InjuryTypeIds,
-                    InterventionDetails = valvodexIncidentAccidentEntity.InterventionOtherDetails,
+                    InterventionDetails = valvodexIncidentAccidentEntity.InterventionDetails,
                     InterventionOtherDetails = valvodexIncidentAccidentEntity.InterventionOtherDetails,
                     IsActive = valvodexIncidentAccidentEntity.IsActive,
                     IsAgencyStaffSelected = valvodexIncidentAccidentEntity.IsAgencyStaffSelected,
@@ -610,7 +610,7 @@ namespace Evsavik.Services.Local
                     NumberRelatedNotifications = valvodexIncidentAccidentEntity.NumberRelatedNotifications,
                     OnOrOffSite = valvodexIncidentAccidentEntity.OnOrOffSite,
                     OtherInjuryTypeName = valvodexIncidentAccidentEntity.OtherInjuryTypeName,
-                    OtherLocationName = valvodexIncidentAccidentEntity.OtherInjuryTypeName,
+                    OtherLocationName = valvodexIncidentAccidentEntity.OtherLocationName,
                     PeopleInvolved = valvodexIncidentAccidentEntity.PeopleInvolved,
                     PersonResponsibleForAdministeringMedicine = valvodexIncidentAccidentEntity.PersonResponsibleForAdministeringMedicine,
                     PressureSoreServiceType = valvodexIncidentAccidentEntity.PressureSoreServiceType,
