@@ -890,10 +890,9 @@ namespace Evsavik.ViewModel.Accident
                     UserName = !string.IsNullOrEmpty(userDetails.FirstName) ? userDetails.FirstName + " " + userDetails.LastName +
                         "(" + userDetails.UniqueIdentifier + ")": "N/A";
                     Village = userDetails.Home?.Name;
-                    // Unlike Home above, Household is read without a null check. A resident with
-                    // no household throws here, the exception is logged, and the rest of the
-                    // details stay unset.
-                    Household = userDetails.Household.Name;
+                    // Like Home above, Household is read with a null check, so a resident with
+                    // no household shows no household name and the rest of the details are set.
+                    Household = userDetails.Household?.Name;
                     Room = userDetails.RoomNumber;
                     DateOfBirth = GetFormattedDate(userDetails.DateOfBirth);
                     BeganDate = GetFormattedDate(userDetails.DateBeganUsingService);
@@ -1262,9 +1261,8 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception exception)
             {
                 LoggingManager.Error(exception);
-                // The rethrow leaves an async void method after logging, so it is not caught by
-                // the command that called it.
-                throw;
+                // The error is logged and not rethrown, since nothing awaits this async void
+                // method.
             }
         }
 
@@ -1355,9 +1353,8 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception exception)
             {
                 LoggingManager.Error(exception);
-                // The rethrow escapes an async void handler, so an error here is not returned to
-                // the command and reaches the synchronization context after being logged.
-                throw;
+                // The error is logged and not rethrown, since nothing awaits this async void
+                // handler.
             }
         }
 
@@ -1377,10 +1374,13 @@ namespace Evsavik.ViewModel.Accident
                     return null;
                 }
 
-                // This counts calendar years only. For a birth date of 1 December 2000 checked on
-                // 1 June 2024 it gives 24, although the true age is 23, because the birthday in
-                // the current year is not taken into account.
+                // This counts calendar years and takes one off when the birthday in the current
+                // year has not come yet.
                 var age = DateTime.Today.Year - date.Value.Date.Year;
+                if (date.Value.Date > DateTime.Today.AddYears(-age))
+                {
+                    age--;
+                }
                 return age.ToString();
             }
             catch(Exception exception)
