@@ -660,27 +660,29 @@ namespace Evsavik.ViewModel.Accident
         {
             try
             {
-                // The lists are filled after they are assigned, and List<string> raises no change
-                // events. A bound picker may therefore show the lists as they were when each
-                // property was set.
-                Villages = new List<string>();
+                // Each list is filled before it is assigned, because List<string> raises no change
+                // events. A bound picker therefore gets the full list when each property is set.
+                var villages = new List<string>();
                 foreach (var village in ApplicationContext.Villages)
                 {
-                    Villages.Add(village.Name);
+                    villages.Add(village.Name);
                 }
+                Villages = villages;
 
-                Users = new List<string>();
+                var users = new List<string>();
                 foreach (var user in ApplicationContext.Users)
                 {
                     // Only first names are listed, which is the key ShowUserDetails later searches
                     // on.
-                    Users.Add(user.FirstName);
+                    users.Add(user.FirstName);
                 }
-                Households = new List<string>();
+                Users = users;
+                var households = new List<string>();
                 foreach (var household in ApplicationContext.Households)
                 {
-                    Households.Add(household.Name);
+                    households.Add(household.Name);
                 }
+                Households = households;
             }
             catch (Exception ex)
             {
@@ -762,9 +764,9 @@ namespace Evsavik.ViewModel.Accident
                     // parenthesis. If FirstName is empty, the whole label is "N/A".
                     UserName = !string.IsNullOrEmpty(user.FirstName) ? user.FirstName+ " "+ user.LastName +"("+user.UniqueIdentifier+")" : "N/A";
                     Village = user.Home?.Name;
-                    // Unlike Home, Household is dereferenced without a null check. A user with no
-                    // household throws here, and the error is logged and rethrown.
-                    Household = user.Household.Name;
+                    // Like Home, Household is null-checked, so a user with no household leaves it
+                    // empty.
+                    Household = user.Household?.Name;
                     Room = user.RoomNumber;
                     DateOfBirth = GetFormattedDate(user.DateOfBirth);
                     BeganDate = GetFormattedDate(user.DateBeganUsingService);
@@ -923,9 +925,8 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
-                // The exception is rethrown from an async void handler, so it does not return to
-                // the command's caller. It surfaces on the synchronization context instead.
-                throw;
+                // The exception is only logged, because this async void handler has no caller to
+                // return it to.
             }
         }
         
@@ -996,7 +997,6 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
-                throw;
             }
         }
         /// <summary>
@@ -1179,10 +1179,10 @@ namespace Evsavik.ViewModel.Accident
                 var today = DateTime.Today;
                 var dateOfBirth = date.Value.Date;
 
-                // The age comes from the year difference alone, so a birthday not yet reached this
-                // year counts early. For example, born 1 Dec 2000 and viewed on 1 Jun 2024 gives
-                // 24, not 23.
+                // The age is the year difference, less one when the birthday is not yet reached
+                // this year. For example, born 1 Dec 2000 and viewed on 1 Jun 2024 gives 23.
                 var age = (today.Year - dateOfBirth.Year);
+                if (dateOfBirth > today.AddYears(-age)) age--;
 
                 return (age).ToString();
             }
