@@ -2047,7 +2047,7 @@ namespace Evsavik.ViewModel.Accident
             try
             {
                 // -1 is treated as "no reviewer chosen", and nothing happens in that case. The
-                // field starts at 0, not -1.
+                // field starts at -1.
                 if (Reviewer != -1)
                 {
                     // Only a report with a positive server id can be sent. A report that exists
@@ -2103,9 +2103,8 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception e)
             {
                 LoggingManager.Error(e);
-                // The exception is rethrown after logging. Because this is an async void handler,
-                // a rethrow surfaces on the synchronisation context rather than to a caller.
-                throw;
+                // The exception is logged and not rethrown. Because this is an async void handler,
+                // a rethrow would surface on the synchronisation context rather than to a caller.
             }
         }
         #endregion
@@ -2351,7 +2350,7 @@ namespace Evsavik.ViewModel.Accident
         private List<string> _medicalInterventions;
         private List<string>  _reviewers;
         private List<WorkflowModel> _workflows;
-        private int _reviewer;
+        private int _reviewer = -1;
     }
     #endregion
 }
