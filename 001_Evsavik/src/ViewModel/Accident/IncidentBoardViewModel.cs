@@ -431,6 +431,7 @@ namespace Evsavik.ViewModel.Accident
         {
             // The list is cleared first so the old tab's rows disappear while the new data loads.
             Incidents = new List<IncidentModel>();
+            _totalIncidents = Incidents;
             ListOfIncidents = new List<IncidentAccidentDto>();
             List<IncidentModel> incidents = new List<IncidentModel>();
             AlertVisibility = false;
