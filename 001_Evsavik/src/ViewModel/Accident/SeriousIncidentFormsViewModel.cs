@@ -744,6 +744,8 @@ namespace Evsavik.ViewModel.Accident
                     UnderlyingCauses = accident.Details;
                     Changes = accident.Changes;
                     PersonJob = accident.PersonReportingJob;
+                    ContactNumber = accident.PersonReportingPhone;
+                    Email = accident.PersonReportingEmail;
                     DateDiscussed = accident.PersonReportingDate?.DateTime.ToString();
                     // The hour and minute are not zero-padded, so 9 and 5 display as "9:5".
                     Time = accident.HourOfSeriousIncident.ToString() + ":" + accident.MinuteOfSeriousIncident.ToString();
@@ -992,8 +994,7 @@ namespace Evsavik.ViewModel.Accident
         /// <summary>
         /// Switches to the workflow tab. Reviewers are fetched only while the list is null or
         /// empty, so later visits reuse them, but the workflow history is fetched again on every
-        /// visit. The exception is rethrown from async void, so it goes to the synchronization
-        /// context and can end the app.
+        /// visit. Failures are logged and the tab keeps whatever it showed before.
         /// </summary>
         private async void ImageTwoCommandHandler()
         {
@@ -1046,7 +1047,6 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);              
-                throw;
             }
         }
 
