@@ -255,7 +255,7 @@ namespace Evsavik.ViewModel.Accident
                     MedicalIntervention = MedicalInterventionsList?.FirstOrDefault(x => x.Id == dto.MedicalIntervention)?.Name ?? "Not provided";
                     DateOfTransfered = GetFormattedDate(dto.DateTransferedToHospital);
                     TimeTransferedToHospital = dto.HourTransferedToHospital != null ?
-                        dto.HourTransferedToHospital + ":" + dto.MinuteOfIncident : "Not provided";
+                        dto.HourTransferedToHospital + ":" + dto.MinuteTransferedToHospital : "Not provided";
                     OutCome = dto.IncidentOutcome ?? "Not provided";
                     DatePersonContacted = GetFormattedDate(dto.ContactedDate);
                     ContactedTime = dto.HourContactedTime != null ? dto.HourContactedTime + ":" + dto.MinuteContactedTime : "Not provided";
