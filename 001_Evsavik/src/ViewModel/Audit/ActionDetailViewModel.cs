@@ -967,7 +967,7 @@ namespace Evsavik.ViewModel.Audit
                 LastUpdatedBy = actionGeneralDetails?.LastUpdatedBy,
                 AccidentActions = actionGeneralDetails?.AccidentActions,
                 HomeName = actionGeneralDetails?.Home.Name,
-                CreatedBy = actionGeneralDetails.LastUpdatedBy.FullName,
+                CreatedBy = actionGeneralDetails.Creator?.FullName,
                 AccidentCreatedDate = Convert.ToDateTime(actionGeneralDetails.DateCreated).ToString("dd-MM-yyyy"),
                 AccidentPublishedDate = Convert.ToDateTime(actionGeneralDetails.DatePublished).ToString("dd-MM-yyyy")
 
