@@ -1059,9 +1059,9 @@ namespace Evsavik.ViewModel.Audit
                     employee.IsPinUptoDate = false;
                 }
 
-                // Grade ids come from the selection flags on EmployeeGrades. EmployeeGradeIds
-                // stays unset when no grade is flagged.
-                var grades = EmployeeGrades.Where(x => x.IsGradeSelected).ToList();
+                // Grade ids come from the grades confirmed with Done. EmployeeGradeIds
+                // stays unset when no grade is confirmed.
+                var grades = SelectedEmployeeGrades.ToList();
                 if (grades.Count > 0)
                 {
                     List<int> gradeIds = new List<int>();
@@ -1240,6 +1240,8 @@ namespace Evsavik.ViewModel.Audit
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
+                await Helper.InformUser("Unable to save " + EmployeesLabelString);
             }
         }
         #endregion
