@@ -141,6 +141,8 @@ namespace Evsavik.Tests
                 Assert.Equal("3", Json.Text(Json.Get(action, "StatusFk")));
                 Assert.True(Json.Bool(Json.Get(action, "IsArchived")));
                 Assert.Contains(Program.Store.Items("actionComments"), c => Json.Text(Json.Get(c, "Content")) == comment && Json.Text(Json.Get(c, "ActionFK")) == id.ToString());
+                // The comment's timeline entry is posted once; the save after it posts only its own changes.
+                Assert.Single(Program.Store.Items("actionTimeline"), t => Json.Text(Json.Get(t, "ActionFk")) == id.ToString() && Json.Text(Json.Get(t, "Field")) == "Comment");
             }
         }
 

@@ -1066,9 +1066,8 @@ namespace Evsavik.ViewModel.Audit
             }
         }
         /// <summary>
-        /// Timeline entries build up here over the life of the view model and are never cleared. A
-        /// save and a later comment post both send the whole list, so the comment post also
-        /// includes the save's entries.
+        /// Timeline entries build up here until a save or a comment post sends them, after which
+        /// the list is cleared so that each entry is sent only once.
         /// </summary>
         List<ActionTimeline> actionTimelines = new List<ActionTimeline>();
 
@@ -1312,7 +1311,7 @@ namespace Evsavik.ViewModel.Audit
                     // them.
                     OwnerNames = response1.Employee.Select(x => x.FullName).ToList();
                 }
-                OwnerNames = OwnerNames.OrderBy(x => x).ToList();
+                OwnerNames = OwnerNames?.OrderBy(x => x).ToList();
                 // With no responsible name on the action, the "Not in List" value is selected.
                 // Otherwise the name is looked up by EmployeeFk, falling back to "Not in List".
                 // The original full name is kept for the unchanged check when saving.
@@ -1322,7 +1321,7 @@ namespace Evsavik.ViewModel.Audit
                 }
                 else
                 {
-                    string empName = response1.Employee.FirstOrDefault(x => x.Id == _actionOverviewModel.EmployeeFk)?.FullName;
+                    string empName = response1?.Employee?.FirstOrDefault(x => x.Id == _actionOverviewModel.EmployeeFk)?.FullName;
                     SelectedResponsibleEmployee = Helper.ConvertStringToSentanceCase(empName ?? "Not in List");
                     _previouslySelectedEmployee = _actionOverviewModel.ActionResponsibleEmpFullName;
                 }
@@ -1333,7 +1332,7 @@ namespace Evsavik.ViewModel.Audit
                 }
                 else
                 {
-                    string empName = response1.Employee.FirstOrDefault(x => x.Id == _actionOverviewModel.OwnerFk)?.FullName;
+                    string empName = response1?.Employee?.FirstOrDefault(x => x.Id == _actionOverviewModel.OwnerFk)?.FullName;
                     SelectedOwnerName = Helper.ConvertStringToSentanceCase(empName ?? "Not in List");
                     _previouslySelectedOwner = _actionOverviewModel.ActionOwnerFullName;
                 }
@@ -1790,7 +1789,7 @@ namespace Evsavik.ViewModel.Audit
                 //1.if the user chnaged it to the owner from out of list
                 if (SelectedOwnerName?.ToLower() == "Not in list".ToLower())
                 {
-                    SelectedOwnerName = OwnerName;
+                    SelectedOwnerName = IsOwnerFromOutOfList ? SelectedOwnerNameOutOfList : OwnerName;
 
                     var employeeData = _actionPlanViewFiltersDto.Employee.FirstOrDefault(x => x.FullName.ToLower() == SelectedOwnerName?.ToLower());
                     actionsDto.OwnerFK = employeeData?.Id;
@@ -1817,7 +1816,7 @@ namespace Evsavik.ViewModel.Audit
                 // unchanged from load, and a new pick.
                 if (SelectedResponsibleEmployee?.ToLower() == "Not in list".ToLower())
                 {
-                    SelectedResponsibleEmployee = ResponsibleEmployee;
+                    SelectedResponsibleEmployee = IsResponsibleEmployeeFromOutOfList ? SelectedResponsibleEmployeeNameOutOfList : ResponsibleEmployee;
                     var employeeData = _actionPlanViewFiltersDto.Employee.FirstOrDefault(x => x.FullName.ToLower() == SelectedResponsibleEmployee?.ToLower());
                     actionsDto.EmployeeFk = employeeData?.Id;
                     actionsDto.ResponsibleString = SelectedResponsibleEmployee;
@@ -1938,6 +1937,7 @@ namespace Evsavik.ViewModel.Audit
                             {
                                 await GenericAuditService.Instance.NewActionTimeLine(actionTimelines);
                             }
+                            actionTimelines.Clear();
                         }
                         catch (Exception ex)
                         {
@@ -2455,14 +2455,14 @@ namespace Evsavik.ViewModel.Audit
                                 NewValue = Comment,
                                 Field = "Comment"
                             };
-                            // This goes into the same shared timeline list the save uses, so the
-                            // post below can include field changes recorded earlier.
+                            // This goes into the same shared timeline list the save uses.
                             actionTimelines.Add(timeline);
                         }
                         if (response != null && actionTimelines?.Count > 0)
                         {
                             await GenericAuditService.Instance.NewActionTimeLine(actionTimelines);
                         }
+                        actionTimelines.Clear();
                     }
                     else
                     {
