@@ -308,6 +308,7 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                BusyCounter = 0;
                 LoggingManager.Error(ex);
             }
         }
@@ -627,11 +628,13 @@ namespace Evsavik.ViewModel.Audit
                         }
                         else
                         {
+                            BusyCounter = 0;
                             await Helper.InformUser("Please enter the Room number");
                         }
                     }
                     else
                     {
+                        BusyCounter = 0;
                         await Helper.InformUser("Please select the Mattress Type");
                     }
                 }
@@ -671,6 +674,7 @@ namespace Evsavik.ViewModel.Audit
                     await GenericAuditLocalServices.Instance.AddRoomOrUpdateToLocal(roomDetails);
                     IsFromedit = false;
                     RoomNumber = null;
+                    InitializeData();
                 }
                 LoggingManager.Exit("AddRoomCmdHandler", null);
             }
