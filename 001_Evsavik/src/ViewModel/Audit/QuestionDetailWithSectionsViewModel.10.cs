@@ -246,7 +246,15 @@ namespace Evsavik.ViewModel.Audit
                         // is set either.
                         if (_instanceDetails.Id != 0)
                         {
-                            await GenericAuditService.Instance.UpdateEmployeeToAuditInstance(employeeDto);
+                            try
+                            {
+                                await GenericAuditService.Instance.UpdateEmployeeToAuditInstance(employeeDto);
+                            }
+                            catch (Exception serverEx)
+                            {
+                                LoggingManager.Error(serverEx);
+                                auditInstanceOverViewDetailsInlocal.IsAuditInstanceUpdated = true;
+                            }
                         }
                     }
                     else
@@ -256,8 +264,7 @@ namespace Evsavik.ViewModel.Audit
                         auditInstanceOverViewDetailsInlocal.IsAuditInstanceUpdated = true;
                     }
                     // Both local rows are written whether or not the server call ran. If the
-                    // server call throws, these writes are skipped and the exception is only
-                    // logged.
+                    // server call throws, the overview row is marked as changed locally.
                     await LocalDatabaseService.Instance.UpdateAsync(auditInstanceDetailsInLocal);
                     await LocalDatabaseService.Instance.UpdateAsync(auditInstanceOverViewDetailsInlocal);
                 }
@@ -267,6 +274,7 @@ namespace Evsavik.ViewModel.Audit
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);                
+                await Helpers.Helper.InformUser("Something went wrong while assigning the employee");
             }
            
         }
@@ -291,10 +299,8 @@ namespace Evsavik.ViewModel.Audit
                             var auditInstanceGuid = new Guid(_auditInstance.AuditInstanceGuid ?? Guid.Empty.ToString());
                             var auditInstanceDetailsInLocal = await GenericAuditInstanceService.Instance.AuditInstanceDetailsFromLocal(_auditInstanceId, auditInstanceGuid);
                             var auditInstanceOverViewDetailsInlocal = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == _auditInstance.AuditInstanceGuid).FirstOrDefaultAsync();
-                            // The month label always uses the current year, not the year of
-                            // StartPeriod. For example, "March" picked in 2025 for a period in
-                            // 2024 is stored as "March 2025".
-                            auditInstanceDetailsInLocal.AuditMonth = SelectedMonth + " " + DateTime.Now.Year.ToString();
+                            // The month label uses the year of StartPeriod.
+                            auditInstanceDetailsInLocal.AuditMonth = SelectedMonth + " " + Convert.ToDateTime(StartPeriod).Year.ToString();
                             auditInstanceDetailsInLocal.AuditFromDate = StartPeriod;
                             auditInstanceDetailsInLocal.AuditToDate = EndPeriod;
                             if (_instanceDetails.RequiresDate)
@@ -343,7 +349,7 @@ namespace Evsavik.ViewModel.Audit
                             var auditInstanceDetailsInLocal = await GenericAuditInstanceService.Instance.AuditInstanceDetailsFromLocal(_auditInstanceId, Guid.Empty);
                             var auditInstanceOverViewDetailsInlocal = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceId == _auditInstance.AuditInstanceId).FirstOrDefaultAsync();
 
-                            auditInstanceDetailsInLocal.AuditMonth = SelectedMonth + " " + DateTime.Now.Year.ToString();
+                            auditInstanceDetailsInLocal.AuditMonth = SelectedMonth + " " + Convert.ToDateTime(StartPeriod).Year.ToString();
                             auditInstanceDetailsInLocal.AuditFromDate = StartPeriod;
                             auditInstanceDetailsInLocal.AuditToDate = EndPeriod;
                             if (_instanceDetails.RequiresDate)
@@ -493,15 +499,12 @@ namespace Evsavik.ViewModel.Audit
             // text is empty.
             ApplicationContext.QuestionDetailWithSectionsViewModel.SelectedTimeLineFilterList.Clear();
             List<RiskImpactsModel> tempSoFarSelectedSites = new List<RiskImpactsModel>();
-            // This is the same list instance, not a copy. The filter below narrows the list that
-            // is currently shown.
-            tempSoFarSelectedSites = ImpactsList;
+            // The filter below always starts from the full list in _riskImpactsListCopy.
+            tempSoFarSelectedSites = _riskImpactsListCopy;
             // Empty text or the literal "None" restores the full list from _riskImpactsListCopy.
             if (!string.IsNullOrEmpty(ImpactsearchText) && ImpactsList != null && ImpactsList.Any() && ImpactsearchText != "None")
             {
-                // After one narrowing, later searches filter the already narrowed list. Typing a
-                // different prefix only finds items again through the no-match fallback to the
-                // full copy.
+                // Every search filters the full copy, so a changed prefix finds all its matches.
                 if (tempSoFarSelectedSites != null && tempSoFarSelectedSites.Count > 0)
                 {
                     // The match is a case-insensitive prefix match on Description. For example,
