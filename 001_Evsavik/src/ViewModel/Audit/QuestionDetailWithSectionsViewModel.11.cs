@@ -280,8 +280,21 @@ namespace Evsavik.ViewModel.Audit
                         {
                             // The local rows below are moved to In Progress whatever this call
                             // returns.
-                            var response = await GenericAuditService.Instance.UpdateAuditor(audInstanceDetails);
+                            bool isServerUpdated = false;
+                            try
+                            {
+                                var response = await GenericAuditService.Instance.UpdateAuditor(audInstanceDetails);
+                                isServerUpdated = response != null;
+                            }
+                            catch (Exception updateEx)
+                            {
+                                LoggingManager.Error(updateEx);
+                            }
 
+                            if (!isServerUpdated)
+                            {
+                                auditInstanceOverViewDetails.IsAuditInstanceUpdated = true;
+                            }
                         }
                         else
                         {
