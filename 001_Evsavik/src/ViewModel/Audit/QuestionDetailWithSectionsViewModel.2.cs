@@ -1619,7 +1619,7 @@ namespace Evsavik.ViewModel.Audit
                 }
                 // Distinct relies on EmployeeDto's own equality. Names are not deduplicated, so
                 // two employees with the same FullName both appear in the pickers.
-                localEmployeesList = localEmployeesList != null ? localEmployeesList.Distinct().ToList() : null;
+                localEmployeesList = localEmployeesList != null ? localEmployeesList.Distinct().ToList() : new List<EmployeeDto>();
                 // Only Id and FullName are set. Every other field keeps its default.
                 var employeeDto = new EmployeeDto()
                 {
