@@ -219,13 +219,12 @@ namespace Evsavik.ViewModel.Audit
                         return;
                     }
                 }
-                // Reset only after the background work is started and navigation has finished, not
-                // when that work completes.
+                // Reset only after the save has completed and navigation has finished.
                 BusyCounter = 1;
 
-                // This task is not awaited, so InitializeData and the navigation below run without
-                // waiting for the save, and exceptions inside it do not reach this method's catch.
-                Task.Run(async () =>
+                // Awaited on the main thread, so InitializeData and the navigation below run after
+                // the save, and exceptions inside it reach this method's catch.
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     IsResidentsSeleted = true;
                     ResidentNameText = ResidentName;
@@ -331,6 +330,7 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                BusyCounter = 0;
                 LoggingManager.Error(ex);
             }
         }
@@ -368,7 +368,7 @@ namespace Evsavik.ViewModel.Audit
                 }
                 BusyCounter =1;
 
-                // Not awaited, like the resident save: the lines after it run straight away and
+                // Not awaited, unlike the resident save: the lines after it run straight away and
                 // failures inside it are not caught here.
                 Task.Run(async () =>
                 {
@@ -562,7 +562,9 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception exception)
             {
+                BusyCounter = 0;
                 LoggingManager.Error(exception);
+                throw;
             }
         }
 
