@@ -66,8 +66,11 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
-                // If anything fails, only the busy indicator is cleared here.
+                // If anything fails, the busy indicator is cleared and the other tabs are enabled again.
                 BusyCounter = 0;
+                IsActionsButtonEnabled = true;
+                IsSummaryButtonEnabled = true;
+                IsReportButtonEnabled = true;
                 LoggingManager.Error(ex);
             }
         }
@@ -82,8 +85,8 @@ namespace Evsavik.ViewModel.Audit
             {
                 LoggingManager.Enter("ActionsCommandHandler", _currentPage);
 
-                // Shows the busy indicator while the local store is read. It is cleared only on
-                // the normal path.
+                // Shows the busy indicator while the local store is read. It is cleared on both
+                // the normal and the error path.
                 BusyCounter = 1;
 
                 IsQuestionsButtonEnabled = false;
@@ -318,6 +321,10 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                BusyCounter = 0;
+                IsQuestionsButtonEnabled = true;
+                IsSummaryButtonEnabled = true;
+                IsReportButtonEnabled = true;
                 LoggingManager.Error(ex);
             }
         }
@@ -380,6 +387,10 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                BusyCounter = 0;
+                IsQuestionsButtonEnabled = true;
+                IsActionsButtonEnabled = true;
+                IsReportButtonEnabled = true;
                 LoggingManager.Error(ex);
             }
         }
@@ -656,7 +667,9 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                BusyCounter = 0;
                 LoggingManager.Error(ex);
+                await Helper.InformUser("Unable to discard the audit");
             }
         }
 
