@@ -211,7 +211,7 @@ namespace Evsavik.ViewModel.Audit
             // while the filter list shown stays as it was.
             ApplicationContext.QuestionDetailWithSectionsViewModel.SelectedTimeLineFilterList.Clear();
             
-            _timeLineFilterListCopy = TimeLineFilterItems;
+            _timeLineFilterListCopy = _timeLineFilterListCopy2;
             if (!string.IsNullOrEmpty(TimeLineFilterSearchText) && TimeLineFilterItems != null && TimeLineFilterItems.Any() && TimeLineFilterSearchText != "None")
             {
                 if (_timeLineFilterListCopy != null && _timeLineFilterListCopy.Count > 0)
@@ -279,7 +279,7 @@ namespace Evsavik.ViewModel.Audit
                     }
                     if (source.Count > 0 && source != null && source.Any())
                     {
-                        TimrLineItemSource = source;
+                        TimrLineItemSource = source.OrderByDescending(x => x.TimeOfEntry).ToList();
                         TimeLineAlertVisibility = false;
                         ActionTimeLineListVisibility = true;
                     }
