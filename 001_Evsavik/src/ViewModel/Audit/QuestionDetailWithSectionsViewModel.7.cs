@@ -348,9 +348,10 @@ namespace Evsavik.ViewModel.Audit
                 {
                     // Case-insensitive prefix match. ToList copies the matches first, so adding to
                     // Actions does not change the sequence being enumerated.
-                    var listOfActions = Actions.Where(x => x.Action.ToLower().StartsWith(SearchText.ToLower(), StringComparison.OrdinalIgnoreCase)).ToList();
+                    var listOfActions = _actionsCopy.Where(x => x.Action.ToLower().StartsWith(SearchText.ToLower(), StringComparison.OrdinalIgnoreCase)).ToList();
                     if (listOfActions.Count > 0)
                     {
+                        Actions.Clear();
                         foreach (var item in listOfActions)
                         {
                             Actions.Add(item);
@@ -359,8 +360,9 @@ namespace Evsavik.ViewModel.Audit
                 }
                 else
                 {
-                    // With empty search text or no current actions, every item from _actionsCopy
-                    // is appended.
+                    // With empty search text or no current actions, Actions is reset to every
+                    // item from _actionsCopy.
+                    Actions?.Clear();
                     foreach (var responseAction in _actionsCopy)
                     {
                         Actions.Add(responseAction);
@@ -536,6 +538,10 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                IsActionsButtonEnabled = true;
+                IsQuestionsButtonEnabled = true;
+                IsSummaryButtonEnabled = true;
+                BusyCounter = 0;
                 LoggingManager.Error(ex);
             }
         }
@@ -633,7 +639,9 @@ namespace Evsavik.ViewModel.Audit
             }
             catch (Exception ex)
             {
+                BusyCounter = 0;
                 LoggingManager.Error(ex);
+                await Helper.InformUser("The outcome could not be saved.");
             }
 
         }
