@@ -223,6 +223,9 @@ namespace Evsavik.ViewModel.Audit
                                     if (SelectedAnswer != null && SelectedAnswer.AnswerDescription == "Yes")
                                     {
                                         subQuestion.AnswerOneColor = Color.FromHex("#ff0000");
+                                        // For the inverse types, Yes is the bad answer, so it
+                                        // turns the question frame red.
+                                        subQuestion.BackgroundFrameColor = Color.Red;
                                         subQuestion.AnswerTwoColor = Color.FromHex("#D3D3D3");
                                         subQuestion.AnswerThreeColor = Color.FromHex("#D3D3D3");
                                         subQuestion.AnswerFourColor = Color.FromHex("#D3D3D3");
@@ -233,9 +236,6 @@ namespace Evsavik.ViewModel.Audit
                                         subQuestion.AnswerTwoColor = Color.FromHex("#05c07c");
                                         subQuestion.AnswerThreeColor = Color.FromHex("#D3D3D3");
                                         subQuestion.AnswerFourColor = Color.FromHex("#D3D3D3");
-                                        // The frame turns red on No here, just as the frame check
-                                        // above does for the non-inverse types.
-                                        subQuestion.BackgroundFrameColor = Color.Red;
                                     }
                                     else if (SelectedAnswer != null && SelectedAnswer.AnswerDescription == "N/A")
                                     {
@@ -265,10 +265,11 @@ namespace Evsavik.ViewModel.Audit
                                 }
                                 else if (item.AnswerType.ToLower() == "timePicker".ToLower())
                                 {
-                                    // TimeSpan.Parse throws on null or unparsable text. The catch
-                                    // below then logs it, and SubQuestions keeps its previous
-                                    // value, because it is only assigned after the loop finishes.
-                                    subQuestion.TimeSelected = TimeSpan.Parse(selecetdAnswer.TextValue);
+                                    // Null or unparsable text leaves TimeSelected unset.
+                                    if (TimeSpan.TryParse(selecetdAnswer.TextValue, out TimeSpan parsedTime))
+                                    {
+                                        subQuestion.TimeSelected = parsedTime;
+                                    }
                                 }
                                 else if (item.AnswerType.ToLower().Equals("AbuseSuspects".ToLower()) || item.AnswerType.ToLower().Equals("AbuseCategory".ToLower()) || item.AnswerType.ToLower().Equals("LocalAuthority".ToLower()) || item.AnswerType.ToLower().Equals("Dropdown".ToLower()))
                                 {
