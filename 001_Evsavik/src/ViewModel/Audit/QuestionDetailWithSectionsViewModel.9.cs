@@ -330,7 +330,7 @@ namespace Evsavik.ViewModel.Audit
                             questionModel.AnswerTwoColor = Color.FromHex("#05c07c");
                             questionModel.AnswerThreeColor = Color.FromHex("#D3D3D3");
                             questionModel.AnswerFourColor = Color.FromHex("#D3D3D3");
-                            questionModel.BackgroundFrameColor = Color.Red;
+                            questionModel.BackgroundFrameColor = Color.Transparent;
                         }
                         else if (answer != null && answer.AnswerDescription == "N/A")
                         {
@@ -356,7 +356,8 @@ namespace Evsavik.ViewModel.Audit
                         questionModel.NumberSelcted = selecetdAnswer.TextValue;
                         questionModel.BackgroundFrameColor = Color.Transparent;
                     }
-                    else if (questionInstanceDetailsDto.AnswerType.ToLower() == "DateTime".ToLower())
+                    else if (questionInstanceDetailsDto.AnswerType.ToLower() == "DateTime".ToLower() ||
+                             questionInstanceDetailsDto.AnswerType.ToLower() == "Date".ToLower())
                     {
                         try
                         {
@@ -578,25 +579,38 @@ namespace Evsavik.ViewModel.Audit
 
                         if (NetworkConnectionIdentifier.NetworkConnectionStatus())
                         {
-                            // The server save runs as a fire-and-forget task, so the local updates
-                            // below are written without waiting for it and a failure in the call
-                            // never reaches the catch block of this handler.
+                            // The server save runs as a task that is awaited before the local
+                            // updates below; if it fails, the overview row is flagged as updated
+                            // so the resident link can be sent to the server later.
                             var t = Task.Run(async () =>
                             {
                                 // An instance Id of zero means the server has no instance for it
                                 // yet, so only the local rows get the resident.
                                 if (_instanceDetails.Id != 0)
                                 {
-                                    await GenericAuditService.Instance.SaveResidentToAuditInstance(
+                                    return await GenericAuditService.Instance.SaveResidentToAuditInstance(
                                         residentDto);
                                 }
+                                return string.Empty;
                             });
+                            try
+                            {
+                                if (await t == null)
+                                {
+                                    auditInstanceOverViewDetailsInlocal.IsAuditInstanceUpdated = true;
+                                }
+                            }
+                            catch (Exception saveEx)
+                            {
+                                LoggingManager.Error(saveEx);
+                                auditInstanceOverViewDetailsInlocal.IsAuditInstanceUpdated = true;
+                            }
                         }
                         else
                         {
                             // When offline the overview row is flagged as updated, so the resident
-                            // link can be sent to the server later; when online the flag is left
-                            // as it was.
+                            // link can be sent to the server later; when online the flag is set
+                            // only if the server save fails.
                             auditInstanceOverViewDetailsInlocal.IsAuditInstanceUpdated = true;
                         }
                         // Both rows are written back after the status and flag changes above, so
