@@ -1813,8 +1813,8 @@ namespace Evsavik.ViewModel.Audit
                 IsActive = true,
                 NewDescription = this.ShortDescription,
                 NewTitle = this.ActionTitle,
-                OldDescription = suggestedActionRequiredModel.SuggestedActionTitle,
-                OldTitle = suggestedActionRequiredModel.SuggestedActionDescription,
+                OldDescription = suggestedActionRequiredModel.SuggestedActionDescription,
+                OldTitle = suggestedActionRequiredModel.SuggestedActionTitle,
                 QuestionInstanceId = suggestedActionRequiredModel.QuestionInstanceId,
                 QuestionInstanceGuid = suggestedActionRequiredModel.QuestionInstanceGuid,
                 AuditInstanceGuid = suggestedActionRequiredModel.AuditInstanceGuid
@@ -1934,7 +1934,7 @@ namespace Evsavik.ViewModel.Audit
                     }
                     if (_isResponsiblePersonMadatory)
                     {
-                        IsInsertButtonEnabled = !string.IsNullOrWhiteSpace(ResponsibleNameEntered) || !string.IsNullOrWhiteSpace(ResponsibleName);
+                        IsInsertButtonEnabled = (!_isOwnerMandatory || IsInsertButtonEnabled) && (!string.IsNullOrWhiteSpace(ResponsibleNameEntered) || !string.IsNullOrWhiteSpace(ResponsibleName));
                     }
                 }
                 else
