@@ -292,12 +292,15 @@ namespace Evsavik.ViewModel.Audit
                 {
                     var audit = _genericAuditsModel;
 
-                    audit.DuedateVisible = GetDueDateVisibility(_genericAuditsModel.FrequencyPer);
-                    // FrequencyPer is overwritten with its display text here, so
-                    // GetDueDateVisibility must run first while it still holds the single-letter
-                    // code. A second RefreshList on the same model would see the sentence, match
-                    // no letter and give false and an empty description.
-                    audit.FrequencyPer = GetAuditFrequency(_genericAuditsModel.FrequencyPer, audit.Frequency);
+                    if (_genericAuditsModel.FrequencyPer == null || !_genericAuditsModel.FrequencyPer.Contains(" "))
+                    {
+                        audit.DuedateVisible = GetDueDateVisibility(_genericAuditsModel.FrequencyPer);
+                        // FrequencyPer is overwritten with its display text here, so
+                        // GetDueDateVisibility must run first while it still holds the single-letter
+                        // code. A second RefreshList on the same model finds the sentence already
+                        // in place and keeps the values set the first time.
+                        audit.FrequencyPer = GetAuditFrequency(_genericAuditsModel.FrequencyPer, audit.Frequency);
+                    }
                     
                     if (instances != null && instances.Count > 0)
                     {
