@@ -155,8 +155,8 @@ namespace Evsavik.ViewModel.GenericAudits
             try
             {
                 LoggingManager.Enter("ActionsCommandHandler");
-                // Raised before the data loads and lowered only on the success path. If a load
-                // throws, the catch logs and returns false with BusyCounter still at 1.
+                // Raised before the data loads and lowered on both paths. If a load throws, the
+                // catch logs, clears BusyCounter and returns false.
                 BusyCounter = 1;
 
                 var auditActionsDto = new GenericAuditDetailsDto();
@@ -288,7 +288,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 }
                 // Driving this also sets AlertVisibility to the opposite value, so the empty-state
                 // alert appears exactly when the combined list is empty.
-                ActionsListVisibility = ActionsList.Any();
+                ActionsListVisibility = ActionsList != null && ActionsList.Any();
                 BusyCounter = 0;
                 LoggingManager.Exit("ActionsCommandHandler");
                 return true;
@@ -296,6 +296,7 @@ namespace Evsavik.ViewModel.GenericAudits
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
                 return false;
             }
         }
@@ -465,8 +466,8 @@ namespace Evsavik.ViewModel.GenericAudits
         }
 
         /// <summary>
-        /// This is async void, so exceptions cannot reach the command's caller and are only logged
-        /// here. A failure after this point leaves BusyCounter at 1.
+        /// This is async void, so exceptions cannot reach the command's caller and are handled
+        /// here. A failure after this point clears BusyCounter and tells the user.
         /// </summary>
         private async void SaveCommandHandler()
         {
@@ -538,6 +539,8 @@ namespace Evsavik.ViewModel.GenericAudits
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
+                await Helper.InformUser("Reason could not be saved");
             }
 
         }
