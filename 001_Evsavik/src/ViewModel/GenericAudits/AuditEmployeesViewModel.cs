@@ -235,7 +235,7 @@ namespace Evsavik.ViewModel.GenericAudits
 
 					// Runs the online update alongside the local DB write; it is awaited only at
 					// the end, so the local record is saved even while the server call is pending.
-					Task saveEmployeeToAuditTask = Task.Factory.StartNew(async () =>
+					Task saveEmployeeToAuditTask = Task.Run(async () =>
 					{
 						string message = string.Empty;
 
@@ -256,7 +256,7 @@ namespace Evsavik.ViewModel.GenericAudits
 
 						// Throws if the stored GUID text is not in a valid GUID format; the
 						// exception is logged by the catch below.
-						var guidOfAuditInstance = new Guid(_auditInstanceModel.AuditInstanceGuid);
+						var guidOfAuditInstance = string.IsNullOrWhiteSpace(_auditInstanceModel.AuditInstanceGuid) ? Guid.Empty : new Guid(_auditInstanceModel.AuditInstanceGuid);
 
 						AuditInstanceDetailsDto auditInstance = await GenericAuditInstanceService.Instance.AuditInstanceDetailsFromLocal(_auditInstanceModel.AuditInstanceId, guidOfAuditInstance);
 
@@ -275,7 +275,9 @@ namespace Evsavik.ViewModel.GenericAudits
 
 							// The audit details are kept locally as serialized JSON, so the edited
 							// DTO is written back as a whole string rather than field by field.
-							GenericAuditInstanceStringEntity auditInstanceString = await LocalDatabaseService.Instance.GenericAuditInstanceStringTable.Where(x => x.AuditInstanceGuid == guidOfAuditInstance).FirstOrDefaultAsync();
+							GenericAuditInstanceStringEntity auditInstanceString = guidOfAuditInstance == Guid.Empty
+								? await LocalDatabaseService.Instance.GenericAuditInstanceStringTable.Where(x => x.AuditInstanceId == _auditInstanceModel.AuditInstanceId).FirstOrDefaultAsync()
+								: await LocalDatabaseService.Instance.GenericAuditInstanceStringTable.Where(x => x.AuditInstanceGuid == guidOfAuditInstance).FirstOrDefaultAsync();
 
 							if (auditInstanceString != null)
 							{
@@ -289,7 +291,9 @@ namespace Evsavik.ViewModel.GenericAudits
 
 						#region Update Audit Status
 
-						AuditInstaceOverViewEntity auditInstanceDetail = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == _auditInstanceModel.AuditInstanceGuid).FirstOrDefaultAsync();
+						AuditInstaceOverViewEntity auditInstanceDetail = guidOfAuditInstance == Guid.Empty
+							? await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceId == _auditInstanceModel.AuditInstanceId).FirstOrDefaultAsync()
+							: await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == _auditInstanceModel.AuditInstanceGuid).FirstOrDefaultAsync();
 
 						// Assumes an overview row exists for this GUID; if none is found the
 						// property set throws and is caught by the handler below.
@@ -307,8 +311,7 @@ namespace Evsavik.ViewModel.GenericAudits
 						#endregion
 					}
 
-					// Awaits only the outer task returned by StartNew, not the inner async lambda,
-					// so the server update may still be running when this method returns.
+					// Awaits the server update so it has finished when this method returns.
 					await saveEmployeeToAuditTask;
 				}
 
