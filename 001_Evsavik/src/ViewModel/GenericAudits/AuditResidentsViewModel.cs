@@ -53,6 +53,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 _navigation = navigation;
                 _auditInstance = auditInstance;
                 _genericAudit = genericAuditsModel;
+                _homeId = auditInstance != null && auditInstance.HomeId != 0 ? auditInstance.HomeId : ApplicationContext.CurrentHomeId;
                 // Registers this instance globally so that other code can reach the current screen
                 // model. Each new instance replaces the previous one.
                 ApplicationContext.AuditResidentsViewModel = this;
@@ -286,7 +287,7 @@ namespace Evsavik.ViewModel.GenericAudits
                     // Audits that have a local guid are looked up by guid. All others are looked
                     // up by their server id and Guid.Empty. Each branch reads the details record,
                     // the overview row and the stored JSON copy, then writes all three.
-                    if (_auditInstance.AuditInstanceGuid != null)
+                    if (!string.IsNullOrWhiteSpace(_auditInstance.AuditInstanceGuid))
                     {
 
                         Guid auditInstaceId = new Guid(_auditInstance.AuditInstanceGuid ?? Guid.Empty.ToString());
@@ -524,8 +525,13 @@ namespace Evsavik.ViewModel.GenericAudits
                     await GenericAuditLocalServices.Instance.AddNewResidentToLocal(newResidentDto, _auditInstance.AuditInstanceGuid);
                 }
 
-                var auditInstanceDetailsInLocal = await LocalDatabaseService.Instance.GenericAuditInstanceDetailsTable.Where(x => x.AuditInstanceGuid == _auditInstance.AuditInstanceGuid).FirstOrDefaultAsync();
-                var auditInstanceOverViewDetailsInlocal = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == _auditInstance.AuditInstanceGuid).FirstOrDefaultAsync();
+                bool hasLocalGuid = !string.IsNullOrWhiteSpace(_auditInstance.AuditInstanceGuid);
+                var auditInstanceDetailsInLocal = hasLocalGuid
+                    ? await LocalDatabaseService.Instance.GenericAuditInstanceDetailsTable.Where(x => x.AuditInstanceGuid == _auditInstance.AuditInstanceGuid).FirstOrDefaultAsync()
+                    : await LocalDatabaseService.Instance.GenericAuditInstanceDetailsTable.Where(x => x.Id == _auditInstance.AuditInstanceId).FirstOrDefaultAsync();
+                var auditInstanceOverViewDetailsInlocal = hasLocalGuid
+                    ? await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == _auditInstance.AuditInstanceGuid).FirstOrDefaultAsync()
+                    : await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceId == _auditInstance.AuditInstanceId).FirstOrDefaultAsync();
 
                 auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
                 auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
