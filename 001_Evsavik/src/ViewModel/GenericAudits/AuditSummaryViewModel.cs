@@ -965,6 +965,13 @@ namespace Evsavik.ViewModel.GenericAudits
                     mList.Add(employee.FullName);
                 }
 
+                _employeeList = list;
+                var auditedBy = _employeeList.FirstOrDefault(x => x.Id == _instanceDetails?.AuditedByEmployeeId);
+                if (auditedBy != null)
+                {
+                    Auditor = auditedBy.FullName;
+                }
+
                 // Remove drops only the first entry with that name, which is the one added at the
                 // front. So the list ends up as the cached employees' names in cache order, and
                 // the logged-in user shows only when the cache holds them.
@@ -1738,7 +1745,9 @@ namespace Evsavik.ViewModel.GenericAudits
             }
             catch (Exception e)
             {
+                BusyCounter = 0;
                 LoggingManager.Error(e);
+                await Helper.InformUser("You cannot discard this audit");
             }
         }
 
