@@ -1406,9 +1406,9 @@ namespace Evsavik.ViewModel.GenericAudits
                         }
                         else if (row.RepeatCount > 0)
                         {
-                            // A finite series adds up to RepeatCount occurrences. Unlike the
-                            // indefinite branch, the extension is not looked up again here, so
-                            // ExtendedToDate keeps the value found for the first occurrence.
+                            // A finite series adds up to RepeatCount occurrences. As in the
+                            // indefinite branch, the extension is looked up again for each
+                            // occurrence.
                             for (int i = 1; i <= row.RepeatCount; i++)
                             {
                                 if ((eventTime?.Date >= min.Date && eventTime?.Date <= max.Date)
@@ -1425,6 +1425,8 @@ namespace Evsavik.ViewModel.GenericAudits
                                 row.DueDate = GenericAuditHelper.Instance.GetRecurrentDate(row.DueDate, 1, row.FrequencyPer);
                                 row.ActiveFromDate = GenericAuditHelper.Instance.GetRecurrentDate(row.ActiveFromDate, 1, row.FrequencyPer);
                                 row.ActiveToDate = GenericAuditHelper.Instance.GetRecurrentDate(row.ActiveToDate, 1, row.FrequencyPer);
+                                GenericAuditHomeFrequencyDto modifiesCountExtends = SetScheduleExtendedDate(row);
+                                row.ExtendedToDate = modifiesCountExtends.ExtendedToDate;
                                 if (row.ExtendedToDate != null)
                                 {
                                     eventTime = row.ExtendedToDate;
@@ -1667,10 +1669,9 @@ namespace Evsavik.ViewModel.GenericAudits
                     {
                         if (genericAuditFilterConfigurationDtos.FirstOrDefault(x => x.FilterType == 1) != null)
                         {
-                            // This is a substring test on the stored id string. "Other" has a null
-                            // id that becomes "", which is always found. Id 1 is also found inside
-                            // "12".
-                            if (!genericAuditFilterConfigurationDtos.FirstOrDefault(x => x.FilterType == 1).DefaultFilter.Contains(folder.Id.ToString()))
+                            // The stored id string is split into ids and each id is matched whole.
+                            // "Other" has a null id and is always treated as found.
+                            if (folder.Id != null && !genericAuditFilterConfigurationDtos.FirstOrDefault(x => x.FilterType == 1).DefaultFilter.Split(',').Contains(folder.Id.ToString()))
                             {
                                 isAllSectionSelected = false;
                                 break;
@@ -1692,7 +1693,7 @@ namespace Evsavik.ViewModel.GenericAudits
                         }
                         else
                         {
-                            folder1.IsSelected = genericAuditFilterConfigurationDtos[0].DefaultFilter.Contains(folder.Id.ToString()) || isAllSectionSelected;
+                            folder1.IsSelected = genericAuditFilterConfigurationDtos[0].DefaultFilter.Split(',').Contains(folder.Id.ToString()) || isAllSectionSelected;
 
                         }
 
