@@ -698,6 +698,8 @@ namespace Evsavik.ViewModel.GenericAudits
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                BusyIndicatorMessage = string.Empty;
+                BusyCounter = 0;
             }
         }
 
