@@ -325,11 +325,13 @@ namespace Evsavik.ViewModel.GenericAudits
                                 }
                                 else if (item.AnswerType.ToLower() == "timePicker".ToLower())
                                 {
-                                    // Unlike the date branch, a failure here is not caught
-                                    // locally. A null or malformed time string reaches the outer
-                                    // catch, and the whole load ends.
-                                    subquestion.TimeSelected = TimeSpan.Parse(selecetdAnswer.TextValue);
-                                    subquestion.BackgroundFrameColor = Color.Transparent;
+                                    // Like the date branch, a null or malformed time string is
+                                    // skipped for this sub-question only, and the loop goes on.
+                                    if (TimeSpan.TryParse(selecetdAnswer.TextValue, out TimeSpan selectedTime))
+                                    {
+                                        subquestion.TimeSelected = selectedTime;
+                                        subquestion.BackgroundFrameColor = Color.Transparent;
+                                    }
                                 }
                                 else if (item.AnswerType.ToLower().Equals("AbuseSuspects".ToLower()) || item.AnswerType.ToLower().Equals("AbuseCategory".ToLower()) || item.AnswerType.ToLower().Equals("LocalAuthority".ToLower()) || item.AnswerType.ToLower().Equals("Dropdown".ToLower()))
                                 {
