@@ -76,7 +76,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 List<string> empNameList = new List<string>();
                 List<string> empNameList1 = new List<string>();
                 // A null list from the local store passes the null-safe Distinct above but throws
-                // here; the catch then logs it and BusyCounter stays at 1.
+                // here; the catch then logs it and resets BusyCounter.
                 foreach (var employee in employeeDtoList)
                 {
                     // Distinct on the DTOs relies on their equality, so duplicates by Id are
@@ -156,6 +156,7 @@ namespace Evsavik.ViewModel.GenericAudits
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
                
             }
 
