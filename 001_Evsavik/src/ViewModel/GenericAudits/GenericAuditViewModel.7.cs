@@ -299,7 +299,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 var auditInstanceDetails = await GenericAuditInstanceService.Instance.AuditInstanceDetailsFromLocal(_auditInstance.AuditInstanceId, new Guid(_auditInstance.AuditInstanceGuid ?? Guid.Empty.ToString()));
                 // A local Id of 0 means the report has not been synchronised, so no server PDF
                 // exists for it.
-                if (auditInstanceDetails != null && auditInstanceDetails.Id == 0)
+                if (auditInstanceDetails == null || auditInstanceDetails.Id == 0)
                 {
                     await Helpers.Helper.InformUser("It seems the report is not synchronized.So you cannot view this report");
                     return;
