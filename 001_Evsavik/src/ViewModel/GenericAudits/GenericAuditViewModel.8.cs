@@ -31,8 +31,8 @@ namespace Evsavik.ViewModel.GenericAudits
             try
             {
                 LoggingManager.Enter("ActionsCommandHandler", _currentPage);
-                // Marks the page busy for the whole load; it is set back to 0 only on the success
-                // path.
+                // Marks the page busy for the whole load; it is set back to 0 on success and on
+                // failure.
                 BusyCounter = 1;
 
                 var actions = new GenericAuditDetailsDto();
@@ -546,6 +546,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 // Any failure, including a network or parse error mid-loop, ends the load here and
                 // discards the partly built answered list.
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
                 return false;
             }
         }
