@@ -1136,7 +1136,11 @@ namespace Evsavik.ViewModel.GenericAudits
                 // null stays.
                 if (SelectedAuditSectionFolder == null && !string.IsNullOrEmpty(SelectedFolderName) && AuditSectionFolders != null && AuditSectionFolders.Count > 0)
                 {
-                    SelectedAuditSectionFolder = AuditSectionFolders.FirstOrDefault(x => x.Name == SelectedFolderName);
+                    var matchedFolder = AuditSectionFolders.FirstOrDefault(x => x.Name == SelectedFolderName);
+                    if (matchedFolder != null)
+                    {
+                        SelectedAuditSectionFolder = matchedFolder;
+                    }
                 }
             }
             get
