@@ -572,7 +572,7 @@ namespace Evsavik.ViewModel.HomeVisit
             CancelArchiveActionCommand = new AsyncRelayCommand(CancelArchiveActionCommandHandler);
             CloseCommentPopUpCommand = new AsyncRelayCommand(CloseCommentPopUpCommandHandler);
 
-            Task.Run(InitializeData);
+            Device.BeginInvokeOnMainThread(async () => await InitializeData());
 
             LoggingManager.Exit("ActionsTabbedViewModel-Constructor", null);
         }
@@ -961,7 +961,8 @@ namespace Evsavik.ViewModel.HomeVisit
             GetActionTimeLine();
             await LoadRelatedAccidents();
             // The filters are captured only after the loads finish. UpdateActionCommandHandler
-            // needs them to map names back to ids, and will fail if it runs before this point.
+            // needs them to map names back to ids, and asks the user to wait if it runs before
+            // this point.
             _actionPlanViewFiltersDto = ApplicationContext.ActionFilters;
 
             LoggingManager.Exit(nameof(InitializeData), null);
@@ -1534,6 +1535,12 @@ namespace Evsavik.ViewModel.HomeVisit
             {
                 LoggingManager.Enter(nameof(UpdateActionCommandHandler), null);
 
+                if (_actionPlanViewFiltersDto == null)
+                {
+                    await Helper.InformUser("Please wait until the action has finished loading");
+                    return;
+                }
+
                 BusyCounter += 1;
 
                 var updatedSaveAction = new Evsavik.Dtos.Actions();
@@ -1653,7 +1660,7 @@ namespace Evsavik.ViewModel.HomeVisit
                 LastUpdatedBy = actionGeneralDetails.LastUpdatedBy,
                 AccidentActions = actionGeneralDetails.AccidentActions,
                 HomeName = actionGeneralDetails.Home.Name,
-                CreatedBy = actionGeneralDetails.LastUpdatedBy.FullName,
+                CreatedBy = actionGeneralDetails.Creator?.FullName,
                 AccidentCreatedDate = Convert.ToDateTime(actionGeneralDetails.DateCreated).ToString("dd-MM-yyyy"),
                 AccidentPublishedDate = Convert.ToDateTime(actionGeneralDetails.DatePublished).ToString("dd-MM-yyyy")
             };
