@@ -664,7 +664,7 @@ namespace Evsavik.ViewModel.HomeVisit
                 var actionsViewDto = localActionsList != null ? localActionsList.Select(ConvertDtoToModel).ToList() : null;
                 // ConvertDtoToModel returns null for archived actions and when conversion fails.
                 // Only models that carry their DTO are kept for display.
-                Actions = actionsViewDto != null ? actionsViewDto.Where(x => x.ActionDto != null).ToList() : null;
+                Actions = actionsViewDto != null ? actionsViewDto.Where(x => x?.ActionDto != null).ToList() : null;
                 _actionOverViewDtos = Actions;
                 LoadCountForActions();
                 BusyCounter--;
@@ -694,7 +694,7 @@ namespace Evsavik.ViewModel.HomeVisit
                 var localActionsList = actions?.Where(x => x.HomeId == _reportInfo.ReportInfo.HomeId).ToList();
                 ActionsCopy = localActionsList != null ? localActionsList.ToList() : null;
                 var actionsViewDto = localActionsList != null ? localActionsList.Select(ConvertDtoToModel).ToList() : null;
-                Actions = actionsViewDto != null ? actionsViewDto.Where(x => x.ActionDto != null).ToList() : null;
+                Actions = actionsViewDto != null ? actionsViewDto.Where(x => x?.ActionDto != null).ToList() : null;
                 _actionOverViewDtos = Actions;
                 LoadCountForActions();
                 BusyCounter--;
@@ -852,7 +852,7 @@ namespace Evsavik.ViewModel.HomeVisit
                     // The result is converted back to display models, and entries without a DTO
                     // are dropped, as on load.
                     var actionsViewDto = ActionsCopy?.Select(ConvertDtoToModel).ToList();
-                    Actions = actionsViewDto?.Where(x => x.ActionDto is not null).ToList();
+                    Actions = actionsViewDto?.Where(x => x?.ActionDto is not null).ToList();
                 }
                 LoggingManager.Exit($"GetFilteredListForLocal", null);
             }
@@ -1188,7 +1188,7 @@ namespace Evsavik.ViewModel.HomeVisit
                 });
                 // This rebuilds from ActionsCopy as the last filter pass left it. It does not
                 // start from the full local set.
-                Actions = ActionsCopy.Select(ConvertDtoToModel).ToList();
+                Actions = ActionsCopy.Select(ConvertDtoToModel).Where(x => x?.ActionDto != null).ToList();
                 ActionView.MakeSortOptionStackInvisible();
                 LoggingManager.Exit($"ResetCommandHandler", null);
             }
