@@ -350,9 +350,7 @@ namespace Evsavik.ViewModel.HomeVisit
             set
             {
                 _responsibleNameEntered = value;
-                // Typing a name re-runs the KLOE filter with the current search text, which
-                // rebuilds the lists and clears tick marks.
-                SearchCommandHandler();
+                // Typing a name leaves the KLOE lists and tick marks as they are.
                 OnPropertyChanged(nameof(ResponsibleNameEntered));
             }
         }
@@ -363,7 +361,6 @@ namespace Evsavik.ViewModel.HomeVisit
             set
             {
                 _ownerNameEntered = value;
-                SearchCommandHandler();
                 OnPropertyChanged(nameof(OwnerNameEntered));
             }
         }
@@ -482,8 +479,7 @@ namespace Evsavik.ViewModel.HomeVisit
                 actions.ConnectedAudits = audit;
                 actions.ResponsibleString = ResponsibleName;
                 actions.OwnerString = OwnerName;
-                // Set only by DoneCommandHandler. With no selection confirmed it is still null, or
-                // it keeps the last non-empty list.
+                // Set only by DoneCommandHandler. With no selection confirmed it is null.
                 actions.RelatedKloes = _relatedKloes;
                 actions.ActionTipComment = " ";
                 // The server id is used only when online and a non-null id comes back. Otherwise
@@ -616,6 +612,10 @@ namespace Evsavik.ViewModel.HomeVisit
                     builder.Remove(0, 1);
                     _relatedKloes = builder.ToString();
                 }
+                else
+                {
+                    _relatedKloes = null;
+                }
                 // Counts every KLOE in RelatedKloeToListCopy. After a search that list holds the
                 // full unfiltered set, so 3 picks out of 15 read "3 of 15 selected" whatever
                 // filter is showing.
@@ -718,7 +718,7 @@ namespace Evsavik.ViewModel.HomeVisit
             try
             {
                 LoggingManager.Enter("SearchCommandHandler");
-                // Runs on every search keystroke and on every typed owner or responsible name.
+                // Runs on every search keystroke.
                 // Each run rebuilds the copy from Kloes, which clears every tick mark.
                 RelatedKloeToListCopy = Kloes?.Select(ConvertDtoToModel).ToList();
                 if (!string.IsNullOrWhiteSpace(KloeSearchText))
