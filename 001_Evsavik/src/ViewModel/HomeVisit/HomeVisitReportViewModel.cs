@@ -241,8 +241,8 @@ namespace Evsavik.ViewModel.HomeVisit
                 HomeManager = _reportInfoModel.HomeManager;
                 Rating = _reportInfoModel.ReportInfo.VisitRating;
                 // A null field shows the placeholder and is seeded with a single space, not an
-                // empty string. ProcessCompleted tests with IsNullOrEmpty, so a space counts as
-                // filled.
+                // empty string. ProcessCompleted tests with IsNullOrWhiteSpace, so a space counts
+                // as not filled.
                 if (_reportInfoModel.ReportInfo.Observations != null)
                 {
                     IsObservationPlaceHolderVisibility = false;
@@ -713,11 +713,11 @@ namespace Evsavik.ViewModel.HomeVisit
                 {
                     if (!string.IsNullOrWhiteSpace(DateDeparted.ToString()))
                     {
-                        // This check uses IsNullOrEmpty rather than IsNullOrWhiteSpace. The
-                        // single-space default from InitializeData therefore passes as filled.
-                        if (!string.IsNullOrEmpty(ObservationText))
+                        // This check uses IsNullOrWhiteSpace, so the single-space default from
+                        // InitializeData counts as not filled.
+                        if (!string.IsNullOrWhiteSpace(ObservationText))
                         {
-                            if (!string.IsNullOrEmpty(ItemsText))
+                            if (!string.IsNullOrWhiteSpace(ItemsText))
                             {
                                 if (!string.IsNullOrWhiteSpace(Visit))
                                 {
