@@ -390,10 +390,17 @@ namespace Evsavik.ViewModel.IncidentBoard
                             homes = homes + "," + home.Id.ToString();
                         }
                     }
-                    List<Dtos.IncidentManagement.ServiceUser> serviceUserList = await Services.IncidentBoardService.Instance.GetServiceUsersByHomes(homes);
-                    if (serviceUserList != null && serviceUserList.Count > 0)
+                    try
                     {
-                        await Services.Local.IncidentManagementLocalService.Instance.LoadServiceUsersToLocal(serviceUserList);
+                        List<Dtos.IncidentManagement.ServiceUser> serviceUserList = await Services.IncidentBoardService.Instance.GetServiceUsersByHomes(homes);
+                        if (serviceUserList != null && serviceUserList.Count > 0)
+                        {
+                            await Services.Local.IncidentManagementLocalService.Instance.LoadServiceUsersToLocal(serviceUserList);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggingManager.Error(ex);
                     }
                 }
                 // The screen always reads residents from the local store, so offline it works from
