@@ -448,8 +448,15 @@ namespace Evsavik.ViewModel.IncidentBoard
                 // driven by the local copy, so offline it uses the last rules that were stored.
                 if (NetworkConnectionIdentifier.NetworkConnectionStatus())
                 {
-                    var result = await _mandatoryFieldsConfigTask;
-                    await GenericAuidtInstanceLocalService.Instance.LoadManditoryFieldDetailsInLocal(result);
+                    try
+                    {
+                        var result = await _mandatoryFieldsConfigTask;
+                        await GenericAuidtInstanceLocalService.Instance.LoadManditoryFieldDetailsInLocal(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        LoggingManager.Error(exception);
+                    }
                 }
 
                 var mandatoryFielsdConfigFromLocal = await GenericAuidtInstanceLocalService.Instance.GetMandataryFieldsDetailsFromLocal();
