@@ -139,6 +139,32 @@ namespace Evsavik.Tests
         }
 
         [Fact]
+        public void Description_InjuredPeopleTickedBeforeASearchAreKept()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Victim");
+                host.Do("tap Select");
+                host.Do("tap Alice Brown");
+                host.Do("tap Done");
+                host.Do("tap Select");
+                host.Do("tap Nina Nurse");
+                host.Do("tap Done");
+                host.Do("tap Next");
+                host.Do("tap Yes#3");
+                host.Do("tap Select");
+                host.Do("tap Alice Brown");
+                host.Do("type Search... Nin");
+                host.Do("tap Nina Nurse");
+
+                Assert.Contains("Alice Brown, Nina Nurse", host.Do("tap Done"));
+                Assert.Equal(2, People(form).Count(p => (bool)p["IsInjuriesSustained"]));
+            }
+        }
+
+        [Fact]
         public void OpenDraft_TheWizardShowsWhatWasSaved()
         {
             using (var host = AppRun.SignIn())

@@ -1624,7 +1624,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                 LoggingManager.Enter("EmployeesSelectedDoneCommandHandler", _currentpage);
                 BusyCounter = 1;
                 SelectedInjuredEmployeesList = new List<PeopleInvolvedInModel>();
-                var persons = SelectedInvolvedPeopleList?.Where(x => x.IsSelected).ToList();
+                var persons = _selectedInvolvedPeopleListCopy?.Where(x => x.IsSelected).ToList();
                 persons = persons ?? new List<PeopleInvolvedInModel>();
                 SelectedInjuredEmployeesString = string.Empty;
                 _peopleSelectedSting = string.Empty;
@@ -2406,10 +2406,9 @@ namespace Evsavik.ViewModel.IncidentBoard
                             SelectedPrn = PrnList.FirstOrDefault(x => x.Id == ValvodexIncidentAccidentModel.TypeOfPrn);
 
                         }
-                        // Reads SelectedPrn.PrnType without a null check, so a saved PRN id that
-                        // is missing from PrnList throws. The error is logged and the rest of the
-                        // restore is skipped.
-                        if (SelectedPrn.PrnType == "Other") {
+                        // A saved PRN id that is missing from PrnList leaves no selection, and
+                        // the rest of the restore continues.
+                        if (SelectedPrn?.PrnType == "Other") {
                             PRNDescription = ValvodexIncidentAccidentModel.PrnOtherTypeDetail;
                         }
                     }
