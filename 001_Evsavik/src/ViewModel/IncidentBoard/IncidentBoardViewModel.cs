@@ -366,7 +366,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                                 var serUs = serviceUsersFromLocal.FirstOrDefault(x => x.Id == incidentFormDetailsInLocal.WorkflowId);
                                 var fornm = IncidentDashboardDetailsList.FirstOrDefault(x => x == form);
 
-                                fornm.WorkflowPersonName = serUs.FirstName;
+                                fornm.WorkflowPersonName = serUs?.FirstName ?? fornm.WorkflowPersonName;
 
                                 var formIndex = IncidentDashboardDetailsList.IndexOf(form);
                                 IncidentDashboardDetailsList[formIndex] = fornm;
