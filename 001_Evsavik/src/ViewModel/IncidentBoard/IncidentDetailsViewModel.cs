@@ -217,13 +217,13 @@ namespace Evsavik.ViewModel.IncidentBoard
                 {
                     if (ValvodexIncidentAccidentModel.DateOfIncident != null)
                     {
-                        // IncidentDetailsView must already be set when this line runs, since
+                        // IncidentDetailsView may not be set yet when this line runs, since
                         // InitializeData runs without awaiting; if it is still null the call
-                        // throws and the rest of the loading is skipped by the catch.
+                        // is skipped and the rest of the loading continues.
                         DateOfIncident = ValvodexIncidentAccidentModel.DateOfIncident.Value.DateTime.ToLocalTime();
                         // A stored date shows the read-only entry rather than the picker.
                         DateTimeControVisibilities(false);
-                        IncidentDetailsView.LoadFormIncidentDate(ValvodexIncidentAccidentModel.DateOfIncident.Value.DateTime.ToLocalTime());
+                        IncidentDetailsView?.LoadFormIncidentDate(ValvodexIncidentAccidentModel.DateOfIncident.Value.DateTime.ToLocalTime());
                     }
                     else
                     {
