@@ -76,6 +76,27 @@ namespace Evsavik.Tests
         }
 
         [Fact]
+        public void PeopleInvolved_AnInstigatorUntickedAgainIsRemovedFromTheForm()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Instigator");
+                host.Do("tap Select");
+                host.Do("tap Bob Green");
+                host.Do("tap Done");
+                Assert.Contains(People(form), p => (int)p["PeopleDetails"] == 2 && (int)p["TypeOfPeople"] == 1 && (int)p["PeopleInvolvedType"] == 1);
+
+                // Open the list again (the summary shows his name), untick him, Done.
+                host.Do("tap Bob Green");
+                host.Do("tap Bob Green");
+                Assert.Contains("> Select", host.Do("tap Done"));
+                Assert.DoesNotContain(People(form), p => (int)p["TypeOfPeople"] == 1 && (int)p["PeopleInvolvedType"] == 1);
+            }
+        }
+
+        [Fact]
         public void Submit_TheFilledFormIsSubmitted_AndShowsOnTheBoardPendingReview()
         {
             using (var host = AppRun.SignIn())

@@ -104,9 +104,12 @@ namespace Evsavik.ViewModel.IncidentBoard
                 }
                 else
                 {
-                    // "Select" is the placeholder shown when nothing is ticked. In this branch no
-                    // save runs, so whatever was stored on the form before stays there.
+                    // "Select" is the placeholder shown when nothing is ticked. In this branch the
+                    // empty selection is saved, so earlier people of this type and role are cleared.
                     InstigatorServiceUsersList = "Select";
+                    Task.Run(() => {
+                        SavePeopleInvolvedInDetailsToForm(1, 1, selectedDetails);
+                    });
                 }
                 ServiceUsersListVisibility = false;
                 LoggingManager.Exit(nameof(InstigatorServiceUsersDoneCommandHandler), nameof(PeopleInvolvedViewModel));

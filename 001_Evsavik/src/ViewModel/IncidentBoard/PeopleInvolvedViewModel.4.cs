@@ -412,9 +412,9 @@ namespace Evsavik.ViewModel.IncidentBoard
 
                 ValvodexPeopleInvolvedInAccidentDto valvodexPeopleInvolvedInAccidentDto = new ValvodexPeopleInvolvedInAccidentDto();
 
-                // With a null or empty list nothing is sent or stored, and only the Enter and Exit
-                // log entries are written.
-                if (peopleList != null && peopleList.Count > 0)
+                // With a null list nothing is sent or stored, and only the Enter and Exit log
+                // entries are written. An empty list clears the people of this type and role.
+                if (peopleList != null)
                 {
                     foreach (PeopleInvolvedInModel item in peopleList)
                     {
