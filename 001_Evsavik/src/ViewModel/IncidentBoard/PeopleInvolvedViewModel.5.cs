@@ -72,8 +72,10 @@ namespace Evsavik.ViewModel.IncidentBoard
             }
             catch (Exception ex)
             {
-                // Exceptions are logged only. The user sees no message from this path.
+                // Exceptions are logged, the busy state is cleared and the user is told to retry.
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
+                await Helpers.Helper.InformUser("Something went wrong.Please try again later");
             }
         }
         /// <summary>
