@@ -100,17 +100,24 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        //if accident form is new it should not wait for response,so we are calling it as new task so the task will run in back ground
-                        //such that the UI will not look freezed now we are getting the guid for local db comparision for further updation
-                        Task.Run(async delegate
+                        //if accident form is new we are calling it as new task and awaiting it, so the Id is in place before the local save
+                        //now we are getting the guid for local db comparision for further updation
+                        await Task.Run(async delegate
                         {
-                            //here the response will be the Id or not, if the internet connection is good the Id should be filled
-                            var encidentDataForServerId = await IncidentBoardService.Instance.SaveWantonIncidentAccident(valvodexIncidentDtoDeserializedDto);
-                            // This runs in the background, so the local save below does not wait
-                            // for it. For a new form, the row saved locally may still have no
-                            // server Id.
-                            ValvodexIncidentAccidentModel.Id = encidentDataForServerId;
-                            valvodexIncidentDtoDeserializedDto.Id = encidentDataForServerId;
+                            try
+                            {
+                                //here the response will be the Id or not, if the internet connection is good the Id should be filled
+                                var encidentDataForServerId = await IncidentBoardService.Instance.SaveWantonIncidentAccident(valvodexIncidentDtoDeserializedDto);
+                                // The local save below waits for this, so a returned server Id is
+                                // stored with the local row. Server errors are logged here and the
+                                // local save still runs.
+                                ValvodexIncidentAccidentModel.Id = encidentDataForServerId;
+                                valvodexIncidentDtoDeserializedDto.Id = encidentDataForServerId;
+                            }
+                            catch (Exception ex)
+                            {
+                                LoggingManager.Error(ex);
+                            }
                         });
                     }
 
