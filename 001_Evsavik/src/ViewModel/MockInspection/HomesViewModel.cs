@@ -135,7 +135,7 @@ namespace Evsavik.ViewModel.MockInspection
                 _navigation = navigation;
                 // Runs without awaiting, so the constructor returns before any data is loaded;
                 // exceptions inside InitializeData are caught and logged there, not here.
-                Task.Run(InitializeData);
+                Device.BeginInvokeOnMainThread(async () => await InitializeData());
                 LoggingManager.Exit("HomesViewModel-Constructor", "HomesViewModel");
             }
             catch (Exception e)
