@@ -324,7 +324,7 @@ namespace Evsavik.ViewModel.MockInspection
                     tag.NotApplicable = "notApplicableUnAnswered.png";
 
                     // A weight of 1 takes answer 0 and a weight of -1 takes answer 1, so a
-                    // negative tag with answers needs at least two of them.
+                    // negative tag gets a description only when it has at least two answers.
                     if (tag.StatusWeight == 1)
                     {
                         if (tag.PossibleAnswers.Count > 0)
@@ -335,7 +335,7 @@ namespace Evsavik.ViewModel.MockInspection
                     }
                     else if (tag.StatusWeight == -1)
                     {
-                        if (tag.PossibleAnswers.Count > 0)
+                        if (tag.PossibleAnswers.Count > 1)
                         {
                             tag.AnswerDescription = tag.PossibleAnswers[1]?.AuditAnswer;
                         }
