@@ -116,12 +116,9 @@ namespace Evsavik.ViewModel.MockInspection
             {
                 BusyCounter = 1;
                 var auditsList = await GenericAuditService.Instance.ListOfMockInspections(_selectedHomeId);
-                // An empty or failed result leaves any earlier list in place. Visibility below
-                // still follows the new result, not the old list.
-                if (auditsList?.Count > 0)
-                {
-                    MockInspectionsList = auditsList;
-                }
+                // An empty or failed result replaces any earlier list. Visibility below
+                // follows the new result.
+                MockInspectionsList = auditsList;
 
                 // The message is always set, but it is only shown when AlertVisibility is true.
                 AlertMessage = "No Data";
