@@ -73,7 +73,9 @@ namespace Evsavik.Views.Accident
             try
             {
                 LoggingManager.Enter(nameof(DateOfdischarge_OnPropertyChanged));
-                if (e.PropertyName == "IsFocused")
+                if (e.PropertyName == DatePicker.DateProperty.PropertyName &&
+                    (string.IsNullOrEmpty(_admissionToHospitalViewModel?.DateOfDischarge) ||
+                     Convert.ToDateTime(_admissionToHospitalViewModel.DateOfDischarge).Date != dateOfdischarge.Date))
                 {
                     if (_admissionToHospitalViewModel != null)
                     {
@@ -114,7 +116,9 @@ namespace Evsavik.Views.Accident
             try
             {
                 LoggingManager.Enter(nameof(DateOftransfered_OnPropertyChanged));
-                if (e.PropertyName == "IsFocused")
+                if (e.PropertyName == DatePicker.DateProperty.PropertyName &&
+                    (string.IsNullOrEmpty(_admissionToHospitalViewModel?.DateTransfered) ||
+                     Convert.ToDateTime(_admissionToHospitalViewModel.DateTransfered).Date != dateOftransfered.Date))
                 {
                     if (_admissionToHospitalViewModel != null)
                     {
