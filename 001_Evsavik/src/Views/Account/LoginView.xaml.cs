@@ -50,10 +50,17 @@ namespace Evsavik.Views.Account
         /// </summary>
         async void OnUserNameFinished(object sender, EventArgs e)
         {
-            Passwordentry.Focus();
-            if (!_loginViewModel.PasswordFieldVisibility)
+            try
             {
-                await _loginViewModel.NextCommandHandler();
+                Passwordentry.Focus();
+                if (!_loginViewModel.PasswordFieldVisibility)
+                {
+                    await _loginViewModel.NextCommandHandler();
+                }
+            }
+            catch (Exception ex)
+            {
+                LoggingManager.Error(ex);
             }
         }
 
