@@ -111,14 +111,15 @@ namespace Evsavik.Views.Audit
             }
             catch (Exception exception)
             {
+                _addGuidanceViewModel.BusyCounter = 0;
                 LoggingManager.Error(exception);
+                await Helper.InformUser(exception.Message);
             }
         }
 
         /// <summary>
-        /// Adds an attachment from the camera or the file picker. Photos go to local storage when
-        /// offline or when the audit has no server Id yet (AuditInstanceId 0); documents go local
-        /// only when offline.
+        /// Adds an attachment from the camera or the file picker. Photos and documents go to local
+        /// storage when offline or when the audit has no server Id yet (AuditInstanceId 0).
         /// </summary>
         private async void MenuItem_OnClicked(object sender, EventArgs e)
         {
@@ -244,12 +245,18 @@ namespace Evsavik.Views.Audit
                             // again once it finishes.
                             _addGuidanceViewModel.FileName = _auditFileDetails.FileName;
                             _addGuidanceViewModel.FileNameVisibility = true;
-                            if (NetworkConnectionIdentifier.NetworkConnectionStatus())
+                            if (NetworkConnectionIdentifier.NetworkConnectionStatus() && _currentQuestion.AuditInstanceId != 0)
                             {
-                                // Unlike the photo path, the upload result is not checked here, so
-                                // the success message is shown whenever no exception is thrown.
-                                await GenericAuditService.Instance.UploadAttachmentForSelectedQuestion(_auditFileDetails);
-                                await Helper.InformUser("File uploaded successfully");
+                                // As in the photo path, only a null response counts as failure.
+                                var uploadResponse = await GenericAuditService.Instance.UploadAttachmentForSelectedQuestion(_auditFileDetails);
+                                if (uploadResponse != null)
+                                {
+                                    await Helper.InformUser("File uploaded successfully");
+                                }
+                                else
+                                {
+                                    await Helper.InformUser("Something went wrong");
+                                }
                             }
                             else
                             {
