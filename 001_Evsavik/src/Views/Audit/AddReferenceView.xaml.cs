@@ -158,14 +158,13 @@ namespace Evsavik.Views.Audit
                         AnswerScores = questionEntity.AnswerScores
                     };
                     // This writes the comment back into the top-level question list even when the
-                    // question came from SubQuestions; FirstOrDefault returns null there if no
-                    // top-level entry matches, and the resulting exception is caught and logged
-                    // before SaveAnswer runs.
+                    // question came from SubQuestions; if no top-level entry matches, nothing is
+                    // written there and SaveAnswer still runs.
                     if(!string.IsNullOrEmpty(_questionEntity.QuestionInstanceGuid))
                     {
                       if (!ApplicationContext.IsGenericAuditViewModel)
                        ApplicationContext.QuestionDetailWithSectionsViewModel.Questions
-                                .Where(x => x.QuestionInstanceGuid == _questionEntity.QuestionInstanceGuid).FirstOrDefault().QuestionComment =questionEntity.QuestionComment;
+                                .Where(x => x.QuestionInstanceGuid == _questionEntity.QuestionInstanceGuid).Take(1).ToList().ForEach(x => x.QuestionComment = questionEntity.QuestionComment);
                       else 
                         ApplicationContext.GenericAuditViewModelViewModel.AllQuestionsForthisAudit
                                 .Where(x => x.QuestionInstanceGuid == _questionEntity.QuestionInstanceGuid).FirstOrDefault();
@@ -174,10 +173,10 @@ namespace Evsavik.Views.Audit
                     {
                       if (!ApplicationContext.IsGenericAuditViewModel)
                        ApplicationContext.QuestionDetailWithSectionsViewModel.Questions
-                                .Where(x => x.QuestionInstanceId == _questionEntity.QuestionInstanceId).FirstOrDefault().QuestionComment =questionEntity.QuestionComment;
+                                .Where(x => x.QuestionInstanceId == _questionEntity.QuestionInstanceId).Take(1).ToList().ForEach(x => x.QuestionComment = questionEntity.QuestionComment);
                        else 
                         ApplicationContext.GenericAuditViewModelViewModel.AllQuestionsForthisAudit
-                                .Where(x => x.QuestionInstanceId == _questionEntity.QuestionInstanceId).FirstOrDefault().QuestionComment =questionEntity.QuestionComment;
+                                .Where(x => x.QuestionInstanceId == _questionEntity.QuestionInstanceId).Take(1).ToList().ForEach(x => x.QuestionComment = questionEntity.QuestionComment);
                     }
                     // The saved DTO is built before the in-memory lists are touched, so it always
                     // carries the new "Refer to question" comment even though the view model lists
