@@ -31,7 +31,7 @@ namespace Evsavik.Views.Audit
                 _actionOverviewModel = tasksEntity;
                 // LoadSelectedItem is passed as a callback but has an empty body here, so the view
                 // model's calls to it have no effect on this page.
-                _editActionViewModel = new EditActionViewModel(tasksEntity, Navigation, LoadSelectedItem, isfromValvodex, false);
+                _editActionViewModel = new EditActionViewModel(tasksEntity, Navigation, LoadSelectedItem, isfromValvodex, isFromAuditsTab);
                 BindingContext = _editActionViewModel;
                 // Set after InitializeComponent so the picker exists; a due date earlier than
                 // today cannot be chosen, but an existing past date is not changed here.
