@@ -220,15 +220,18 @@ namespace Evsavik.Views.Audit
                                 var auditInstanceModel = new AuditInstanceModel()
                                 {
                                     AuditInstanceId = newAuditInstanceId,
-                                    AuditInstanceGuid = selecetedAuditInstaceDetails.AuditInstanceGuid
+                                    AuditInstanceGuid = selecetedAuditInstaceDetails?.AuditInstanceGuid
                                 };
                                 // The room row is found by its guid and marked "In Progress"
                                 // locally. The list then shows the new status without waiting for
                                 // a server refresh.
                                 var rommMattressEntity = await LocalDatabaseService.Instance.RoomMattressTable.Where(x => x.Guid == selectedItem.RoomGuId).FirstOrDefaultAsync();
-                                rommMattressEntity.MattressAuditStatus = "In Progress";
-                                rommMattressEntity.MattressAuditStatusKey = "InProgress";
-                                await LocalDatabaseService.Instance.UpdateAsync(rommMattressEntity);
+                                if (rommMattressEntity != null)
+                                {
+                                    rommMattressEntity.MattressAuditStatus = "In Progress";
+                                    rommMattressEntity.MattressAuditStatusKey = "InProgress";
+                                    await LocalDatabaseService.Instance.UpdateAsync(rommMattressEntity);
+                                }
                                 await Helper.NavigateToAsync(new QuestionDetailsWithSectionsView(_genericAuditmodel.AuditName, auditInstanceModel, _genericAuditmodel, ApplicationContext.CurrentHomeId, true), Navigation);
                             }
                         }
@@ -249,9 +252,12 @@ namespace Evsavik.Views.Audit
                             AuditInstanceGuid = guid
                         };
                         var rommMattressEntity = await LocalDatabaseService.Instance.RoomMattressTable.Where(x => x.Guid == selectedItem.RoomGuId).FirstOrDefaultAsync();
-                        rommMattressEntity.MattressAuditStatus = "In Progress";
-                        rommMattressEntity.MattressAuditStatusKey = "InProgress";
-                        await LocalDatabaseService.Instance.UpdateAsync(rommMattressEntity);
+                        if (rommMattressEntity != null)
+                        {
+                            rommMattressEntity.MattressAuditStatus = "In Progress";
+                            rommMattressEntity.MattressAuditStatusKey = "InProgress";
+                            await LocalDatabaseService.Instance.UpdateAsync(rommMattressEntity);
+                        }
                         await Helper.NavigateToAsync(new QuestionDetailsWithSectionsView(_genericAuditmodel.AuditName, auditInstanceModel, _genericAuditmodel, ApplicationContext.CurrentHomeId, true), Navigation);
                     }
                 }
@@ -264,7 +270,7 @@ namespace Evsavik.Views.Audit
             }
             catch (Exception ex)
             {
-
+                _matressInformationViewModel.BusyCounter = 0;
                 LoggingManager.Error(ex);
             }
         }
@@ -352,6 +358,7 @@ namespace Evsavik.Views.Audit
             }
             catch (Exception ex)
             {
+                _matressInformationViewModel.BusyCounter = 0;
                 LoggingManager.Error(ex);
             }
         }
