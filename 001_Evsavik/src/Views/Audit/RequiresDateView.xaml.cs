@@ -54,12 +54,13 @@ namespace Evsavik.Views.Audit
                 }
                 else
                 {
-                    // Convert.ToDateTime turns a null into DateTime.MinValue, so when only one of
-                    // the two dates is set that bound becomes unrestricted.
+                    // A missing start date becomes DateTime.MinValue and a missing due date
+                    // DateTime.MaxValue, so when only one of the two dates is set the other bound
+                    // becomes unrestricted.
                     startPeriodDatePicker.MinimumDate = Convert.ToDateTime(_genericAuditsModel?.AuditHomeFrequency?.StartDate);
-                    startPeriodDatePicker.MaximumDate = Convert.ToDateTime(_genericAuditsModel?.AuditHomeFrequency?.DueDate);
+                    startPeriodDatePicker.MaximumDate = _genericAuditsModel?.AuditHomeFrequency?.DueDate == null ? DateTime.MaxValue : Convert.ToDateTime(_genericAuditsModel?.AuditHomeFrequency?.DueDate);
                     endPeriodDatePicker.MinimumDate = Convert.ToDateTime(_genericAuditsModel?.AuditHomeFrequency?.StartDate);
-                    endPeriodDatePicker.MaximumDate = Convert.ToDateTime(_genericAuditsModel?.AuditHomeFrequency?.DueDate);
+                    endPeriodDatePicker.MaximumDate = _genericAuditsModel?.AuditHomeFrequency?.DueDate == null ? DateTime.MaxValue : Convert.ToDateTime(_genericAuditsModel?.AuditHomeFrequency?.DueDate);
                 }
                 BindingContext = _questionDetailWithSectionsViewModel;
 
