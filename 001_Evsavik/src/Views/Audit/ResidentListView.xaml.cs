@@ -41,6 +41,8 @@ namespace Evsavik.Views.Audit
         {
             try
             {
+                if (e.SelectedItem == null)
+                    return;
                 _questionDetailWithSectionsViewModel.SelectedResident = e.SelectedItem?.ToString();
                 // The "Add new" entry is matched by its text, so it must be built with the same
                 // ResidentLabelString the list uses.
