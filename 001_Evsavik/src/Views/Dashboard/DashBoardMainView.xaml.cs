@@ -314,6 +314,7 @@ namespace Evsavik.Views.Dashboard
             }
             catch (Exception ex)
             {
+                _dashboardMainViewModel.BusyCounter = 0;
                 LoggingManager.Error(ex);
             }
         }
@@ -369,7 +370,14 @@ namespace Evsavik.Views.Dashboard
                         await ApplicationPropertiesHelper.ClearLocalCache();
                         if (identityLoginMode)
                         {
-                            await _authenticationService.LogoutAsync(identityLogoutToken);
+                            try
+                            {
+                                await _authenticationService.LogoutAsync(identityLogoutToken);
+                            }
+                            catch (Exception ex)
+                            {
+                                LoggingManager.Error(ex);
+                            }
                         }
                         _dashboardMainViewModel.BusyCounter = 0;
 
