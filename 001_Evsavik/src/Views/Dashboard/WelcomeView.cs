@@ -10,6 +10,25 @@ namespace Evsavik.Views.Dashboard
 {
     public partial class WelcomeView : ViewBase
     {
+        private bool _isLoopStopped;
+        private bool _isLoopRunning;
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            _isLoopStopped = false;
+            if (!_isLoopRunning)
+            {
+                LoadBackgroundImages(true);
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            _isLoopStopped = true;
+            base.OnDisappearing();
+        }
+
         public WelcomeView()
         {
             try
@@ -31,7 +50,7 @@ namespace Evsavik.Views.Dashboard
         }
 
         /// <summary>
-        /// This starts an endless slideshow: each pass shows welcome1 and then welcome2, and
+        /// This starts a slideshow that runs while the page is shown: each pass shows welcome1 and then welcome2, and
         /// RepeatLoop starts the next pass. Being async void, errors never reach the caller and are
         /// only logged here.
         /// </summary>
@@ -39,6 +58,7 @@ namespace Evsavik.Views.Dashboard
         {
             try
             {
+                _isLoopRunning = true;
                 Image.Source = "welcome1.jpg";
                 // Each image stays on screen for one full animation before the source changes, so
                 // one pass takes about 6 seconds.
@@ -47,10 +67,18 @@ namespace Evsavik.Views.Dashboard
                 await LoadAnimations(isLoadFirstImage);
                 // Restarts only after both awaits finish, so there is never more than one pass
                 // running at a time.
-                RepeatLoop(isLoadFirstImage);
+                if (_isLoopStopped)
+                {
+                    _isLoopRunning = false;
+                }
+                else
+                {
+                    RepeatLoop(isLoadFirstImage);
+                }
             }
             catch (Exception e)
             {
+                _isLoopRunning = false;
                 LoggingManager.Error(e);
             }
         }
