@@ -394,12 +394,14 @@ namespace Evsavik.Views.GenericAudits
                 {
                     await Helper.InformUser(
                         "You can not delete the action or comment without internet");
+                    deleteButton.IsEnabled = true;
                     return;
                 }
                 if (!ApplicationContext.GenericAuditViewModelViewModel.IsEditEnable)
                 {
                     await Helper.InformUser(
                         "You cannot delete the action or comment after submitting the audit");
+                    deleteButton.IsEnabled = true;
                     return;
 
                 }
@@ -408,6 +410,7 @@ namespace Evsavik.Views.GenericAudits
                 {
                     await Helper.InformUser(
                         "You do not have permissions to discard this action");
+                    deleteButton.IsEnabled = true;
                     return;
                 }
 
