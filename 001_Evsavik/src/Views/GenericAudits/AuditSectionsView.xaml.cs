@@ -37,6 +37,8 @@ namespace Evsavik.Views.GenericAudits
                     // which load runs. IndexOf gives -1 for a page not among the children, and
                     // then nothing loads.
                     int pageIndex = Children.IndexOf(CurrentPage);
+                    try
+                    {
 
                     if (pageIndex == 0)
                     {
@@ -60,6 +62,12 @@ namespace Evsavik.Views.GenericAudits
                     {
                         ApplicationContext.GenericAuditViewModelViewModel.BusyCounter = 1;
                         await ApplicationContext.GenericAuditViewModelViewModel.ViewAuditReportCommandHandler();
+                        ApplicationContext.GenericAuditViewModelViewModel.BusyCounter = 0;
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggingManager.Error(ex);
                         ApplicationContext.GenericAuditViewModelViewModel.BusyCounter = 0;
                     }
                 };
