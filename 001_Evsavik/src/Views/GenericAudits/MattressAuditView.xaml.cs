@@ -428,6 +428,8 @@ namespace Evsavik.Views.GenericAudits
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                _matressInformationViewModel.BusyCounter = 0;
+                await Helpers.Helper.InformUser("The audit could not be fully created. Please check the audit list and try again.");
             }
 
 
@@ -486,13 +488,13 @@ namespace Evsavik.Views.GenericAudits
                 var genericAuditInstances = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.RoomGuid == selecteditem.RoomGuId && x.HomeId == ApplicationContext.CurrentHomeId && x.FrequencyId == _genericAuditmodel.FrequencyId).ToListAsync();
                 var initialAuditInstance = new AuditInstaceOverViewEntity();
 
-                // When online and nothing matches locally, execution carries on with an empty
-                // entity, so the ids below are 0 or unset.
+                // When nothing matches locally, online or offline, the user is told and the
+                // handler stops.
                 if (genericAuditInstances.Count > 0)
                 {
                     initialAuditInstance = genericAuditInstances[0];
                 }
-                else if (!NetworkConnectionIdentifier.NetworkConnectionStatus() && genericAuditInstances.Count <= 0)
+                else if (genericAuditInstances.Count <= 0)
                 {
                     await Helpers.Helper.InformUser("The Selected Audit is not found in local");
                     _matressInformationViewModel.BusyCounter = 0;
@@ -530,7 +532,7 @@ namespace Evsavik.Views.GenericAudits
 
 
                 // The guid string must parse; new Guid throws on null or bad text, and the catch
-                // block then only logs the error.
+                // block then logs the error and informs the user.
                 var auditInstanceGuid = new Guid(auditInstanceModel.AuditInstanceGuid);
 
                 var genericAuditDetails =
@@ -544,7 +546,9 @@ namespace Evsavik.Views.GenericAudits
                 // The stored JSON of the instance, when present, takes the place of the details
                 // rebuilt from the local tables, as it holds answers saved while the audit was in
                 // progress.
-                var genericAuditDetail = JsonConvert.DeserializeObject<AuditInstanceDetailsDto>(auditInstanceString.GenericAuditString);
+                var genericAuditDetail = string.IsNullOrEmpty(auditInstanceString?.GenericAuditString)
+                    ? null
+                    : JsonConvert.DeserializeObject<AuditInstanceDetailsDto>(auditInstanceString.GenericAuditString);
 
                 if (genericAuditDetail != null)
                 {
@@ -586,6 +590,8 @@ namespace Evsavik.Views.GenericAudits
             catch (Exception ex)
             {
                 LoggingManager.Error(ex);
+                _matressInformationViewModel.BusyCounter = 0;
+                await Helpers.Helper.InformUser("The audit could not be opened. Please try again.");
             }
 
         }
