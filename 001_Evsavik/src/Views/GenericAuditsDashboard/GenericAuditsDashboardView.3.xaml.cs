@@ -64,8 +64,7 @@ namespace Evsavik.Views.GenericAuditsDashboard
 		}
 
 		/// <summary>
-		/// Any idiom other than phone or tablet, such as desktop or TV, yields default(T): a font
-		/// size of 0 or a zero Thickness padding.
+		/// Any idiom other than phone or tablet, such as desktop or TV, yields the tablet value.
 		/// </summary>
 		private static T IdiomValue<T>(T phone, T tablet)
 		{
@@ -76,7 +75,7 @@ namespace Evsavik.Views.GenericAuditsDashboard
 				case TargetIdiom.Tablet:
 					return tablet;
 				default:
-					return default(T);
+					return tablet;
 			}
 		}
 	}
