@@ -287,7 +287,7 @@ namespace Evsavik.Views.IncidentBoard
                     {
                         // A null pending id falls back to "0", so ActionId becomes 0 instead of
                         // staying without a value.
-                        _descriptionViewModel.ValvodexIncidentAccidentModel.ActionId = Convert.ToInt32(ApplicationContext.ValvodexInsidentActionId ?? "0");
+                        _descriptionViewModel.ValvodexIncidentAccidentModel.ActionId = Convert.ToInt32(string.IsNullOrEmpty(ApplicationContext.ValvodexInsidentActionId) ? "0" : ApplicationContext.ValvodexInsidentActionId);
                         _descriptionViewModel.ValvodexIncidentAccidentModel.ActionGuid = ApplicationContext.IncidentActionGuid;
                         _descriptionViewModel.ManageActionText = "Edit action";
                         // Only the id is cleared, not the guid. The online branch of the condition
