@@ -199,13 +199,19 @@ namespace Evsavik.Views.IncidentBoard
                         // BusyCounter is set to 1 while the submit runs and put back to 0
                         // afterwards, whether or not SubmitForm succeeds.
                         _submitIncidentFormViewModel.BusyCounter = 1;
+                        try
+                        {
                         if (await _submitIncidentFormViewModel.SubmitForm())
                         {
                             // The page leaves for the incidents board only when SubmitForm reports
                             // success. On failure the user stays here.
                             App.RemoveHistoryAndGoToIncidentsBoard();
                         }
+                        }
+                        finally
+                        {
                         _submitIncidentFormViewModel.BusyCounter = 0;
+                        }
                     }
                 }
                 LoggingManager.Exit("OnSubmitClicked", _currentPage);
