@@ -378,8 +378,7 @@ namespace Evsavik.ViewModel.GenericAudits
             try
             {
                 LoggingManager.Enter("SummaryCommandHandler", _currentPage);
-                // BusyCounter is reset to 0 only on the success path. If an exception reaches the
-                // outer catch, the busy state stays set.
+                // BusyCounter is reset to 0 on the success path and in the outer catch.
                 BusyCounter = 1;
                 // Details are reloaded before IsEditEnable is copied, so the risk and comment
                 // buttons follow the state that was just loaded.
@@ -558,6 +557,7 @@ namespace Evsavik.ViewModel.GenericAudits
             catch (System.Exception ex)
             {
                 LoggingManager.Error(ex);
+                BusyCounter = 0;
             }
         }
     }
