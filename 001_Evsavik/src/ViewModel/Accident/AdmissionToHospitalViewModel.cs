@@ -1237,8 +1237,7 @@ namespace Evsavik.ViewModel.Accident
                 {
                     var people = await IncidentManagementService.Instance.GetReviewes(_incidentModel.Id);
                     List<string> reviewers = new List<string>();
-                    // A null result from GetReviewes would throw here. The catch block logs it and
-                    // rethrows out of this async void handler.
+                    // A null result from GetReviewes would throw here. The catch block logs it.
                     foreach (var reviewer in people)
                     {
                         reviewers.Add(reviewer.FullName);
@@ -1281,7 +1280,6 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception exception)
             {
                 LoggingManager.Error(exception);
-                throw;
             }
         }
 

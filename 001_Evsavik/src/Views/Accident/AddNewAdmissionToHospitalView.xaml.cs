@@ -54,15 +54,15 @@ namespace Evsavik.Views.Accident
         }
 
         /// <summary>
-        /// Property changes are filtered to IsFocused, so the date is saved when the picker gains
-        /// or loses focus, not when the date changes.
+        /// Property changes are filtered to Date, so the date is saved only when the user picks a
+        /// new date, not when the picker merely gains or loses focus.
         /// </summary>
         private void OnDateOfDischargeSelected(object sender, PropertyChangedEventArgs e)
         {
             try
             {
                 LoggingManager.Enter("OnDateOfDischargeSelected", null);
-                if (e.PropertyName == nameof(DatePicker.IsFocused) && _admissionToHospitalViewModel != null)
+                if (e.PropertyName == nameof(DatePicker.Date) && _admissionToHospitalViewModel != null)
                 {
                     // The date goes through a string round trip to become a DateTimeOffset; this
                     // depends on the current culture's date format.
@@ -85,7 +85,7 @@ namespace Evsavik.Views.Accident
             try
             {
                 LoggingManager.Enter("OnDateOfTransferSelected", null);
-                if (e.PropertyName == nameof(DatePicker.IsFocused) && _admissionToHospitalViewModel != null)
+                if (e.PropertyName == nameof(DatePicker.Date) && _admissionToHospitalViewModel != null)
                 {
                     DateTimeOffset? dateTime = Convert.ToDateTime(dateOftransfered.Date.ToString());
                     _admissionToHospitalViewModel.SaveCommandHandler(new AdmissionToHospital()
