@@ -184,9 +184,13 @@ namespace Evsavik.Views.Audit
                             var auditInstanceOveriewFromLocal = await GenericAuditLocalServices.Instance.GetAuditInstancesFromLocalByAuditTypeId(selectedItem.GenericAuditTypeId);
                             // This must run before the next line, which overwrites FrequencyPer
                             // with the formatted frequency. Swapping them would pass the formatted
-                            // value into GetDueDateVisibility.
-                            selectedItem.DuedateVisible = _myTasksViewModel.GetDueDateVisibility(selectedItem.FrequencyPer);
-                            selectedItem.FrequencyPer = _myTasksViewModel.GetAuditFrequency(selectedItem.FrequencyPer, selectedItem.Frequency);
+                            // value into GetDueDateVisibility. A second View on the same item finds
+                            // the sentence already in place and keeps the values set the first time.
+                            if (selectedItem.FrequencyPer == null || !selectedItem.FrequencyPer.Contains(" "))
+                            {
+                                selectedItem.DuedateVisible = _myTasksViewModel.GetDueDateVisibility(selectedItem.FrequencyPer);
+                                selectedItem.FrequencyPer = _myTasksViewModel.GetAuditFrequency(selectedItem.FrequencyPer, selectedItem.Frequency);
+                            }
                             selectedItem.AuditFullInstances = auditInstanceOveriewFromLocal;
                             Helper.NavigateTo(new ViewInstancesView(selectedItem, _myTasksViewModel.HomeId), Navigation);
                         }
