@@ -138,11 +138,18 @@ namespace Evsavik.Tests
                 host.Do("tap Select");
                 host.Do("tap Alice Brown");
                 host.Do("tap Done");
+                host.Do("tap Select");
+                host.Do("tap Nina Nurse");
+                host.Do("tap Done");
                 host.Do("tap Next");
                 host.Do("tap Yes#3");
                 host.Do("tap Select");
                 host.Do("tap Alice Brown");
-                host.Do("tap Done");
+                // A person ticked before a search stays ticked after it.
+                host.Do("type Search... Nin");
+                host.Do("tap Nina Nurse");
+                Assert.Contains("Alice Brown, Nina Nurse", host.Do("tap Done"));
+                Assert.Equal(2, People(form).Count(p => (bool)p["IsInjuriesSustained"]));
 
                 // The injury picker opens its own dialog (the head's renderer), whose choice opens the body map.
                 Assert.Contains("Left Legs/feet", host.Do("pick \"Select injured person\" Alice Brown"));
@@ -156,32 +163,6 @@ namespace Evsavik.Tests
                 Assert.True((bool)alice["IsInjuriesSustained"]);
                 Assert.Equal(new[] { 9 }, alice["BodyMapPoints"].Select(x => (int)x));
                 Assert.Equal("2", (string)alice["LevelOfMedicalAttentionGiven"]);
-            }
-        }
-
-        [Fact]
-        public void Description_InjuredPeopleTickedBeforeASearchAreKept()
-        {
-            using (var host = AppRun.SignIn())
-            {
-                var form = CreateForm(host);
-                FillDetailsAndType(host);
-                host.Do("tap Victim");
-                host.Do("tap Select");
-                host.Do("tap Alice Brown");
-                host.Do("tap Done");
-                host.Do("tap Select");
-                host.Do("tap Nina Nurse");
-                host.Do("tap Done");
-                host.Do("tap Next");
-                host.Do("tap Yes#3");
-                host.Do("tap Select");
-                host.Do("tap Alice Brown");
-                host.Do("type Search... Nin");
-                host.Do("tap Nina Nurse");
-
-                Assert.Contains("Alice Brown, Nina Nurse", host.Do("tap Done"));
-                Assert.Equal(2, People(form).Count(p => (bool)p["IsInjuriesSustained"]));
             }
         }
 
