@@ -33,7 +33,8 @@ namespace Evsavik.Droid.Dependencies
                 {
                 }
                 while (!task.IsCompleted);
-                return task.IsCompleted;
+                await task;
+                return true;
             }
             catch (Exception ex)
             {
