@@ -16,12 +16,12 @@ namespace Evsavik.Droid.Dependencies
             => new IgnoreSSLClientHandler();
     }
 
-    //adds support to accept self-signed certificates in Android builds
+    //custom SSL client handler for Android builds
     class IgnoreSSLClientHandler : AndroidClientHandler
     {
         protected override SSLSocketFactory ConfigureCustomSSLSocketFactory(HttpsURLConnection connection)
         {
-            return SSLCertificateSocketFactory.GetInsecure(1000, null);
+            return HttpsURLConnection.DefaultSSLSocketFactory;
         }
 
         protected override IHostnameVerifier GetSSLHostnameVerifier(HttpsURLConnection connection)
@@ -34,7 +34,7 @@ namespace Evsavik.Droid.Dependencies
     {
         public bool Verify(string hostname, ISSLSession session)
         {
-            return true;
+            return HttpsURLConnection.DefaultHostnameVerifier.Verify(hostname, session);
         }
     }
 }

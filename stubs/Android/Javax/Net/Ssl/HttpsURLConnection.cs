@@ -9,5 +9,21 @@ namespace Javax.Net.Ssl
         }
 
         public System.Uri Url { get; }
+
+        /// <summary>The platform's factory: it checks certificates.</summary>
+        public static SSLSocketFactory DefaultSSLSocketFactory { get; } = new SSLSocketFactory();
+
+        /// <summary>The platform's host-name check.</summary>
+        public static IHostnameVerifier DefaultHostnameVerifier { get; } = new PlatformHostnameVerifier();
+
+        sealed class PlatformHostnameVerifier : Java.Lang.Object, IHostnameVerifier
+        {
+            // AndroidClientHandler asks only once .NET has found that the certificate does not name
+            // the host, so the platform's check refuses it.
+            public bool Verify(string hostname, ISSLSession session)
+            {
+                return false;
+            }
+        }
     }
 }
