@@ -17,8 +17,8 @@ namespace Evsavik.Droid.Identity
 {
     public class ChromeCustomTabBrowser : IBrowser, IAndroidBrowser
     {
-        private readonly Activity _activity;
-        private readonly CustomTabsActivityManager _customTabsActivityManager;
+        private Activity _activity;
+        private CustomTabsActivityManager _customTabsActivityManager;
         private TaskCompletionSource<BrowserResult> _taskCompletionSource;
 
         public ChromeCustomTabBrowser()
@@ -30,6 +30,13 @@ namespace Evsavik.Droid.Identity
 
         public Task<BrowserResult> InvokeAsync(BrowserOptions options,CancellationToken cancellationToken = default(CancellationToken))
         {
+            var currentActivity = Container.GetInstance<ICurrentActivityService>().GetCurrentActivity();
+            if (currentActivity != null && currentActivity != _activity)
+            {
+                _activity = currentActivity;
+                _customTabsActivityManager = new CustomTabsActivityManager(_activity);
+            }
+
             _taskCompletionSource = new TaskCompletionSource<BrowserResult>();
             OidcCallbackActivity.ClearCallbacks();
 
