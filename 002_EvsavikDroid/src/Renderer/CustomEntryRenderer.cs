@@ -24,7 +24,7 @@ namespace Evsavik.Droid.Renderer
 
                 Control.SetBackgroundDrawable(gradient);
                 // This turns off keyboard suggestions and the autocorrect underline.
-                Control.SetRawInputType(InputTypes.TextFlagNoSuggestions);
+                Control.SetRawInputType(Control.InputType | InputTypes.TextFlagNoSuggestions);
 
                 Control.SetHintTextColor(ColorStateList.ValueOf(Android.Graphics.Color.ParseColor("#6b7785")));
             }
