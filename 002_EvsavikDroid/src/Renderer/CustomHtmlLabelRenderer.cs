@@ -41,7 +41,7 @@ namespace Evsavik.Droid.Renderer
             // Updated text is re-parsed so later bindings still render as HTML.
             if (e.PropertyName == Label.TextProperty.PropertyName && Control != null)
             {
-                Control.SetText(Android.Text.Html.FromHtml(Element.Text), TextView.BufferType.Spannable);
+                Control.SetText(Android.Text.Html.FromHtml(Element.Text ?? string.Empty), TextView.BufferType.Spannable);
             }
         }
     }
