@@ -374,22 +374,6 @@ namespace Evsavik.Services.GenericAudit
                         auditInstanceDetailsEntity.MattressTypeId = roomDetails?.MattressTypeId;
                         auditInstanceDetailsEntity.MattressTypeName = roomDetails?.MattressName;
                         auditInstanceDetailsEntity.RoomSetUpId = roomDetails?.RoomSetUpId;
-                        if (!auditTypeDetails.RequiresResident && !auditTypeDetails.RequiresEmployee && !auditTypeDetails.RequiresDate)
-                        {
-                            auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
-                            auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                            auditInstanceDetailsEntity.StateId = 1;
-                            auditInstanceDetailsEntity.StateName = "In Progress";
-                            auditInstanceDetailsEntity.StateKey = "InProgress";
-                        }
-                    }
-                    else if (!auditTypeDetails.RequiresResident && !auditTypeDetails.RequiresEmployee && !auditTypeDetails.RequiresDate)
-                    {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
-                        auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                        auditInstanceDetailsEntity.StateId = 1;
-                        auditInstanceDetailsEntity.StateName = "In Progress";
-                        auditInstanceDetailsEntity.StateKey = "InProgress";
                     }
 
                     auditInstanceDetailsEntity.RequiresResident = auditTypeDetails.RequiresResident;
@@ -523,22 +507,6 @@ namespace Evsavik.Services.GenericAudit
                                 auditInstanceDetails.MattressTypeId = roomDetails?.MattressTypeId;
                                 auditInstanceDetails.MattressTypeName = roomDetails?.MattressName;
                                 auditInstanceDetails.RoomSetUpId = roomDetails?.RoomSetUpId;
-                                if (!auditInstanceDetails.RequiresResident && !auditInstanceDetails.RequiresEmployee && !auditInstanceDetails.RequiresDate)
-                                {
-                                    auditInstanceDetails.AuditInstanceStatusId = 1;
-                                    auditInstanceDetails.AuditInstanceStatusName = "In Progress";
-                                    auditInstanceDetails.StateId = 1;
-                                    auditInstanceDetails.StateName = "In Progress";
-                                    auditInstanceDetails.StateKey = "InProgress";
-                                }
-                            }
-                            else if (!auditInstanceDetails.RequiresResident && !auditInstanceDetails.RequiresEmployee && !auditInstanceDetails.RequiresDate)
-                            {
-                                auditInstanceDetails.AuditInstanceStatusId = 1;
-                                auditInstanceDetails.AuditInstanceStatusName = "In Progress";
-                                auditInstanceDetails.StateId = 1;
-                                auditInstanceDetails.StateName = "In Progress";
-                                auditInstanceDetails.StateKey = "InProgress";
                             }
 
                             // Resets server Ids and answer selections and gives every question and
