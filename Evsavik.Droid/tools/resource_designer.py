@@ -13,7 +13,7 @@ for f in os.listdir(os.path.join(res, 'layout')):
         types['Id'][1].add(m)
 for m in re.findall(r'<style name="([\w.]+)"', open(os.path.join(res, 'values', 'styles.xml')).read()):
     types['Style'][1].add(m.replace('.', '_'))
-out = ['#pragma warning disable 1591', '', '// The ids of the head\'s own resources (Resources/drawable, layout, values), as the generated', '// designer file carries them. Resource.3.Designer.cs holds the other pieces (Styleable, Xml); the Style piece', '// of Resource.2.Designer.cs (left out of the build: it repeats the class attribute) stands here.', 'namespace Evsavik.Droid', '{', '    public partial class Resource', '    {']
+out = ['#pragma warning disable 1591', '', '// The ids of the head\'s own resources (Resources/drawable, layout, values), as the generated', '// designer file carries them. Resource.StyleableAndXml.Designer.cs holds the other pieces (Styleable, Xml); the Style', '// piece of Resource.StyleConstructors.Designer.cs (left out of the build: it repeats the class attribute) stands here.', 'namespace Evsavik.Droid', '{', '    public partial class Resource', '    {']
 first = True
 for name in ['Drawable', 'Id', 'Layout', 'Style']:
     base, names = types[name]

@@ -1,8 +1,8 @@
 #pragma warning disable 1591
 
 // The ids of the head's own resources (Resources/drawable, layout, values), as the generated
-// designer file carries them. Resource.3.Designer.cs holds the other pieces (Styleable, Xml); the Style piece
-// of Resource.2.Designer.cs (left out of the build: it repeats the class attribute) stands here.
+// designer file carries them. Resource.StyleableAndXml.Designer.cs holds the other pieces (Styleable, Xml); the Style
+// piece of Resource.StyleConstructors.Designer.cs (left out of the build: it repeats the class attribute) stands here.
 namespace Evsavik.Droid
 {
     public partial class Resource
