@@ -8,7 +8,7 @@ using Xunit;
 namespace Evsavik.Tests
 {
     /// <summary>
-    /// Job 8 (issue J4): the actions tab of a home's tasks. Create an action that belongs to no
+    /// The actions tab of a home's tasks. Create an action that belongs to no
     /// audit, edit/comment/archive an action, filter the folders.
     /// </summary>
     public class ActionTests

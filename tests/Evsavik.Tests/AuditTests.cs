@@ -9,7 +9,7 @@ using Store = Evsavik.StandInServer.Program;
 namespace Evsavik.Tests
 {
     /// <summary>
-    /// Job J3: a generic audit from the dashboard's AUDITS item to its submission, through the app's
+    /// A generic audit from the dashboard's AUDITS item to its submission, through the app's
     /// pages against the stand-in server (audit type 1, "Infection Control Audit", has one question of
     /// each answer type).
     /// </summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Evsavik.Tests
 {
-    /// <summary>Job 3 (the dashboard menu) and job 13 (the logs page).</summary>
+    /// <summary>The dashboard menu and the logs page.</summary>
     public class DashboardTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Evsavik.Tests
 {
     /// <summary>
-    /// Job 12 (issue J8): work done with the network off is kept on the device and sent to the
+    /// Work done with the network off is kept on the device and sent to the
     /// server when the app comes back to the front online (MainActivity.OnResume).
     /// </summary>
     public class OfflineSyncTests

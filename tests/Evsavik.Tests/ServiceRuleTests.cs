@@ -20,7 +20,7 @@ using AuditInstanceModel = Evsavik.Models.AuditInstanceModel;
 namespace Evsavik.Tests
 {
     /// <summary>
-    /// Rules of the services layer that the jobs rest on, driven through the app's own services
+    /// Rules of the services layer that the pages rest on, driven through the app's own services
     /// on the stand-in device, against the stand-in server.
     /// </summary>
     public class ServiceRuleTests

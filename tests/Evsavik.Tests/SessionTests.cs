@@ -10,7 +10,7 @@ namespace Evsavik.Tests
 {
     /// <summary>
     /// The client-id and sign-in pages' checks, the kept session and logout, through the launcher.
-    /// (The identity-service sign-in is a manual check: see the report of job J1.)
+    /// (The identity-service sign-in is checked by hand.)
     /// </summary>
     public class SessionTests
     {
