@@ -67,7 +67,7 @@ namespace Evsavik.Droid.Renderer
         private void ChangeIcon(ImageButton imageButton, int id)
         {
             // Context.GetDrawable is only available from API 21.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21) // Lollipop
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 imageButton.SetImageDrawable(Context.GetDrawable(id));
             }
