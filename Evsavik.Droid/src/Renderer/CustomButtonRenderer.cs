@@ -29,7 +29,7 @@ namespace Evsavik.Droid.Renderer
         protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
         {
             base.OnElementChanged(e);
-            var view = (Button)Element;
+            var view = Element;
             if (view == null) return;
             Paint(view);
         }
