@@ -22,16 +22,16 @@ namespace Evsavik.Droid
 
                 // Both connection methods must use this same file name, or sync and async callers
                 // would open different databases.
-                var dirName = "AccMobileApp00098";
+                var dbFileName = "AccMobileApp00098";
 
                 // Personal maps to the app's private files directory, so the database is removed
                 // when the app is uninstalled.
-                var dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dirName);
-                var connString = new SQLiteConnection(dbPath);
+                var dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbFileName);
+                var connection = new SQLiteConnection(dbPath);
 
                 LoggingManager.Exit();
 
-                return connString;
+                return connection;
             }
             catch (Exception e)
             {
@@ -48,14 +48,14 @@ namespace Evsavik.Droid
             {
                 LoggingManager.Enter();
 
-                var dirName = "AccMobileApp00098";
+                var dbFileName = "AccMobileApp00098";
 
-                var dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dirName);
-                var asyncConnString = new SQLiteAsyncConnection(dbPath);
+                var dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbFileName);
+                var asyncConnection = new SQLiteAsyncConnection(dbPath);
 
                 LoggingManager.Exit();
 
-                return asyncConnString;
+                return asyncConnection;
             }
             catch (Exception e)
             {
