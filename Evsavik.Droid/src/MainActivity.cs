@@ -93,17 +93,17 @@ namespace Evsavik.Droid
                     if (permissions.Where(p => p.Equals("android.permission.WRITE_EXTERNAL_STORAGE")).Any() ||
                         permissions.Where(p => p.Equals("android.permission.READ_EXTERNAL_STORAGE")).Any())
                     {
-                        int index_1 = Array.IndexOf(permissions, "android.permission.WRITE_EXTERNAL_STORAGE");
-                        int index_2 = Array.IndexOf(permissions, "android.permission.READ_EXTERNAL_STORAGE");
+                        int writeIndex = Array.IndexOf(permissions, "android.permission.WRITE_EXTERNAL_STORAGE");
+                        int readIndex = Array.IndexOf(permissions, "android.permission.READ_EXTERNAL_STORAGE");
 
-                        if (index_1 != -1 && index_1 < permissions.Length)
+                        if (writeIndex != -1 && writeIndex < permissions.Length)
                         {
-                            grantResults[index_1] = Permission.Granted;
+                            grantResults[writeIndex] = Permission.Granted;
                         }
 
-                        if (index_2 != -1 && index_2 < permissions.Length)
+                        if (readIndex != -1 && readIndex < permissions.Length)
                         {
-                            grantResults[index_2] = Permission.Granted;
+                            grantResults[readIndex] = Permission.Granted;
                         }
                     }
                 }
