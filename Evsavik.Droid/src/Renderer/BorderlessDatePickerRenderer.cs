@@ -21,11 +21,11 @@ namespace Evsavik.Droid.Renderer
                 Control.Background = null;
                 // Copying the existing layout params keeps width and height, and only the margins
                 // are zeroed.
-                var view = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
-                view.SetMargins(0, 0, 0, 0);                                
-                LayoutParameters = view;
+                var layoutParams = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
+                layoutParams.SetMargins(0, 0, 0, 0);                                
+                LayoutParameters = layoutParams;
 
-                Control.LayoutParameters = view;
+                Control.LayoutParameters = layoutParams;
                 Control.SetPadding(0, 0, 0, 0);
                 SetPadding(0, 0, 0, 0);
             }
