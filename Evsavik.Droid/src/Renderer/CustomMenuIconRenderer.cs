@@ -17,8 +17,7 @@ namespace Evsavik.Droid.Renderer
             // This returns null when the current activity is not MainActivity, and no icon is
             // changed.
             var act = CrossCurrentActivity.Current.Activity as MainActivity;
-            var toolbar = act?.FindViewById<Toolbar>(Resource.Id.toolbar);
-            return toolbar;
+            return act?.FindViewById<Toolbar>(Resource.Id.toolbar);
         }
 
         /// <summary>
