@@ -90,11 +90,11 @@ namespace Evsavik.Droid
                 // the check below, so the list is not cleared on those versions.
                 if (Xamarin.Essentials.DeviceInfo.Version.Major >= 13)
                 {
-                    if (permissions.Where(p => p.Equals("android.permission.WRITE_EXTERNAL_STORAGE")).Any() ||
-                        permissions.Where(p => p.Equals("android.permission.READ_EXTERNAL_STORAGE")).Any())
+                    if (permissions.Where(p => p.Equals(Manifest.Permission.WriteExternalStorage)).Any() ||
+                        permissions.Where(p => p.Equals(Manifest.Permission.ReadExternalStorage)).Any())
                     {
-                        int writeIndex = Array.IndexOf(permissions, "android.permission.WRITE_EXTERNAL_STORAGE");
-                        int readIndex = Array.IndexOf(permissions, "android.permission.READ_EXTERNAL_STORAGE");
+                        int writeIndex = Array.IndexOf(permissions, Manifest.Permission.WriteExternalStorage);
+                        int readIndex = Array.IndexOf(permissions, Manifest.Permission.ReadExternalStorage);
 
                         if (writeIndex != -1 && writeIndex < permissions.Length)
                         {
