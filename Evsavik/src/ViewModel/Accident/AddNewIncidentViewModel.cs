@@ -1566,7 +1566,7 @@ namespace Evsavik.ViewModel.Accident
                             Title = data.CreatedBy?.FirstName + " created " + data.FormName,
                             Status = data.State?.Name,
                             Color = GetColor(data.State?.Color),
-                            Date = GetFormattedDate((DateTimeOffset)data.CreatedAt),
+                            Date = GetFormattedDate(data.CreatedAt),
                             Comments = !string.IsNullOrEmpty(data.Comment) ? data.Comment : "No comments"
                         };
                         // This runs for every entry, so IsSendReviewVisible ends up reflecting
@@ -1916,7 +1916,7 @@ namespace Evsavik.ViewModel.Accident
                                 Title = data.CreatedBy?.FirstName + " created " + data.FormName,
                                 Status = data.State?.Name,
                                 Color = GetColor(data.State?.Color),
-                                Date = GetFormattedDate((DateTimeOffset)data.CreatedAt),
+                                Date = GetFormattedDate(data.CreatedAt),
                                 Comments = !string.IsNullOrEmpty(data.Comment) ? data.Comment : "No comments"
                             };
                             // The same last-entry rule as the workflow tab applies: the button

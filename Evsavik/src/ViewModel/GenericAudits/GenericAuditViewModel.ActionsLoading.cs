@@ -169,7 +169,7 @@ namespace Evsavik.ViewModel.GenericAudits
                                             TipAddedByEmployeeName = actionDto0.TipAddedByEmployeeName,
                                             QuestionInstanceGuid = actionQuestion.QuestionInstanceGuid,
                                             AuditTypeId = _auditInstance.GenericAuditTypeId,
-                                            LevelId = (int?)actionDetails?.LevelId ?? (int?)actionDto0.LevelId,
+                                            LevelId = actionDetails?.LevelId ?? actionDto0.LevelId,
                                             LessonsLearnt = actionDto0.LessonsLearnt,
                                             IsCqcBreach = actionDto0.IsCqcBreach,
                                             RiskLevelLikelihoodId = actionDetails != null ? actionDetails.RiskLevelLikelihoodId : default,

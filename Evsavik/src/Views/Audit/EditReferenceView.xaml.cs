@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using Evsavik.Helpers;
 using Evsavik.Models;
@@ -112,7 +111,7 @@ namespace Evsavik.Views.Audit
 					// ToList takes a snapshot of the items so the loop does not run over
 					// ItemsSource directly while image values change; ItemsSource must hold only
 					// ReferQuestionModel items, or the cast throws.
-					foreach (var item in ((IEnumerable)QuestionsList.ItemsSource).Cast<ReferQuestionModel>().ToList())
+					foreach (var item in QuestionsList.ItemsSource.Cast<ReferQuestionModel>().ToList())
 					{
 						// Questions are told apart by QuestionNumber, so two items sharing a
 						// number would both stay checked; a null CheckOrUncheckImage throws on
@@ -147,7 +146,7 @@ namespace Evsavik.Views.Audit
 				{
 					selectedQuestion.CheckOrUncheckImage = "checkradio.png";
 
-					foreach (var item in ((IEnumerable)QuestionsList.ItemsSource).Cast<ReferQuestionModel>().ToList())
+					foreach (var item in QuestionsList.ItemsSource.Cast<ReferQuestionModel>().ToList())
 					{
 						if (selectedQuestion.QuestionNumber != item.QuestionNumber
 						    && item.CheckOrUncheckImage.Equals("checkradio.png"))
