@@ -1199,7 +1199,7 @@ namespace Evsavik.ViewModel.Audit
 
                 await LoadConfiguredSoftLabels();
                 IsPermittedForCQCBreach = await PermissionsService.Instance.IsUserAccessableToTheFeature("CanSetCQCBreach");
-                var response1 = new ActionPlanViewFiltersDto();
+                var filters = new ActionPlanViewFiltersDto();
 
                 // The level list is fetched only when levels are available. Otherwise the task
                 // stays null and the level picker is hidden.
@@ -1215,22 +1215,22 @@ namespace Evsavik.ViewModel.Audit
                 // this work.
                 if (NetworkConnectionIdentifier.NetworkConnectionStatus())
                 {
-                    Task<ActionPlanViewFiltersDto> response2 = GenericAuditService.Instance.GetAllFiltersForAuditActions();
+                    Task<ActionPlanViewFiltersDto> filtersTask = GenericAuditService.Instance.GetAllFiltersForAuditActions();
                     _sectionKloeTask = GenericAuditService.Instance.GetSectionKloesForExistedActions(_actionOverviewModel.ActionId);
                     _actionCommentsTask = GenericAuditService.Instance.GetSelectedActionComments(_actionOverviewModel.ActionId); ;
                     _mandatoryFieldsConfigTask = GenericAuditService.Instance.GetManditaryFielddetails();
 
 
-                    response1 = await response2;
+                    filters = await filtersTask;
                     // The filters are cached in the background so that an offline open can read
                     // them through GetFiltersFromLocal.
-                    if (response1 != null)
+                    if (filters != null)
                         _ = Task.Run(async () =>
-                          await HomeVisitLocalService.Instance.LoadActionFiltersToLocal(response1));
+                          await HomeVisitLocalService.Instance.LoadActionFiltersToLocal(filters));
                 }
                 else
                 {
-                    response1 = await HomeVisitLocalService.Instance.GetFiltersFromLocal();
+                    filters = await HomeVisitLocalService.Instance.GetFiltersFromLocal();
                 }
 
                 List<ActionLevelEntity> actionLevelEntities = new List<ActionLevelEntity>();
@@ -1245,20 +1245,20 @@ namespace Evsavik.ViewModel.Audit
                 {
                     ActionLevels = actionLevelEntities.Select(x => x.Name).ToList();
 
-                    if (response1 != null)
+                    if (filters != null)
                     {
                         // UserLevels is replaced with the levels from the level list, with
                         // permissions parsed from JSON, so the permission checks use these
                         // entries.
-                        response1.UserLevels = actionLevelEntities.Select(ConvertActionLevelEntityToDto).ToList();
-                        if (response1.UserLevels?.ToList().Count > 0)
+                        filters.UserLevels = actionLevelEntities.Select(ConvertActionLevelEntityToDto).ToList();
+                        if (filters.UserLevels?.ToList().Count > 0)
                         {
                             // The level is picked by the action's LevelId. The property setter
                             // looks the level up in _actionPlanViewFiltersDto, which is only
                             // assigned further down. So on the first load this call sees no
                             // filters and leaves priority and tips hidden.
                             SelectedActionLevel ??= string.Empty;
-                            SelectedActionLevel = response1.UserLevels.FirstOrDefault(x => x.Id == _actionOverviewModel.LevelId)?.Name;
+                            SelectedActionLevel = filters.UserLevels.FirstOrDefault(x => x.Id == _actionOverviewModel.LevelId)?.Name;
                         }
                     }
 
@@ -1273,21 +1273,21 @@ namespace Evsavik.ViewModel.Audit
 
                 // The same filters object is shared through ApplicationContext, so changes made to
                 // it here, such as the sentence-cased names, are visible there too.
-                _actionPlanViewFiltersDto = response1;
-                ApplicationContext.ActionFilters = response1;
+                _actionPlanViewFiltersDto = filters;
+                ApplicationContext.ActionFilters = filters;
 
-                if (response1 != null)
+                if (filters != null)
                 {
-                    ActionStatuses = response1.Statuses.Select(x => x.ActionStatusDescription).ToList();
+                    ActionStatuses = filters.Statuses.Select(x => x.ActionStatusDescription).ToList();
                     ActionStatus = _actionOverviewModel.StatusDescription;
 
-                    Categories = response1.Categories.Select(x => x.ActionCategoryDescription).ToList();
+                    Categories = filters.Categories.Select(x => x.ActionCategoryDescription).ToList();
                     // Categories are shown alphabetically, while statuses and priorities keep the
                     // server's order.
                     Categories = Categories.OrderBy(x => x).ToList();
                     Category = _actionOverviewModel.CategoryDesc;
 
-                    Priorities = response1.Priorities.Select(x => x.ActionPriorityDescription).ToList();
+                    Priorities = filters.Priorities.Select(x => x.ActionPriorityDescription).ToList();
                     Priority = _actionOverviewModel.PriorityDesc;
 
                     // Lessons learnt are locked once the status is "Validated", compared ignoring
@@ -1303,13 +1303,13 @@ namespace Evsavik.ViewModel.Audit
 
                     // Names are converted to sentence case in place. Every later name match
                     // against Employee therefore sees the converted form.
-                    response1.Employee.ForEach(x => x.FullName = Helper.ConvertStringToSentanceCase(x.FullName));
-                    ResponsibleNames = response1.Employee.Select(x => x.FullName).ToList();
+                    filters.Employee.ForEach(x => x.FullName = Helper.ConvertStringToSentanceCase(x.FullName));
+                    ResponsibleNames = filters.Employee.Select(x => x.FullName).ToList();
                     ResponsibleNames = ResponsibleNames.OrderBy(x => x).ToList();
                     // OwnerNames is assigned after ResponsibleNames, and both setters write
                     // IsEmployeePickerEnable and EmployeePickerTitle, so the owner list decides
                     // them.
-                    OwnerNames = response1.Employee.Select(x => x.FullName).ToList();
+                    OwnerNames = filters.Employee.Select(x => x.FullName).ToList();
                 }
                 OwnerNames = OwnerNames?.OrderBy(x => x).ToList();
                 // With no responsible name on the action, the "Not in List" value is selected.
@@ -1321,7 +1321,7 @@ namespace Evsavik.ViewModel.Audit
                 }
                 else
                 {
-                    string empName = response1?.Employee?.FirstOrDefault(x => x.Id == _actionOverviewModel.EmployeeFk)?.FullName;
+                    string empName = filters?.Employee?.FirstOrDefault(x => x.Id == _actionOverviewModel.EmployeeFk)?.FullName;
                     SelectedResponsibleEmployee = Helper.ConvertStringToSentanceCase(empName ?? "Not in List");
                     _previouslySelectedEmployee = _actionOverviewModel.ActionResponsibleEmpFullName;
                 }
@@ -1332,7 +1332,7 @@ namespace Evsavik.ViewModel.Audit
                 }
                 else
                 {
-                    string empName = response1?.Employee?.FirstOrDefault(x => x.Id == _actionOverviewModel.OwnerFk)?.FullName;
+                    string empName = filters?.Employee?.FirstOrDefault(x => x.Id == _actionOverviewModel.OwnerFk)?.FullName;
                     SelectedOwnerName = Helper.ConvertStringToSentanceCase(empName ?? "Not in List");
                     _previouslySelectedOwner = _actionOverviewModel.ActionOwnerFullName;
                 }

@@ -875,45 +875,45 @@ namespace Evsavik.ViewModel.GenericAudits
                 }
 
                 var responseListBasedOnModule = await GenericAuditLocalServices.Instance.GetRiskOverViewDetailsFromServer();
-                var temprfy = responseListBasedOnModule?.RiskCategories;
-                var list = new List<string>();
+                var riskCategories = responseListBasedOnModule?.RiskCategories;
+                var categoryDescriptions = new List<string>();
 
                 // The pickers only need descriptions, so the category, likelihood and hazard lists
                 // are reduced to their Description strings.
-                foreach (var objectList in temprfy)
+                foreach (var objectList in riskCategories)
                 {
-                    list.Add(objectList.Description);
+                    categoryDescriptions.Add(objectList.Description);
                 }
-                Categories = list;
+                Categories = categoryDescriptions;
 
-                var temprfz = responseListBasedOnModule?.RiskLikelihoods;
-                var list1 = new List<string>();
+                var riskLikelihoods = responseListBasedOnModule?.RiskLikelihoods;
+                var likelihoodDescriptions = new List<string>();
 
-                foreach (var objectList in temprfz)
+                foreach (var objectList in riskLikelihoods)
                 {
-                    list1.Add(objectList.Description);
+                    likelihoodDescriptions.Add(objectList.Description);
                 }
-                Likelihoods = list1;
+                Likelihoods = likelihoodDescriptions;
 
-                var temprga = responseListBasedOnModule?.LevelOfHazards;
-                var list2 = new List<string>();
+                var levelOfHazards = responseListBasedOnModule?.LevelOfHazards;
+                var hazardDescriptions = new List<string>();
 
-                foreach (var objectList in temprga)
+                foreach (var objectList in levelOfHazards)
                 {
-                    list2.Add(objectList.Description);
+                    hazardDescriptions.Add(objectList.Description);
                 }
-                Hazards = list2;
+                Hazards = hazardDescriptions;
 
-                var temprgb = responseListBasedOnModule?.Impacts;
-                var templist = new List<RiskImpactsModel>();
+                var riskImpacts = responseListBasedOnModule?.Impacts;
+                var impactModels = new List<RiskImpactsModel>();
 
-                foreach (var dto in temprgb)
+                foreach (var dto in riskImpacts)
                 {
                     var model = ConvertDtoToModel(dto);
-                    templist.Add(model);
+                    impactModels.Add(model);
                 }
-                // Both names refer to one list, and every impact in it starts unselected.
-                _riskImpactsListCopy = templist;
+                // Both names refer to one categoryDescriptions, and every impact in it starts unselected.
+                _riskImpactsListCopy = impactModels;
                 ImpactsList = _riskImpactsListCopy;
                 LoggingManager.Exit("LoadSummaryData", _currentPage);
             }

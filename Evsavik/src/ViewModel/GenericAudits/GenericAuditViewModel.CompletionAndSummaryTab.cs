@@ -491,46 +491,46 @@ namespace Evsavik.ViewModel.GenericAudits
                     .Instance
                     .GetRiskOverViewDetailsFromServer();
                 var categoriesDto = detailsDto?.RiskCategories;
-                var list1 = new List<string>();
+                var categoryDescriptions = new List<string>();
                 if (categoriesDto != null)
                 {
                     foreach (var item in categoriesDto)
                     {
-                        list1.Add(item.Description);
+                        categoryDescriptions.Add(item.Description);
                     }
                 }
-                Categories = list1;
+                Categories = categoryDescriptions;
                 var likelihoods = detailsDto?.RiskLikelihoods;
-                var list2 = new List<string>();
+                var likelihoodDescriptions = new List<string>();
                 if (likelihoods != null)
                 {
                     foreach (var item in likelihoods)
                     {
-                        list2.Add(item.Description);
+                        likelihoodDescriptions.Add(item.Description);
                     }
                 }
-                Likelihoods = list2;
+                Likelihoods = likelihoodDescriptions;
                 var hazards = detailsDto?.LevelOfHazards;
-                var list3 = new List<string>();
+                var hazardDescriptions = new List<string>();
                 if (hazards != null)
                 {
                     foreach (var item in hazards)
                     {
-                        list3.Add(item.Description);
+                        hazardDescriptions.Add(item.Description);
                     }
                 }
-                Hazards = list3;
+                Hazards = hazardDescriptions;
                 var impactsDto = detailsDto?.Impacts;
-                var list4 = new List<RiskImpactsModel>();
+                var impactModels = new List<RiskImpactsModel>();
                 if (impactsDto != null)
                 {
                     foreach (var item in impactsDto)
                     {
                         var model = ConvertDtoToModel(item);
-                        list4.Add(model);
+                        impactModels.Add(model);
                     }
                 }
-                _riskImpactsListCopy = list4;
+                _riskImpactsListCopy = impactModels;
                 ImpactsList = _riskImpactsListCopy;
                 // This count is taken from the full impact list before any filtering is applied.
                 _totalAvailableImpacts = _riskImpactsListCopy.Count;

@@ -339,11 +339,11 @@ namespace Evsavik.ViewModel.IncidentBoard
                 }
 
                 // Loading all incidents from local
-                var xx = await IncidentManagementLocalService.Instance.GetAllIncidentDashboardsFromLocal();
+                var incidentDashboards = await IncidentManagementLocalService.Instance.GetAllIncidentDashboardsFromLocal();
 
-                if (xx != null && xx.Count > 0)
+                if (incidentDashboards != null && incidentDashboards.Count > 0)
                 {
-                    IncidentDashboardDetailsList = xx.Select(ConvertIncidentDashboardDetailsDtoToModel).ToList();
+                    IncidentDashboardDetailsList = incidentDashboards.Select(ConvertIncidentDashboardDetailsDtoToModel).ToList();
 
                     // Rows with Id 0 have their workflow person name and incident date filled from
                     // the local incident table, matched by GUID.
