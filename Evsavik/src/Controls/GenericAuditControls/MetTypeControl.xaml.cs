@@ -473,7 +473,7 @@ namespace Evsavik.Controls.GenericAuditControls
                 LoggingManager.Enter("SaveTextClicked", "AuditQuestionsControlView");
                 var textBtn = (Button)sender;
                 var questionEntity = (textBtn.BindingContext as QuestionModel);//We get the question entity from the UI and process further.
-                var selectedAnswers1 = new List<AnswerListDto>();
+                var selectedAnswers = new List<AnswerListDto>();
                 if (questionEntity!=null)
                 {
                     if (!questionEntity.IsAccessible)
@@ -491,7 +491,7 @@ namespace Evsavik.Controls.GenericAuditControls
                         // TextValue is written onto the shared answer object, so the Answers list
                         // sent below carries the text too.
                         selectedAnswer.TextValue = questionEntity.TextValue;
-                        selectedAnswers1 = new List<AnswerListDto>() { selectedAnswer };
+                        selectedAnswers = new List<AnswerListDto>() { selectedAnswer };
 
                         var questionsDto = new QuestionInstanceDetailsDto()
                         {
@@ -510,7 +510,7 @@ namespace Evsavik.Controls.GenericAuditControls
                             QuestionInstanceStatusId = questionEntity.QuestionInstanceStatusId,
                             QuestionTypeId = questionEntity.QuestionTypeId,
                             ParentId = questionEntity.ParentId,
-                            SelectedAnswers = selectedAnswers1,
+                            SelectedAnswers = selectedAnswers,
                             SubQuestions = questionEntity.SubQuestions,
                             QuestionInstanceGuid = questionEntity.QuestionInstanceGuid,
                             AuditInstanceGuid = questionEntity.AuditInstanceGuid,
@@ -522,14 +522,14 @@ namespace Evsavik.Controls.GenericAuditControls
                             ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(
                                     x => x.QuestionInstanceGuid ==
                                          questionEntity.QuestionInstanceGuid).FirstOrDefault()
-                                .SelectedAnswers = selectedAnswers1;
+                                .SelectedAnswers = selectedAnswers;
                         }
                         else if (questionEntity.QuestionInstanceId != default(long))
                         {
                             ApplicationContext.GenericAuditViewModelViewModel.QuestionsList.Where(
                                     x => x.QuestionInstanceId ==
                                          questionEntity.QuestionInstanceId).FirstOrDefault()
-                                .SelectedAnswers = selectedAnswers1;
+                                .SelectedAnswers = selectedAnswers;
                         }
 
                         await GenericAuditService.Instance.SaveAnswer(questionsDto);

@@ -85,10 +85,10 @@ namespace Evsavik.ViewModel.Audit
                     {
                         // The outcome is matched by description against the stored status name,
                         // not by id. The id only decides whether a lookup happens.
-                        var val1 = _outcomeListCopy?.FirstOrDefault(x => x.Description == _instanceDetails.AuditOutcomeStatusName);
-                        if (val1 != null)
+                        var outcome = _outcomeListCopy?.FirstOrDefault(x => x.Description == _instanceDetails.AuditOutcomeStatusName);
+                        if (outcome != null)
                         {
-                            OutcomeSelected = val1.Name;
+                            OutcomeSelected = outcome.Name;
                         }
                     }
 

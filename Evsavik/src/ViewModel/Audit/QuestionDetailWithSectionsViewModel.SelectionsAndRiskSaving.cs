@@ -405,12 +405,12 @@ namespace Evsavik.ViewModel.Audit
                 // The comment is sent straight to the server with no offline branch and no local
                 // copy. If the call throws, OverallComments is kept, so the text is not lost from
                 // the screen.
-                var content1 = new AuditInstanceCommentDto()
+                var comment = new AuditInstanceCommentDto()
                 {
                     Content = OverallComments,
                     AuditInstanceId = _auditInstance.AuditInstanceId
                 };
-                await GenericAuditService.Instance.SaveOverAllcomment(content1);
+                await GenericAuditService.Instance.SaveOverAllcomment(comment);
                 // The input is cleared only after a successful save, then the summary is reloaded
                 // so the new comment appears.
                 OverallComments = string.Empty;

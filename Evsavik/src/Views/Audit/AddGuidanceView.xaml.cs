@@ -163,15 +163,15 @@ namespace Evsavik.Views.Audit
                         _addGuidanceViewModel.BusyCounter = 0;
                         return;
                     }
-                    var fileStream1 = DependencyService.Get<IFileSystemHelper>().ReadAllBytes(file.Path);
-                    var fileName1 = Path.GetFileName(file.Path);
-                    var fileExtension1 = Path.GetExtension(file.Path);
+                    var fileBytes = DependencyService.Get<IFileSystemHelper>().ReadAllBytes(file.Path);
+                    var fileName = Path.GetFileName(file.Path);
+                    var fileExtension = Path.GetExtension(file.Path);
                     var dto = new AuditFileDetailsDto
                     {
-                        FileStream = fileStream1,
-                        FileName = fileName1,
+                        FileStream = fileBytes,
+                        FileName = fileName,
                         QuestionInstanceId = _currentQuestion.QuestionInstanceId,
-                        FileType = fileExtension1
+                        FileType = fileExtension
                     };
                     var response = string.Empty;
                     // An audit with no server Id cannot take a server upload, so its photos are
@@ -231,13 +231,13 @@ namespace Evsavik.Views.Audit
                             (await result.OpenReadAsync()).CopyTo(memoryStream);
                             dataArray = memoryStream.ToArray();
 
-                            var fileName = result.FullPath;
-                            var filePath = Path.GetFileName(fileName);
-                            var fileExtension = Path.GetExtension(fileName);
+                            var filePath = result.FullPath;
+                            var fileName = Path.GetFileName(filePath);
+                            var fileExtension = Path.GetExtension(filePath);
                             _auditFileDetails = new AuditFileDetailsDto
                             {
                                 FileStream = dataArray,
-                                FileName = filePath,
+                                FileName = fileName,
                                 QuestionInstanceId = _currentQuestion.QuestionInstanceId,
                                 FileType = fileExtension
                             };
