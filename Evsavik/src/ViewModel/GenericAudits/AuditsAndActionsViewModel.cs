@@ -537,24 +537,24 @@ namespace Evsavik.ViewModel.GenericAudits
                         if (filterConfigurationDto != null)
                         {
                             string[] homeIds = filterConfigurationDto.DefaultFilter.Split(',');
-                            List<GenericAuditHomeFrequencyModel> auditFolders1 = new List<GenericAuditHomeFrequencyModel>();
+                            List<GenericAuditHomeFrequencyModel> auditsInSelectedFolders = new List<GenericAuditHomeFrequencyModel>();
                             foreach (string home in homeIds)
                             {
                                 if (home == "-1")
                                 {
-                                    auditFolders1 = listOfAudits;
+                                    auditsInSelectedFolders = listOfAudits;
                                 }
                                 else if (!string.IsNullOrWhiteSpace(home))
                                 {
-                                    auditFolders1.AddRange(listOfAudits.Where(x => x.FolderId == Convert.ToInt32(home)).ToList());
+                                    auditsInSelectedFolders.AddRange(listOfAudits.Where(x => x.FolderId == Convert.ToInt32(home)).ToList());
                                 }
                                 else
                                 {
-                                    auditFolders1.AddRange(listOfAudits.Where(x => x.FolderId == null).ToList());
+                                    auditsInSelectedFolders.AddRange(listOfAudits.Where(x => x.FolderId == null).ToList());
                                 }
                             }
 
-                            listOfAudits = auditFolders1;
+                            listOfAudits = auditsInSelectedFolders;
                         }
 
                         GenericAuditFilterConfigurationDto statusFilterset = auditFilterConfiguration.FirstOrDefault(x => x.FilterType == 2);
