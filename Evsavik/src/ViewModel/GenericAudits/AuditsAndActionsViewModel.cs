@@ -1684,20 +1684,19 @@ namespace Evsavik.ViewModel.GenericAudits
 
                     foreach (AuditFolder folder in auditFolders)
                     {
-                        AuditFolder folder1 = folder;
                         if (folder.Name == "Other")
                         {
                             // genericAuditFilterConfigurationDtos[0] is taken to be the folder row
                             // (type 1) by position, not by FilterType.
-                            folder1.IsSelected = (genericAuditFilterConfigurationDtos[0].DefaultFilter.EndsWith(",") || isAllSectionSelected);
+                            folder.IsSelected = (genericAuditFilterConfigurationDtos[0].DefaultFilter.EndsWith(",") || isAllSectionSelected);
                         }
                         else
                         {
-                            folder1.IsSelected = genericAuditFilterConfigurationDtos[0].DefaultFilter.Split(',').Contains(folder.Id.ToString()) || isAllSectionSelected;
+                            folder.IsSelected = genericAuditFilterConfigurationDtos[0].DefaultFilter.Split(',').Contains(folder.Id.ToString()) || isAllSectionSelected;
 
                         }
 
-                        auditFolders1.Add(folder1);
+                        auditFolders1.Add(folder);
                     }
                 }
                 auditFolders1[0].IsSelected = isAllSectionSelected;
