@@ -1265,45 +1265,45 @@ namespace Evsavik.ViewModel.GenericAudits
                         string filterdetails = genericAuditFilterConfigurationDtos.FirstOrDefault(x => x.FilterType == 4)?.DefaultFilter;
                         if (filterdetails == null || filterdetails == "-1")
                         {
-                            genericAuditFilterModel.SelectedPeriodFilter = 1;
+                            genericAuditFilterModel.SelectedPeriodFilter = (int)PeriodType.None;
                         }
                         else if (filterdetails == "1")
                         {
-                            genericAuditFilterModel.SelectedPeriodFilter = 2;
+                            genericAuditFilterModel.SelectedPeriodFilter = (int)PeriodType.This_Week;
                         }
                         else if (filterdetails == "2")
                         {
-                            genericAuditFilterModel.SelectedPeriodFilter = 3;
+                            genericAuditFilterModel.SelectedPeriodFilter = (int)PeriodType.This_Month;
                         }
                         else if (filterdetails == "3")
                         {
-                            genericAuditFilterModel.SelectedPeriodFilter = 4;
+                            genericAuditFilterModel.SelectedPeriodFilter = (int)PeriodType.This_Quarter;
                         }
                         else if (filterdetails == "4")
                         {
-                            genericAuditFilterModel.SelectedPeriodFilter = 5;
+                            genericAuditFilterModel.SelectedPeriodFilter = (int)PeriodType.This_Year;
                         }
                         else
                         {
-                            genericAuditFilterModel.SelectedPeriodFilter = 1;
+                            genericAuditFilterModel.SelectedPeriodFilter = (int)PeriodType.None;
                         }
 
-                        if (genericAuditFilterModel.SelectedPeriodFilter == 3)
+                        if (genericAuditFilterModel.SelectedPeriodFilter == (int)PeriodType.This_Month)
                         {
                             min = GenericAuditHelper.Instance.GetStartDateOfMonth();
                             max = GenericAuditHelper.Instance.GetEndDateOfMonth();
                         }
-                        else if (genericAuditFilterModel.SelectedPeriodFilter == 2)
+                        else if (genericAuditFilterModel.SelectedPeriodFilter == (int)PeriodType.This_Week)
                         {
                             min = GenericAuditHelper.Instance.GetStartDateOfWeek();
                             max = GenericAuditHelper.Instance.GetEndDateOfWeek();
                         }
-                        else if (genericAuditFilterModel.SelectedPeriodFilter == 4)
+                        else if (genericAuditFilterModel.SelectedPeriodFilter == (int)PeriodType.This_Quarter)
                         {
                             min = GenericAuditHelper.Instance.GetStartDateOfThisQuarter();
                             max = GenericAuditHelper.Instance.GetEndDateOfThisQuarter();
                         }
-                        else if (genericAuditFilterModel.SelectedPeriodFilter == 5)
+                        else if (genericAuditFilterModel.SelectedPeriodFilter == (int)PeriodType.This_Year)
                         {
                             min = GenericAuditHelper.Instance.GetStartDateOfYear();
                             max = GenericAuditHelper.Instance.GetEndDateOfYear();
