@@ -3,6 +3,7 @@ using Evsavik.Dtos.Audits;
 using Evsavik.Dtos.IncidentManagement;
 using Evsavik.Dtos.IncidentManagement.BaseData;
 using Evsavik.Helpers;
+using Evsavik.Helpers.Enums;
 using Evsavik.Models;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.Services;
@@ -1725,7 +1726,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                 // Area 2 is "Other injuries". Selecting it re-applies every other area as
                 // selected. Deselecting it re-applies each area's own tick state. The nested calls
                 // are not awaited.
-                if (bodyMapId == 2) // Other Injuries
+                if (bodyMapId == (int)Enumerators.BodyMapPoint.OtherInjuries) // Other Injuries
                 {
                     // Resets the published map; the nested calls publish
                     // RepalceStringMapForBodyMap again.
@@ -1734,7 +1735,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     {
                         foreach (var x in BodyMapList)
                         {
-                            if (x.Value != 2)
+                            if (x.Value != (int)Enumerators.BodyMapPoint.OtherInjuries)
                             {
                                 GetSelectedBodyMapColor(x.Value,true);
                             }
@@ -1745,7 +1746,7 @@ namespace Evsavik.ViewModel.IncidentBoard
 
                         foreach (var x in BodyMapList)
                         {
-                            if (x.Value != 2)
+                            if (x.Value != (int)Enumerators.BodyMapPoint.OtherInjuries)
                             {
                                 GetSelectedBodyMapColor(x.Value, x.IsSelected);
                             }
@@ -1753,7 +1754,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
 
                 }
-                else if (bodyMapId == 3) // Head, brains and senses
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.HeadBrainAndSenses) // Head, brains and senses
                 {
                     if (isSelected)
                     {
@@ -1772,7 +1773,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     {
                         // While "Other injuries" is ticked, no area loses its highlight. The
                         // deselect returns early and leaves the map unchanged.
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -1791,7 +1792,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 4)//Left Arms/hands
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.ArmsAndHands)//Left Arms/hands
                 {
                     if (isSelected)
                     {
@@ -1813,7 +1814,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -1831,7 +1832,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                             }
                             // When the arm is cleared, the shoulder highlight is put back if the
                             // shoulder area (6) is still ticked.
-                            var leftShoulderSelected = BodyMapList.Where(x => x.Value == 6).FirstOrDefault();
+                            var leftShoulderSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.Shoulders).FirstOrDefault();
                             if (leftShoulderSelected.IsSelected)
                             {
                                 RepalceStringMapForBodyMap.Add("fill=\"leftShoulders_fill\"", "fill=\"#5d9cec\"");
@@ -1846,7 +1847,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 6) // Left Shoulder
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.Shoulders) // Left Shoulder
                 {
                     if (isSelected)
                     {
@@ -1866,14 +1867,14 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
                         }
                         else
                         {
-                            var leftArmSelected = BodyMapList.Where(x => x.Value == 4).FirstOrDefault();
+                            var leftArmSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.ArmsAndHands).FirstOrDefault();
                             // The shoulder shares its fill key with the left arm. If the arm (4)
                             // is still ticked, the key is kept but set to the colour from
                             // GetHexString(Color.Transparent).
@@ -1900,7 +1901,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 5) // Neck and back
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.NeckAndBack) // Neck and back
                 {
                     if (isSelected)
                     {
@@ -1914,7 +1915,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                         // Neck and back also sets the internal organ fill: highlight if area 7 is
                         // ticked, otherwise the transparent colour.
-                        var internalorgansSelected = BodyMapList.Where(x => x.Value == 7).FirstOrDefault();
+                        var internalorgansSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.InternalOrgans).FirstOrDefault();
                         if (internalorgansSelected.IsSelected)
                         {
                             RepalceStringMapForBodyMap.Add("fill=\"internalorgan_fill\"", "fill=\"#5d9cec\"");
@@ -1935,7 +1936,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -1954,7 +1955,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                             {
                                 RepalceStringMapForBodyMap.Remove("fill=\"neck_backfill\"");
                             }
-                            var internalorgansSelected = BodyMapList.Where(x => x.Value == 7).FirstOrDefault();
+                            var internalorgansSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.InternalOrgans).FirstOrDefault();
                             if (internalorgansSelected.IsSelected)
                             {
                                 RepalceStringMapForBodyMap.Add("fill=\"internalorgan_fill\"", "fill=\"#5d9cec\"");
@@ -1974,7 +1975,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 7) // Internal Organs
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.InternalOrgans) // Internal Organs
                 {
                     if (isSelected)
                     {
@@ -1997,8 +1998,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                         // Internal organs also decides the neck/back and pelvis/hips fills from
                         // the tick state of areas 5, 2 and 8. All four keys are cleared first so
                         // every Add below finds its key free.
-                        var neckAndBackSelected = BodyMapList.Where(x => x.Value == 5).FirstOrDefault();
-                        var OtherInjuriesSelcted = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var neckAndBackSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.NeckAndBack).FirstOrDefault();
+                        var OtherInjuriesSelcted = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (neckAndBackSelected.IsSelected || OtherInjuriesSelcted.IsSelected)
                         {
                             RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", "fill=\"#5d9cec\"");
@@ -2008,7 +2009,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                             String hexColor2 = GetHexString(Color.Transparent);
                             RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", $"fill=\"{hexColor2}\"");
                         }
-                        var pelvisAndhipsSelected = BodyMapList.Where(x => x.Value == 8).FirstOrDefault();
+                        var pelvisAndhipsSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.PelvisAndHips).FirstOrDefault();
                         if (pelvisAndhipsSelected.IsSelected)
                         {
                             RepalceStringMapForBodyMap.Add("fill=\"pelvis_hipsfill\"", "fill=\"#5d9cec\"");
@@ -2030,7 +2031,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherInjuriesSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherInjuriesSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherInjuriesSelected.IsSelected)
                         {
                             return;
@@ -2053,7 +2054,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                             {
                                 RepalceStringMapForBodyMap.Remove("fill=\"other_injuriesfill\"");
                             }
-                            var neckAndBackSelected = BodyMapList.Where(x => x.Value == 5).FirstOrDefault();
+                            var neckAndBackSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.NeckAndBack).FirstOrDefault();
                             if (neckAndBackSelected.IsSelected || otherInjuriesSelected.IsSelected)
                             {
                                 RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", "fill=\"#5d9cec\"");
@@ -2090,7 +2091,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                                 RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", $"fill=\"\"");
                                 RepalceStringMapForBodyMap.Add("fill=\"internalorgan_fill\"", $"fill=\"\"");
                             }
-                            var pelvisAndsHipsSelected = BodyMapList.Where(x => x.Value == 8).FirstOrDefault();
+                            var pelvisAndsHipsSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.PelvisAndHips).FirstOrDefault();
                             if (pelvisAndsHipsSelected.IsSelected)
                             {
                                 RepalceStringMapForBodyMap.Add("fill=\"pelvis_hipsfill\"", "fill=\"#5d9cec\"");
@@ -2109,7 +2110,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 8) // Pelvis and hips
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.PelvisAndHips) // Pelvis and hips
                 {
                     if (isSelected)
                     {
@@ -2128,7 +2129,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -2141,7 +2142,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                             }
                             // If internal organs (7) is still ticked, the pelvis key is kept with
                             // the transparent colour; otherwise the key is removed.
-                            var internalOrgansSelected = BodyMapList.Where(x => x.Value == 7).FirstOrDefault();
+                            var internalOrgansSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.InternalOrgans).FirstOrDefault();
                             if (internalOrgansSelected.IsSelected)
                             {
                                 String hexColor5 = GetHexString(Color.Transparent);
@@ -2161,7 +2162,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 9) // Left Legs/Feet
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.LegsAndFeet) // Left Legs/Feet
                 {
                     if (isSelected)
                     {
@@ -2176,7 +2177,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -2194,7 +2195,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 10) // Arms/Hands Right
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.RightArmsAndHands) // Arms/Hands Right
                 {
                     if (isSelected)
                     {
@@ -2214,7 +2215,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -2231,7 +2232,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                             }
                             // When the right arm is cleared, the shoulder highlight is restored if
                             // the right shoulder (12) is still ticked.
-                            var rightShoulderSelected = BodyMapList.Where(x => x.Value == 12).FirstOrDefault();
+                            var rightShoulderSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.RightShoulders).FirstOrDefault();
                             if (rightShoulderSelected.IsSelected)
                             {
                                 String hexColor = GetHexString(Color.Transparent);
@@ -2247,7 +2248,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 12) // Right Shoulder
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.RightShoulders) // Right Shoulder
                 {
                     if (isSelected)
                     {
@@ -2267,7 +2268,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
@@ -2275,7 +2276,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         else
                         {
 
-                            var armandhandsSelected = BodyMapList.Where(x => x.Value == 10).FirstOrDefault();
+                            var armandhandsSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.RightArmsAndHands).FirstOrDefault();
                             // Same shared key rule as the left side: if the right arm (10) is
                             // still ticked, the shoulder key takes the transparent colour.
                             if (armandhandsSelected.IsSelected)
@@ -2302,7 +2303,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                     }
                 }
-                else if (bodyMapId == 11) // Legs/Feet Right
+                else if (bodyMapId == (int)Enumerators.BodyMapPoint.RightLegsAndFeet) // Legs/Feet Right
                 {
                     if (isSelected)
                     {
@@ -2317,7 +2318,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     }
                     else
                     {
-                        var otherSelected = BodyMapList.Where(x => x.Value == 2).FirstOrDefault();
+                        var otherSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.OtherInjuries).FirstOrDefault();
                         if (otherSelected.IsSelected)
                         {
                             return;
