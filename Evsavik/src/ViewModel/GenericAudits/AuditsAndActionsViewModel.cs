@@ -1443,16 +1443,14 @@ namespace Evsavik.ViewModel.GenericAudits
                         }
                         else
                         {
-                            GenericAuditHomeFrequencyDto modifiesdd = SetScheduleExtendedDate(row);
-                            row.ExtendedToDate = modifiesdd.ExtendedToDate;
+                            row.ExtendedToDate = SetScheduleExtendedDate(row).ExtendedToDate;
                             auditPlanner = addEvent(row);
                             resourceModels.Add(auditPlanner);
                         }
                     }
                     else
                     {
-                        GenericAuditHomeFrequencyDto modifiesddq = SetScheduleExtendedDate(row);
-                        row.ExtendedToDate = modifiesddq.ExtendedToDate;
+                        row.ExtendedToDate = SetScheduleExtendedDate(row).ExtendedToDate;
                         GenericAuditHomeFrequencyModel resourceModel = addEvent(row);
                         resourceModels.Add(resourceModel);
                     }
