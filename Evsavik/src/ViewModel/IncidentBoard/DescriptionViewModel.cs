@@ -1922,8 +1922,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                         else
                         {
-                            String hexColor3 = GetHexString(Color.Transparent);
-                            RepalceStringMapForBodyMap.Add("fill=\"internalorgan_fill\"", $"fill=\"{hexColor3}\"");
+                            String hexColor = GetHexString(Color.Transparent);
+                            RepalceStringMapForBodyMap.Add("fill=\"internalorgan_fill\"", $"fill=\"{hexColor}\"");
                         }
                         RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", "fill=\"#5d9cec\"");
                         BodyMapreplceStrings = RepalceStringMapForBodyMap;
@@ -2006,8 +2006,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                         else
                         {
-                            String hexColor2 = GetHexString(Color.Transparent);
-                            RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", $"fill=\"{hexColor2}\"");
+                            String hexColor = GetHexString(Color.Transparent);
+                            RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", $"fill=\"{hexColor}\"");
                         }
                         var pelvisAndhipsSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.PelvisAndHips).FirstOrDefault();
                         if (pelvisAndhipsSelected.IsSelected)
@@ -2016,8 +2016,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                         }
                         else
                         {
-                            String hexColor5 = GetHexString(Color.Transparent);
-                            RepalceStringMapForBodyMap.Add("fill=\"pelvis_hipsfill\"", $"fill=\"{hexColor5}\"");
+                            String hexColor = GetHexString(Color.Transparent);
+                            RepalceStringMapForBodyMap.Add("fill=\"pelvis_hipsfill\"", $"fill=\"{hexColor}\"");
                         }
                         
                         RepalceStringMapForBodyMap.Add("fill=\"internalorgan_fill\"", "fill=\"#5d9cec\"");
@@ -2062,8 +2062,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                             }
                             else
                             {
-                                String hexColor4 = GetHexString(Color.Transparent);
-                                RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", $"fill=\"{hexColor4}\"");
+                                String hexColor = GetHexString(Color.Transparent);
+                                RepalceStringMapForBodyMap.Add("fill=\"neck_backfill\"", $"fill=\"{hexColor}\"");
                             }
                             // The fills just set are cleared again and rebuilt from the neck/back
                             // (5) and pelvis/hips (8) ticks. An empty fill value is used when
@@ -2145,8 +2145,8 @@ namespace Evsavik.ViewModel.IncidentBoard
                             var internalOrgansSelected = BodyMapList.Where(x => x.Value == (int)Enumerators.BodyMapPoint.InternalOrgans).FirstOrDefault();
                             if (internalOrgansSelected.IsSelected)
                             {
-                                String hexColor5 = GetHexString(Color.Transparent);
-                                RepalceStringMapForBodyMap.Add("fill=\"pelvis_hipsfill\"", $"fill=\"{hexColor5}\"");
+                                String hexColor = GetHexString(Color.Transparent);
+                                RepalceStringMapForBodyMap.Add("fill=\"pelvis_hipsfill\"", $"fill=\"{hexColor}\"");
                             }
                             else
                             {

@@ -40,7 +40,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                 BusyCounter = 1;
                 // CreatedById and HomeId come from the logged-in user and the current incident,
                 // not from the popup. Only the name and type are typed in by staff.
-                ValvodexOtherPeopleInvolvedInIncidentDto cte =
+                ValvodexOtherPeopleInvolvedInIncidentDto otherPeopleInvolved =
                     new ValvodexOtherPeopleInvolvedInIncidentDto()
                     {
                         CreatedById = ApplicationContext.CurrentLoggedInUsedId,
@@ -49,7 +49,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                         ValvodexIncidentFormId = Convert.ToInt32(ValvodexIncidentAccidentModel.Id),
                         TypeOfPeople = SleectedPeopleType.PeopleType
                     };
-                bool res = await IncidentBoardService.Instance.SaveOtherPeopleInvolvedInServer(cte);
+                bool res = await IncidentBoardService.Instance.SaveOtherPeopleInvolvedInServer(otherPeopleInvolved);
                 if (res)
                 {
                     // InitializeData is started on a background task and not awaited, so the popup
