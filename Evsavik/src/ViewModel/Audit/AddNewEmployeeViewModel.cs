@@ -1152,9 +1152,9 @@ namespace Evsavik.ViewModel.Audit
                 var auditInstanceDetailsInLocal = await GenericAuditInstanceService.Instance.AuditInstanceDetailsFromLocal(_auditInstance.AuditInstanceId, auditInstanceGuid);
                 if(auditInstanceDetailsInLocal !=null)
                 {
-                    auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                    auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                     auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                    auditInstanceDetailsInLocal.StateId = 1;
+                    auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                     auditInstanceDetailsInLocal.StateName = "In Progress";
                     // _newEmployee is only assigned on the online path. When it is still null,
                     // Convert.ToInt32 returns 0, so an offline save links employee id 0 unless an

@@ -286,9 +286,9 @@ namespace Evsavik.ViewModel.Audit
                     // state and overview, so all four values must change together.
                     if (_instanceDetails.RequiresResident)
                     {
-                        auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                        auditInstanceDetailsInLocal.StateId = 1;
+                        auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.StateName = "In Progress";
                         auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                     }
@@ -434,9 +434,9 @@ namespace Evsavik.ViewModel.Audit
                     // the employee id is written.
                     if (_instanceDetails.RequiresEmployee)
                     {
-                        auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                        auditInstanceDetailsInLocal.StateId = 1;
+                        auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.StateName = "In Progress";
                         auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                     }
@@ -523,9 +523,9 @@ namespace Evsavik.ViewModel.Audit
 
                 if (_instanceDetails.RequiresEmployee)
                 {
-                    auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                    auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                     auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                    auditInstanceDetailsInLocal.StateId = 1;
+                    auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                     auditInstanceDetailsInLocal.StateName = "In Progress";
                     auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                 }

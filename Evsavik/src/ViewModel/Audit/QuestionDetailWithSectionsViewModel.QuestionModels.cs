@@ -570,9 +570,9 @@ namespace Evsavik.ViewModel.Audit
                         // show the same status.
                         if (_instanceDetails.RequiresResident)
                         {
-                            auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                            auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                             auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                            auditInstanceDetailsInLocal.StateId = 1;
+                            auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                             auditInstanceDetailsInLocal.StateName = "In Progress";
                             auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                         }

@@ -316,9 +316,9 @@ namespace Evsavik.ViewModel.Audit
                         if (auditInstanceDetailsTable != null)
                         {
                             auditInstanceDetailsTable.SubmittedDate = null;
-                            auditInstanceDetailsTable.AuditInstanceStatusId = 1;
+                            auditInstanceDetailsTable.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                             auditInstanceDetailsTable.AuditInstanceStatusName = "In Progress";
-                            auditInstanceDetailsTable.StateId = 1;
+                            auditInstanceDetailsTable.StateId = (int)AuditInstanceStatus.InProgress;
                             auditInstanceDetailsTable.StateName = "In Progress";
                             auditInstanceDetailsTable.StateKey = "InProgress";
                         }

@@ -267,10 +267,10 @@ namespace Evsavik.ViewModel.GenericAudits
 
 							// Picking an employee moves the audit into the in-progress status and
 							// state in the local copy.
-							auditInstance.AuditInstanceStatusId = 1;
+							auditInstance.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
 							auditInstance.AuditInstanceStatusName = "InProgress";
 
-							auditInstance.StateId = 1;
+							auditInstance.StateId = (int)AuditInstanceStatus.InProgress;
 							auditInstance.StateName = "In Progress";
 
 							// The audit details are kept locally as serialized JSON, so the edited

@@ -311,9 +311,9 @@ namespace Evsavik.ViewModel.GenericAudits
                         // These status values are also written in the other branch and in
                         // SaveNewResidentCommandHandler. Keep all three in step, or the details
                         // record and the overview row will disagree about the audit state.
-                        auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                        auditInstanceDetailsInLocal.StateId = 1;
+                        auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.StateName = "In Progress";
                         auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                         // The overview row is flagged as updated only when the server could not
@@ -351,9 +351,9 @@ namespace Evsavik.ViewModel.GenericAudits
                                 await LocalDatabaseService.Instance.InsertOrReplaceAsync<ServiceUsersEntity>(serviceUser);
                             }
                         }
-                        auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                        auditInstanceDetailsInLocal.StateId = 1;
+                        auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.StateName = "In Progress";
                         auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                         if (!NetworkConnectionIdentifier.NetworkConnectionStatus() || _auditInstance.AuditInstanceId == 0)
@@ -533,9 +533,9 @@ namespace Evsavik.ViewModel.GenericAudits
                     ? await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == _auditInstance.AuditInstanceGuid).FirstOrDefaultAsync()
                     : await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceId == _auditInstance.AuditInstanceId).FirstOrDefaultAsync();
 
-                auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                 auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                auditInstanceDetailsInLocal.StateId = 1;
+                auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                 auditInstanceDetailsInLocal.StateName = "In Progress";
                 auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                 // _newResident holds the id string returned by the server. On the local path it

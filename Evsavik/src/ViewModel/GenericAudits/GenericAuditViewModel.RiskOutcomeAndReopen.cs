@@ -512,9 +512,9 @@ namespace Evsavik.ViewModel.GenericAudits
                                 // These fields reset the copy to the In Progress state with status
                                 // and state id 1, clear the submitted date and make it editable.
                                 auditInstanceDetailsDto.SubmittedDate = null;
-                                auditInstanceDetailsDto.AuditInstanceStatusId = 1;
+                                auditInstanceDetailsDto.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                                 auditInstanceDetailsDto.AuditInstanceStatusName = "In Progress";
-                                auditInstanceDetailsDto.StateId = 1;
+                                auditInstanceDetailsDto.StateId = (int)AuditInstanceStatus.InProgress;
                                 auditInstanceDetailsDto.StateName = "In Progress";
                                 auditInstanceDetailsDto.StateKey = "InProgress";
                                 auditInstanceDetailsDto.IsEditable = true;
@@ -639,9 +639,9 @@ namespace Evsavik.ViewModel.GenericAudits
                     // Progress.
                     if (_instanceDetails.RequiresDate)
                     {
-                        auditInstanceDetailsInLocal.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsInLocal.AuditInstanceStatusId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.AuditInstanceStatusName = "InProgress";
-                        auditInstanceDetailsInLocal.StateId = 1;
+                        auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                         auditInstanceDetailsInLocal.StateName = "In Progress";
                         auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                     }
