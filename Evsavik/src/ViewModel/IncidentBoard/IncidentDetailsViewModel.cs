@@ -1,5 +1,6 @@
 using Evsavik.Dtos.IncidentManagement.BaseData;
 using Evsavik.Helpers;
+using Evsavik.Helpers.Enums;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.ViewModel;
 using Evsavik.Views.IncidentBoard;
@@ -249,11 +250,11 @@ namespace Evsavik.ViewModel.IncidentBoard
                         // selection is rebuilt from the stored IncidentLocationId.
                         IncidentLocationDto incidentLocation = IncidentFormBaseData.incidentLocations.FirstOrDefault(x => x.Id == ValvodexIncidentAccidentModel.IncidentLocationId);
 
-                        if (incidentLocation?.OnOrOffSite == 1)
+                        if (incidentLocation?.OnOrOffSite == (int)Enumerators.ValvodexIncidentMainLocations.OnSite)
                         {
                             SelectedLocation = LocationsList.FirstOrDefault(x => x.Name == "On site");
                         }
-                        else if (incidentLocation?.OnOrOffSite == 2)
+                        else if (incidentLocation?.OnOrOffSite == (int)Enumerators.ValvodexIncidentMainLocations.OffSite)
                         {
                             SelectedLocation = LocationsList.FirstOrDefault(x => x.Name == "Off site");
                         }
@@ -325,13 +326,13 @@ namespace Evsavik.ViewModel.IncidentBoard
                     if (locationModel.Name == "On site")
                     {
                         LocationTypesList = IncidentFormBaseData.incidentLocations.ToList()
-                           .Where(x => x.OnOrOffSite == 1)
+                           .Where(x => x.OnOrOffSite == (int)Enumerators.ValvodexIncidentMainLocations.OnSite)
                            .Select(ConvertLocationDtoToModel).ToList();
                     }
                     else if (locationModel.Name == "Off site")
                     {
                         LocationTypesList = IncidentFormBaseData.incidentLocations.ToList()
-                           .Where(x => x.OnOrOffSite == 2)
+                           .Where(x => x.OnOrOffSite == (int)Enumerators.ValvodexIncidentMainLocations.OffSite)
                            .Select(ConvertLocationDtoToModel).ToList();
                     }
                 }
