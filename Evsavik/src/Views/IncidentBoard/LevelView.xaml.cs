@@ -1,4 +1,5 @@
 using System;
+using Evsavik.Helpers.Enums;
 using Evsavik.Models.IncidentBoard;
 using Evsavik.ViewModel.IncidentBoard;
 using Xamarin.Forms;
@@ -93,7 +94,7 @@ namespace Evsavik.Views.IncidentBoard
                     if (saveToServer)
                     {
                         // Severity codes are 3 for high, 2 for medium and 1 for low.
-                        _levelViewModel.SaveLevelSeverityToServer(3);
+                        _levelViewModel.SaveLevelSeverityToServer((int)Enumerators.SeverityLevels.HighSeverity);
                     }
                 });
                 
@@ -125,7 +126,7 @@ namespace Evsavik.Views.IncidentBoard
                     lowLevelButton.TextColor = Color.Green;
                     if (saveToServer)
                     {
-                        _levelViewModel.SaveLevelSeverityToServer(2);
+                        _levelViewModel.SaveLevelSeverityToServer((int)Enumerators.SeverityLevels.MediumSeverity);
                     }
                 });
                 
@@ -158,7 +159,7 @@ namespace Evsavik.Views.IncidentBoard
                     lowLevelButton.TextColor = Color.White;
                     if (saveToServer)
                     {
-                        _levelViewModel.SaveLevelSeverityToServer(1);
+                        _levelViewModel.SaveLevelSeverityToServer((int)Enumerators.SeverityLevels.LowSeverity);
                     }
                 });
                 
