@@ -536,17 +536,17 @@ namespace Evsavik.ViewModel.GenericAudits
                         GenericAuditFilterConfigurationDto filterConfigurationDto = auditFilterConfiguration.FirstOrDefault(x => x.FilterType == 1);
                         if (filterConfigurationDto != null)
                         {
-                            string[] homeIds = filterConfigurationDto.DefaultFilter.Split(',');
+                            string[] folderIds = filterConfigurationDto.DefaultFilter.Split(',');
                             List<GenericAuditHomeFrequencyModel> auditsInSelectedFolders = new List<GenericAuditHomeFrequencyModel>();
-                            foreach (string home in homeIds)
+                            foreach (string folderId in folderIds)
                             {
-                                if (home == "-1")
+                                if (folderId == "-1")
                                 {
                                     auditsInSelectedFolders = listOfAudits;
                                 }
-                                else if (!string.IsNullOrWhiteSpace(home))
+                                else if (!string.IsNullOrWhiteSpace(folderId))
                                 {
-                                    auditsInSelectedFolders.AddRange(listOfAudits.Where(x => x.FolderId == Convert.ToInt32(home)).ToList());
+                                    auditsInSelectedFolders.AddRange(listOfAudits.Where(x => x.FolderId == Convert.ToInt32(folderId)).ToList());
                                 }
                                 else
                                 {
@@ -1771,10 +1771,10 @@ namespace Evsavik.ViewModel.GenericAudits
                         {
                             List<GenericAuditHomeFrequencyModel> auditsInLocal = _listOfGenericAudits.Where(x => x.FolderName == folder).ToList();
                             Evsavik.Models.Audit.GroupedGenericAudits group = new Evsavik.Models.Audit.GroupedGenericAudits { FolderName = folder };
-                            List<GenericAuditHomeFrequencyModel> auditsInLocal1 = auditsInLocal.Where(x => x.Title.ToLower().Contains(SearchAuditText.ToLower())).ToList();
-                            if (auditsInLocal1 != null && auditsInLocal1.Count > 0)
+                            List<GenericAuditHomeFrequencyModel> matchingAudits = auditsInLocal.Where(x => x.Title.ToLower().Contains(SearchAuditText.ToLower())).ToList();
+                            if (matchingAudits != null && matchingAudits.Count > 0)
                             {
-                                foreach (GenericAuditHomeFrequencyModel audit in auditsInLocal1)
+                                foreach (GenericAuditHomeFrequencyModel audit in matchingAudits)
                                 {
                                     group.Add(audit);
                                 }
