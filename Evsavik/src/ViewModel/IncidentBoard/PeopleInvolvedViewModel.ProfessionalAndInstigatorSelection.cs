@@ -55,7 +55,7 @@ namespace Evsavik.ViewModel.IncidentBoard
                     // InitializeData is started on a background task and not awaited, so the popup
                     // closes below before the reload finishes. BusyCounter is left at 1 on this
                     // path and is not cleared here.
-                    var qq = Task.Run(InitializeData);
+                    _ = Task.Run(InitializeData);
                 }
                 else
                 {
