@@ -1639,16 +1639,16 @@ namespace Evsavik.ViewModel.Audit
                     _employeeList.Add(emp);
                 }
 
-                foreach (var employeeDtos in _employeeList)
+                foreach (var employee in _employeeList)
                 {
-                    tempAuditorList.Add(employeeDtos.FullName);
+                    tempAuditorList.Add(employee.FullName);
                 }
 
                 // EmployeesList holds stored employees only, never the added logged-in user, in
                 // the order the local service returned them.
-                foreach (var employeeDto1 in localEmployeesList)
+                foreach (var employee in localEmployeesList)
                 {
-                    tempEmployeeList.Add(employeeDto1.FullName);
+                    tempEmployeeList.Add(employee.FullName);
                 }
 
                 // This entry goes last and must equal the text the SelectedEmployee setter
