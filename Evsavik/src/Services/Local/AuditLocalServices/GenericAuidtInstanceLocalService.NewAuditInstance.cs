@@ -151,11 +151,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     // keep their defaults, and the question rows below copy those defaults too.
                     if (auditTypeInLocal.RequiresRoom)
                     {
-                        auditInstanceDetailsEntity.RoomId = (int?)(roomDetails?.RoomId);
+                        auditInstanceDetailsEntity.RoomId = roomDetails?.RoomId;
                         // With no room details this is null. The null-conditional stops ToString
                         // from being called on a missing room.
                         auditInstanceDetailsEntity.RoomNumber =  roomDetails?.RoomNumber.ToString();
-                        auditInstanceDetailsEntity.MattressTypeId = (int?)(roomDetails?.MattressTypeId);
+                        auditInstanceDetailsEntity.MattressTypeId = roomDetails?.MattressTypeId;
                         auditInstanceDetailsEntity.MattressTypeName = roomDetails?.MattressName;
                         auditInstanceDetailsEntity.RoomSetUpId = roomDetails?.RoomSetUpId;
 
@@ -273,11 +273,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             questionInstanceDetails.HasComment = questionInLocal.HasComment ?? false;
                             questionInstanceDetails.SectionId = questionInLocal.SectionId;
                             questionInstanceDetails.DefinitionOrTerms = questionInLocal.DefinitionOrTerms;
-                            questionInstanceDetails.MattressTypeId = (int?)auditInstanceDetailsEntity.MattressTypeId;
-                            questionInstanceDetails.RoomId = (int?)auditInstanceDetailsEntity.RoomId;
+                            questionInstanceDetails.MattressTypeId = auditInstanceDetailsEntity.MattressTypeId;
+                            questionInstanceDetails.RoomId = auditInstanceDetailsEntity.RoomId;
                             questionInstanceDetails.RoomNumber = auditInstanceDetailsEntity.RoomNumber;
                             questionInstanceDetails.MattressTypeName = auditInstanceDetailsEntity.MattressTypeName;
-                            questionInstanceDetails.SelectedMattressTypeId = (int?)auditInstanceDetailsEntity.MattressTypeId;
+                            questionInstanceDetails.SelectedMattressTypeId = auditInstanceDetailsEntity.MattressTypeId;
                             // A null AnswerSetId converts to 0.
                             questionInstanceDetails.AnswerSetId = Convert.ToInt32(questionInLocal.AnswerSetId);
                             questionInstanceDetails.RoleIds = questionInLocal.RoleIds;
@@ -511,11 +511,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                 questionInstanceDetails.HasComment = questionInLocal.HasComment ?? false;
                                 questionInstanceDetails.SectionId = questionInLocal.SectionId;
                                 questionInstanceDetails.DefinitionOrTerms = questionInLocal.DefinitionOrTerms;
-                                questionInstanceDetails.MattressTypeId = (int?)auditInstanceDetailsEntity.MattressTypeId;
-                                questionInstanceDetails.RoomId = (int?)auditInstanceDetailsEntity.RoomId;
+                                questionInstanceDetails.MattressTypeId = auditInstanceDetailsEntity.MattressTypeId;
+                                questionInstanceDetails.RoomId = auditInstanceDetailsEntity.RoomId;
                                 questionInstanceDetails.RoomNumber = auditInstanceDetailsEntity.RoomNumber;
                                 questionInstanceDetails.MattressTypeName = auditInstanceDetailsEntity.MattressTypeName;
-                                questionInstanceDetails.SelectedMattressTypeId = (int?)auditInstanceDetailsEntity.MattressTypeId;
+                                questionInstanceDetails.SelectedMattressTypeId = auditInstanceDetailsEntity.MattressTypeId;
                                 questionInstanceDetails.AnswerSetId = Convert.ToInt32(questionInLocal.AnswerSetId);
                                 questionInstanceDetails.RoleIds = questionInLocal.RoleIds;
                                 questionInstanceDetails.AnswerScoresString = questionInLocal.AnswerScoreString;
