@@ -316,51 +316,51 @@ namespace Evsavik.Services.GenericAudit
                     // is written only when none of them is required.
                     if (auditTypeDetails.RequiresResident)
                     {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 4;
+                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresResident;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "Requires Resident";
-                        auditInstanceDetailsEntity.StateId = 4;
+                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.RequiresResident;
                         auditInstanceDetailsEntity.StateName = "Requires Resident";
                         auditInstanceDetailsEntity.StateKey = "RequiresResident";
                     }
                     else
                     {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                        auditInstanceDetailsEntity.StateId = 1;
+                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.StateName = "In Progress";
                         auditInstanceDetailsEntity.StateKey = "InProgress";
                     }
 
                     if (auditTypeDetails.RequiresEmployee)
                     {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 6;
+                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresEmployee;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "Requires Employee";
-                        auditInstanceDetailsEntity.StateId = 6;
+                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.RequiresEmployee;
                         auditInstanceDetailsEntity.StateName = "Requires Employee";
                         auditInstanceDetailsEntity.StateKey = "RequiresEmployee";
                     }
                     else if (!auditTypeDetails.RequiresResident)
                     {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                        auditInstanceDetailsEntity.StateId = 1;
+                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.StateName = "In Progress";
                         auditInstanceDetailsEntity.StateKey = "InProgress";
                     }
 
                     if (auditTypeDetails.RequiresDate)
                     {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 12;
+                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresDate;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "Requires Date";
-                        auditInstanceDetailsEntity.StateId = 12;
+                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.RequiresDate;
                         auditInstanceDetailsEntity.StateName = "Requires Date";
                         auditInstanceDetailsEntity.StateKey = "RequiresDate";
                     }
                     else if (!auditTypeDetails.RequiresResident && !auditTypeDetails.RequiresEmployee)
                     {
-                        auditInstanceDetailsEntity.AuditInstanceStatusId = 1;
+                        auditInstanceDetailsEntity.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.AuditInstanceStatusName = "In Progress";
-                        auditInstanceDetailsEntity.StateId = 1;
+                        auditInstanceDetailsEntity.StateId = (int?)AuditInstanceStatusEnum.InProgress;
                         auditInstanceDetailsEntity.StateName = "In Progress";
                         auditInstanceDetailsEntity.StateKey = "InProgress";
                     }
@@ -450,51 +450,51 @@ namespace Evsavik.Services.GenericAudit
                             // matches the entity's state.
                             if (auditInstanceDetails.RequiresResident)
                             {
-                                auditInstanceDetails.AuditInstanceStatusId = 4;
+                                auditInstanceDetails.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresResident;
                                 auditInstanceDetails.AuditInstanceStatusName = "Requires Resident";
-                                auditInstanceDetails.StateId = 4;
+                                auditInstanceDetails.StateId = (int?)AuditInstanceStatusEnum.RequiresResident;
                                 auditInstanceDetails.StateName = "Requires Resident";
                                 auditInstanceDetails.StateKey = "RequiresResident";
                             }
                             else
                             {
-                                auditInstanceDetails.AuditInstanceStatusId = 1;
+                                auditInstanceDetails.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                                 auditInstanceDetails.AuditInstanceStatusName = "In Progress";
-                                auditInstanceDetails.StateId = 1;
+                                auditInstanceDetails.StateId = (int?)AuditInstanceStatusEnum.InProgress;
                                 auditInstanceDetails.StateName = "In Progress";
                                 auditInstanceDetails.StateKey = "InProgress";
                             }
 
                             if (auditInstanceDetails.RequiresEmployee)
                             {
-                                auditInstanceDetails.AuditInstanceStatusId = 6;
+                                auditInstanceDetails.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresEmployee;
                                 auditInstanceDetails.AuditInstanceStatusName = "Requires Employee";
-                                auditInstanceDetails.StateId = 6;
+                                auditInstanceDetails.StateId = (int?)AuditInstanceStatusEnum.RequiresEmployee;
                                 auditInstanceDetails.StateName = "Requires Employee";
                                 auditInstanceDetails.StateKey = "RequiresEmployee";
                             }
                             else if (!auditInstanceDetails.RequiresResident)
                             {
-                                auditInstanceDetails.AuditInstanceStatusId = 1;
+                                auditInstanceDetails.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                                 auditInstanceDetails.AuditInstanceStatusName = "In Progress";
-                                auditInstanceDetails.StateId = 1;
+                                auditInstanceDetails.StateId = (int?)AuditInstanceStatusEnum.InProgress;
                                 auditInstanceDetails.StateName = "In Progress";
                                 auditInstanceDetails.StateKey = "InProgress";
                             }
 
                             if (auditInstanceDetails.RequiresDate)
                             {
-                                auditInstanceDetails.AuditInstanceStatusId = 12;
+                                auditInstanceDetails.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.RequiresDate;
                                 auditInstanceDetails.AuditInstanceStatusName = "Requires Date";
-                                auditInstanceDetails.StateId = 12;
+                                auditInstanceDetails.StateId = (int?)AuditInstanceStatusEnum.RequiresDate;
                                 auditInstanceDetails.StateName = "Requires Date";
                                 auditInstanceDetails.StateKey = "RequiresDate";
                             }
                             else if (!auditInstanceDetails.RequiresResident && !auditInstanceDetails.RequiresEmployee)
                             {
-                                auditInstanceDetails.AuditInstanceStatusId = 1;
+                                auditInstanceDetails.AuditInstanceStatusId = (int)AuditInstanceStatusEnum.InProgress;
                                 auditInstanceDetails.AuditInstanceStatusName = "In Progress";
-                                auditInstanceDetails.StateId = 1;
+                                auditInstanceDetails.StateId = (int?)AuditInstanceStatusEnum.InProgress;
                                 auditInstanceDetails.StateName = "In Progress";
                                 auditInstanceDetails.StateKey = "InProgress";
                             }
