@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
+using Evsavik.Common;
 using Evsavik.Dtos.Audits;
 using Evsavik.Helpers;
 using Evsavik.Models;
@@ -275,15 +276,15 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                     // ActionRules order is taken. Rules of any other RequiredType
                                     // never get selected, so a section matching only those is
                                     // skipped.
-                                    if (matchedSectionRule.Where(x => x.RequiredType == 1).ToList().Any())
+                                    if (matchedSectionRule.Where(x => x.RequiredType == (int)Constant.EActionRequired.Mandatory).ToList().Any())
                                     {
                                         sectionActionRule = matchedSectionRule
-                                            .Where(x => x.RequiredType == 1)
+                                            .Where(x => x.RequiredType == (int)Constant.EActionRequired.Mandatory)
                                             .FirstOrDefault();
                                     }
-                                    else if (matchedSectionRule.Where(x => x.RequiredType == 2).ToList().Any())
+                                    else if (matchedSectionRule.Where(x => x.RequiredType == (int)Constant.EActionRequired.Recommended).ToList().Any())
                                     {
-                                        sectionActionRule = matchedSectionRule.Where(x => x.RequiredType == 2)
+                                        sectionActionRule = matchedSectionRule.Where(x => x.RequiredType == (int)Constant.EActionRequired.Recommended)
                                             .FirstOrDefault();
                                     }
                                 }
