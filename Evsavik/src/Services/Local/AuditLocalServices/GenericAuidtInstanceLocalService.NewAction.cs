@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Evsavik.Common;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities.Audits;
 using Evsavik.Dtos;
@@ -154,22 +155,22 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             // on the left. Any other rule value leaves canProduceAction false.
                             switch (rule)
                             {
-                                case 1:
+                                case (int)Constant.EAnswerActionRules.EqualTo:
                                     canProduceAction = enteredValue == requiredValue;
                                     break;
-                                case 2:
+                                case (int)Constant.EAnswerActionRules.NotEqualTo:
                                     canProduceAction = enteredValue != requiredValue;
                                     break;
-                                case 3:
+                                case (int)Constant.EAnswerActionRules.GreaterThan:
                                     canProduceAction = enteredValue > requiredValue;
                                     break;
-                                case 4:
+                                case (int)Constant.EAnswerActionRules.LessThan:
                                     canProduceAction = enteredValue < requiredValue;
                                     break;
-                                case 5:
+                                case (int)Constant.EAnswerActionRules.GreaterThanOrEqualTo:
                                     canProduceAction = enteredValue >= requiredValue;
                                     break;
-                                case 6:
+                                case (int)Constant.EAnswerActionRules.LessThanOrEqualTo:
                                     canProduceAction = enteredValue <= requiredValue;
                                     break;
 
@@ -192,17 +193,17 @@ namespace Evsavik.Services.Local.AuditLocalServices
             {
                 // Type 1 makes the action required, type 2 makes it produced and recommended, and
                 // type 3 turns both off.
-                if (type == 1)
+                if (type == (int)Constant.EActionRequired.Mandatory)
                 {
                     answerListDto.ProduceAction = true;
                     answerListDto.ActionRecommended = false;
                 }
-                else if (type == 2)
+                else if (type == (int)Constant.EActionRequired.Recommended)
                 {
                     answerListDto.ProduceAction = true;
                     answerListDto.ActionRecommended = true;
                 }
-                else if (type == 3)
+                else if (type == (int)Constant.EActionRequired.NotRequired)
                 {
                     answerListDto.ProduceAction = false;
                     answerListDto.ActionRecommended = false;
