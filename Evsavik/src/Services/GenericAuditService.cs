@@ -1,3 +1,4 @@
+using Evsavik.Common;
 using Evsavik.Common.ApiUrls;
 using Evsavik.Common.ApiWrappers;
 using Evsavik.Controls;
@@ -338,7 +339,7 @@ namespace Evsavik.Services
                     // "action-levels" at version "2.0.0" exactly. Any other version reports false.
                     // The list comes from the local table, so features must have been loaded
                     // first.
-                    if (actionFeatureInfo.Any(x => x.FeatureName == "action-levels" && x.Version == "2.0.0"))
+                    if (actionFeatureInfo.Any(x => x.FeatureName == AppConstants.ActionLevelsFeatureString && x.Version == "2.0.0"))
                     {
                         return true;
                     }

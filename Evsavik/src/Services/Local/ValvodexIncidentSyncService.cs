@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Evsavik.Common;
 using Evsavik.Dal;
 using Evsavik.Dal.Entities;
 using Evsavik.Dtos;
@@ -80,7 +81,7 @@ namespace Evsavik.Services.Local
                         // whatever form id it held locally.
                         supportPlanDetails.ValvodexFormId = incidentId;
                         
-                        await IncidentBoardService.Instance.SubmitInsidentFormToserver(incidentId, "1.0.0");
+                        await IncidentBoardService.Instance.SubmitInsidentFormToserver(incidentId, AppConstants.ValvodexIncidentManagementVersion);
 
                         await IncidentBoardService.Instance.SaveValvodexSupportPlantoServer(supportPlanDetails);
                     }
