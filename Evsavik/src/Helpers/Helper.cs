@@ -325,13 +325,13 @@ namespace Evsavik.Helpers
         /// The factory runs on each execution, so a new page is built every time. InitializeData
         /// runs after the push, so the page shows before its data loads.
         /// </summary>
-        public static AsyncRelayCommand AsyncGoToPageCommand(Func<ViewBase> fallingWordsViewBase)
+        public static AsyncRelayCommand AsyncGoToPageCommand(Func<ViewBase> pageFactory)
         {
             return new AsyncRelayCommand((async () =>
             {
                 try
                 {
-                    ViewBase pageToNavigate = fallingWordsViewBase.Invoke();
+                    ViewBase pageToNavigate = pageFactory.Invoke();
 
                     await NavigateToAsync(pageToNavigate);
                     var pages = Application.Current.MainPage.Navigation.NavigationStack;
@@ -356,11 +356,11 @@ namespace Evsavik.Helpers
         /// Same as the command above, but with a given INavigation. Errors are logged and shown as
         /// an alert, never thrown.
         /// </summary>
-        public static async Task AsyncGoToPage(Func<ViewBase> fallingWordsViewBase,INavigation naviation)
+        public static async Task AsyncGoToPage(Func<ViewBase> pageFactory,INavigation naviation)
         {
             try
             {
-                ViewBase pageToNavigate = fallingWordsViewBase.Invoke();
+                ViewBase pageToNavigate = pageFactory.Invoke();
 
                 await NavigateToAsync(pageToNavigate,naviation);
                 if (pageToNavigate is ViewModel.Base.ICanBeInitialized pageInitialized)
