@@ -148,19 +148,19 @@ namespace Evsavik.Services.Local.AuditLocalServices
             {
                 LoggingManager.Enter("LoadResidentTypesToLocal");
                 List<ResidentTypeEntity> residentTypeEntities = new List<ResidentTypeEntity>();
-                foreach (var types in residentTypes)
+                foreach (var residentType in residentTypes)
                 {
                     // A type is matched on both Id and the current home, so the same type Id can
                     // be stored once per home. Types that are already stored are not updated, so a
                     // renamed type keeps its old Name.
-                    var responseList = await LocalDatabaseService.Instance.ResidentTypeTable.Where(x => x.Id == types.Id && x.HomeId == ApplicationContext.CurrentHomeId).FirstOrDefaultAsync();
-                    if (responseList == null)
+                    var storedResidentType = await LocalDatabaseService.Instance.ResidentTypeTable.Where(x => x.Id == residentType.Id && x.HomeId == ApplicationContext.CurrentHomeId).FirstOrDefaultAsync();
+                    if (storedResidentType == null)
                     {
                         ResidentTypeEntity residentTypeEntity = new ResidentTypeEntity()
                         {
                             Guid = System.Guid.NewGuid().ToString(),
-                            Id = types.Id,
-                            Name = types.Name,
+                            Id = residentType.Id,
+                            Name = residentType.Name,
                             HomeId = ApplicationContext.CurrentHomeId
                         };
                         residentTypeEntities.Add(residentTypeEntity);
