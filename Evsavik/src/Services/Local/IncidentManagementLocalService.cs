@@ -1269,7 +1269,7 @@ namespace Evsavik.Services.Local
                 ServiceUserId = valvodexIncidentAccident.ServiceUserId,
                 HomeId = valvodexIncidentAccident.HomeId,
                 FormNotRelatedToServiceUsers = valvodexIncidentAccident.FormNotRelatedToServiceUsers,
-                DateOfIncident = valvodexIncidentAccident.DateOfIncident == null ? null : (DateTimeOffset?)valvodexIncidentAccident.DateOfIncident,
+                DateOfIncident = valvodexIncidentAccident.DateOfIncident == null ? null : valvodexIncidentAccident.DateOfIncident,
                 HourWhenTimeOfIncident = valvodexIncidentAccident.HourWhenTimeOfIncident,
                 MinuteWhenTimeOfIncident = valvodexIncidentAccident.MinuteWhenTimeOfIncident,
                 IncidentLocationId = valvodexIncidentAccident.IncidentLocationId,
