@@ -20,7 +20,7 @@ namespace Evsavik.Helpers
             }
             var monday = DateTime.Now.AddDays(-delta);
             // Six days after Monday is the Sunday of the same week.
-            var saturday = monday.AddDays(6);
+            var sunday = monday.AddDays(6);
             return monday;
         }
 
@@ -36,8 +36,8 @@ namespace Evsavik.Helpers
                 delta += 7;
             }
             var monday = DateTime.Now.AddDays(-delta);
-            var saturday = monday.AddDays(6);
-            return saturday;
+            var sunday = monday.AddDays(6);
+            return sunday;
         }
 
         public DateTime GetStartDateOfMonth()
