@@ -22,8 +22,8 @@ namespace Evsavik.Services
         {
             try
             {
-                var abc = await ApiWrapper.GetResultsFromApiWithAuthorizationUsingGet<List<HomeListItem>>("api/Homes/GetUserHomes");
-                return abc;
+                var response = await ApiWrapper.GetResultsFromApiWithAuthorizationUsingGet<List<HomeListItem>>("api/Homes/GetUserHomes");
+                return response;
             }
             catch (Exception ex)
             {
@@ -39,8 +39,8 @@ namespace Evsavik.Services
         {
             try
             {
-                var abc = await ApiWrapper.GetResultsFromApiWithAuthorizationUsingGet<List<Household>>("api/IncidentManagement/GetHouseholds");
-                return abc;
+                var response = await ApiWrapper.GetResultsFromApiWithAuthorizationUsingGet<List<Household>>("api/IncidentManagement/GetHouseholds");
+                return response;
             }
             catch (Exception ex)
             {

@@ -31,12 +31,12 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GetUserHomes");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<HomeVisitInfoDto>("api/ManagerHomeReportDialogFields/Info");
-                if (abc != null)
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<HomeVisitInfoDto>("api/ManagerHomeReportDialogFields/Info");
+                if (response != null)
                 {
                     LoggingManager.Exit("GetUserHomes");
                     // This can still be null if the info DTO arrives without a homes_list.
-                    return abc.homes_list;
+                    return response.homes_list;
 
                 }
 
@@ -57,11 +57,11 @@ namespace Evsavik.Services
                 LoggingManager.Enter("GetReportsByHomeId");
                 // Fetched as IEnumerable and copied with ToList, so callers get a list they can
                 // change.
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<IEnumerable<ManagerHomeVisitReportInfoDto>>($"api/ManagerHomeVisitReport/GetManagerReportByHomeId?homeID={homeId}");
-                if (abc != null)
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<IEnumerable<ManagerHomeVisitReportInfoDto>>($"api/ManagerHomeVisitReport/GetManagerReportByHomeId?homeID={homeId}");
+                if (response != null)
                 {
                     LoggingManager.Exit("GetReportsByHomeId");
-                    return abc.ToList();
+                    return response.ToList();
                 }
                 LoggingManager.Exit("GetReportsByHomeId");
                 return new List<ManagerHomeVisitReportInfoDto>();
@@ -80,10 +80,10 @@ namespace Evsavik.Services
                 LoggingManager.Enter("GetActionsByHomeId");
                 // The homeId value is sent as the SMRId parameter. Since errors are rethrown, a
                 // failed call never reads as a zero count.
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<int>($"api/ManagerHomeVisitReport/GetInitActionCount?SMRId={homeId}");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<int>($"api/ManagerHomeVisitReport/GetInitActionCount?SMRId={homeId}");
 
                 LoggingManager.Exit("GetActionsByHomeId");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -98,11 +98,11 @@ namespace Evsavik.Services
             {
                 LoggingManager.Enter("GetPdfReportsListByHomeId");
                 // The homeId value is sent as the SMRId parameter here too.
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<PdfReportListDto>>($"api/ManagerHomeVisitReport/GetSMRPDFReportList?SMRId={homeId}");
-                if (abc != null)
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<PdfReportListDto>>($"api/ManagerHomeVisitReport/GetSMRPDFReportList?SMRId={homeId}");
+                if (response != null)
                 {
                     LoggingManager.Exit("GetPdfReportsListByHomeId");
-                    return abc;
+                    return response;
                 }
                 LoggingManager.Exit("GetPdfReportsListByHomeId");
                 return new List<PdfReportListDto>();
@@ -122,9 +122,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("UpdateForm");
-                var abc = await ApiWrapperForHomeVisit.PutentityToApi<ManagerHomeVisitReport>(uri, managerHomeVisitReport);
+                var response = await ApiWrapperForHomeVisit.PutentityToApi<ManagerHomeVisitReport>(uri, managerHomeVisitReport);
                 LoggingManager.Exit("UpdateForm");
-                return abc;
+                return response;
 
             }
             catch (Exception ex)
@@ -139,11 +139,11 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("CreateNewReport");
-                // The response body is JSON carrying the new report id. If abc is null,
+                // The response body is JSON carrying the new report id. If response is null,
                 // DeserializeObject throws, and the catch turns that into a null result.
-                var abc = await ApiWrapperForHomeVisit.PostentityToApi<ManagerHomeVisitReport>("api/ManagerHomeVisitReport/New", managerHomeVisitReport);
+                var response = await ApiWrapperForHomeVisit.PostentityToApi<ManagerHomeVisitReport>("api/ManagerHomeVisitReport/New", managerHomeVisitReport);
                 LoggingManager.Exit("CreateNewReport");
-                return JsonConvert.DeserializeObject<NewReportIdDto>(abc);
+                return JsonConvert.DeserializeObject<NewReportIdDto>(response);
 
             }
             catch (Exception ex)
@@ -162,9 +162,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GeneratePdf");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorization<string>($"api/ManagerHomeVisitReport/SendEmail?homeID={reportId}&reportId={srmId}");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorization<string>($"api/ManagerHomeVisitReport/SendEmail?homeID={reportId}&reportId={srmId}");
                 LoggingManager.Exit("GeneratePdf");
-                return abc;
+                return response;
 
             }
             catch (Exception ex)
@@ -182,9 +182,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("DeleteReport");
-                var abc = await ApiWrapperForHomeVisit.DeleteEntityFromApi<string>($"api/ManagerHomeVisitReport/Delete?id={id}");
+                var response = await ApiWrapperForHomeVisit.DeleteEntityFromApi<string>($"api/ManagerHomeVisitReport/Delete?id={id}");
                 LoggingManager.Exit("DeleteReport");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -199,9 +199,9 @@ namespace Evsavik.Services
             {
                 LoggingManager.Enter("CreateAdditionalReport");
                 // The request is sent with no body; the SMRId query value is the only input.
-                var abc = await ApiWrapperForHomeVisit.PostentityToApi<string>($"api/ManagerHomeVisitReport/CreateAdditionalReport?SMRId={id}", null);
+                var response = await ApiWrapperForHomeVisit.PostentityToApi<string>($"api/ManagerHomeVisitReport/CreateAdditionalReport?SMRId={id}", null);
                 LoggingManager.Exit("CreateAdditionalReport");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -215,9 +215,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GetSectionKloes");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<SectionKloesDto>>("api/Action/GetSectionKloes");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<SectionKloesDto>>("api/Action/GetSectionKloes");
                 LoggingManager.Exit("GetSectionKloes");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -236,9 +236,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GetAllActions");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<ActionPlanViewFiltersDto>("api/Action/GetAllFiltered");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<ActionPlanViewFiltersDto>("api/Action/GetAllFiltered");
                 LoggingManager.Exit("GetAllActions");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -260,11 +260,11 @@ namespace Evsavik.Services
                 // sending, and stays cleared after the call.
                 action.AuditInstanceId = null;
                 actionList.Add(action);
-                var abc = await ApiWrapperForHomeVisit.PostentityToApi<List<Actions>>("api/Action/CreateNewAction", actionList);
+                var response = await ApiWrapperForHomeVisit.PostentityToApi<List<Actions>>("api/Action/CreateNewAction", actionList);
                 LoggingManager.Exit("CreateNewAction");
                 // The response body is JSON-encoded, so it is deserialised to unwrap the string
                 // value, not returned as raw text.
-                return JsonConvert.DeserializeObject<string>(abc);
+                return JsonConvert.DeserializeObject<string>(response);
             }
             catch (Exception ex)
             {
@@ -280,9 +280,9 @@ namespace Evsavik.Services
                 LoggingManager.Enter("GetFilteredActionOverviewPlan");
                 // This lookup is a POST because the filter travels as the body. The response text
                 // is then parsed into the overview list.
-                var abc = await ApiWrapperForHomeVisit.PostentityToApi<ActionPlanFilterDto>("api/ActionPlan/GetFilteredActionOverviewPlan", actionPlanFilterDto);
+                var response = await ApiWrapperForHomeVisit.PostentityToApi<ActionPlanFilterDto>("api/ActionPlan/GetFilteredActionOverviewPlan", actionPlanFilterDto);
                 LoggingManager.Exit("GetFilteredActionOverviewPlan");
-                return JsonConvert.DeserializeObject<List<ActionOverviewDto>>(abc);
+                return JsonConvert.DeserializeObject<List<ActionOverviewDto>>(response);
 
             }
             catch (Exception ex)
@@ -297,9 +297,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GetSelectedActionComments");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<ActionCommentDto>>($"api/ActionComment/GetActionComments?actionId={actionId}");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<ActionCommentDto>>($"api/ActionComment/GetActionComments?actionId={actionId}");
                 LoggingManager.Exit("GetSelectedActionComments");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -313,9 +313,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GetActionTimeLineList");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<ActionTimeline>>($"api/ActionTimeline/GetActionTimeline?actionId={actionId}");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<ActionTimeline>>($"api/ActionTimeline/GetActionTimeline?actionId={actionId}");
                 LoggingManager.Exit("GetActionTimeLineList");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -331,9 +331,9 @@ namespace Evsavik.Services
                 LoggingManager.Enter("AddActionComment");
                 // PostentityToServerApi returns the typed entity the server sends back, unlike
                 // PostentityToApi, which returns raw text.
-                var abc = await ApiWrapperForHomeVisit.PostentityToServerApi<ActionCommentDto>("api/ActionComment/NewActionComment", actionComment);
+                var response = await ApiWrapperForHomeVisit.PostentityToServerApi<ActionCommentDto>("api/ActionComment/NewActionComment", actionComment);
                 LoggingManager.Exit("AddActionComment");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -346,9 +346,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("GetRelatedAccidentDetails");
-                var abc = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<AccidentGeneralDetailsDto>>($"api/AccidentActions/GetRelatedAccidents?actionId={selectedActionId}");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorizationUsingGet<List<AccidentGeneralDetailsDto>>($"api/AccidentActions/GetRelatedAccidents?actionId={selectedActionId}");
                 LoggingManager.Exit("GetRelatedAccidentDetails");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -362,9 +362,9 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("UpdateAction");
-                var abc = await ApiWrapperForHomeVisit.PutentityToApi<Actions>("api/Action/UpdateAction", actions);
+                var response = await ApiWrapperForHomeVisit.PutentityToApi<Actions>("api/Action/UpdateAction", actions);
                 LoggingManager.Exit("UpdateAction");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -380,9 +380,9 @@ namespace Evsavik.Services
                 LoggingManager.Enter("ArchiveActions");
                 // The route holds the literal "{0}" and "{1}" placeholders, since no formatting is
                 // applied. The ids go only in the PUT body.
-                var abc = await ApiWrapperForHomeVisit.PutentityToApi<List<int>>("api/Action/DiscardAction?actionId={0}&isActive={1}", actions);
+                var response = await ApiWrapperForHomeVisit.PutentityToApi<List<int>>("api/Action/DiscardAction?actionId={0}&isActive={1}", actions);
                 LoggingManager.Exit("ArchiveActions");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -398,9 +398,9 @@ namespace Evsavik.Services
                 LoggingManager.Enter("ArchiveFunction");
                 // The string is marked as interpolated but contains no holes, so it is a fixed
                 // route.
-                var abc = await ApiWrapperForHomeVisit.PutentityToApi<ActionCommentDto>($"api/Action/ArchiveFunction", actionCommentDto);
+                var response = await ApiWrapperForHomeVisit.PutentityToApi<ActionCommentDto>($"api/Action/ArchiveFunction", actionCommentDto);
                 LoggingManager.Exit("ArchiveFunction");
-                return abc;
+                return response;
             }
             catch (Exception ex)
             {
@@ -417,8 +417,8 @@ namespace Evsavik.Services
         {
             try
             {
-                var abc = await ApiWrapperForHomeVisit.PostentityToServerApi<ManagerHomeVisitReport>("api/ManagerHomeVisitReport/OfflineSyncHomeVisitReportFromMobile", managerHomeVisitReport);
-                return abc;
+                var response = await ApiWrapperForHomeVisit.PostentityToServerApi<ManagerHomeVisitReport>("api/ManagerHomeVisitReport/OfflineSyncHomeVisitReportFromMobile", managerHomeVisitReport);
+                return response;
             }
             catch (Exception ex)
             {
@@ -435,8 +435,8 @@ namespace Evsavik.Services
         {
             try
             {
-                var abc = await ApiWrapperForHomeVisit.PostentityToServerApi<Actions>("api/ManagerHomeVisitReport/OfflineSyncHomeVisitActionFromMobile", actionOverViewEntity);
-                return abc;
+                var response = await ApiWrapperForHomeVisit.PostentityToServerApi<Actions>("api/ManagerHomeVisitReport/OfflineSyncHomeVisitActionFromMobile", actionOverViewEntity);
+                return response;
             }
             catch (Exception ex)
             {
