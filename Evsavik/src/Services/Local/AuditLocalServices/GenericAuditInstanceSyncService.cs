@@ -358,10 +358,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                     }
                                 }
 
-                                AuditInstanceDetailsDto localCreatedInstanceDetails = localAuditInstance;
 
-
-                                var newAuditInstance1 = await GenericAuditService.Instance.SyncLocalAuditInstanceToServer(localCreatedInstanceDetails);
+                                var newAuditInstance1 = await GenericAuditService.Instance.SyncLocalAuditInstanceToServer(localAuditInstance);
                                 // The DELETE removes every string row whose AuditInstanceId is 0,
                                 // not only the row being processed. It runs straight after the
                                 // server call, whether or not that call returned an instance.
