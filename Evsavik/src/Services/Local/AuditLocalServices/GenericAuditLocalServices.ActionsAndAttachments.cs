@@ -39,7 +39,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
 
                 foreach (var related in auditKloeEntities)
                 {
-                    var me = new AuditKLOE
+                    var auditKloe = new AuditKLOE
                     {
                         SectionId = related.SectionId,
                         Id = related.Id,
@@ -48,7 +48,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                         OrderNumber = related.OrderNumber,
                         KLOEname = related.KLOEname,
                     };
-                    LocalList.Add(me);
+                    LocalList.Add(auditKloe);
                 }
                 return LocalList;
             }
