@@ -12,9 +12,8 @@ namespace Evsavik.Models
             SetValue(BarBackgroundColorProperty, Color.FromHex("#FFEB3B"));
             SetValue(BarTextColorProperty, Color.Black);
             SetValue(BackButtonTitleProperty, string.Empty);
-            var candyIcon = new FileImageSource{File=icon};
             // The icon is a file name resolved by the platform's image lookup.
-            Icon = candyIcon;
+            Icon = new FileImageSource{File=icon};
         }
     }
 }
