@@ -365,6 +365,10 @@ namespace Evsavik.StandInServer
         /// <summary>GET/PUT api/Action/DiscardAction?actionId&amp;isActive, or a PUT body of action ids: archives them.</summary>
         private static object DiscardActions(Call call)
         {
+            if (!string.IsNullOrEmpty(call.Q("actionId")) && call.QInt("actionId") == null)
+            {
+                return Reply.Json(400, new { message = "The value of actionId is not valid." });
+            }
             var ids = new List<int?> { call.QInt("actionId") };
             if (call.Body is JArray list)
             {

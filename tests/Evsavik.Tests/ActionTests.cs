@@ -175,5 +175,25 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ArchiveCompleted_ArchivesTheActionOnTheServer()
+        {
+            string title = "Replace the door seal " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int id = 0;
+            using (var host = OpenActionsTab(() => id = Json.Int(Json.Get(AddAction(title, 4, DateTime.Today.AddDays(30)), "ActionId")).Value))
+            {
+                host.Do("tap Monthly Medication Audit");
+                host.Do("tap " + title);
+                host.Do("tap Edit");
+                host.Do("pick ActionStatusPicker Completed");
+                Assert.Contains("Action Archived", host.Do("tap Archive"));
+            }
+
+            lock (Program.Store.Sync)
+            {
+                Assert.True(Json.Bool(Json.Get(Program.Store.Find("actions", "ActionId", id), "IsArchived")));
+            }
+        }
     }
 }

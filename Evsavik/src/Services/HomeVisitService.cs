@@ -378,9 +378,13 @@ namespace Evsavik.Services
             try
             {
                 LoggingManager.Enter("ArchiveActions");
-                // The route holds the literal "{0}" and "{1}" placeholders, since no formatting is
-                // applied. The ids go only in the PUT body.
-                var response = await ApiWrapperForHomeVisit.PutentityToApi<List<int>>("api/Action/DiscardAction?actionId={0}&isActive={1}", actions);
+                // The route takes one action id, so each action is archived (isActive false) by its
+                // own request; the ids also go in the PUT body.
+                string response = null;
+                foreach (int actionId in actions)
+                {
+                    response = await ApiWrapperForHomeVisit.PutentityToApi<List<int>>(string.Format("api/Action/DiscardAction?actionId={0}&isActive={1}", actionId, false), actions);
+                }
                 LoggingManager.Exit("ArchiveActions");
                 return response;
             }
