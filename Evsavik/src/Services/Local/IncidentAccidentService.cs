@@ -331,7 +331,8 @@ namespace Evsavik.Services.Local
                         var existing = await LocalDatabaseService.Instance.IncidentAccidentTable.Where(x => x.Id == incident.Id || x.IdGuid == incident.IdGuid).FirstOrDefaultAsync();
                         if (existing != null)
                         {
-                            await LocalDatabaseService.Instance.SqlLiteAsyncConnection.UpdateAsync(existing);
+                            incidentAccidententity.IdGuid = existing.IdGuid;
+                            await LocalDatabaseService.Instance.SqlLiteAsyncConnection.UpdateAsync(incidentAccidententity);
                         }
                         else
                         {
@@ -364,6 +365,7 @@ namespace Evsavik.Services.Local
                         var existingWorkflow = await LocalDatabaseService.Instance.WorkflowTable.Where(x => x.Id == workFlowentity.Id || x.WorkflowGuid == workFlowentity.WorkflowGuid).FirstOrDefaultAsync();
                         if (existingWorkflow != null)
                         {
+                            workFlowentity.WorkflowGuid = existingWorkflow.WorkflowGuid;
                             await LocalDatabaseService.Instance.SqlLiteAsyncConnection.UpdateAsync(workFlowentity);
                         }
                         else
