@@ -264,5 +264,43 @@ namespace Evsavik.Tests
             return Program.Store.Items("peopleInvolved").Where(p => (int?)p["ValvodexIncidentFormId"] == (int)form["Id"]).ToList();
         }
         #endregion
+
+        [Fact]
+        public void DescriptionOffline_AnInjuredPersonUntickedAgainIsRemovedFromTheDevice()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    CreateForm(host);
+                    FillDetailsAndType(host);
+                    host.Do("tap Victim");
+                    host.Do("tap Select");
+                    host.Do("tap Alice Brown");
+                    host.Do("tap Done");
+                    host.Do("tap Select");
+                    host.Do("tap Nina Nurse");
+                    host.Do("tap Done");
+                    host.Do("tap Next");
+                    host.Do("offline");
+                    host.Do("tap Yes#3");
+                    host.Do("tap Select");
+                    host.Do("tap Alice Brown");
+                    host.Do("tap Nina Nurse");
+                    host.Do("tap Done");
+                    host.Do("tap Alice Brown, Nina Nurse");
+                    host.Do("tap Nina Nurse");
+                    host.Do("tap Done");
+
+                    var rows = Evsavik.Dal.LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.ToListAsync().Result;
+                    string formGuid = rows.OrderBy(x => x.ValvodexPeopleInvolvedId).Last().ValvodexFormGuid;
+                    Assert.Equal(new[] { 1 }, rows.Where(x => x.ValvodexFormGuid == formGuid).Select(x => x.Id));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

@@ -1536,7 +1536,7 @@ namespace Evsavik.Services.Local
                     var valvodexPeopleInvolvedInAccidentEntitiesFromLocal = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.ValvodexFormGuid == valvodexIncidentFormGuid).ToListAsync();
                     if (valvodexPeopleInvolvedInAccidentEntitiesFromLocal.Count > 0)
                     {
-                        var deletedPeopleInvolvedInAccidents = valvodexPeopleInvolvedInAccidentEntitiesFromLocal.Where(n =>  !(valvodexPeopleInvolvedInAccidentEntities.Select(n1=>n1.Id)).Contains(n.Id) && !(valvodexPeopleInvolvedInAccidentEntities.Select(n1 => n1.PeopleInvolvedType)).Contains(n.PeopleInvolvedType) && !(valvodexPeopleInvolvedInAccidentEntities.Select(n1 => n1.TypeOfPeople)).Contains(n.TypeOfPeople));
+                        var deletedPeopleInvolvedInAccidents = valvodexPeopleInvolvedInAccidentEntitiesFromLocal.Where(n => !valvodexPeopleInvolvedInAccidentEntities.Any(n1 => n1.Id == n.Id && n1.PeopleInvolvedType == n.PeopleInvolvedType && n1.TypeOfPeople == n.TypeOfPeople));
                         if(deletedPeopleInvolvedInAccidents != null)
                         {
                             foreach (var deletedInvolvedPeople in deletedPeopleInvolvedInAccidents)
