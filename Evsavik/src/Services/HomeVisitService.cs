@@ -154,15 +154,15 @@ namespace Evsavik.Services
         }
 
         /// <summary>
-        /// The uri argument is not used. Note the pairing: reportId is sent as homeID and srmId as
-        /// reportId, so any change here must keep the server's parameter meaning in step.
+        /// The uri argument is not used. srmId is sent as homeID and reportId as reportId, in the
+        /// order the callers' uri gives them.
         /// </summary>
         public async Task<string> GeneratePdf(string uri, int srmId, int reportId)
         {
             try
             {
                 LoggingManager.Enter("GeneratePdf");
-                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorization<string>($"api/ManagerHomeVisitReport/SendEmail?homeID={reportId}&reportId={srmId}");
+                var response = await ApiWrapperForHomeVisit.GetResultsFromApiWithAuthorization<string>($"api/ManagerHomeVisitReport/SendEmail?homeID={srmId}&reportId={reportId}");
                 LoggingManager.Exit("GeneratePdf");
                 return response;
 
