@@ -92,5 +92,50 @@ namespace Evsavik.Tests
                 return (JArray)question["SelectedAnswers"].DeepClone();
             }
         }
+
+        [Fact]
+        public void AnAuditBegunOffline_ReachesTheServer_AfterAFailedSync()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                const string route = "api/GenericAudit/OfflineSyncAuditInstance";
+                var answer = Program.Routes[route];
+                try
+                {
+                    host.Do("menu");
+                    host.Do("tap AUDITS");
+                    host.Do("tap Oak House");
+                    host.Do("tap Infection Control Audit");
+                    host.Do("tap Begin audit");
+                    host.Do("back");
+                    host.Do("tap Infection Control Audit");
+                    host.Do("back");
+                    int before = NewestInstanceOfOakHouse();
+
+                    host.Do("offline");
+                    host.Do("tap Infection Control Audit");
+                    Assert.Contains("[CustomTabbedPageView]", host.Do("tap Begin audit"));
+                    host.Do("back");
+
+                    // The server refuses the first sync; the next one must still send the audit.
+                    Program.Routes[route] = call => Reply.Json(500, new { message = "Unavailable" });
+                    host.Do("online");
+                    host.Do("resume");
+                    Program.Routes[route] = answer;
+                    host.Do("resume");
+                    for (int i = 0; i < 50 && NewestInstanceOfOakHouse() == before; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+
+                    Assert.Equal(before + 1, NewestInstanceOfOakHouse());
+                }
+                finally
+                {
+                    Program.Routes[route] = answer;
+                    Environment.SetEnvironmentVariable(ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

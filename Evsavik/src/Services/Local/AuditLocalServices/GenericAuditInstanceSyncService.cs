@@ -360,15 +360,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
 
 
                                 var newAuditInstance1 = await GenericAuditService.Instance.SyncLocalAuditInstanceToServer(localAuditInstance);
-                                // The DELETE removes every string row whose AuditInstanceId is 0,
-                                // not only the row being processed. It runs straight after the
-                                // server call, whether or not that call returned an instance.
-                                // newAuditInstancesInLocal was read before the loop, so the
-                                // remaining rows are still visited from memory even after this
-                                // removes them from the table.
-                                await LocalDatabaseService.Instance.ExecuteAsync("DELETE FROM GenericAuditInstanceStringEntity where AuditInstanceId=0");
                                 if (newAuditInstance1 != null)
                                 {
+                                    // Only the row just sent is removed, and only once the server
+                                    // returned an instance, so a failed one is sent again next time.
+                                    await LocalDatabaseService.Instance.DeleteAsync(newAuditInstance);
                                     localAuditInstance.Id = newAuditInstance1.Id;
 
                                     var updatedAuditOverView = await LocalDatabaseService.Instance.GenericAuditInstanceOverViewTable.Where(x => x.AuditInstanceGuid == localAuditInstance.AuditInstanceGuid).FirstOrDefaultAsync();
