@@ -375,9 +375,9 @@ namespace Evsavik.Services.Local.AuditLocalServices
             try
             {
                 List<AppConfigDto> appconfigDtos = new List<AppConfigDto>();
-                // Offline, this returns an empty list, not the stored settings. Online, the server
-                // list is stored first and then the whole local table is read back. A failed or
-                // empty server fetch therefore still yields whatever is already stored.
+                // Online, the server list is stored first. Online or offline, the whole local
+                // table is then read back, so a failed or empty server fetch, or no network,
+                // still yields whatever is already stored.
                 if (Controls.NetworkConnectionIdentifier.NetworkConnectionStatus())
                 {
                     appconfigDtos = await GenericAuditService.Instance.GetConifigurationDetailsFromServer();
@@ -385,8 +385,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     {
                         await LoadConfigurationDetailsInLocal(appconfigDtos);
                     }
-                    appconfigDtos = await GetAllAppConfigurationDetailsFromLocal();
                 }
+                appconfigDtos = await GetAllAppConfigurationDetailsFromLocal();
                 return appconfigDtos;
             }
             catch (Exception ex)
