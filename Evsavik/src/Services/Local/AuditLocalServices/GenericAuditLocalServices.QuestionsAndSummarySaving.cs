@@ -52,9 +52,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
 
             // The answer lists and sub-questions are all loaded by the question's local guid, not
             // by its server Id. A question that was never given a guid gets no children here.
-            questionInstanceDetailsDto.Answers = await GetQuestionAnswersListFromLocal(questionInstanceDetailsEntity.QuestionInstanceGuid);
+            // The two readers' names cross over their tables (GetSelectedAnswersListFromLocal reads
+            // the answer options), so they are paired as in the other local question loaders.
+            questionInstanceDetailsDto.Answers = await GetSelectedAnswersListFromLocal(questionInstanceDetailsEntity.QuestionInstanceGuid);
 
-            questionInstanceDetailsDto.SelectedAnswers = await GetSelectedAnswersListFromLocal(questionInstanceDetailsEntity.QuestionInstanceGuid);
+            questionInstanceDetailsDto.SelectedAnswers = await GetQuestionAnswersListFromLocal(questionInstanceDetailsEntity.QuestionInstanceGuid);
 
             var subQuestionDetails = await LoadSubQuestionsList(questionInstanceDetailsEntity.QuestionInstanceGuid);
 
