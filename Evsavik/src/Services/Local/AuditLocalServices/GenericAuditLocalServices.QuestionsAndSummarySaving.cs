@@ -16,8 +16,8 @@ namespace Evsavik.Services.Local.AuditLocalServices
         private async Task<QuestionInstanceDetailsDto> ConvertQuestionInstanceEntityToDtoAsync(QuestionInstanceDetailsEntity questionInstanceDetailsEntity)
         {
             var questionInstanceDetailsDto = new QuestionInstanceDetailsDto();
-            // The plain fields are copied one by one. OrderIndex is not among them, so it keeps
-            // its DTO default on this object.
+            // The plain fields are copied one by one, OrderIndex included, so the sorts by
+            // OrderIndex follow the stored order.
             questionInstanceDetailsDto.Id = questionInstanceDetailsEntity.Id;
             questionInstanceDetailsDto.QuestionInstanceCustomId = questionInstanceDetailsEntity.QuestionInstanceCustomId;
             questionInstanceDetailsDto.AnswerTypeDescription = questionInstanceDetailsEntity.AnswerTypeDescription;
@@ -49,6 +49,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
             questionInstanceDetailsDto.QuestionInstanceGuid = questionInstanceDetailsEntity.QuestionInstanceGuid;
             questionInstanceDetailsDto.AuditInstanceGuid = questionInstanceDetailsEntity.AuditInstanceGuid;
             questionInstanceDetailsDto.ParentQuestionInstanceGuid = questionInstanceDetailsEntity.ParentQuestionInstanceGuid;
+            questionInstanceDetailsDto.OrderIndex = questionInstanceDetailsEntity.OrderIndex;
 
             // The answer lists and sub-questions are all loaded by the question's local guid, not
             // by its server Id. A question that was never given a guid gets no children here.
