@@ -73,5 +73,40 @@ namespace Evsavik.Tests
                 return (int)Program.Store.Items("mockTags").Single(x => (int)x["AuditId"] == 1 && (string)x["TagQuestion"] == question)["StatusId"];
             }
         }
+
+        [Fact]
+        public void ATagMarkedOffline_StillReachesTheServer_AfterAnotherTagOfItsSectionIsMarkedOnline()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    host.Do("menu");
+                    host.Do("tap Mock Inspection - KLOE Wizard");
+                    host.Do("tap Oak House");
+                    host.Do("tap Oak House");
+                    host.Do("tap Caring");
+                    host.Do("tap Safe");
+
+                    host.Do("offline");
+                    host.Do("tap thumbsDown1.png");
+                    host.Do("online");
+                    host.Do("tap thumbsUp1.png#2");
+                    Assert.Equal(3, TagStatus("How are risks to people assessed?"));
+
+                    host.Do("back");
+                    host.Do("resume");
+                    for (int i = 0; i < 50 && TagStatus("How are people protected from abuse?") != 4; i++)
+                    {
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    Assert.Equal(4, TagStatus("How are people protected from abuse?"));
+                }
+                finally
+                {
+                    System.Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

@@ -102,9 +102,8 @@ namespace Evsavik.Services.Local.KloeWizard
                         var index = auditTagsFromLocalDeserialized.IndexOf(auditTagsFromLocalDeserialized.FirstOrDefault(x => x.Id == auditTag.Id));
                         auditTagsFromLocalDeserialized[index] = auditTag;
                         auditTagsFromLocal.AuditTagsString = JsonConvert.SerializeObject(auditTagsFromLocalDeserialized);
-                        auditTagsFromLocal.IsUpdatedInLocal = false;
-                        // Each save first clears the pending-sync flag and sets it again only when
-                        // offline, so the flag reflects the connection state at the last save.
+                        // A save made offline sets the pending-sync flag; a later online save
+                        // leaves it set, so earlier offline edits of the section are still synced.
                         if (!NetworkConnectionIdentifier.NetworkConnectionStatus())
                         {
                             auditTagsFromLocal.IsUpdatedInLocal = true;
