@@ -85,9 +85,9 @@ namespace Evsavik.Services.Local
                                     auditsList = auditsList.Where(x => x.Id == 0).ToList();
                                     foreach (var audit in auditsList)
                                     {
-                                        // The lookup uses AuditId == 0, so every new audit picks
-                                        // up every tag row still marked with 0, not only its own.
-                                        var mockInspectionAuditTagsEntityList = await LocalDatabaseService.Instance.MockInspectionAuditTagsTable.Where(x => x.AuditId == audit.Id).ToListAsync();
+                                        // Every new audit has Id 0, so its own tag rows are
+                                        // found by its local Guid, not by AuditId.
+                                        var mockInspectionAuditTagsEntityList = await LocalDatabaseService.Instance.MockInspectionAuditTagsTable.Where(x => x.AuditGuild == audit.MockInnpectionLocalId).ToListAsync();
                                         List<AuditTag> auditTags = new List<AuditTag>();
                                         if (mockInspectionAuditTagsEntityList.Count > 0)
                                         {
