@@ -108,5 +108,45 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void SortByDate_OrdersTheInspectionsByTheirDates_NotByTheDisplayedText()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                lock (Program.Store.Sync)
+                {
+                    // Created: 5 Feb, 10 Mar, 20 Jan; published: 2 May, 28 Apr, 15 Jun (2025).
+                    foreach (var dates in new[] { "2025-02-05 2025-05-02", "2025-03-10 2025-04-28", "2025-01-20 2025-06-15" })
+                    {
+                        Program.Store.Save("mockAudits", new Newtonsoft.Json.Linq.JObject
+                        {
+                            ["HomeId"] = 2,
+                            ["AuditScoringType"] = 1,
+                            ["IsActive"] = false,
+                            ["CreatedDateTime"] = dates.Split(' ')[0],
+                            ["PublicationDate"] = dates.Split(' ')[1],
+                            ["Home"] = new Newtonsoft.Json.Linq.JObject { ["Id"] = 2, ["Name"] = "Willow Lodge" }
+                        });
+                    }
+                }
+                host.Do("menu");
+                host.Do("tap Mock Inspection - KLOE Wizard");
+                host.Do("tap Willow Lodge");
+
+                host.Do("tap filterIcon.png");
+                host.Do("Date Created");
+                Assert.Equal(new[] { "20 January 2025", "05 February 2025", "10 March 2025" }, CreatedDatesShown(host));
+
+                host.Do("tap filterIcon.png");
+                host.Do("Publication Date");
+                Assert.Equal(new[] { "10 March 2025", "05 February 2025", "20 January 2025" }, CreatedDatesShown(host));
+            }
+        }
+
+        private static string[] CreatedDatesShown(Launcher.Host host)
+        {
+            return host.Items().Where(x => x.Kind == Launcher.ScreenItemKind.Row).Select(x => x.Texts.Last()).Where(x => x == "20 January 2025" || x == "05 February 2025" || x == "10 March 2025").ToArray();
+        }
     }
 }

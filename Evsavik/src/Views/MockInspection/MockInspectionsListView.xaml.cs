@@ -129,8 +129,8 @@ namespace Evsavik.Views.MockInspection
                 {
                     // Each sort option toggles direction. If the list is already in ascending
                     // order by this key, it becomes descending; otherwise it becomes ascending.
-                    // For example, A,B,C becomes C,B,A, and tapping again gives A,B,C. The keys
-                    // are display strings, so they are ordered character by character.
+                    // For example, A,B,C becomes C,B,A, and tapping again gives A,B,C. Text keys
+                    // are ordered character by character; the two dates by their date values.
                     var sortInAscendingOrDescending = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.HomeName).ToList();
                     if (_mockInspectionsListViewModel.MockInspectionsList.SequenceEqual(sortInAscendingOrDescending))
                     {
@@ -143,14 +143,14 @@ namespace Evsavik.Views.MockInspection
                 }
                 else if (sortBy == "Publication Date")
                 {
-                    var sortInAscendingOrDescending = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.PublicationDatesting).ToList();
+                    var sortInAscendingOrDescending = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.PublicationDate).ToList();
                     if (_mockInspectionsListViewModel.MockInspectionsList.SequenceEqual(sortInAscendingOrDescending))
                     {
-                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderByDescending(x => x.PublicationDatesting).ToList();
+                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderByDescending(x => x.PublicationDate).ToList();
                     }
                     else
                     {
-                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.PublicationDatesting).ToList();
+                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.PublicationDate).ToList();
                     }
                 }
                 else if (sortBy == "Overall Rating")
@@ -179,14 +179,14 @@ namespace Evsavik.Views.MockInspection
                 }
                 else if (sortBy == "Date Created")
                 {
-                    var sortInAscendingOrDescending = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.CreatedDateString).ToList();
+                    var sortInAscendingOrDescending = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.CreatedDateTime).ToList();
                     if (_mockInspectionsListViewModel.MockInspectionsList.SequenceEqual(sortInAscendingOrDescending))
                     {
-                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderByDescending(x => x.CreatedDateString).ToList();
+                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderByDescending(x => x.CreatedDateTime).ToList();
                     }
                     else
                     {
-                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.CreatedDateString).ToList();
+                        _mockInspectionsListViewModel.MockInspectionsList = _mockInspectionsListViewModel.MockInspectionsList.OrderBy(x => x.CreatedDateTime).ToList();
                     }
                 }
             }
