@@ -452,5 +452,27 @@ namespace Evsavik.Tests
                 host.Do("wait 3");
             }
         }
+
+        [Fact]
+        public void Reopen_OfASubmittedAuditWithNoLocalCopy_ReopensItOnTheServer()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                lock (Store.Store.Sync)
+                {
+                    instance["StateKey"] = "Submitted";
+                    instance["IsEditable"] = false;
+                    instance["SubmittedDate"] = DateTime.Now;
+                }
+                OpenNewestAgain(host);
+                host.Do("tap SUMMARY");
+                Evsavik.Dal.LocalDatabaseService.Instance.ClearAllContent<Evsavik.Dal.Entities.Audits.GenericAuditInstanceStringEntity>().Wait();
+                host.Do("tap Reopen audit");
+
+                Assert.Equal("InProgress", (string)instance["StateKey"]);
+                host.Do("wait 3");
+            }
+        }
     }
 }

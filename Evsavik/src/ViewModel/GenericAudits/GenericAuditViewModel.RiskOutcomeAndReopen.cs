@@ -519,29 +519,29 @@ namespace Evsavik.ViewModel.GenericAudits
                                 auditInstanceDetailsDto.StateKey = "InProgress";
                                 auditInstanceDetailsDto.IsEditable = true;
                             }
+                        }
 
-                            // Only the id and the target state key are sent. The server call used
-                            // for this is UpdateAuditor.
-                            var auditDetailsForReopen = new AuditInstanceDetailsDto
+                        // Only the id and the target state key are sent. The server call used
+                        // for this is UpdateAuditor.
+                        var auditDetailsForReopen = new AuditInstanceDetailsDto
+                        {
+                            Id = _instanceDetails.Id,
+                            StateKey = "InProgress",
+                        };
+
+                        if (NetworkConnectionIdentifier.NetworkConnectionStatus())
+                        {
+                            await GenericAuditService.Instance
+                                .UpdateAuditor(auditDetailsForReopen);
+
+
+                            // The server's updated details replace the local copy after the
+                            // reopen request.
+                            var auditDetailsDto = await GenericAuditService.Instance
+                                    .GetAuditInstanceDetails(_auditInstance.AuditInstanceId, true);
+                            if (auditDetailsDto != null)
                             {
-                                Id = _instanceDetails.Id,
-                                StateKey = "InProgress",
-                            };
-
-                            if (NetworkConnectionIdentifier.NetworkConnectionStatus())
-                            {
-                                await GenericAuditService.Instance
-                                    .UpdateAuditor(auditDetailsForReopen);
-
-
-                                // The server's updated details replace the local copy after the
-                                // reopen request.
-                                var auditDetailsDto = await GenericAuditService.Instance
-                                        .GetAuditInstanceDetails(_auditInstance.AuditInstanceId, true);
-                                if (auditDetailsDto != null)
-                                {
-                                    await GenericAuditInstanceService.Instance.LoadAuditInstancesInLocal(auditDetailsDto);
-                                }
+                                await GenericAuditInstanceService.Instance.LoadAuditInstancesInLocal(auditDetailsDto);
                             }
                         }
 
