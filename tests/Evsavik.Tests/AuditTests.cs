@@ -474,5 +474,23 @@ namespace Evsavik.Tests
                 host.Do("wait 3");
             }
         }
+
+        [Fact]
+        public void QuestionsShow_WhenAPickListAnswerSavedOnTheServerIsNotInItsAnswerList()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                lock (Store.Store.Sync)
+                {
+                    Question(instance, 109)["SelectedAnswers"] = new JArray(new JObject { ["AnswerId"] = 9999, ["AnswerDescription"] = "Other" });
+                }
+                OpenNewestAgain(host);
+                host.Do("tap Equipment and records");
+
+                Assert.Contains("What type of abuse was suspected, if any?", host.Screen());
+                host.Do("wait 3");
+            }
+        }
     }
 }

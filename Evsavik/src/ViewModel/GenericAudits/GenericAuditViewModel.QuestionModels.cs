@@ -394,7 +394,7 @@ namespace Evsavik.ViewModel.GenericAudits
                              || questionInstanceDetailsDto.AnswerType.ToLower().Equals("Dropdown".ToLower()))
                     {
                         model.ShouldSubQuestionShow = true;
-                        model.TextValue = selectedAnswer.AnswerDescription;
+                        model.TextValue = selectedAnswer?.AnswerDescription;
                         model.BackgroundFrameColor = Color.Transparent;
                     }
                 }
