@@ -479,11 +479,10 @@ namespace Evsavik.Controls.GenericAuditControls
                         answersList = new List<AnswerListDto> { answers };
 
                         // For a top-level question (ParentId 0 or no parent guid), the first
-                        // sub-question's selection is cleared. SubQuestions is dereferenced
-                        // without a null check, so a null list throws here.
+                        // sub-question's selection is cleared; a null list has none to clear.
                         if (questionEntity.ParentId == 0 || string.IsNullOrEmpty(questionEntity.ParentQuestionInstanceGuid))
                         {
-                            if (questionEntity.SubQuestions.Count() > 0)
+                            if (questionEntity.SubQuestions?.Count() > 0)
                             {
                                 questionEntity.SubQuestions.FirstOrDefault().SelectedAnswers = new List<AnswerListDto>();
                             }
