@@ -259,6 +259,7 @@ namespace Evsavik.Views.Audit
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
+            DueDate.SetBinding(DatePicker.DateProperty, "DueDate");
             DueDate.DateSelected += DueDate_DateSelected;
             DueDate.Unfocused += DueDate_Unfocused;
             form.Children.Add(DueDate);
