@@ -85,9 +85,9 @@ namespace Evsavik.ViewModel.GenericAudits
                     if (_instanceDetails.SubmittedDate != null)
                         IsTimeEditVisible = false;
 
-                    // The rating is shown both when it is NotDetermined and when the value is
+                    // The rating is shown when it is NotDetermined or 2 and hidden for
                     // HideAuditRating; only NotDetermined also shows the rating question.
-                    AuditRatingVisibility = auditInstanceDetails.HideCQCRating == (int)GenericAuditRating.NotDetermined || auditInstanceDetails.HideCQCRating == (int)GenericAuditRating.HideAuditRating;
+                    AuditRatingVisibility = auditInstanceDetails.HideCQCRating == (int)GenericAuditRating.NotDetermined || auditInstanceDetails.HideCQCRating == 2;
                     AuditRatingQuestionVisibility = auditInstanceDetails.HideCQCRating == (int)GenericAuditRating.NotDetermined;
 
                     ShowKloes = auditInstanceDetails.ShowKloes;
