@@ -492,5 +492,28 @@ namespace Evsavik.Tests
                 host.Do("wait 3");
             }
         }
+
+        [Fact]
+        public void ReferToQuestion_ASectionWithoutQuestions_ShowsNoneOfThePreviousSectionsQuestions()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                // Every question of the instance in Hand hygiene: Equipment and records has none.
+                lock (Store.Store.Sync)
+                {
+                    foreach (var question in Store.Store.Items("questionInstances").Where(x => (int?)x["AuditInstanceId"] == (int)instance["Id"]))
+                    {
+                        question["SectionId"] = 11;
+                    }
+                }
+                OpenNewestAgain(host);
+                host.Do("tap Hand hygiene");
+                Assert.Contains("| Hand gel is available at every entrance.", host.Do("tap Refer to Question"));
+
+                Assert.DoesNotContain("| Hand gel is available at every entrance.", host.Do("pick \"Select section\" Equipment and records"));
+                host.Do("wait 3");
+            }
+        }
     }
 }

@@ -289,9 +289,10 @@ namespace Evsavik.ViewModel.Audit
                 // Only top-level questions with a matching SectionId are taken here. Their
                 // sub-questions are appended right after each parent below.
                 _selectedSectionQuestions = _questionsList.Where(x => x.SectionId == selectedSectionId).ToList();                
+                // Emptied for every section, so a section without questions shows none.
+                QuestionsList = new List<QuestionModel>();
                 if (_selectedSectionQuestions != null && _selectedSectionQuestions.Count > 0)
                 {
-                    QuestionsList = new List<QuestionModel>();
                     foreach (var question in _selectedSectionQuestions)
                     {
                         bool hasSubQuestions = question.SubQuestions.Any();
