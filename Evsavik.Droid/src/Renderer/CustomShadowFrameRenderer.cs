@@ -1,10 +1,11 @@
 using Android.Content;
 using Android.Graphics;
+using Evsavik.Controls;
 using Evsavik.Droid.Renderer;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Frame), typeof(CustomShadowFrameRenderer))]
+[assembly: ExportRenderer(typeof(CustomShadowFrame), typeof(CustomShadowFrameRenderer))]
 namespace Evsavik.Droid.Renderer
 {
     public class CustomShadowFrameRenderer : FrameRenderer
@@ -14,7 +15,7 @@ namespace Evsavik.Droid.Renderer
             base.OnElementChanged(e);
             if (e.NewElement != null)
             {
-                // Frames get a shadow drawable as their background.
+                // Shadow frames get a shadow drawable as their background.
                 ViewGroup.SetBackgroundResource(Resource.Drawable.shadow);
             }
         }
