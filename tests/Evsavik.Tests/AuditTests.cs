@@ -515,5 +515,51 @@ namespace Evsavik.Tests
                 host.Do("wait 3");
             }
         }
+
+        [Fact]
+        public void StaffSupervision_NewEmployeeSavedOffline_ReachesTheServerWithItsGrade_WhenTheAppResumesOnline()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    host.Do("menu");
+                    host.Do("tap AUDITS");
+                    host.Do("tap Oak House");
+                    host.Do("tap Staff Supervision Audit");
+                    host.Do("tap Begin audit");
+                    host.Do("offline");
+                    host.Do("tap newaddicon.png");
+                    host.Do("type Forename Olga");
+                    host.Do("type Surname Owen");
+                    host.Do("type \"Employee identifier\" OO-11");
+                    host.Do("pick JoiningDate 2025-01-06");
+                    host.Do("tap No grade selected");
+                    // The first grade row (sorted) is Care Assistant, grade 3.
+                    host.Do("tap Evsavik.Models.EmployeeGradeModel");
+                    host.Do("tap Done");
+                    host.Do("tap Save");
+                    host.Do("online");
+                    host.Do("resume");
+
+                    JObject employee = null;
+                    for (int i = 0; i < 50 && employee == null; i++)
+                    {
+                        lock (Store.Store.Sync)
+                        {
+                            employee = Store.Store.Find("employees", "EmployeeIdentifier", "OO-11");
+                        }
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    Assert.NotNull(employee);
+                    Assert.Equal(new[] { 3 }, (employee["EmployeeGradeIds"] as JArray)?.Values<int>());
+                    host.Do("wait 3");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

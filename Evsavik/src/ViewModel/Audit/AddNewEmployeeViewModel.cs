@@ -1079,6 +1079,9 @@ namespace Evsavik.ViewModel.Audit
                         }
                     }
                     employee.EmployeeGradeIds = gradeIds;
+                    // Kept as text too: an employee saved on the device takes its grades from it
+                    // when it is synced.
+                    employee.EmployeeGradeIdsString = strids;
                 }
 
                 await SaveEmployeeDetailsToServer(employee, _navigation);
