@@ -89,10 +89,6 @@ namespace Evsavik.Views.Accident
             }
         }
 
-        /// <summary>
-        /// The contact number is written into PersonReportingName, the same member
-        /// PersonNameUnfocused fills. Whichever field loses focus last decides the stored value.
-        /// </summary>
         private void ContactNumberUnfocused(object sender, FocusEventArgs e)
         {
             try
@@ -100,7 +96,7 @@ namespace Evsavik.Views.Accident
                 LoggingManager.Enter(nameof(ContactNumberUnfocused));
                 if (_addNewSeriousIncidentFormsViewModel != null && (!string.IsNullOrEmpty(_addNewSeriousIncidentFormsViewModel.ContactNumber) || !string.IsNullOrWhiteSpace(_addNewSeriousIncidentFormsViewModel.ContactNumber)))
                 {
-                    _addNewSeriousIncidentFormsViewModel.SaveCommandHandler(new SeriousIncident { PersonReportingName = _addNewSeriousIncidentFormsViewModel.ContactNumber });
+                    _addNewSeriousIncidentFormsViewModel.SaveCommandHandler(new SeriousIncident { PersonReportingPhone = _addNewSeriousIncidentFormsViewModel.ContactNumber });
                 }
                 LoggingManager.Exit(nameof(ContactNumberUnfocused));
             }
