@@ -84,7 +84,7 @@ namespace Evsavik.Views.Accident
 
 							_seriousIncidentFormsViewModel.SaveCommandHandler(new SeriousIncident()
 						{
-							PersonReportingName = _seriousIncidentFormsViewModel.ContactNumber
+							PersonReportingPhone = _seriousIncidentFormsViewModel.ContactNumber
 						});
 					}
 				}
