@@ -129,9 +129,10 @@ namespace Evsavik.ViewModel.IncidentBoard
             try {
                 LoggingManager.Enter("DescriptionViewModel", _currentpage);
                 _navigation = navigation;
-                // Started without awaiting, so the constructor returns before the lookups and
-                // lists are loaded. InitializeData raises and lowers BusyCounter itself.
-                Task.Run(InitializeData);
+                // Queued on the main thread, so it runs after the constructor has set the model
+                // and the view has set DescriptionView. InitializeData raises and lowers
+                // BusyCounter itself.
+                Device.BeginInvokeOnMainThread(async () => await InitializeData());
                 // Each platform uses its own body map SVG file name. The same choice is repeated
                 // wherever the map is redrawn.
                 if (Device.RuntimePlatform == "iOS")
