@@ -134,14 +134,7 @@ namespace Evsavik.Tests
             {
                 var form = CreateForm(host);
                 FillDetailsAndType(host);
-                host.Do("tap Victim");
-                host.Do("tap Select");
-                host.Do("tap Alice Brown");
-                host.Do("tap Done");
-                host.Do("tap Select");
-                host.Do("tap Nina Nurse");
-                host.Do("tap Done");
-                host.Do("tap Next");
+                ChooseAliceAndNinaAsVictims(host);
                 host.Do("tap Yes#3");
                 host.Do("tap Select");
                 host.Do("tap Alice Brown");
@@ -250,6 +243,19 @@ namespace Evsavik.Tests
             host.Do("tap Next");
         }
 
+        /// <summary>Victims Alice Brown and Nina Nurse, each chosen from the list: the description page shows.</summary>
+        static void ChooseAliceAndNinaAsVictims(Host host)
+        {
+            host.Do("tap Victim");
+            host.Do("tap Select");
+            host.Do("tap Alice Brown");
+            host.Do("tap Done");
+            host.Do("tap Select");
+            host.Do("tap Nina Nurse");
+            host.Do("tap Done");
+            host.Do("tap Next");
+        }
+
         /// <summary>The description page's questions after the first (RPI): each answered No.</summary>
         static void AnswerTheOtherDescriptionQuestionsNo(Host host)
         {
@@ -274,14 +280,7 @@ namespace Evsavik.Tests
                 {
                     CreateForm(host);
                     FillDetailsAndType(host);
-                    host.Do("tap Victim");
-                    host.Do("tap Select");
-                    host.Do("tap Alice Brown");
-                    host.Do("tap Done");
-                    host.Do("tap Select");
-                    host.Do("tap Nina Nurse");
-                    host.Do("tap Done");
-                    host.Do("tap Next");
+                    ChooseAliceAndNinaAsVictims(host);
                     host.Do("offline");
                     host.Do("tap Yes#3");
                     host.Do("tap Select");

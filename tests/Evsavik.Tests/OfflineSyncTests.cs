@@ -22,17 +22,7 @@ namespace Evsavik.Tests
             {
                 try
                 {
-                    // An Infection Control audit begun online; its home's list of runs is loaded
-                    // again online before the network goes off.
-                    host.Do("menu");
-                    host.Do("tap AUDITS");
-                    host.Do("tap Oak House");
-                    host.Do("tap Infection Control Audit");
-                    host.Do("tap Begin audit");
-                    host.Do("back");
-                    host.Do("tap Infection Control Audit");
-                    host.Do("back");
-                    int instanceId = NewestInstanceOfOakHouse();
+                    int instanceId = BeginAnInfectionControlAuditOnline(host);
 
                     host.Do("offline");
                     host.Do("tap Infection Control Audit");
@@ -73,6 +63,23 @@ namespace Evsavik.Tests
             }
         }
 
+        /// <summary>
+        /// An Infection Control audit begun online; its home's list of runs is loaded again online
+        /// before the network goes off. Returns the new instance's id.
+        /// </summary>
+        private static int BeginAnInfectionControlAuditOnline(Launcher.Host host)
+        {
+            host.Do("menu");
+            host.Do("tap AUDITS");
+            host.Do("tap Oak House");
+            host.Do("tap Infection Control Audit");
+            host.Do("tap Begin audit");
+            host.Do("back");
+            host.Do("tap Infection Control Audit");
+            host.Do("back");
+            return NewestInstanceOfOakHouse();
+        }
+
         private static int NewestInstanceOfOakHouse()
         {
             lock (Program.Store.Sync)
@@ -102,15 +109,7 @@ namespace Evsavik.Tests
                 var answer = Program.Routes[route];
                 try
                 {
-                    host.Do("menu");
-                    host.Do("tap AUDITS");
-                    host.Do("tap Oak House");
-                    host.Do("tap Infection Control Audit");
-                    host.Do("tap Begin audit");
-                    host.Do("back");
-                    host.Do("tap Infection Control Audit");
-                    host.Do("back");
-                    int before = NewestInstanceOfOakHouse();
+                    int before = BeginAnInfectionControlAuditOnline(host);
 
                     host.Do("offline");
                     host.Do("tap Infection Control Audit");
