@@ -1708,8 +1708,8 @@ namespace Evsavik.ViewModel.Audit
                 await LoadResidentNames(); 
 
                 await GetInstanceAuditRelatedQuestions();
-                // These buttons are enabled only once every load step above has finished. If any
-                // step throws, they keep their previous state.
+                // These buttons are enabled once every load step above has finished, or by the
+                // catch below when a step throws.
                 IsActionsButtonEnabled = true;
                 IsSummaryButtonEnabled = true;
                 IsReportButtonEnabled = true;
@@ -1720,7 +1720,12 @@ namespace Evsavik.ViewModel.Audit
             catch (Exception ex)
             {
                 // The exception is logged and not rethrown, so an awaiting caller sees normal
-                // completion. Every step after the failing one is skipped, including the Exit log.
+                // completion. Every step after the failing one is skipped, including the Exit log,
+                // but the busy indicator is cleared and the tabs are enabled again.
+                BusyCounter = 0;
+                IsActionsButtonEnabled = true;
+                IsSummaryButtonEnabled = true;
+                IsReportButtonEnabled = true;
                 LoggingManager.Error(ex);
             }
         }
