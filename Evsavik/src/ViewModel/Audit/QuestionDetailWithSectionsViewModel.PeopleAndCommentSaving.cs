@@ -270,6 +270,7 @@ namespace Evsavik.ViewModel.Audit
                     else
                     {
                         await GenericAuditLocalServices.Instance.AddNewResidentToLocal(newResidentRequest, _auditInstance.AuditInstanceGuid);
+                        _newResident = null;
                     }
 
                     //update resident details of the audit instance in the local DB
@@ -292,8 +293,8 @@ namespace Evsavik.ViewModel.Audit
                         auditInstanceDetailsInLocal.StateName = "In Progress";
                         auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                     }
-                    // The offline branch does not assign _newResident here, so the id written is
-                    // whatever that field already holds.
+                    // The local branch clears _newResident, so it writes 0: the id the offline sync
+                    // looks for to send the resident waiting on the device.
                     auditInstanceDetailsInLocal.ResidentId = Convert.ToInt32(_newResident);
 
                     // Marks an instance that already has a server id as changed while offline;
