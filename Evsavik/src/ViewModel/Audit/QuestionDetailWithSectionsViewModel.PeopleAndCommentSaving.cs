@@ -422,6 +422,7 @@ namespace Evsavik.ViewModel.Audit
                     else
                     {
                         await GenericAuditLocalServices.Instance.AddNewEmployeeToLocal(EmployeeDquest, _auditInstance);
+                        _newEmployee = null;
                     }
 
                     //update employee details of the audit instance in the local DB
@@ -443,7 +444,8 @@ namespace Evsavik.ViewModel.Audit
                     }
 
                     // Convert.ToInt32 turns a null string into 0 and throws on non-numeric text.
-                    // The offline branch does not set _newEmployee here.
+                    // The local branch clears _newEmployee, so it writes 0: the id the offline sync
+                    // looks for to send the employee waiting on the device.
                     auditInstanceDetailsInLocal.EmployeeId = Convert.ToInt32(_newEmployee);
 
                     if (!NetworkConnectionIdentifier.NetworkConnectionStatus() && _auditInstance.AuditInstanceId != 0)
