@@ -515,6 +515,7 @@ namespace Evsavik.ViewModel.Audit
                 else
                 {                    
                     await GenericAuditLocalServices.Instance.AddNewEmployeeToLocal(employee, _auditInstance);
+                    _newEmployee = null;
                 }
 
                 //update employee details of the audit instance in the local DB
@@ -532,8 +533,8 @@ namespace Evsavik.ViewModel.Audit
                     auditInstanceDetailsInLocal.StateName = "In Progress";
                     auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
                 }
-                // Only the server path assigns _newEmployee in this method; offline, the earlier
-                // value of the field is written.
+                // The server path assigns _newEmployee and the local path clears it, so offline 0
+                // is written: the id the offline sync looks for to send the waiting employee.
                 auditInstanceDetailsInLocal.EmployeeId = Convert.ToInt32(_newEmployee);
 
                 if (!NetworkConnectionIdentifier.NetworkConnectionStatus() && _auditInstance.AuditInstanceId != 0)
