@@ -523,6 +523,7 @@ namespace Evsavik.ViewModel.GenericAudits
                 else
                 {
                     await GenericAuditLocalServices.Instance.AddNewResidentToLocal(newResidentDto, _auditInstance.AuditInstanceGuid);
+                    _newResident = null;
                 }
 
                 bool hasLocalGuid = !string.IsNullOrWhiteSpace(_auditInstance.AuditInstanceGuid);
@@ -538,9 +539,9 @@ namespace Evsavik.ViewModel.GenericAudits
                 auditInstanceDetailsInLocal.StateId = (int)AuditInstanceStatus.InProgress;
                 auditInstanceDetailsInLocal.StateName = "In Progress";
                 auditInstanceOverViewDetailsInlocal.AuditInstanceStatus = "In Progress";
-                // _newResident holds the id string returned by the server. On the local path it
-                // keeps any earlier value. Convert.ToInt32 turns a null string into 0, which is
-                // the value that marks a local-only resident.
+                // _newResident holds the id string returned by the server. The local path clears
+                // it. Convert.ToInt32 turns a null string into 0, which is the value that marks a
+                // local-only resident.
                 auditInstanceDetailsInLocal.ResidentId = Convert.ToInt32(_newResident);
                 // The condition here is offline and a non-zero audit id.
                 if (!NetworkConnectionIdentifier.NetworkConnectionStatus() && _auditInstance.AuditInstanceId != 0)
