@@ -54,7 +54,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     actionDetails.ActionIdView = auditAction.ActionIdView;
                     actionDetails.ActionOwnerFullName = auditAction.ActionOwnerFullName;
                     actionDetails.ActionOwnerGradeId = auditAction.ActionOwnerGradeId;
-                    actionDetails.ActionOwnerGradeName = auditAction.ActionOwnerFullName;
+                    actionDetails.ActionOwnerGradeName = auditAction.ActionOwnerGradeName;
                     actionDetails.ActionResponsibleEmpFullName = auditAction.ActionResponsibleEmpFullName;
                     actionDetails.ActionResponsibleEmpGradeId = auditAction.ActionResponsibleEmpGradeId;
                     actionDetails.ActionResponsibleEmpGradeName = auditAction.ActionResponsibleEmpGradeName;

@@ -493,7 +493,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     actionDetails.ActionIdView = action.ActionIdView;
                     actionDetails.ActionOwnerFullName = action.ActionOwnerFullName;
                     actionDetails.ActionOwnerGradeId = action.ActionOwnerGradeId;
-                    actionDetails.ActionOwnerGradeName = action.ActionOwnerFullName;
+                    actionDetails.ActionOwnerGradeName = action.ActionOwnerGradeName;
                     actionDetails.ActionResponsibleEmpFullName = action.ActionResponsibleEmpFullName;
                     actionDetails.ActionResponsibleEmpGradeId = action.ActionResponsibleEmpGradeId;
                     actionDetails.ActionResponsibleEmpGradeName = action.ActionResponsibleEmpGradeName;
