@@ -360,16 +360,16 @@ namespace Evsavik.Services.Local.AuditLocalServices
         }
 
         /// <summary>
-        /// This sends every local comment with the given ActionGuid, one request each. Nothing here
-        /// marks a comment as sent, so each call sends the full set again. If the list is empty,
-        /// nothing is sent.
+        /// This sends each local comment with the given ActionGuid that is still marked IsUpdated
+        /// (added on the device), one request each, and clears the mark once the server took it,
+        /// so a comment is sent once. If the list is empty, nothing is sent.
         /// </summary>
         public async Task SyncComments(string actionGuid)
         {
             try
             {
                 LoggingManager.Enter("SyncComments.");
-                var localComments = await LocalDatabaseService.Instance.ActionCommentTable.Where(x => x.ActionGuid == actionGuid).ToListAsync();
+                var localComments = await LocalDatabaseService.Instance.ActionCommentTable.Where(x => x.ActionGuid == actionGuid && x.IsUpdated).ToListAsync();
                 foreach (var localComment in localComments)
                 {
                     var addActionComment = new Dtos.HomeVisit.ActionCommentDto
@@ -377,7 +377,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
                         Content = localComment.Content,
                         ActionFK = localComment.ActionFK
                     };
-                    await HomeVisitService.Instance.AddActionComment(addActionComment);
+                    if (await HomeVisitService.Instance.AddActionComment(addActionComment) != null)
+                    {
+                        localComment.IsUpdated = false;
+                        await LocalDatabaseService.Instance.UpdateAsync<ActionCommentEntity>(localComment);
+                    }
                 }
 
                 LoggingManager.Exit("SyncComments.");
