@@ -256,6 +256,20 @@ namespace Evsavik.Tests
             host.Do("tap Next");
         }
 
+        /// <summary>A new form with victims Alice Brown and Nina Nurse; offline, both are marked injured on its description page.</summary>
+        static void InjureAliceAndNinaOffline(Host host)
+        {
+            CreateForm(host);
+            FillDetailsAndType(host);
+            ChooseAliceAndNinaAsVictims(host);
+            host.Do("offline");
+            host.Do("tap Yes#3");
+            host.Do("tap Select");
+            host.Do("tap Alice Brown");
+            host.Do("tap Nina Nurse");
+            host.Do("tap Done");
+        }
+
         /// <summary>The description page's questions after the first (RPI): each answered No.</summary>
         static void AnswerTheOtherDescriptionQuestionsNo(Host host)
         {
@@ -294,6 +308,33 @@ namespace Evsavik.Tests
                     var rows = Evsavik.Dal.LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.ToListAsync().Result;
                     string formGuid = rows.OrderBy(x => x.ValvodexPeopleInvolvedId).Last().ValvodexFormGuid;
                     Assert.Equal(new[] { 1 }, rows.Where(x => x.ValvodexFormGuid == formGuid).Select(x => x.Id));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
+
+        [Fact]
+        public void DescriptionOffline_TheMedicalAttentionIsKeptOnItsOwnForm()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    InjureAliceAndNinaOffline(host);
+                    host.Do("online");
+                    InjureAliceAndNinaOffline(host);
+                    host.Do("pick \"Select injured person\" Alice Brown");
+                    host.Do("tap Done");
+                    host.Do("tap None Selected");
+                    host.Do("tap First aid");
+                    host.Do("tap Done");
+                    host.Do("pick \"Select injured person\" Nina Nurse");
+                    host.Do("tap Done");
+                    host.Do("pick \"Select injured person\" Alice Brown");
+                    Assert.Contains("> First Aid", host.Do("tap Done"));
                 }
                 finally
                 {

@@ -1692,9 +1692,9 @@ namespace Evsavik.Services.Local
         {
             try
             {
-                // The row is matched by person and types only, without the form GUID, so the first
-                // matching row from any form is the one updated.
-                var valvodexPeopleInvolvedAccidentFromLocal = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.Id == valvodexPeopleInvolvedInAccidentDto.Id && x.TypeOfPeople == valvodexPeopleInvolvedInAccidentDto.TypeOfPeople && x.PeopleInvolvedType == valvodexPeopleInvolvedInAccidentDto.PeopleInvolvedType).FirstOrDefaultAsync();
+                // The row is matched by form GUID, person and types, so only this form's row is
+                // updated.
+                var valvodexPeopleInvolvedAccidentFromLocal = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.ValvodexFormGuid == valvodexIncidentAccidentGuid && x.Id == valvodexPeopleInvolvedInAccidentDto.Id && x.TypeOfPeople == valvodexPeopleInvolvedInAccidentDto.TypeOfPeople && x.PeopleInvolvedType == valvodexPeopleInvolvedInAccidentDto.PeopleInvolvedType).FirstOrDefaultAsync();
                 if (valvodexPeopleInvolvedAccidentFromLocal != null)
                 {
                     valvodexPeopleInvolvedAccidentFromLocal.LevelOfMedicalAttentionGiven = valvodexPeopleInvolvedInAccidentDto.Ids;
