@@ -342,5 +342,30 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void DescriptionOffline_TheBodyMapDescriptionIsKeptOnItsOwnForm()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    InjureAliceAndNinaOffline(host);
+                    host.Do("online");
+                    InjureAliceAndNinaOffline(host);
+                    host.Do("pick \"Select injured person\" Alice Brown");
+                    host.Do("tap Done");
+                    host.Do("type \"Body map description\" Bruised left knee");
+                    host.Do("pick \"Select injured person\" Nina Nurse");
+                    host.Do("tap Done");
+                    host.Do("pick \"Select injured person\" Alice Brown");
+                    Assert.Contains("editor \"Body map description\": Bruised left knee", host.Do("tap Done"));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

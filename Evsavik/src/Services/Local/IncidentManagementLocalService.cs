@@ -1744,13 +1744,13 @@ namespace Evsavik.Services.Local
         }
 
         /// <summary>
-        /// Like the medication save, this matches by person and types without the form GUID.
+        /// Like the medication save, this matches by form GUID, person and types.
         /// </summary>
         public async Task SaveBodyMapDescriptionDetailsToLocal(ValvodexPeopleInvolvedInAccidentDto valvodexPeopleInvolvedInAccidentDto, string valvodexIncidentAccidentGuid)
         {
             try
             {
-                var peopleInvolvedInValvodexFormFromLocal = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.Id == valvodexPeopleInvolvedInAccidentDto.Id && x.TypeOfPeople == valvodexPeopleInvolvedInAccidentDto.TypeOfPeople && x.PeopleInvolvedType == valvodexPeopleInvolvedInAccidentDto.PeopleInvolvedType).FirstOrDefaultAsync();
+                var peopleInvolvedInValvodexFormFromLocal = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.ValvodexFormGuid == valvodexIncidentAccidentGuid && x.Id == valvodexPeopleInvolvedInAccidentDto.Id && x.TypeOfPeople == valvodexPeopleInvolvedInAccidentDto.TypeOfPeople && x.PeopleInvolvedType == valvodexPeopleInvolvedInAccidentDto.PeopleInvolvedType).FirstOrDefaultAsync();
                 if (peopleInvolvedInValvodexFormFromLocal != null)
                 {
                     peopleInvolvedInValvodexFormFromLocal.BodyMapDescription = valvodexPeopleInvolvedInAccidentDto.BodyMapDescription;
