@@ -367,5 +367,28 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void DescriptionOpenedOffline_OffersTheVictimsAsInjuredPeople()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    CreateForm(host);
+                    FillDetailsAndType(host);
+                    host.Do("offline");
+                    ChooseAliceAndNinaAsVictims(host);
+                    host.Do("tap Yes#3");
+                    string injured = host.Do("tap Select");
+                    Assert.Contains("- Alice Brown", injured);
+                    Assert.Contains("- Nina Nurse", injured);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

@@ -584,7 +584,7 @@ namespace Evsavik.Services.Local
 
         /// <summary>
         /// Returns every person stored against the form's GUID, across all types, with first names
-        /// taken from the service users of the form's home.
+        /// taken from the stored people of the form's home of the person's own type.
         /// </summary>
         public async Task<List<PeopleInvolvedInModel>> GetAllSelectedPeopleFromLocal(ValvodexIncidentAccidentModel valvodexIncidentAccidentModel)
         {
@@ -592,11 +592,10 @@ namespace Evsavik.Services.Local
             {
                 var peopleInvolvedList = new List<PeopleInvolvedInModel>();
                 var selectedPeopleFromLocal = await LocalDatabaseService.Instance.ValvodexIncidnetFormPeopleInvolvedTable.Where(x => x.IncidnetFormId == valvodexIncidentAccidentModel.ValvodexIncidentAccidentGuid).ToListAsync();
-                var homeServiceUsers = await LocalDatabaseService.Instance.HomeServiceUserTable.Where(x => x.HomeId == valvodexIncidentAccidentModel.HomeId).ToListAsync();
 
                 foreach (var selectedUser in selectedPeopleFromLocal)
                 {
-                    var name = homeServiceUsers.FirstOrDefault(x => x.Id == selectedUser.Id).FirstName;
+                    var name = (await IncidentManagemenetBaseService.Instance.GetAllPeopleInvolvedDetails(valvodexIncidentAccidentModel, selectedUser.TypeOfPeople, selectedUser.PeopleInvolvedType)).FirstOrDefault(x => x.Id == selectedUser.Id)?.FirstName ?? string.Empty;
                     // The converter fills FirstName from BodyMapPoint. The next line then
                     // overwrites it with the name from the home.
                     var serviceUserInvolved = ConvertValvodexPeopleEntityToModel(selectedUser);
