@@ -390,5 +390,23 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void DescriptionOffline_InjuredPeopleOpenedAgainStayTicked()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    InjureAliceAndNinaOffline(host);
+                    host.Do("tap Alice Brown, Nina Nurse");
+                    Assert.Contains("> Alice Brown, Nina Nurse", host.Do("tap Done"));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

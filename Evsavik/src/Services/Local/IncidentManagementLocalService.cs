@@ -1559,7 +1559,7 @@ namespace Evsavik.Services.Local
 
         /// <summary>
         /// Returns only people with a positive Id for the form, each marked as selected and named
-        /// from the service users of the form's home.
+        /// from the service users of the form's home (no name for anyone else).
         /// </summary>
         public async Task<List<PeopleInvolvedInModel>> GetPeopleInvolevdForAccidentForFormFromLocal(ValvodexIncidentAccidentModel valvodexIncidentAccidentModel)
         {
@@ -1577,7 +1577,7 @@ namespace Evsavik.Services.Local
                         // selected.
                         if (involvedPeople.Id > 0)
                         {
-                            var name = homeServiceUsers.FirstOrDefault(x => x.Id == peopleInvolvedModel.Id).FirstName;
+                            var name = homeServiceUsers.FirstOrDefault(x => x.Id == peopleInvolvedModel.Id)?.FirstName;
                             peopleInvolvedModel.FirstName = name;
                             peopleInvolvedfromLocal.Add(peopleInvolvedModel);
                         }
