@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Evsavik.Services;
 using Evsavik.StandInServer;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Evsavik.Tests
@@ -51,6 +52,44 @@ namespace Evsavik.Tests
                 string incident = host.Do("pick \"Select a home\" Willow Lodge");
                 Assert.Contains("Eve " + last, incident);
                 Assert.DoesNotContain("Cara White | Cara White", incident);
+            }
+        }
+
+        [Fact]
+        public void ListOffline_ShowsTheStoredServiceUsers_WhenOneIsOfAHomeNotOnTheDevice()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                JObject other;
+                lock (Program.Store.Sync)
+                {
+                    other = (JObject)Program.Store.Find("serviceUsers", "Id", 1).DeepClone();
+                    other["Id"] = 0;
+                    other["FirstName"] = "Hugo";
+                    other["LastName"] = "Hale";
+                    other["FullName"] = "Hugo Hale";
+                    other["UniqueIdentifier"] = "SU-ELM";
+                    other["HomeId"] = 3;
+                    other["HomeName"] = "Elm Court";
+                    other["ServiceUserGuid"] = Guid.NewGuid().ToString();
+                    other = Program.Store.Save("serviceUsers", other);
+                }
+                try
+                {
+                    host.Do("menu");
+                    host.Do("tap Service Users");
+                    host.Do("offline");
+                    host.Do("menu");
+                    Assert.Contains("Alice Brown | SU0001", host.Do("tap Service Users"));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                    lock (Program.Store.Sync)
+                    {
+                        Program.Store.Coll("serviceUsers").Remove(other);
+                    }
+                }
             }
         }
     }

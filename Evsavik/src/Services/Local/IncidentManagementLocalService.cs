@@ -272,7 +272,7 @@ namespace Evsavik.Services.Local
                         // This looks up the home by the user's HomeId. Any exception inside the
                         // loop ends the whole call with an empty list, not a partial one.
                         var villageInfo = await LocalDatabaseService.Instance.VillageTable.Where(x => x.Id == serviceUsers.HomeId).FirstOrDefaultAsync();
-                        var serviceUserDto = ConverServiceUserEntityToServiceUserDto(serviceUsers, villageInfo.Name);
+                        var serviceUserDto = ConverServiceUserEntityToServiceUserDto(serviceUsers, villageInfo?.Name);
                         serviceUserList.Add(serviceUserDto);
                     }
                     return serviceUserList;
