@@ -408,5 +408,27 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void Submit_TheSupportPlanKeptOnTheDeviceKeepsItsCreator()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var form = CreateForm(host);
+                FillDetailsAndType(host);
+                host.Do("tap Next");
+                host.Do("type Description Alice slipped on the wet lounge floor near the window and fell on her side.");
+                host.Do("tap No");
+                AnswerTheOtherDescriptionQuestionsNo(host);
+                host.Do("tap Next");
+                host.Do("tap High");
+                host.Do("tap Next");
+                host.Do("tap N/A");
+
+                int formId = (int)form["Id"];
+                var plan = Evsavik.Dal.LocalDatabaseService.Instance.ValvodexSupportPlanTable.Where(x => x.ValvodexFormId == formId).FirstOrDefaultAsync().Result;
+                Assert.Equal(1, plan.SupportPlanCreatedById);
+            }
+        }
     }
 }

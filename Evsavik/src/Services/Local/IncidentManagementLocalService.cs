@@ -1804,7 +1804,7 @@ namespace Evsavik.Services.Local
                         IsSupportPlanRequired = valvodexSupportPlanDto.IsSupportPlanRequired,
                         IsSupportPlanUpdated = valvodexSupportPlanDto.IsSupportPlanUpdated,
                         SupportPlanCreatedAt = valvodexSupportPlanDto.SupportPlanCreatedAt,
-                        SupportPlanCreatedById = valvodexSupportPlanDto.IsSupportPlanRequired,
+                        SupportPlanCreatedById = valvodexSupportPlanDto.SupportPlanCreatedById,
                         SupportPlanRequiredNAComments = valvodexSupportPlanDto.SupportPlanRequiredNAComments,
                         SupportPlanRequiredNoComments = valvodexSupportPlanDto.SupportPlanRequiredNoComments,
                         SupportPlanRequiredYesComments = valvodexSupportPlanDto.SupportPlanRequiredYesComments,
@@ -1822,7 +1822,7 @@ namespace Evsavik.Services.Local
                     valvodexSupportPlanEntityFromLocal.IsSupportPlanRequired = valvodexSupportPlanDto.IsSupportPlanRequired;
                     valvodexSupportPlanEntityFromLocal.IsSupportPlanUpdated = valvodexSupportPlanDto.IsSupportPlanUpdated;
                     valvodexSupportPlanEntityFromLocal.SupportPlanCreatedAt = valvodexSupportPlanDto.SupportPlanCreatedAt;
-                    valvodexSupportPlanEntityFromLocal.SupportPlanCreatedById = valvodexSupportPlanDto.IsSupportPlanRequired;
+                    valvodexSupportPlanEntityFromLocal.SupportPlanCreatedById = valvodexSupportPlanDto.SupportPlanCreatedById;
                     valvodexSupportPlanEntityFromLocal.SupportPlanRequiredNAComments = valvodexSupportPlanDto.SupportPlanRequiredNAComments;
                     valvodexSupportPlanEntityFromLocal.SupportPlanRequiredNoComments = valvodexSupportPlanDto.SupportPlanRequiredNoComments;
                     valvodexSupportPlanEntityFromLocal.SupportPlanRequiredYesComments = valvodexSupportPlanDto.SupportPlanRequiredYesComments;
