@@ -294,7 +294,7 @@ namespace Evsavik.Services.Local
                 ArchiveComment = serviceUsersEntity.ArchiveComment,
                 ArchivedAt = serviceUsersEntity.ArchivedAt,
                 ArchivedById = serviceUsersEntity.ArchivedById,
-                ArchiveUserReason = serviceUsersEntity.ArchivedById,
+                ArchiveUserReason = serviceUsersEntity.ArchiveUserReason,
                 ArchiveUserReasonId = serviceUsersEntity.ArchiveUserReasonId,
                 CreatedAt = serviceUsersEntity.CreatedAt,
                 CreatedById = serviceUsersEntity.CreatedById,
