@@ -430,5 +430,31 @@ namespace Evsavik.Tests
                 Assert.Equal(1, plan.SupportPlanCreatedById);
             }
         }
+
+        [Fact]
+        public void BoardOffline_TheFiltersOfferTheStoredHomes_AndShowAllShowsTheFormsAgain()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    CreateForm(host);
+                    host.Do("menu");
+                    host.Do("tap Incident Board");
+                    host.Do("offline");
+                    host.Do("menu");
+                    host.Do("tap Incident Board");
+                    host.Do("tap Filter");
+                    host.Do("pick Home Willow Lodge");
+                    Assert.Contains("No incident forms found", host.Do("tap Apply Filters"));
+                    host.Do("tap Filter");
+                    Assert.Contains("Alice Brown | In progress", host.Do("tap Show All"));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

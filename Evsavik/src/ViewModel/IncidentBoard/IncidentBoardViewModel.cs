@@ -219,9 +219,8 @@ namespace Evsavik.ViewModel.IncidentBoard
 
         #region Override methods
         /// <summary>
-        /// Loads soft labels, refreshes the lookup data from the server and rebuilds the filter
-        /// lists. It does all of this only when a network connection is present. When offline, the
-        /// lists and selections keep their previous values.
+        /// Loads soft labels, refreshes the lookup data from the server when a network connection
+        /// is present, and rebuilds the filter lists from the local store, online and offline.
         /// </summary>
         public async override Task InitializeData()
         {
@@ -293,18 +292,18 @@ namespace Evsavik.ViewModel.IncidentBoard
                         var _incidentTypes = await IncidentBoardService.Instance.GetTypesOfIncident();
                         await IncidentManagementLocalService.Instance.LoadIncidentTypesToLocal(_incidentTypes);
                     });
-
-                    // Load All filters to local
-                    await LoadFormsFiltersToLocal();
-
-                    // Set Default filters
-                    SelectedHome = VillagesList[0];
-                    SelectedServiceUser = ServiceUsersList[0];
-                    SelectedState = StatesList[0];
-                    SelectedIncidentType = IncidentTypesList[0];
-                    SelectedPeriod = PeriodsList[0];
-                    SelectedAssignedUser = AssignedUsersList[0];
                 }
+
+                // Load All filters to local
+                await LoadFormsFiltersToLocal();
+
+                // Set Default filters
+                SelectedHome = VillagesList[0];
+                SelectedServiceUser = ServiceUsersList[0];
+                SelectedState = StatesList[0];
+                SelectedIncidentType = IncidentTypesList[0];
+                SelectedPeriod = PeriodsList[0];
+                SelectedAssignedUser = AssignedUsersList[0];
 
                 LoggingManager.Exit(methodName: $"{nameof(IncidentBoardViewModel)}-{nameof(InitializeData)}", pageName: $"{_currentPage}");
             }
