@@ -1177,8 +1177,9 @@ namespace Evsavik.ViewModel.Accident
         /// <summary>
         /// Show Service User details
         /// </summary>
-        /// <param name="name"></param>
-        public void ShowUserDetails(string name)
+        /// <param name="villageName">the village whose users the user picker lists</param>
+        /// <param name="index">the index picked in that list</param>
+        public void ShowUserDetails(string villageName, int index)
         {
             try
             {
@@ -1187,7 +1188,7 @@ namespace Evsavik.ViewModel.Accident
                 IsCreateButtonVisible = true;
                 NameVisible = false;
 
-                var selectedUser = ApplicationContext.Users.Where(x => x.FirstName == name).FirstOrDefault();
+                var selectedUser = ApplicationContext.Users.Where(x => x.Home?.Name == villageName).ElementAtOrDefault(index);
                 if (selectedUser != null)
                 {
                     // An empty first name shows "N/A". Otherwise the display is first name, last

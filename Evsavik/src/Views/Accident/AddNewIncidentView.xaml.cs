@@ -64,7 +64,7 @@ namespace Evsavik.Views.Accident
             try
             {
                 LoggingManager.Enter("OnUserSelected", null);
-                _addNewIncidentViewModel?.ShowUserDetails(userPicker.SelectedItem?.ToString());
+                _addNewIncidentViewModel?.ShowUserDetails(villagePicker.SelectedItem?.ToString(), userPicker.SelectedIndex);
                 LoggingManager.Exit("OnUserSelected", null);
             }
             catch (Exception exception)
