@@ -871,8 +871,9 @@ namespace Evsavik.ViewModel.Accident
         /// <summary>
         /// to show user details 
         /// </summary>
-        /// <param name="name">first name of the user.</param>
-        public void ShowUserDetails(string name)
+        /// <param name="household">household whose users the user picker lists.</param>
+        /// <param name="index">index picked in that list.</param>
+        public void ShowUserDetails(string household, int index)
         {
             try
             {
@@ -880,13 +881,12 @@ namespace Evsavik.ViewModel.Accident
                 AddUserVisibility = false;
                 IsCreateButtonVisible = true;
                 NameVisible = false;
-                // The lookup uses the first name only, which is all the picker lists. If two
-                // residents share a first name, the first match is always taken.
-                var userDetails = ApplicationContext.Users.FirstOrDefault(x => x.FirstName == name);
+                // The picker lists first names only, so the user is taken by the picked index
+                // from the household's users, the list LoadUsersBasedOnHousehold built.
+                var userDetails = ApplicationContext.Users.Where(x => x.Household?.Name == household).ElementAtOrDefault(index);
                 if (userDetails != null)
                 {
-                    // The text "N/A" is used only when the first name is empty. That cannot happen
-                    // after a match on a non-empty name.
+                    // The text "N/A" is used only when the first name is empty.
                     UserName = !string.IsNullOrEmpty(userDetails.FirstName) ? userDetails.FirstName + " " + userDetails.LastName +
                         "(" + userDetails.UniqueIdentifier + ")": "N/A";
                     Village = userDetails.Home?.Name;

@@ -672,8 +672,7 @@ namespace Evsavik.ViewModel.Accident
                 var users = new List<string>();
                 foreach (var user in ApplicationContext.Users)
                 {
-                    // Only first names are listed, which is the key ShowUserDetails later searches
-                    // on.
+                    // Only first names are listed.
                     users.Add(user.FirstName);
                 }
                 Users = users;
@@ -745,8 +744,9 @@ namespace Evsavik.ViewModel.Accident
         /// <summary>
         /// Show user details.
         /// </summary>
-        /// <param name="name"></param>
-        public void ShowUserDetails(string name)
+        /// <param name="household">the household whose users the user picker lists</param>
+        /// <param name="index">the index picked in that list</param>
+        public void ShowUserDetails(string household, int index)
         {
             try
             {
@@ -754,10 +754,10 @@ namespace Evsavik.ViewModel.Accident
                 AddUserVisibility = false;
                 IsCreateButtonVisible = true;
                 NameVisible = false;
-                // The user is picked by first name only, so with duplicate first names the first
-                // one in ApplicationContext.Users wins. The details panel is shown even when no
-                // user matches, and the fields then keep their old values.
-                var user = ApplicationContext.Users.FirstOrDefault(x => x.FirstName == name);
+                // The user is taken by the picked index from the household's users, the list
+                // LoadUsersBasedOnHousehold built. The details panel is shown even when no user
+                // matches, and the fields then keep their old values.
+                var user = ApplicationContext.Users.Where(x => x.Household?.Name == household).ElementAtOrDefault(index);
                 if (user != null)
                 {
                     // This gives, for example, "Ann Lee(42)", with no space before the

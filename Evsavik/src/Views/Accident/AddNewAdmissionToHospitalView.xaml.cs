@@ -209,8 +209,8 @@ namespace Evsavik.Views.Accident
             try
             {
                 LoggingManager.Enter("OnUserSelected", null);
-                // A null selection passes null through to the view model.
-                _admissionToHospitalViewModel?.ShowUserDetails(userPicker.SelectedItem?.ToString());
+                // No selection passes index -1 through to the view model.
+                _admissionToHospitalViewModel?.ShowUserDetails(householdsPicker.SelectedItem?.ToString(), userPicker.SelectedIndex);
                 LoggingManager.Exit("OnUserSelected", null);
             }
             catch (Exception exception)

@@ -360,7 +360,7 @@ namespace Evsavik.Views.Accident
             try
             {
                 LoggingManager.Enter(nameof(UserPickerSelectedIndexChanged));
-                _addNewSeriousIncidentFormsViewModel?.ShowUserDetails(userPicker.SelectedItem?.ToString());
+                _addNewSeriousIncidentFormsViewModel?.ShowUserDetails(householdsPicker.SelectedItem?.ToString(), userPicker.SelectedIndex);
                 LoggingManager.Exit(nameof(UserPickerSelectedIndexChanged));
             }
             catch (Exception ex)
