@@ -1840,6 +1840,7 @@ namespace Evsavik.ViewModel.Accident
             CcgNRadio = "checkradio.png";
             CcgYesRadio = "uncheckradio.png";
             CcgNoRadio = "uncheckradio.png";
+            SaveCommandHandler(new IncidentAccidentDto() { IsCCGNotificationRequired = 3 });
         }
         /// <summary>
         /// Ccg notification false
@@ -1849,6 +1850,7 @@ namespace Evsavik.ViewModel.Accident
             CcgNRadio = "uncheckradio.png";
             CcgYesRadio = "uncheckradio.png";
             CcgNoRadio = "checkradio.png";
+            SaveCommandHandler(new IncidentAccidentDto() { IsCCGNotificationRequired = 2 });
         }
         /// <summary>
         /// Ccg notification true
@@ -1858,6 +1860,7 @@ namespace Evsavik.ViewModel.Accident
             CcgNRadio = "uncheckradio.png";
             CcgYesRadio = "checkradio.png";
             CcgNoRadio = "uncheckradio.png";
+            SaveCommandHandler(new IncidentAccidentDto() { IsCCGNotificationRequired = 1 });
         }
         /// <summary>
         /// Notification notification not required
@@ -1867,6 +1870,7 @@ namespace Evsavik.ViewModel.Accident
             NotificationNRadio = "checkradio.png";
             NotificationYesRadio = "uncheckradio.png";
             NotificationNoRadio = "uncheckradio.png";
+            SaveCommandHandler(new IncidentAccidentDto() { IsNotificationRequired = 3 });
         }
         /// <summary>
         /// Notification notification false
@@ -1876,6 +1880,7 @@ namespace Evsavik.ViewModel.Accident
             NotificationNoRadio = "checkradio.png";
             NotificationYesRadio = "uncheckradio.png";
             NotificationNRadio = "uncheckradio.png";
+            SaveCommandHandler(new IncidentAccidentDto() { IsNotificationRequired = 2 });
         }
         /// <summary>
         /// Notification notification true
@@ -1885,6 +1890,7 @@ namespace Evsavik.ViewModel.Accident
             NotificationYesRadio = "checkradio.png";
             NotificationNRadio = "uncheckradio.png";
             NotificationNoRadio = "uncheckradio.png";
+            SaveCommandHandler(new IncidentAccidentDto() { IsNotificationRequired = 1 });
         }
         /// <summary>
         /// Send for review click event
