@@ -420,9 +420,11 @@ namespace Evsavik.ViewModel.Accident
             catch (Exception e)
             {
                 // A failure in any step stops the rest of the load. Lookups and incidents that are
-                // not yet assigned stay as they were, and the screen shows no error beyond the
-                // log.
+                // not yet assigned stay as they were, and the alert says the load failed.
                 LoggingManager.Error(e);
+                IncidentsListVisibility = false;
+                AlertVisibility = true;
+                AlertMessage = "Error occurred while loading the forms";
                 BusyCounter--;
             }
         }
