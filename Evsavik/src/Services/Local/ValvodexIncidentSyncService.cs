@@ -356,10 +356,11 @@ namespace Evsavik.Services.Local
                             }
 
                             // This second list uses the server record ids, but only for people
-                            // whose PersonId still matches a local row's Id.
+                            // matched to a local row above, which keeps that id as
+                            // PeopleInvolvedIdFromServer.
                             foreach (var peopleInvolvedDetails in peopleInvolvedFromServer)
                             {
-                                var isPeopleInvolvedExist = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.Id == peopleInvolvedDetails.PersonId).FirstOrDefaultAsync();
+                                var isPeopleInvolvedExist = await LocalDatabaseService.Instance.ValvodexPeopleInvolvedInAccidentTable.Where(x => x.PeopleInvolvedIdFromServer == peopleInvolvedDetails.Id).FirstOrDefaultAsync();
 
                                 if (isPeopleInvolvedExist != null)
                                 {
