@@ -1197,8 +1197,9 @@ namespace Evsavik.ViewModel.Accident
                     UserName = !string.IsNullOrEmpty(selectedUser.FirstName) ? selectedUser.FirstName + " " + selectedUser.LastName +
                         "(" + selectedUser.UniqueIdentifier + ")" : "N/A";
                     Village = selectedUser?.Home?.Name;
-                    // Household must not be null here, because it is dereferenced without a check.
-                    Household = selectedUser.Household.Name;
+                    // A resident with no household shows no household name, and the rest of the
+                    // details are still set.
+                    Household = selectedUser.Household?.Name;
                     Room = selectedUser.RoomNumber;
                     DateOfBirth = GetFormattedDate(selectedUser.DateOfBirth);
                     BeganDate = GetFormattedDate(selectedUser.DateBeganUsingService);
