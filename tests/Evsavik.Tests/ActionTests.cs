@@ -240,5 +240,24 @@ namespace Evsavik.Tests
                 Environment.SetEnvironmentVariable(ConnectivityManager.OfflineVariable, null);
             }
         }
+
+        [Fact]
+        public void CreateAction_Offline_OffersTheKloesStoredOnline()
+        {
+            using (var host = OpenActionsTab())
+            {
+                try
+                {
+                    host.Do("offline");
+                    host.Do("tap Create Action");
+                    var kloes = host.Do("tap Please select");
+                    Assert.Contains("- S2 Risk", kloes);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(Android.Net.ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

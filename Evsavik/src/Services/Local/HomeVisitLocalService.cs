@@ -797,7 +797,7 @@ namespace Evsavik.Services.Local
                     // sections first appear among the prompts.
                     for (int i = 0; i < sectionIds.Count; i++)
                     {
-                        SectionKloesDto sectionKloesDto = new SectionKloesDto();
+                        SectionKloesDto sectionKloesDto = new SectionKloesDto() { Kloes = new List<AuditKLOE>() };
                         foreach (AuditKLOE kloe in kloesFromLocal.Where(x => x.SectionId == sectionIds[i]))
                         {
                             // The section's name and Id are taken from the first KLOE in the
@@ -807,7 +807,6 @@ namespace Evsavik.Services.Local
                                 sectionKloesDto.SectionName = kloe.KLOEname;
                                 sectionKloesDto.SectionId = kloe.SectionId;
                             }
-                            // This relies on SectionKloesDto creating its Kloes list itself.
                             sectionKloesDto.Kloes.Add(kloe);
                         }
                         sectionKloeList.Add(sectionKloesDto);
