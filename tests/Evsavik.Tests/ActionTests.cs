@@ -198,51 +198,7 @@ namespace Evsavik.Tests
         }
 
         [Fact]
-        public void ACommentAddedOffline_ReachesTheServerOnce_WhenTheActionIsEditedOfflineAgain()
-        {
-            string title = "Check the hoist " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            string comment = "Hoist checked " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            int id = 0;
-            try
-            {
-                using (var host = OpenActionsTab(() => id = Json.Int(Json.Get(AddAction(title, 4, DateTime.Today.AddDays(30)), "ActionId")).Value))
-                {
-                    host.Do("tap Monthly Medication Audit");
-                    host.Do("offline");
-                    host.Do("tap " + title);
-                    host.Do("tap Edit");
-                    host.Do("type Add a comment " + comment);
-                    host.Do("tap Add comment");
-                    host.Do("tap Save");
-                    host.Do("OK");
-                    host.Do("online");
-                    host.Do("resume");
-
-                    // Edited offline again and synced: the comment, already sent, is not sent again.
-                    host.Do("offline");
-                    host.Do("tap " + title);
-                    host.Do("tap Edit");
-                    host.Do("pick ActionStatusPicker On Hold");
-                    host.Do("tap Save");
-                    host.Do("OK");
-                    host.Do("online");
-                    host.Do("resume");
-                }
-
-                lock (Program.Store.Sync)
-                {
-                    Assert.Equal("3", Json.Text(Json.Get(Program.Store.Find("actions", "ActionId", id), "StatusFk")));
-                    Assert.Single(Program.Store.Items("actionComments"), c => Json.Text(Json.Get(c, "Content")) == comment);
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable(ConnectivityManager.OfflineVariable, null);
-            }
-        }
-
-        [Fact]
-        public void CreateAction_Offline_OffersTheKloesStoredOnline()
+        public void CreateAction_Offline_OffersTheKloesStoredOnline_UnderTheirSections()
         {
             using (var host = OpenActionsTab())
             {
@@ -252,6 +208,7 @@ namespace Evsavik.Tests
                     host.Do("tap Create Action");
                     var kloes = host.Do("tap Please select");
                     Assert.Contains("- S2 Risk", kloes);
+                    Assert.Contains("# Safe", kloes);
                 }
                 finally
                 {

@@ -328,6 +328,7 @@ namespace Evsavik.Services.Local
                         .Select(x => x.FirstOrDefault())?.ToList();
                     List<AuditPromptEntity> auditPromptEntities = sectionKLOE.Kloes?.Select(ConvertKloesToEntity).ToList();
                     await LocalDatabaseService.Instance.InsertOrReplaceAllAsync(auditPromptEntities);
+                    await LocalDatabaseService.Instance.InsertOrReplaceAsync(ConvertSectionsToEntity(sectionKLOE));
                 }
                 LoggingManager.Exit("LoadRelatedKloeToLocal");
             }
@@ -347,6 +348,7 @@ namespace Evsavik.Services.Local
             try
             {
                 LoggingManager.Enter("LoadRelatedKloeToLocal");
+                await LocalDatabaseService.Instance.InsertOrReplaceAsync(ConvertSectionsToEntity(sectionKloesDto));
                 List<AuditPromptEntity> auditPromptEntities = sectionKloesDto.Kloes?.Select(ConvertKloesToEntity).ToList();
                 // A null Kloes list makes the foreach throw, and the catch logs it.
                 foreach (AuditPromptEntity auditPromptEntity in auditPromptEntities)
@@ -787,6 +789,7 @@ namespace Evsavik.Services.Local
                 List<SectionKloesDto> sectionKloeList = new List<SectionKloesDto>();
                 List<AuditPromptEntity> prompts =
                     await LocalDatabaseService.Instance.AuditPromptTable.ToListAsync();
+                List<SectionKloesEntity> sections = await LocalDatabaseService.Instance.SectionKloesTable.ToListAsync();
                 // With no prompts stored, this returns an empty list, not null. Null is returned
                 // only when an exception is caught.
                 if (prompts != null && prompts.Count > 0)
@@ -800,11 +803,11 @@ namespace Evsavik.Services.Local
                         SectionKloesDto sectionKloesDto = new SectionKloesDto() { Kloes = new List<AuditKLOE>() };
                         foreach (AuditKLOE kloe in kloesFromLocal.Where(x => x.SectionId == sectionIds[i]))
                         {
-                            // The section's name and Id are taken from the first KLOE in the
-                            // group.
+                            // The section's name is read from the stored section and its Id
+                            // from the first KLOE in the group.
                             if (string.IsNullOrEmpty(sectionKloesDto.SectionName))
                             {
-                                sectionKloesDto.SectionName = kloe.KLOEname;
+                                sectionKloesDto.SectionName = sections.FirstOrDefault(x => x.SectionId == kloe.SectionId)?.SectionName;
                                 sectionKloesDto.SectionId = kloe.SectionId;
                             }
                             sectionKloesDto.Kloes.Add(kloe);
