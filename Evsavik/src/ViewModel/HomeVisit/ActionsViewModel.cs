@@ -840,6 +840,17 @@ namespace Evsavik.ViewModel.HomeVisit
                         ActionsCopy = ActionsCopy.Where(x => x.PriorityFK == actionPlanFilterDto.PriorityId).ToList();
                     }
 
+                    // The date range is applied to the day each action was created.
+                    if (actionPlanFilterDto.StartDate != null)
+                    {
+                        ActionsCopy = ActionsCopy.Where(x => x.StartDate?.Date >= actionPlanFilterDto.StartDate.Value.Date).ToList();
+                    }
+
+                    if (actionPlanFilterDto.EndDate != null)
+                    {
+                        ActionsCopy = ActionsCopy.Where(x => x.StartDate?.Date <= actionPlanFilterDto.EndDate.Value.Date).ToList();
+                    }
+
                     // StatusIds holds one id here. Each id in the loop narrows the list further,
                     // so with two different ids no row could match both.
                     if (actionPlanFilterDto.StatusIds != null)
@@ -1163,6 +1174,18 @@ namespace Evsavik.ViewModel.HomeVisit
             try
             {
                 LoggingManager.Enter($"ResetCommandHandler", null);
+                // The dates are reset first, so the filter passes below use them. The end date is
+                // cleared, as its picker is below.
+                EndDate = null;
+                if (_reportInfo is not null && _reportInfo.ReportInfo.DateDeparted.HasValue)
+                {
+                    StartDate = _reportInfo.ReportInfo.DateDeparted.Value.Date;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        _refreshDate(StartDate);
+                    });
+                }
+
                 // Each assignment below goes through a setter that refilters, because "All" is not
                 // null, so a reset runs one filter pass per property. SelectedHome goes first so
                 // that later passes see the report's home.
@@ -1173,14 +1196,6 @@ namespace Evsavik.ViewModel.HomeVisit
                 Employee = "All";
                 Kloe = "All";
 
-                if (_reportInfo is not null && _reportInfo.ReportInfo.DateDeparted.HasValue)
-                {
-                    StartDate = _reportInfo.ReportInfo.DateDeparted.Value.Date;
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        _refreshDate(StartDate);
-                    });
-                }
                 // ResetDate touches the view, so it is posted to the UI thread as well.
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -236,7 +236,7 @@ namespace Evsavik.Views.HomeVisit
         }
 
         /// <summary>
-        /// Clears only the display of the end date; EndDate in the view model is left as it was.
+        /// Clears only the display of the end date; the view model's reset clears EndDate itself.
         /// </summary>
         public void ResetDate()
         {
