@@ -494,6 +494,24 @@ namespace Evsavik.Tests
         }
 
         [Fact]
+        public void QuestionsShow_WhenATimeAnswerSavedOnTheServerIsEmpty()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                lock (Store.Store.Sync)
+                {
+                    Question(instance, 108)["SelectedAnswers"] = new JArray(new JObject { ["AnswerId"] = 801, ["AnswerDescription"] = "Time", ["TextValue"] = "" });
+                }
+                OpenNewestAgain(host);
+                host.Do("tap Equipment and records");
+
+                Assert.Contains("At what time does the daily cleaning round start?", host.Screen());
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
         public void ReferToQuestion_ASectionWithoutQuestions_ShowsNoneOfThePreviousSectionsQuestions()
         {
             using (var host = AppRun.SignIn())

@@ -379,9 +379,12 @@ namespace Evsavik.ViewModel.Audit
 
                     else if (questionInstanceDetailsDto.AnswerType.ToLower() == "timePicker".ToLower())
                     {
-                        // Stored times must be in TimeSpan format, for example "14:30:00"; any
-                        // other value throws out of this method.
-                        questionModel.TimeSelected = TimeSpan.Parse(selecetdAnswer.TextValue);
+                        // Stored times are in TimeSpan format, for example "14:30:00"; a null or
+                        // other value leaves TimeSelected unset.
+                        if (TimeSpan.TryParse(selecetdAnswer.TextValue, out TimeSpan selectedTime))
+                        {
+                            questionModel.TimeSelected = selectedTime;
+                        }
                         questionModel.BackgroundFrameColor = Color.Transparent;
                     }
                     else if (questionInstanceDetailsDto.AnswerType.ToLower()

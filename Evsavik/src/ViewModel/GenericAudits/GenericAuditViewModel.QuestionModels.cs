@@ -382,10 +382,12 @@ namespace Evsavik.ViewModel.GenericAudits
                     else if (questionInstanceDetailsDto.AnswerType.ToLower() == "timePicker".ToLower())
                     {
                         model.ShouldSubQuestionShow = true;
-                        // TimeSpan.Parse throws on a null or malformed value. There is no local
-                        // catch, so the exception leaves this method and is caught by
-                        // LoadAllQuestions, which then builds no list for that load.
-                        model.TimeSelected = TimeSpan.Parse(selecetdAnswer.TextValue);
+                        // A null or malformed time leaves TimeSelected unset, as for sub-questions,
+                        // so one bad value does not abort the whole load.
+                        if (TimeSpan.TryParse(selecetdAnswer.TextValue, out TimeSpan selectedTime))
+                        {
+                            model.TimeSelected = selectedTime;
+                        }
                         model.BackgroundFrameColor = Color.Transparent;
                     }
                     else if (questionInstanceDetailsDto.AnswerType.ToLower().Equals("AbuseSuspects".ToLower())
