@@ -512,6 +512,28 @@ namespace Evsavik.Tests
         }
 
         [Fact]
+        public void ActionsTab_ListsThePendingAction_WhenATextQuestionWasSavedBlank()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                var instance = BeginInfectionControlAudit(host);
+                host.Do("tap AMBER");
+                lock (Store.Store.Sync)
+                {
+                    Question(instance, 106)["IsAnswerRequired"] = true;
+                }
+                OpenNewestAgain(host);
+                host.Do("tap Equipment and records");
+                // Saved blank, the required text question holds no selected answers; leaving its editor stores it so.
+                host.Do("tap Save");
+                host.Do("done TextEditor");
+
+                Assert.Contains("ID: " + instance["Id"] + "-103 | Rate the condition of the hand-wash sinks.", host.Do("tap ACTIONS"));
+                host.Do("wait 3");
+            }
+        }
+
+        [Fact]
         public void ReferToQuestion_ASectionWithoutQuestions_ShowsNoneOfThePreviousSectionsQuestions()
         {
             using (var host = AppRun.SignIn())

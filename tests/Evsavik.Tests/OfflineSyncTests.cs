@@ -136,5 +136,47 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ATextAnswerSavedBlankOffline_IsClearedOnTheServer_WhenTheAppResumesOnline()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    int instanceId = BeginAnInfectionControlAuditOnline(host);
+                    lock (Program.Store.Sync)
+                    {
+                        Program.Store.Items("questionInstances").Single(x => (int?)x["AuditInstanceId"] == instanceId && (string)x["QuestionHeading"] == "Observations")["IsAnswerRequired"] = true;
+                    }
+                    host.Do("tap Infection Control Audit");
+                    var rows = host.Items().Where(x => x.Kind == ScreenItemKind.Row).ToList();
+                    string newest = rows.Last().Texts[0];
+                    host.Do("tap " + newest + "#" + rows.Count(x => x.Texts[0] == newest));
+                    host.Do("tap Equipment and records");
+                    host.Do("type TextEditor Bins are full");
+                    host.Do("tap Save");
+
+                    // Saved blank, the required text question holds no selected answers; leaving its editor stores it so.
+                    host.Do("offline");
+                    host.Do("clear TextEditor");
+                    host.Do("tap Save");
+                    host.Do("done TextEditor");
+                    host.Do("online");
+                    host.Do("resume");
+                    for (int i = 0; i < 50 && SelectedAnswers(instanceId, "Observations").Count > 0; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+
+                    Assert.Empty(SelectedAnswers(instanceId, "Observations"));
+                }
+                finally
+                {
+                    Evsavik.Helpers.ApplicationContext.selectedSection = null;
+                    Environment.SetEnvironmentVariable(ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
     }
 }

@@ -990,7 +990,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                 RequiresDateAudited = questionInstance.RequiresDateAudited,
                 AuditedDate = questionInstance.AuditedDate,
                 DefinitionOrTerms = questionInstance.DefinitionOrTerms,
-                SelectedAnswers = await GetAnswerDetailsOfQuestion(questionInstance.SelectedAnswers.ToList()),
+                SelectedAnswers = await GetAnswerDetailsOfQuestion(questionInstance.SelectedAnswers?.ToList()),
                 MattressTypeId = questionInstance.MattressTypeId,
                 RoomId = questionInstance.RoomId,
                 RoomNumber = questionInstance.RoomNumber,
@@ -1129,11 +1129,11 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             // The guid is stamped on the answers first, because
                             // GetAnswerDetailsOfQuestion copies QuestionInstanceGuid from each
                             // answer into the DTO it sends.
-                            foreach (var item in auditQuestion.SelectedAnswers)
+                            foreach (var item in auditQuestion.SelectedAnswers ?? new List<AnswerListDto>())
                             {
                                 item.QuestionInstanceGuid = auditQuestion.QuestionInstanceGuid;
                             }
-                            questionsDto.SelectedAnswers = await GetAnswerDetailsOfQuestion(auditQuestion.SelectedAnswers.ToList());
+                            questionsDto.SelectedAnswers = await GetAnswerDetailsOfQuestion(auditQuestion.SelectedAnswers?.ToList());
                             questionsDto.Answers = auditQuestion.Answers;
                             await GenericAuditService.Instance.SaveAnswer(questionsDto);
                         }

@@ -51,7 +51,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     // A resolution is either a created action with an ActionId, or no action
                     // created but a comment given. Only the first selected answer is looked at,
                     // and unanswered questions are skipped.
-                    var pendingActionQuestions = flattenedQuestions.Where(x => x.SelectedAnswers.ToList().Count > 0 && (x.SelectedAnswers.ToList()[0].ProduceAction == true ||
+                    var pendingActionQuestions = flattenedQuestions.Where(x => x.SelectedAnswers?.ToList().Count > 0 && (x.SelectedAnswers.ToList()[0].ProduceAction == true ||
                      x.SelectedAnswers.ToList()[0].ActionRecommended == true) &&
                      !(x.SelectedAnswers.ToList()[0].ActionCreated == true && x.SelectedAnswers.ToList()[0].ActionId.HasValue) &&
                      !(x.SelectedAnswers.ToList()[0].ActionCreated == false && x.SelectedAnswers.ToList()[0].Comment != null))?.ToList();
@@ -152,7 +152,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
                     // ActionRecommended, and it carries one of the two resolutions the pending
                     // filter excludes. So a question that was only recommended an action and has
                     // since been resolved appears in neither list.
-                    var readyActionQuestions = flattenedQuestions.Where(x => x.SelectedAnswers.ToList().Count > 0 && x.SelectedAnswers.ToList()[0].ProduceAction == true && ((x.SelectedAnswers.ToList()[0].ActionCreated == true && x.SelectedAnswers.ToList()[0].ActionId.HasValue) || (x.SelectedAnswers.ToList()[0].ActionCreated == false && x.SelectedAnswers.ToList()[0].Comment != null)))?.ToList();
+                    var readyActionQuestions = flattenedQuestions.Where(x => x.SelectedAnswers?.ToList().Count > 0 && x.SelectedAnswers.ToList()[0].ProduceAction == true && ((x.SelectedAnswers.ToList()[0].ActionCreated == true && x.SelectedAnswers.ToList()[0].ActionId.HasValue) || (x.SelectedAnswers.ToList()[0].ActionCreated == false && x.SelectedAnswers.ToList()[0].Comment != null)))?.ToList();
                     // ActionQuestions is likewise assigned only when at least one question is
                     // ready.
                     if (readyActionQuestions.Count > 0)
@@ -317,12 +317,12 @@ namespace Evsavik.Services.Local.AuditLocalServices
                                     }
                                     else if (!auditInstance.Questions.Where(x => x.SectionId == parent.Id &&
                                                                                 (!(x.IsAnswerRequired == false ||
-                                                                                  x.SelectedAnswers.Any()) ||
-                                                                                 (x.SelectedAnswers.Any() && x.SubQuestions != null &&
-                                                                                  x.SubQuestions.Where(y => y.IsAnswerRequired && !y.SelectedAnswers.Any())
+                                                                                  x.SelectedAnswers?.Any() == true) ||
+                                                                                 (x.SelectedAnswers?.Any() == true && x.SubQuestions != null &&
+                                                                                  x.SubQuestions.Where(y => y.IsAnswerRequired && y.SelectedAnswers?.Any() != true)
                                                                                         .Any()) ||
                                                                                  x.AnswerType == "MultiAnswer" && x.SubQuestions != null &&
-                                                                                 x.SubQuestions.Where(z => z.IsAnswerRequired && !z.SelectedAnswers.Any()).Any()
+                                                                                 x.SubQuestions.Where(z => z.IsAnswerRequired && z.SelectedAnswers?.Any() != true).Any()
                                                                                 )).Any())
                                     {
                                         pendingActionSections.Add(sectionDetail);

@@ -355,7 +355,7 @@ namespace Evsavik.Services.Local.AuditLocalServices
             var sectionScore = 0;
             foreach (var question in questionsList.Where(x => x.SectionId == sectionId))
             {
-                if (question.SelectedAnswers.ToList().Any() && question.AnswerScores.ToList().Any())
+                if (question.SelectedAnswers?.ToList().Any() == true && question.AnswerScores.ToList().Any())
                 {
                     sectionScore = sectionScore + (question.AnswerScores.FirstOrDefault(x => x.AnswerId == question.SelectedAnswers.ToList()[0].AnswerId)?.Score ?? 0);
                 }
