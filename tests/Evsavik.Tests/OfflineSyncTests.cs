@@ -178,5 +178,60 @@ namespace Evsavik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void AnEmployeeAddedOfflineToAnAudit_IsCreatedOnce_WhenTheAuditIsSyncedAgain()
+        {
+            using (var host = AppRun.SignIn())
+            {
+                try
+                {
+                    host.Do("menu");
+                    host.Do("tap AUDITS");
+                    host.Do("tap Oak House");
+                    host.Do("tap Staff Supervision Audit");
+                    host.Do("tap Begin audit");
+                    host.Do("offline");
+                    host.Do("tap newaddicon.png");
+                    host.Do("type Forename Olga");
+                    host.Do("type Surname Owen");
+                    host.Do("type \"Employee identifier\" OO-12");
+                    host.Do("pick JoiningDate 2025-01-06");
+                    host.Do("tap No grade selected");
+                    host.Do("tap Evsavik.Models.EmployeeGradeModel");
+                    host.Do("tap Done");
+                    host.Do("tap Save");
+                    host.Do("online");
+                    host.Do("resume");
+                    for (int i = 0; i < 50 && Employees("OO-12") == 0; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+
+                    // An answer given offline later sends the audit again.
+                    host.Do("offline");
+                    host.Do("tap OlgaOwen - OO-12");
+                    host.Do("tap COMPLIANT");
+                    host.Do("online");
+                    host.Do("resume");
+                    host.Do("wait 3");
+
+                    Assert.Equal(1, Employees("OO-12"));
+                }
+                finally
+                {
+                    Evsavik.Helpers.ApplicationContext.selectedSection = null;
+                    Environment.SetEnvironmentVariable(ConnectivityManager.OfflineVariable, null);
+                }
+            }
+        }
+
+        private static int Employees(string identifier)
+        {
+            lock (Program.Store.Sync)
+            {
+                return Program.Store.Items("employees").Count(x => (string)x["EmployeeIdentifier"] == identifier);
+            }
+        }
     }
 }

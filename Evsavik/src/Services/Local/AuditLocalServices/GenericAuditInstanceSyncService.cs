@@ -1417,7 +1417,9 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             var newEmployeeId = await GenericAuditService.Instance.UpdateEmployeeToAuditInstance(assignEmployeeToAuditDto);
                             if (newEmployeeId != null)
                             {
-                                newEmployeeInLocal.Id = Convert.ToInt32(newEmployeeId);
+                                // The assignment replies with a message; the server id is the
+                                // created employee's.
+                                newEmployeeInLocal.Id = newemployeeResult.Id;
                                 await LocalDatabaseService.Instance.UpdateAsync(newEmployeeInLocal);
                             }
                         }
@@ -1568,7 +1570,9 @@ namespace Evsavik.Services.Local.AuditLocalServices
                             var newEmployeeId = await GenericAuditService.Instance.UpdateEmployeeToAuditInstance(assignEmployeeToAuditDto);
                             if (newEmployeeId != null)
                             {
-                                newEmployeeInLocal.Id = Convert.ToInt32(newEmployeeId);
+                                // The assignment replies with a message; the server id is the
+                                // created employee's.
+                                newEmployeeInLocal.Id = newemployeeResult.Id;
                                 await LocalDatabaseService.Instance.UpdateAsync(newEmployeeInLocal);
                             }
                         }
