@@ -39,6 +39,32 @@ namespace Evsavik.Tests
             return Instances().Last();
         }
 
+        /// <summary>
+        /// Begins a Staff Supervision Audit at Oak House, goes offline and saves the new employee
+        /// Olga Owen (with the first grade row, Care Assistant, grade 3) under the given
+        /// identifier, then goes online and resumes, which syncs her.
+        /// </summary>
+        internal static void AddOlgaOwenOfflineToANewStaffSupervisionAudit(Host host, string identifier)
+        {
+            host.Do("menu");
+            host.Do("tap AUDITS");
+            host.Do("tap Oak House");
+            host.Do("tap Staff Supervision Audit");
+            host.Do("tap Begin audit");
+            host.Do("offline");
+            host.Do("tap newaddicon.png");
+            host.Do("type Forename Olga");
+            host.Do("type Surname Owen");
+            host.Do("type \"Employee identifier\" " + identifier);
+            host.Do("pick JoiningDate 2025-01-06");
+            host.Do("tap No grade selected");
+            host.Do("tap Evsavik.Models.EmployeeGradeModel");
+            host.Do("tap Done");
+            host.Do("tap Save");
+            host.Do("online");
+            host.Do("resume");
+        }
+
         /// <summary>From the audit's tabs back to its history, opening the newest of today's rows.</summary>
         private static void OpenNewestAgain(Host host)
         {
@@ -563,24 +589,7 @@ namespace Evsavik.Tests
             {
                 try
                 {
-                    host.Do("menu");
-                    host.Do("tap AUDITS");
-                    host.Do("tap Oak House");
-                    host.Do("tap Staff Supervision Audit");
-                    host.Do("tap Begin audit");
-                    host.Do("offline");
-                    host.Do("tap newaddicon.png");
-                    host.Do("type Forename Olga");
-                    host.Do("type Surname Owen");
-                    host.Do("type \"Employee identifier\" OO-11");
-                    host.Do("pick JoiningDate 2025-01-06");
-                    host.Do("tap No grade selected");
-                    // The first grade row (sorted) is Care Assistant, grade 3.
-                    host.Do("tap Evsavik.Models.EmployeeGradeModel");
-                    host.Do("tap Done");
-                    host.Do("tap Save");
-                    host.Do("online");
-                    host.Do("resume");
+                    AddOlgaOwenOfflineToANewStaffSupervisionAudit(host, "OO-11");
 
                     JObject employee = null;
                     for (int i = 0; i < 50 && employee == null; i++)

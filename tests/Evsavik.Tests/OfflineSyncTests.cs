@@ -186,23 +186,7 @@ namespace Evsavik.Tests
             {
                 try
                 {
-                    host.Do("menu");
-                    host.Do("tap AUDITS");
-                    host.Do("tap Oak House");
-                    host.Do("tap Staff Supervision Audit");
-                    host.Do("tap Begin audit");
-                    host.Do("offline");
-                    host.Do("tap newaddicon.png");
-                    host.Do("type Forename Olga");
-                    host.Do("type Surname Owen");
-                    host.Do("type \"Employee identifier\" OO-12");
-                    host.Do("pick JoiningDate 2025-01-06");
-                    host.Do("tap No grade selected");
-                    host.Do("tap Evsavik.Models.EmployeeGradeModel");
-                    host.Do("tap Done");
-                    host.Do("tap Save");
-                    host.Do("online");
-                    host.Do("resume");
+                    AuditTests.AddOlgaOwenOfflineToANewStaffSupervisionAudit(host, "OO-12");
                     for (int i = 0; i < 50 && Employees("OO-12") == 0; i++)
                     {
                         Thread.Sleep(100);
